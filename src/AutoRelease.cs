@@ -1,0 +1,63 @@
+using UnityEngine;
+using Framework.Containers;
+using Framework.Utils.Patterns;
+
+/// <summary>
+/// Auto release.
+/// </summary>
+public class AutoRelease : MonoBehaviour
+{
+	private Animation _anim;
+
+	/// <summary>
+	/// The V.
+	/// </summary>
+	private float Vo;
+
+	/// <summary>
+	/// The enabled autorelease.
+	/// </summary>
+	public bool _EnabledAutorelease = true;
+
+	/// <summary>
+	/// Start this instance.
+	/// </summary>
+	private void Start ()
+	{
+		Vo = Time.time;
+	}
+
+	/// <summary>
+	/// Lates the update.
+	/// </summary>
+	private void LateUpdate ()
+	{
+		// Releases back to the pool about four seconds after Start; Start runs once per component,
+		// so later reuse does not reset this timer.
+		if (Time.time > Vo + 4f && _EnabledAutorelease) {
+			GameObjectManager.Instance.Release (this.gameObject);
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Sets the anim hud.
+	/// </summary>
+	/// <value>The anim hud.</value>
+	public Animation AnimHud {
+		set {
+			_anim = value;
+		}
+	}
+
+	/// <summary>
+	/// Automatics the release now.
+	/// </summary>
+	public void AutoReleaseNow ()
+	{
+		// Manual early release, ignored when autorelease is switched off.
+		if (_EnabledAutorelease) {
+			GameObjectManager.Instance.Release (gameObject);
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using Game;
+using Framework.Game.Commands.Client;
+using Framework.IO.DocumentService;
+using Framework.Utils.Patterns;
+using Framework.Utils;
+using Game.Board.UI;
+using Framework.UI.Widgets;
+using Framework.UI.Windows;
+using Game.Board.UI.Widgets;
+using Framework.Utils.Tasks;
+using Game.Tasks;
+using Game.Docs.Server;
+using Game.Board.Inventory;
+using Game.Docs.Shared;
+using Game.Board.UI.Screens;
+using Server.Client.Commands;
+
+namespace Game.Board
+{
+    /// <summary>
+    /// Records a building's source coordinates alongside its target coordinates for a move made
+    /// from the edit or inventory screens.
+    /// </summary>
+    public class InventoryBuildingChanges
+    {
+        public ArchetypeInstance Building
+        {
+            get;
+            set;
+        }
+        public int SourceX
+        {
+            get;
+            set;
+        }
+        public int SourceY
+        {
+            get;
+            set;
+        }
+        public int PosX
+        {
+            get;
+            set;
+        }
+        public int PosY
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using Framework.GUI;
+using Framework.GUI.Controller;
+using Framework.Localize;
+using Game.Controllers;
+using Game.Docs.Shared;
+using Game.Docs.Shared.Archetypes;
+using Game.Docs.ZooBoard;
+using UnityEngine;
+using UnityEngine.UI;
+using Framework.Audio;
+using Framework.Tweening;
+using DG.Tweening;
+using Framework.Utils.Algorithms;
+using Framework.Device;
+using Framework.IO.DocumentService;
+using Framework.Strings;
+using ArabicSupport;
+
+namespace Game.Screens {
+    /// <summary>
+    /// View for the achievements screen. It exposes the exit button and scroll rect assigned in the
+    /// inspector; both remain null until assigned.
+    /// </summary>
+    public class ScreenViewAchievements : ScreenView {
+
+        [SerializeField]
+        ControlInput _exitButton;
+
+        [SerializeField]
+        ScrollRect _scroll;
+
+        #region Metodes/Funcions GET/SET.
+
+        /// <summary>
+        /// Accessor pel ControlInput del botó de sortida.
+        /// </summary>
+        public ControlInput ExitButton {
+            get { return _exitButton; }
+        }
+
+        public ScrollRect Scroll {
+            get { return _scroll; }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using Game.Docs.Shared;
+using Game.Docs.Shared.Archetypes;
+using Framework.Logging;
+
+/// <summary>
+/// Adds no behaviour of its own; the base class has RescueTeam-specific rules in construction
+/// handling.
+/// </summary>
+public class RescueTeamBehaviour : PlaceableBehaviour {
+}
