@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Framework.GUI.MVPHelpers;
 
 /// <summary>
 /// Animal feed panel view.

@@ -6,10 +6,6 @@ using UnityEngine.UI;
 using Game.Board;
 using Game.Screens;
 using Game.Board.People;
-using Game.UI;
-using Framework.Loader;
-using Framework.GUI.Controls;
-using Game.Utils;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
 

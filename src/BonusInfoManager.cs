@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Framework.Utils.Patterns;
-using Game.Meta.Economy;
 using UnityEngine.UI;
 
 /// <summary>

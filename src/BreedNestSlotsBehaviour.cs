@@ -4,7 +4,6 @@ using Game.Screens;
 using Game.Docs.Shared;
 using Framework.Utils.Patterns;
 using Game.Tasks;
-using Game.Notifications;
 using System;
 using Framework.Localize;
 using Framework.Audio;

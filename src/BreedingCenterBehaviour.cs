@@ -3,9 +3,7 @@ using Framework.GUI;
 using Framework.Utils.Patterns;
 using Game.Docs.Shared;
 using Game.Screens;
-using Game.Meta.Board;
 using UnityEngine;
-using Game.Meta.Economy;
 
 /// <summary>
 /// Shows the collect state while any breed slot is due, and idle otherwise.

@@ -4,7 +4,6 @@ using Framework.GUI.Controller;
 using UnityEngine.EventSystems;
 using Game.Docs.Shared;
 using Framework.Sound;
-using DG.Tweening;
 using Game.Screens;
 using Framework.GUI;
 using Framework.Utils.Patterns;

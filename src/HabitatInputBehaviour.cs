@@ -12,7 +12,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using ZooAnimalArchetypes;
 using Framework.GUI;
 
 /// <summary>

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using Game.Docs.Shared;
 using Game.Tasks;
-using Framework.Game.Services;
-using Framework.UI.Screens;
-using Framework.UI.Windows;
 using Framework.Utils;
 using Framework.Utils.Tasks;
 using Game;
-using Framework.Game.Systems;
 
 
 /// <summary>

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using Game.Docs.Shared;
 using Game.Tasks;
-using Framework.Game.Services;
-using Framework.UI.Screens;
-using Framework.UI.Windows;
 using Framework.Utils;
 using Framework.Utils.Tasks;
-using Framework.Game.Systems;
 
 /// <summary>
 /// Shows whether research is finished and claims it from the server; each reclaimed research

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game.Docs.Shared;
-using Game.SingletonScene.Audio;
 using Framework.Utils.Patterns;
 
 /// <summary>

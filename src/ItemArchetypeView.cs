@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
-using Game.SingletonScene.Audio;
 using Framework.IO;
 using Framework.IO.DocumentService;
 using Framework.Localize;

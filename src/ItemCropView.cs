@@ -7,7 +7,6 @@ using Framework.Localize;
 using Framework.Utils.Patterns;
 using Framework.Strings;
 using Framework.GUI.Controller;
-using Game.SingletonScene.Audio;
 
 /// <summary>
 /// A crop shop entry that hides its buy button until both the greenhouse and zoo level requirements

@@ -7,17 +7,14 @@ using Framework.IO.DocumentService;
 using Framework.GUI;
 using Game.Docs.Shared.Archetypes;
 using Game.Screens;
-using Framework.Sounds;
 using Framework.Strings;
-using Framework.Log;
+using Framework.Utils.Logging;
 using Framework.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;
-using Framework.Timers;
 using System.Linq;
-using Game.GUI;
 using Game.UserPrefs;
 
 /// <summary>

@@ -3,17 +3,12 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Framework.GUI.Controller;
 using Framework.Utils.Patterns;
-using Framework.Sound.SoundController;
 using Framework.Audio;
-using Framework.Events;
-using Framework.Events.GameEvents;
 using Framework.Localize;
 using Framework.Strings;
 using Framework.IO.DocumentService;
-using Framework.IO.ConfigurationService;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
-using Game.Systems.ZooBook;
 
 public class ItemServicesView : MonoBehaviour
 {

@@ -278,7 +278,7 @@ public class ItemShopView : MonoBehaviour
 			// display.
 			float price = (!(cost.PremiumCoins > 0f)) ? cost.Coins : cost.PremiumCoins;
 			_priceText.text = StringEx.GetCurrencyFormat((int)price, 'M');
-			_priceImage.sprite = ResourceManager.GetCurrencySprite((!(cost.PremiumCoins > 0f)) ? eCurrencyType.Coins : eCurrencyType.PremiumCoins);
+			_priceImage.sprite = ResourceManager.GetCurrencySprite((!(cost.PremiumCoins > 0f)) ? eCurrencyType.coins : eCurrencyType.premiumCoins);
 		}
 		AnimalArchetype animalArchetype = archetype as AnimalArchetype;
 		if (animalArchetype != null) {
@@ -289,7 +289,7 @@ public class ItemShopView : MonoBehaviour
 				Currency otherBiomaCost = animalArchetype.OtherBiomaCost;
 				float otherBiomaPrice = (!(otherBiomaCost.PremiumCoins > 0f)) ? otherBiomaCost.Coins : otherBiomaCost.PremiumCoins;
 				_priceText.text = StringEx.GetCurrencyFormat((int)otherBiomaPrice, 'M');
-				_priceImage.sprite = ResourceManager.GetCurrencySprite((!(otherBiomaCost.PremiumCoins > 0f)) ? eCurrencyType.Coins : eCurrencyType.PremiumCoins);
+				_priceImage.sprite = ResourceManager.GetCurrencySprite((!(otherBiomaCost.PremiumCoins > 0f)) ? eCurrencyType.coins : eCurrencyType.premiumCoins);
 			}
 			_itemImage.gameObject.SetActive(false);
 			_quantityText.gameObject.SetActive(true);

@@ -1,6 +1,5 @@
 using Framework.IO.DocumentService;
 using Framework.Utils.Patterns;
-using Game.Docs.Player;
 using UnityEngine;
 using UnityEngine.UI;
 

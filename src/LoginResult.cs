@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Framework.IO.DocumentService;
-using Game.Docs.Internal;
 
 [Serializable]
 public class LoginResult

@@ -6,12 +6,8 @@ using Framework.Containers;
 using Framework.Utils.Patterns;
 using Framework.IO.DocumentService;
 using Framework.Strings;
-using Framework.Logging;
-using Framework.Calendar;
-using Framework.Utils.Pattern;
 using Game.Screens;
 using Game.Board;
-using Framework.Tools;
 using Framework.Utils.Tasks;
 using Game.Tasks;
 

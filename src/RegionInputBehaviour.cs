@@ -5,7 +5,6 @@ using Framework.Utils.Patterns;
 using Framework.IO.DocumentService;
 using Game.Docs.Shared;
 using Framework.Strings;
-using Framework.Logging;
 using Framework.GUI;
 using Game.Screens;
 using Framework.Utils.Tasks;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
-using Framework.Logging;
 
 /// <summary>
 /// Adds no behaviour of its own; the base class has RescueTeam-specific rules in construction

@@ -4,7 +4,6 @@ using Framework.Localize;
 using Framework.Utils.Patterns;
 using Framework.Utils.Tasks;
 using Game.Tasks;
-using Game.Util;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Framework;
 using Framework.GUI.Controller;
-using Game.Attributes;
-using Game.Common;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,14 +1,12 @@
-using Framework.Log;
+using Framework.Utils.Logging;
 using Framework.Utils;
 using Framework.Utils.Patterns;
 using Framework.Utils.Tasks;
 using Game.Board;
 using Game.Docs;
-using Game.Docs.Game.Map.Content;
 using Game.Docs.Shared;
 using Game.Tasks;
 using UnityEngine;
-using Zoo.DataStructures;
 using System;
 
 /// <summary>

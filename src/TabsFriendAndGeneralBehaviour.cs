@@ -1,7 +1,6 @@
 using Framework.GUI.Controller;
 using Framework.Utils;
 using Game.Docs.Shared;
-using Game.Managers;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,15 +1,9 @@
-using Framework.Core.Command;
-using Framework.Core.Task;
 using Framework.IO.DocumentService;
-using Framework.Security;
 using Framework.Utils.Patterns;
-using Framework.UI;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
 using UnityEngine;
 
-using Framework.Generics;
-using Framework.IO.File;
 
 #region DOCUMENT
 /// <summary>

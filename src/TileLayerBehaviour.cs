@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Ground layer split into square chunk meshes of ChunkSize x ChunkSize tiles, each tile a quad of

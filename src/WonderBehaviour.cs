@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Game.Archetypes;
 using Game.Docs.Shared;
 using Game.Tasks;
 using Framework.Utils.Tasks;

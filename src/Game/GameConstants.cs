@@ -1,13 +1,9 @@
 using UnityEngine;
 using Game.Docs.Shared;
-using Game.Docs.Screens;
-using Game.Docs.Gui;
 using Framework.IO.DocumentService;
 using Framework.Utils.Patterns;
 using Framework.Utils;
 using Game.Docs.Shared.Archetypes;
-using Framework.SoundManager;
-using Framework.Unity;
 using Framework.Analytics;
 
 namespace Game

@@ -7,12 +7,10 @@ using Framework.IO.DocumentService;
 using Framework.Utils.Patterns;
 using Framework.Network;
 using Framework.Localize;
-using Framework.Session;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes.Missions;
 using Game.Network;
 using Game.Screens;
-using FennoLia.Utils;
 using UnityEngine.EventSystems;
 
 

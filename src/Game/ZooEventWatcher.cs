@@ -14,16 +14,12 @@ using Framework.Maths;
 using Framework;
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Framework.GUI.Controls;
 using Framework.Containers;
-using Framework.Loader;
-using Framework.Layers;
 using Framework.IO;
 using Framework.IO.DocumentService;
 
 using Game.Board;
 using Game.Board.People;
-using Game.Board.Animals;
 
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;

@@ -245,7 +245,7 @@ namespace Framework.GUI
                         if (!screenEntry.Value.FinishedLoading && screenEntry.Value.ShowLoading)
                         {
                             float progress = 0.0f;
-                            if (_streamingManager.GetProgress(screenEntry.Value.Handle, out progress))
+                            if (_streamingManager.GetProgress(screenEntry.Value.Handle, ref progress))
                             {
                                 progressMax = Mathf.Max(progressMax, progress);
                                 foundLoading = true;

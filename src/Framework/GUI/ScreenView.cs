@@ -285,7 +285,7 @@ namespace Framework.GUI {
 						toggle.interactable = false;
 					}
 					catch(Exception e){
-						Debug.LogError("************** Exception blocking Input!! " + toggle.name);
+						UnityEngine.Debug.LogError("************** Exception blocking Input!! " + toggle.name);
 					}
 				}	
 			}

@@ -35,6 +35,26 @@ namespace Framework.IO
 			_request = request;
 		}
 
+		/// <summary>
+		/// The single asset loaded, or the first of an array; null while a request is not done.
+		/// </summary>
+		public T GetAsset<T>() where T : UnityEngine.Object
+		{
+			if( _singleFinal != null )
+			{
+				return _singleFinal as T;
+			}
+			if( _arrayFinal != null )
+			{
+				return _arrayFinal.OfType<T>().FirstOrDefault();
+			}
+			if( _request != null && _request.isDone == true )
+			{
+				return _request.asset as T;
+			}
+			return null;
+		}
+
 		public T[] GetAllAssets<T>() where T : UnityEngine.Object
 		{
 			if( _singleFinal != null)

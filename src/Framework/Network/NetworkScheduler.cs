@@ -218,7 +218,7 @@ namespace Framework.Network
         /// </summary>
         public void ScheduleMessage(JObject jsonData, MessageResponseHandler onResponse, float fTimeoutSecondsOverride = -1.0f)
         {
-            Debug.Log("Scheduling command " + jsonData["Command"].Value<string>());
+            UnityEngine.Debug.Log("Scheduling command " + jsonData["Command"].Value<string>());
 
             float fCurrentTimeout = fTimeoutSecondsOverride > 0.0f ? fTimeoutSecondsOverride : TimeoutSeconds;
             NetworkMessage message = new NetworkMessage(jsonData, onResponse, fCurrentTimeout);
@@ -369,7 +369,7 @@ namespace Framework.Network
                 {
                     if (_bDebugMessages == true)
                     {
-                        Debug.Log("State = " + State.ToString() + ". Waiting messages = " + ((_messageWaitingForAnswer == null) ? 0 : 1) + ". Message queue = " + _queueMessages.Count);
+                        UnityEngine.Debug.Log("State = " + State.ToString() + ". Waiting messages = " + ((_messageWaitingForAnswer == null) ? 0 : 1) + ". Message queue = " + _queueMessages.Count);
                         _bDebugMessages = false;
                     }
                 }                
@@ -499,7 +499,7 @@ namespace Framework.Network
 
                 if (bExit == true)
                 {
-                    Debug.Log("Exiting communication thread");
+                    UnityEngine.Debug.Log("Exiting communication thread");
                     return;
                 }
                 
@@ -533,7 +533,7 @@ namespace Framework.Network
                     jsonEncoded = CommandProcessor.EncodeJSON(msg.JSONRequest.ToString(), format, out nRawSize, out nBinarySize);
                     if (jsonEncoded == null)
                     {
-                        Debug.LogError("Error encoding message");
+                        UnityEngine.Debug.LogError("Error encoding message");
                         return false;
                     }                    
                     string strMessageToSend = jsonEncoded.ToString();
@@ -587,7 +587,7 @@ namespace Framework.Network
                         jObjectResponse = CommandProcessor.DecodeJSON(responseText, true, out nRawSize, out nBinarySize);
                         if (jObjectResponse == null)
                         {
-                            Debug.LogError("Error decoding JSON from server");
+                            UnityEngine.Debug.LogError("Error decoding JSON from server");
                             return false;
                         }
                     }

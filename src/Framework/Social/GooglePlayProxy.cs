@@ -156,7 +156,7 @@ namespace Framework.Social
 		{
 			base.Awake();
 
-			PlayGameServices.enableDebugLog(Debug.isDebugBuild);
+			PlayGameServices.enableDebugLog(UnityEngine.Debug.isDebugBuild);
 			PlayGameServices.init(_clientId, true, true, true);
 		}
 

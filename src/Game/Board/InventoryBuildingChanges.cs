@@ -1,19 +1,10 @@
 using Game;
-using Framework.Game.Commands.Client;
 using Framework.IO.DocumentService;
 using Framework.Utils.Patterns;
 using Framework.Utils;
-using Game.Board.UI;
-using Framework.UI.Widgets;
-using Framework.UI.Windows;
-using Game.Board.UI.Widgets;
 using Framework.Utils.Tasks;
 using Game.Tasks;
-using Game.Docs.Server;
-using Game.Board.Inventory;
 using Game.Docs.Shared;
-using Game.Board.UI.Screens;
-using Server.Client.Commands;
 
 namespace Game.Board
 {

@@ -1,13 +1,8 @@
-using Framework.Log;
+using Framework.Utils.Logging;
 using Framework.Utils.Patterns;
 using System.Collections.Generic;
-using Framework.Utils.Debug;
 using UnityEngine;
-using Framework.Events;
-using Game.Docs.Map.Content;
 using Game.Docs.Shared.Archetypes;
-using Framework.Data;
-using Zoo;
 using Framework.Utils;
 
 namespace Game.Board

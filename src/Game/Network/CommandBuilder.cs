@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
-using Game.Docs.Shared.LeaderboardRewards;
-using Game.Docs.Shared.MissionRewards;
-using Game.Docs.Shared.Notifications;
+using static Game.Docs.Shared.LeaderboardRewards;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Framework.IO.DocumentService;
@@ -13,6 +11,14 @@ namespace Game.Network
 {
 	public static class CommandBuilder
 	{
+		/// <summary>
+		/// The server's Result for a command that went through.
+		/// </summary>
+		public enum WebResult
+		{
+			OK = 0
+		}
+
 		public static T Deserialize<T> (string strString, System.Type type=null)
 		{
 			T _command = (T)JsonConvert.DeserializeObject(strString, (type == null ? typeof(T) : type), CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));

@@ -358,5 +358,18 @@ namespace Game.Network
         public const int k_Result_IAPAlreadyProcessed = 26;
         public const int k_Result_IAPAlreadyOwned = 27;
         public const int k_Result_IAPFailed = 28;
+
+        /// <summary>
+        /// The result codes above as the genetic reserve screens compare them; 0 is success.
+        /// </summary>
+        public enum eResultTypes
+        {
+            Ok = 0,
+            NotSufficientCoins = k_Result_NotEnoughCoins,
+            NotSufficientPremiumCoins = k_Result_NotEnoughPremiumCoins,
+            DonateSlotAlreadySold = k_Result_AlreadySold,
+            DonateSlotDeleted = k_Result_DataNotPresent,
+            GeneticReserveAnimalsAlreadySold = k_Result_AlreadySold
+        }
     }
 }

@@ -14,7 +14,6 @@ using Framework.GUI.Controller;
 
 using Framework.Containers;
 using Game.Tasks;
-using Framework.Graph;
 
 namespace Game.Screens
 {

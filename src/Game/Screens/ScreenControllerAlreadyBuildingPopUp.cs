@@ -7,7 +7,6 @@ using Framework.Localize;
 using UnityEngine.UI;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
-using Game.Docs.Server;
 using Framework.Utils.Tasks;
 using Game.Tasks;
 using Framework.Analytics;

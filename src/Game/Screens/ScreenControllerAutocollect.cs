@@ -5,7 +5,6 @@ using Framework.IO.DocumentService;
 using Framework.Utils.Patterns;
 using Framework.Localize;
 using UnityEngine.UI;
-using Game.Docs.Server;
 using Game.Docs.Shared;
 using Framework.Utils.Tasks;
 using Game.Tasks;

@@ -2,7 +2,6 @@ namespace Game.Screens
 {
     using System;
     using System.Collections.Generic;
-    using Game.Common;
     using Framework.Utils;
     using UnityEngine;
     using UnityEngine.UI;

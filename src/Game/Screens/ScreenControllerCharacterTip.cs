@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Framework;
-using Framework.AssetBundles;
 using Framework.IO.DocumentService;
 using Framework.Containers;
 using Framework.GUI;
@@ -10,15 +9,10 @@ using Framework.GUI.Controller;
 using Framework.Localize;
 using Framework.Utils;
 using Framework.Utils.Patterns;
-using Framework.Utils.Audio;
 using Framework.Utils.Tasks;
 
-using Game.Analytics;
-using Game.Containers;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes.Missions;
-using Game.Docs.Shared.Databases.Shop;
-using Game.Popups;
 using Game.Tasks;
 using Game.UserPrefs;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using Framework.AssetBundles;
 using Framework.Containers;
 using Framework.GUI;
 using Framework.GUI.Controller;
@@ -10,10 +9,6 @@ using Framework.Utils;
 using Framework.Utils.Patterns;
 using Framework.Utils.Tasks;
 
-using Game.Notifications;
-using Game.OnlinePlayers;
-using Game.Popups;
-using Game.Rest;
 using Game.Tasks;
 using Game.UserPrefs;
 

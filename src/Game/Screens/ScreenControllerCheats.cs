@@ -11,11 +11,8 @@ using Framework.Containers;
 using Framework.Audio;
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Framework.GUI.Utils;
 
-using Framework.Input;
 using Framework.Network;
-using Game.Audio;
 using Game.UserPrefs;
 using Iso = Game.Board;
 using Framework.Utils;

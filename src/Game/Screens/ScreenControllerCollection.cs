@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using Framework.AssetBundles;
 using Framework.Containers;
 using Framework.GUI;
 using Framework.GUI.Controller;
@@ -9,16 +8,9 @@ using Framework.IO.DocumentService;
 using Framework.Localize;
 using Framework.Sound;
 using Framework.Utils;
-using Framework.Utils.Audio;
 using Framework.Utils.Patterns;
 
-using Game.Analytics;
-using Game.Custom.UI;
-using Game.Docs.Custom;
-using Game.Docs.Custom.Archetypes.Boards;
 using Game.Docs.Shared;
-using Game.Popups;
-using Game.Sound;
 
 namespace Game.Screens
 {

@@ -1,17 +1,12 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using Framework.AssetBundles;
 using Framework.GUI;
 using Framework.GUI.Controller;
 using Framework.Network;
 using Framework.Utils;
 using Framework.Utils.Patterns;
 
-using Game.Notifications;
-using Game.OnlinePlayers;
-using Game.Popups;
-using Game.Rest;
 using Game.Tasks;
 using Game.UserPrefs;
 

@@ -6,13 +6,11 @@ using Framework.Utils.Tasks;
 using Framework.GUI;
 using Framework.GUI.Controller;
 using Framework.Containers;
-using Framework.IO.DynamicResources;
 using Framework.Utils.Patterns;
 using Framework.IO.DocumentService;
 using Game.Docs.Shared;
 using Game.Tasks;
 using UnityEngine.EventSystems;
-using Game.Uid;
 
 namespace Game.Screens
 {

@@ -19,8 +19,6 @@ using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
 using Game.Tasks;
 using Game.Network;
-using Game.Audio;
-using Framework.GUI.Utils;
 using Newtonsoft.Json.Linq;
 
 namespace Game.Screens

@@ -6,9 +6,7 @@ namespace Game.Screens
 	using Framework.Utils.Patterns;
 	using Framework.GUI;
 	using Framework.GUI.Controller;
-	using Framework.GUI.View;
 	using Framework.IO.DocumentService;
-	using GuiTransitions = Framework.GUI.Transitions;
     using Game.Tasks;
     using System.Collections.Generic;
     using Framework.Audio;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using P31RestKit;
 using Game.Docs.Shared;
 using Framework.GUI;
-using Framework.Game.Boards;
 using Framework.GUI.Controller;
 using Framework.Utils.Patterns;
 using Framework.Strings;

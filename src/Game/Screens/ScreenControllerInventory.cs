@@ -10,7 +10,6 @@ using UnityEngine.EventSystems;
 using Game.Docs.Shared;
 using P31RestKit;
 using Framework.Localize;
-using Framework.Game.Boards;
 using Framework.IO.DocumentService;
 using Game.Docs.Shared.Archetypes;
 using Framework.Strings;

@@ -6,7 +6,6 @@ using Framework.Localize;
 using Framework.Network;
 using Framework.Utils;
 using Framework.Utils.Patterns;
-using Framework.Utils.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Framework.GUI.Toolkit;
 using Framework.IO.DocumentService;
 using Framework.Localize;
 using Framework.Network;

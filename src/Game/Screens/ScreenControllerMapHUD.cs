@@ -8,11 +8,9 @@ using Framework.GUI.Controller;
 using Framework.IO.DocumentService;
 using Framework.Localize;
 using Framework.Utils.Patterns;
-using Framework.Utils.TimeSpan;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
 using Game.Docs.Shared.Archetypes.Missions;
-using Game.Docs.Shared.Objects.Behaviours;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

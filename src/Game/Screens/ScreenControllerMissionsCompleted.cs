@@ -12,11 +12,10 @@ using Game.Tasks;
 using Game.Docs.Shared.Archetypes;
 using Framework.Localize;
 using Game.Docs.Shared.Archetypes.Missions;
-using Game.Docs.Shared.Archetypes.Buildings.ResourceGeneratorBuilding;
 using Framework.Strings;
 using Framework.Utils;
 using Game.Docs.Shared.Archetypes.Missions.Conditions;
-using Game.Docs.Shared.ZooStats;
+using static Game.Docs.Shared.ZooStats;
 
 
 namespace Game.Screens

@@ -5,8 +5,6 @@ using Framework.Localize;
 using Framework.Utils.Patterns;
 using Game.Docs.Shared;
 using Framework.Sound;
-using Framework.Sound.Desc;
-using Framework.Sound.Events;
 
 
 namespace Game.Screens

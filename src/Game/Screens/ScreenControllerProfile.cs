@@ -8,7 +8,6 @@ using Framework.Utils.Patterns;
 using UnityEngine;
 using Game.Docs.Shared;
 using Framework.IO.DocumentService;
-using Game.Docs.Shared.Messages;
 using UnityEngine.UI;
 using Game.Docs.Shared.Archetypes;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Framework.GUI;
 using UnityEngine;
 using Game.Docs.Shared;
-using Framework.Assets;
 using Framework.GUI.Controller;
 using Game.Tasks;
 using Framework.Utils.Tasks;
@@ -10,9 +9,7 @@ using Framework.Utils.Patterns;
 using Framework.Strings;
 using Game.Docs.Shared.Archetypes.Missions;
 using Framework.Localize;
-using Framework.Extends.RestAPI;
 using System;
-using Game.Scene;
 using Framework.Audio;
 
 namespace Game.Screens

@@ -13,13 +13,11 @@ using Framework.Localize;
 using Framework.Debug;
 using Framework.Audio;
 using Framework.IO.DocumentService;
-using Framework.Utils.RemoteConfig;
 using Framework.Containers;
 
 using Game.Docs.Shared.Archetypes;
 using Game.Docs.Shared;
 using Game.Tasks;
-using Game.UI.Basic;
 
 namespace Game.Screens
 {

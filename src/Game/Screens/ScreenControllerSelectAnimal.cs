@@ -10,14 +10,12 @@ using System.Linq;
 using Framework.Audio;
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Framework.GUI.Widget;
 using Framework.Utils;
 using Framework.Utils.Patterns;
 using Framework.Localize;
 using Framework.Containers;
 
 using Game.Docs.Shared;
-using Game.UI.Basic;
 
 using Game.Tasks;
 

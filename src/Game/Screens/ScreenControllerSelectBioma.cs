@@ -3,7 +3,6 @@ using Framework.GUI.Controller;
 using Framework.Utils.Patterns;
 using Framework.Audio;
 using Game.Docs.Shared;
-using Framework.AssetManager;
 using UnityEngine;
 using UnityEngine.UI;
 using Framework.Utils.Tasks;
@@ -14,12 +13,8 @@ using Framework.IO.DocumentService;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using Game.Tasks;
-using Game.Debug;
-using Game.Controllers;
-using Framework.GUI.Interpolator.Animation;
 using Game.Docs.Shared.Archetypes;
 using Game.Docs.Shared.Archetypes.Missions;
-using Game.GUI;
 
 namespace Game.Screens
 {

@@ -1,6 +1,5 @@
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Framework.GUI.Programmables;
 using Framework.Utils.Patterns;
 using Game.Docs.Shared;
 

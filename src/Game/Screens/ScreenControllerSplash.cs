@@ -5,7 +5,6 @@ using Framework.GUI;
 using Framework.Localize;
 using Framework.IO.DocumentService;
 using Framework.GameServices.Tracking;
-using Framework.GameServices.ZooTrack;
 using Framework.GUI.Controller;
 using Framework.Utils;
 using Game.Tasks;

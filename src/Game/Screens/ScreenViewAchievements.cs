@@ -1,20 +1,13 @@
 using Framework.GUI;
 using Framework.GUI.Controller;
 using Framework.Localize;
-using Game.Controllers;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
-using Game.Docs.ZooBoard;
 using UnityEngine;
 using UnityEngine.UI;
 using Framework.Audio;
-using Framework.Tweening;
-using DG.Tweening;
-using Framework.Utils.Algorithms;
-using Framework.Device;
 using Framework.IO.DocumentService;
 using Framework.Strings;
-using ArabicSupport;
 
 namespace Game.Screens {
     /// <summary>

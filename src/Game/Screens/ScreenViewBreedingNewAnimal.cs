@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Framework;
 using Framework.GUI.Controller;
-using Game.Attributes;
 
 namespace Game.Screens
 {

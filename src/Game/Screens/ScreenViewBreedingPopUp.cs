@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Framework.GUI.Controller;
-using TMPro;
-using Game.Attributes;
 using Framework;
 
 namespace Game.Screens

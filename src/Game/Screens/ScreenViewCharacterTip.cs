@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Framework.GUI.Controller;
-using TMPro;
 using System.Collections.Generic;
 
 namespace Game.Screens

@@ -1,5 +1,4 @@
 using Framework.GUI.Controller;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using Framework;
 using Framework.GUI.Controller;
-using TMPro;
-using Game.Attributes;
 using Game.Screens.Components;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,14 +4,11 @@ using System.Collections.Generic;
 
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Framework.Pool;
 using Framework.Utils;
 using Game.Screens.Components;
-using Framework.Utils.Actions;
 
 using UnityEngine.UI;
 using Game.Docs.Shared;
-using Game.Docs.Showroom;
 
 namespace Game.Screens
 {

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Framework.Pool;
 using Framework.Utils;
 
 namespace Game.Screens

@@ -2,7 +2,6 @@ namespace Game.Screens
 {
 	using Framework.GUI;
 	using Framework.GUI.Controller;
-	using Game.UI.Controller;
 
 	using UnityEngine;
 	using UnityEngine.UI;

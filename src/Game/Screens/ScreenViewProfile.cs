@@ -1,6 +1,4 @@
 using Framework.Analytics;
-using Framework.Analytics.Enums;
-using Framework.Data;
 using Framework.GUI;
 using Framework.GUI.Controller;
 using UnityEngine;

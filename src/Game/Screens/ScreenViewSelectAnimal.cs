@@ -1,6 +1,5 @@
 using Framework.GUI;
 using Framework.GUI.Controller;
-using Game.Docs.Dynamic.Archetypes;
 using Framework.Utils;
 using UnityEngine;
 using UnityEngine.UI;

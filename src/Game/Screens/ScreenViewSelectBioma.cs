@@ -1,5 +1,3 @@
-using Framework.Data;
-using Framework.Data.Enums;
 using Framework.GUI;
 using Framework.GUI.Controller;
 using UnityEngine;

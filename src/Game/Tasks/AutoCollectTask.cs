@@ -8,7 +8,6 @@ using System;
 using Game.Docs.Shared;
 using Framework.IO.DocumentService;
 using UnityEngine;
-using Framework.Behaviours;
 
 namespace Game.Tasks
 {

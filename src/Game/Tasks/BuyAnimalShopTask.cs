@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Framework.Localize;
 using UnityEngine;
-using Framework.Behaviours;
 
 namespace Game.Tasks
 {

@@ -10,7 +10,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using Framework.IO.DocumentService;
 using UnityEngine;
-using Framework.Behaviours;
 
 namespace Game.Tasks
 {

@@ -1,7 +1,6 @@
 using Framework.IO.DocumentService;
 using Framework.Network;
 using Framework.Utils.Patterns;
-using Game.Docs.UI;
 using Game.Network;
 using Game.Screens;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using Framework.Network;
 using Framework.Utils.Logging;
 using Framework.Utils.Patterns;
 using Framework.Utils.Tasks;
-using Framework.Utils.Assets;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

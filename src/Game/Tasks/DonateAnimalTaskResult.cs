@@ -8,7 +8,6 @@ using UnityEngine;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Framework.IO.Serialization.Helpers;
 
 
 namespace Game.Tasks

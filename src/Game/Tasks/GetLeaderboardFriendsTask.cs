@@ -4,8 +4,6 @@ using Framework.Utils.Tasks;
 using Game.Docs.Shared;
 using Game.Network;
 using Newtonsoft.Json.Linq;
-using P31.ThinkingSocial.Services.Credentials;
-using P31.ThinkingSocial.Services.Credentials.SocialTokens;
 using System;
 using System.Collections.Generic;
 

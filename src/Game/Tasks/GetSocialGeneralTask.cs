@@ -3,7 +3,6 @@ using System;
 using Framework.Network;
 using Framework.Utils.Tasks;
 using Game.Docs.Shared;
-using P31.ThinkingSocial.Services.Credentials.SocialTokens;
 using Game.Network;
 
 namespace Game.Tasks

@@ -7,16 +7,12 @@ using Framework.Network.Terminals;
 using Game.Network;
 using Framework.IO.DocumentService;
 using Framework.Utils;
-using Framework.Network.JsonRpc;
 using Game.Docs.Shared.Archetypes.Missions;
 using Framework.Utils.Tasks;
-using Game.Screens.Popups;
 using Game.Docs.Shared.Archetypes;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Framework.IO;
-using Game.Docs.Shared.Archetypes.StoreOffers;
-using Game.Docs.Shared.Archetypes.Decorations;
 using UnityEngine;
 
 namespace Game.Tasks

@@ -6,7 +6,6 @@ using Framework.Network.Terminals;
 using Game.Network;
 using Framework.IO.DocumentService;
 using Framework.Utils;
-using Framework.Network.JsonRpc;
 using Game.Docs.Shared.Archetypes.Missions;
 using Framework.Utils.Tasks;
 

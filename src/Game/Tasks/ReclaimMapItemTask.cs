@@ -8,7 +8,6 @@ using Framework.Network.Terminals;
 using Game.Network;
 using Framework.IO.DocumentService;
 using Framework.Utils;
-using Framework.Network.JsonRpc;
 using System;
 using Framework.Utils.Tasks;
 using Newtonsoft.Json.Linq;

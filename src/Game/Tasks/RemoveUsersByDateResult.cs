@@ -7,17 +7,12 @@ using Game.Network;
 using Framework.IO.DocumentService;
 using Framework.Utils;
 using Framework.Utils.Logging;
-using Framework.Network.JsonRpc;
 using Framework.Utils.Tasks;
-using Framework.Utils.Unity;
-using Game.Screens.Popups;
 using Game.Docs.Shared.Archetypes.Missions;
 using Game.Docs.Shared.Archetypes;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Framework.IO;
-using Game.Docs.Shared.Archetypes.StoreOffers;
-using Game.Docs.Shared.Archetypes.Decorations;
 using FyberPlugin;
 namespace Game.Tasks
 {

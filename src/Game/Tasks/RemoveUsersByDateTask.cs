@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json.Linq;
 using Game.Docs.Shared;
 using Game.Network;
-using Framework.Graph;
 using Framework.Network;
 using Framework.Utils.Tasks;
 using Framework.Utils.Patterns;

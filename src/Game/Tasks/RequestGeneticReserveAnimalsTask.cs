@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Framework.Graph;
 using Framework.Network;
 using Framework.Utils.Patterns;
 using Framework.Utils.Tasks;

@@ -1,5 +1,4 @@
 using System;
-using Framework.Graph;
 using Framework.Network;
 using Framework.Utils.Patterns;
 using Framework.Utils.Tasks;

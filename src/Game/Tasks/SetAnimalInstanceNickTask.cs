@@ -2,7 +2,6 @@ using System;
 using Game.Network;
 using Game.Docs.Shared;
 using Framework.Network;
-using Framework.Graph;
 using Newtonsoft.Json.Linq;
 using Framework.Utils.Patterns;
 

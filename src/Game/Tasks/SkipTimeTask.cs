@@ -1,7 +1,6 @@
 using System;
 using Game.Docs.Shared;
 using Game.Network;
-using Framework.Graph;
 using Framework.Network;
 using Framework.Utils.Tasks;
 using Newtonsoft.Json.Linq;

@@ -3,7 +3,6 @@ using Framework.Utils.Tasks;
 using Newtonsoft.Json.Linq;
 using Game.Docs.Shared;
 using Game.Network;
-using Framework.Graph;
 using Framework.Network;
 using Framework.Utils.Patterns;
 using Newtonsoft.Json;

@@ -11,7 +11,6 @@ using Framework.GameServices.Leaderboard;
 using Framework.Audio;
 using Framework.Network;
 using Framework.Utils.Patterns;
-using Framework.Network.Request;
 using Framework.Localize;
 using Framework.Utils;
 using Framework.Containers;
@@ -21,21 +20,12 @@ using Framework.Analytics;
 using Game.Network;
 using Game.Screens;
 using Game.Docs.Shared;
-using Game.Docs.Shared.Involucers;
 using Game.Docs.Shared.Archetypes;
 using Game.UserPrefs;
-using Game.LeaderBoards;
-using Game.AdnInformation;
 using Game.Docs.Shared.Archetypes.Missions;
-using Game.MapModel;
-using Framework.Utils.Timer;
-using Game.PopUps;
-using Framework.GameServices.Cloud;
-using Game.Services.Unity;
 
 using GameArchetypes = Game.Docs.Shared.Archetypes;
 using GameUserPrefs = Game.UserPrefs;
-using Game.Missions;
 using Newtonsoft.Json.Linq;
 
 namespace Game.Tasks

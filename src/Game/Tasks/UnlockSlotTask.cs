@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game.Network;
 using Game.Docs.Shared;
-using Unity.Docs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

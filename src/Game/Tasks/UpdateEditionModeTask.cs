@@ -2,7 +2,6 @@ using UnityEngine;
 using Game.Network;
 using Game.Docs.Shared;
 using System.Collections.Generic;
-using Unity.Docs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Game.Network;
 using Game.Docs.Shared;
-using Unity.Docs;
 using Framework.Utils;
-using MsgPack;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 

@@ -1,8 +1,6 @@
 using Framework.Network;
 using Framework.Utils.Patterns;
 using Game.Docs.Shared;
-using MsgPack;
-using Unity.Docs;
 using UnityEngine;
 
 namespace Game.Tasks

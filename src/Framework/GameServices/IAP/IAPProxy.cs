@@ -120,7 +120,7 @@ namespace Framework.GameServices.IAP {
             _wantPendingTransaction = wantPendingTransaction;
 
             Prime31.GoogleIAB.init(this._androidPublicKey);
-            Prime31.GoogleIAB.enableLogging(Debug.isDebugBuild);
+            Prime31.GoogleIAB.enableLogging(UnityEngine.Debug.isDebugBuild);
             Prime31.GoogleIAB.setAutoVerifySignatures(false); /// We use our server validation
 
             _isInit = true;

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Framework.Network;
 using Framework.Algorithms.Compression;
-using Framework.Game.Documents;
 using Framework.Utils;
 using Framework.Utils.Patterns;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;
-using Game.Docs.Shared.Archetypes.Items;
 using Framework.Utils.Patterns;
 using Framework.IO.DocumentService;
 using Framework.Utils;

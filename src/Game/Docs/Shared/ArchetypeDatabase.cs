@@ -20,6 +20,16 @@ namespace Game.Docs.Shared
 	public class ArchetypeDatabase : Document
 	{
         /// <summary>
+        /// Ids of the special buildings that screens look up by name.
+        /// </summary>
+        public enum eBuilding
+        {
+            SecurityCenter,
+            MaintenanceCenter,
+            Hothouse
+        }
+
+        /// <summary>
         /// Static slot for a shared instance; it is ignored by Json so it never round-trips with
         /// the document.
         /// </summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Framework.IO.Data;
 using UnityEngine.SocialPlatforms;
-using Game.UI;
 using System.Runtime.Serialization;
 using Framework.IO.DocumentService;
 using Framework.Utils.Patterns;

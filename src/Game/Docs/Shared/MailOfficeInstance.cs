@@ -4,9 +4,7 @@ using System.Runtime.Serialization;
 
 using Game.Docs;
 using Framework.IO.DocumentService;
-using Game.Living;
 
-using Framework.IO.Data;
 
 namespace Game.Docs.Shared
 {

@@ -13,7 +13,6 @@ using Game.Docs.Shared.Archetypes.Missions.Conditions;
 using Game.Tasks;
 using Game.Screens;
 using Framework.Containers;
-using Game.Localization;
 namespace Game.Docs.Shared
 {
 	[Serializable()]

@@ -9,6 +9,15 @@ namespace Game.Docs.Shared
     [System.Serializable]
     public class SocialSetInfoResponse
     {
+        /// <summary>
+        /// The command's result codes: Restore when the social id already has progress to offer.
+        /// </summary>
+        public enum Result
+        {
+            Success = 0,
+            Restore = Game.Network.NetworkConstantsZoo.k_Result_SocialAccountAlreadyExists
+        }
+
         private bool _bOK;
         private GameUser _alreadyExistingProgress;
 

@@ -3,13 +3,8 @@ using IO = System.IO;
 using System.Collections.Generic;
 using System;
 using Framework.IO.DocumentService;
-using P31.BIReporting;
 using Framework.Utils;
 using Framework.Utils.Patterns;
-using Framework.Misc;
-using Framework.Events;
-using BertTween;
-using MivonorZoos.Pathfinding;
 using Game.Docs.Shared.Archetypes;
 using Game.Docs.Shared;
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Game.Docs.Shared;
 using Framework.Utils.Patterns;
 using Framework.IO.DocumentService;
-using Game.Configs;
 
 namespace Game.Screens.Components
 {

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Framework.GUI.Controller;
 using Framework.Utils.Patterns;
-using Framework.GUI.Scene.Panel;
 using Framework.Utils;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes;

@@ -1,6 +1,6 @@
 using Framework.GUI.Controller;
 using Framework.Utils;
-using Game.Docs.Shared.LeaderboardRewards;
+using static Game.Docs.Shared.LeaderboardRewards;
 using Game.Screens.Components;
 using System;
 using System.Collections.Generic;

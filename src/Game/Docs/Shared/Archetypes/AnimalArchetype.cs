@@ -8,8 +8,6 @@ using UnityEngine;
 
 namespace Game.Docs.Shared.Archetypes
 {
-    using Docs.Shared.Archetypes.Provider;
-    using Docs.Shared.Archetypes.Components;
 
     /// <summary>
     /// Template for an animal, covering yield, feed, reputation and XP, and the biomas it can live

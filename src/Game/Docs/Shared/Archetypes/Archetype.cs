@@ -61,6 +61,14 @@ namespace Game.Docs.Shared.Archetypes
         #region Document
         #region Urls
         /// <summary>
+        /// The kind of archetype, overridden by each kind; the first segment of its URL.
+        /// </summary>
+        public virtual string GetArchetypeKind()
+        {
+            return "Archetype";
+        }
+
+        /// <summary>
         /// The URL is the kind string, a slash, then the id, e.g. kind "Crop" and id "carrot" give
         /// "Crop/carrot".
         /// </summary>

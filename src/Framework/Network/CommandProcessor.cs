@@ -1,0 +1,161 @@
+using System;
+using System.Text;
+using Framework.Algorithms.Compression;
+using Newtonsoft.Json.Linq;
+
+namespace Framework.Network
+{
+    /// <summary>
+    /// How a message travels: Uncompressed is the JSON object itself; GZip wraps the gzipped,
+    /// base64 text of the object in an envelope { "GZip": "..." }.
+    /// </summary>
+    public enum MessageFormat
+    {
+        Uncompressed,
+        GZip
+    }
+
+    /// <summary>
+    /// The dispatcher side of the protocol, and the message encoding both sides share. Process
+    /// decodes a request in either format, hands it to ProcessCommand and answers in the format
+    /// the request came in.
+    /// </summary>
+    public abstract class CommandProcessor
+    {
+        private const string GZipEnvelopeKey = "GZip";
+
+        private string _lastStatusMessage = string.Empty;
+
+        /// <summary>
+        /// Encodes a JSON object as a message. rawSize is the UTF-8 size of the JSON and
+        /// binarySize that of the encoded message. Null when json is not a JSON object.
+        /// </summary>
+        public static JObject EncodeJSON(string json, MessageFormat format, out int rawSize, out int binarySize)
+        {
+            rawSize = 0;
+            binarySize = 0;
+            JObject message;
+            try
+            {
+                message = JObject.Parse(json);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+
+            rawSize = Encoding.UTF8.GetByteCount(json);
+            if (format == MessageFormat.GZip)
+            {
+                message = new JObject();
+                message.Add(GZipEnvelopeKey, GZip.Zip(json));
+            }
+            binarySize = Encoding.UTF8.GetByteCount(message.ToString());
+            return message;
+        }
+
+        /// <summary>
+        /// Decodes a message in either format. Malformed text throws when throwOnError is set, and
+        /// gives null otherwise; text that is JSON but not an object gives null.
+        /// </summary>
+        public static JObject DecodeJSON(string text, bool throwOnError, out int rawSize, out int binarySize)
+        {
+            MessageFormat format;
+            return Decode(text, throwOnError, out rawSize, out binarySize, out format);
+        }
+
+        public string Process(string json, out bool decodingError)
+        {
+            int rawSize;
+            int binarySize;
+            MessageFormat format;
+            JObject request = Decode(json, false, out rawSize, out binarySize, out format);
+            decodingError = request == null;
+
+            string response;
+            if (decodingError)
+            {
+                _lastStatusMessage = "Request could not be decoded";
+                response = ErrorResponse();
+            }
+            else
+            {
+                try
+                {
+                    _lastStatusMessage = "OK";
+                    bool exception;
+                    ProcessCommand(request, out response, out exception);
+                }
+                catch (Exception e)
+                {
+                    _lastStatusMessage = e.Message;
+                    response = ErrorResponse();
+                }
+            }
+
+            JObject encoded = EncodeJSON(response, format, out rawSize, out binarySize);
+            return encoded.ToString();
+        }
+
+        /// <summary>
+        /// The text the last command left about how it went; the dispatcher sends it as Status.
+        /// </summary>
+        public string GetLastStatusMessage()
+        {
+            return _lastStatusMessage;
+        }
+
+        protected void SetLastStatusMessage(string message)
+        {
+            _lastStatusMessage = message;
+        }
+
+        /// <summary>
+        /// Handles one decoded request. Returns whether the command succeeded; strResponseOut is
+        /// the JSON answer and bExceptionOut tells an unrecognised or failed command.
+        /// </summary>
+        protected abstract bool ProcessCommand(JObject jsonRequest, out string strResponseOut, out bool bExceptionOut);
+
+        private string ErrorResponse()
+        {
+            JObject response = new JObject();
+            response.Add("Result", "-1");
+            response.Add("Status", _lastStatusMessage);
+            return response.ToString();
+        }
+
+        private static JObject Decode(string text, bool throwOnError, out int rawSize, out int binarySize, out MessageFormat format)
+        {
+            rawSize = 0;
+            binarySize = text == null ? 0 : Encoding.UTF8.GetByteCount(text);
+            format = MessageFormat.Uncompressed;
+            try
+            {
+                JObject message = JToken.Parse(text) as JObject;
+                if (message == null)
+                {
+                    return null;
+                }
+
+                string json = text;
+                JToken zipped = message[GZipEnvelopeKey];
+                if (message.Count == 1 && zipped != null && zipped.Type == JTokenType.String)
+                {
+                    format = MessageFormat.GZip;
+                    json = GZip.Unzip((string)zipped);
+                    message = JToken.Parse(json) as JObject;
+                }
+                rawSize = Encoding.UTF8.GetByteCount(json);
+                return message;
+            }
+            catch (Exception)
+            {
+                if (throwOnError)
+                {
+                    throw;
+                }
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,147 @@
+// Stand-in for the Unity engine, host side (not Unity API): what the Unity player itself would do.
+// The program or a test drives frames, delivers taps, reads a text dump in place of the renderer,
+// pauses, resets between cases, and fills blank serialized fields.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public static class Host
+    {
+        /// <summary>One frame: time advances; scene loads complete; pending Start; Update; Invokes
+        /// and coroutines that are due; LateUpdate; end-of-frame coroutines and destruction.</summary>
+        public static void Frame(float deltaTime = 1f / 30f) { Engine.Frame(deltaTime); }
+
+        public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(1f / 30f); }
+
+        /// <summary>Delivers pointer down, up and click to the first active live object named
+        /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
+        /// handles each event as Unity's input module does. False when there is no such object.</summary>
+        public static bool Tap(string name)
+        {
+            GameObject go = null;
+            foreach (GameObject g in Engine.LiveObjects())
+                if (g.name == name) { go = g; break; }
+            if (go == null) return false;
+
+            Vector3 p = go.transform.position;
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(p.x, p.y), pressPosition = new Vector2(p.x, p.y) };
+            GameObject pressed = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
+            if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerDownHandler);
+            else pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            data.pointerPress = pressed;
+            if (pressed == null) return true;
+            ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+            if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == pressed)
+                ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
+            return true;
+        }
+
+        /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
+        /// per line, indented two spaces a level, with the text of a Text component after the name.</summary>
+        public static string Dump(GameObject root = null)
+        {
+            StringBuilder sb = new StringBuilder();
+            if (root != null) DumpObject(root, 0, sb);
+            else foreach (GameObject r in Engine.Roots()) DumpObject(r, 0, sb);
+            return sb.ToString();
+        }
+
+        private static void DumpObject(GameObject go, int depth, StringBuilder sb)
+        {
+            if (go.m_Destroyed || !go.m_ActiveSelf) return;
+            sb.Append(' ', depth * 2).Append(go.name);
+            UI.Text text = go.GetComponent<UI.Text>();
+            if (text != null) sb.Append(": \"").Append(text.text).Append('"');
+            sb.Append('\n');
+            foreach (Transform child in go.transform.m_Children.ToArray()) DumpObject(child.gameObject, depth + 1, sb);
+        }
+
+        /// <summary>Sends OnApplicationPause(paused) to every live, active and enabled behaviour.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Engine.Behaviours())
+                if (mb.isActiveAndEnabled) Messages.Send(mb, "OnApplicationPause", paused);
+        }
+
+        /// <summary>Destroys every live object at once (OnDisable/OnDestroy run), clears scenes,
+        /// Invokes and coroutines, resets Time, and drops the PlayerPrefs cache (it reloads from
+        /// its file).</summary>
+        public static void Reset()
+        {
+            Engine.Reset();
+            SceneManagement.SceneManager.Clear();
+            Time.Reset();
+            PlayerPrefs.DropCache();
+        }
+
+        /// <summary>Fills the null serialized fields of <paramref name="component"/> with blank
+        /// objects, as a scene or prefab would have: GameObject/Transform fields get a new child named
+        /// after the field; concrete component fields a child carrying that component, itself filled
+        /// (to depth 4, never the same type twice on one path); other engine objects a blank
+        /// instance; arrays and lists empty; strings "". Abstract and interface types stay null.</summary>
+        public static void FillBlankFields(Component component)
+        {
+            if (Object.IsNull(component)) return;
+            HashSet<Type> path = new HashSet<Type> { component.GetType() };
+            Fill(component, 0, path);
+        }
+
+        private static void Fill(Component owner, int depth, HashSet<Type> path)
+        {
+            foreach (FieldInfo f in Serialized.Fields(owner.GetType()))
+            {
+                if (f.DeclaringType.Assembly == Serialized.EngineAssembly && f.GetCustomAttribute<BlankFill>() == null) continue;
+                object current = f.GetValue(owner);
+                if (current is Object o ? !Object.IsNull(o) : current != null) continue;
+                Type t = f.FieldType;
+                object value = null;
+                if (t == typeof(string)) value = "";
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
+                else if (t == typeof(GameObject)) value = NewChild(owner, f.Name, true);
+                else if (typeof(Transform).IsAssignableFrom(t)) value = NewChild(owner, f.Name, true).transform;
+                else if (typeof(Component).IsAssignableFrom(t))
+                {
+                    if (t.IsAbstract || depth + 1 > 4 || path.Contains(t)) continue;
+                    GameObject child = NewChild(owner, f.Name, false);
+                    Component c = child.AddComponent(t);
+                    path.Add(t);
+                    Fill(c, depth + 1, path);
+                    path.Remove(t);
+                    child.SetActive(true);
+                    value = c;
+                }
+                else if (typeof(Object).IsAssignableFrom(t))
+                {
+                    if (t == typeof(Texture)) t = typeof(Texture2D);
+                    if (t.IsAbstract || t == typeof(Object) || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
+                    Object blank = (Object)Activator.CreateInstance(t, true);
+                    blank.name = f.Name;
+                    blank.m_IsAsset = true;
+                    value = blank;
+                }
+                else continue;
+                f.SetValue(owner, value);
+            }
+        }
+
+        private static GameObject NewChild(Component owner, string name, bool active)
+        {
+            bool asset = owner.m_IsAsset;
+            if (asset) Engine.CreatingAssets++;
+            try
+            {
+                GameObject go = new GameObject(name, true);
+                go.m_ActiveSelf = active;
+                go.transform.Reparent(owner.transform, false);
+                if (active) Engine.Activate(go);
+                return go;
+            }
+            finally { if (asset) Engine.CreatingAssets--; }
+        }
+    }
+}

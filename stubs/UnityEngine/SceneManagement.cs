@@ -1,0 +1,135 @@
+// Stand-in for the Unity engine: UnityEngine.SceneManagement. Scenes are editor content, so a
+// loaded scene is a live root "Objects" holding one child that carries the screen view the scene
+// stands for (from the table below), its null serialized fields filled with blank objects.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Additive = 1 }
+
+    public static class SceneManager
+    {
+        // Scene name -> full name of the component the scene carries (resolved at run time in the
+        // loaded assemblies). From each ScreenController's SceneName and the view it uses; the
+        // nine marked * have no controller in src/ and take the name of their view.
+        private static readonly Dictionary<string, string> s_Scenes = new Dictionary<string, string>
+        {
+            { "Scr_Achievements", "Game.Screens.ScreenViewAchievements" },
+            { "Scr_AdnCenter", "Game.Screens.ScreenViewAdnCenter" },
+            { "Scr_AdnPopup", "Game.Screens.ScreenViewAdnPopup" },
+            { "Scr_AlreadyBuildingPopUp", "Game.Screens.ScreenViewAlreadyBuildingPopUp" },
+            { "Scr_Autocollect", "ScreenViewAutocollect" },
+            { "Scr_BiomaSelect", "Game.Screens.ScreenViewSelectBioma" },
+            { "Scr_BreedingCenter", "Game.Screens.ScreenViewBreedingCenter" },
+            { "Scr_CharacterTip", "Game.Screens.ScreenViewCharacterTip" },
+            { "Scr_CheatPopUp", "Game.Screens.ScreenViewCheatPopUp" },
+            { "Scr_Cheats", "Game.Screens.ScreenViewCheats" },
+            { "Scr_Collection", "Game.Screens.ScreenViewCollection" },
+            { "Scr_ConectError", "Game.Screens.ScreenViewConnectError" },
+            { "Scr_DailyRewards", "Game.Screens.ScreenViewDailyRewards" },
+            { "Scr_DeleteInventoryItemPopUp", "ScreenViewPopupDeleteInventoryItem" },
+            { "Scr_EventsCompleted", "Game.Screens.ScreenViewEventCompleted" },
+            { "Scr_GeneticReserveDonateRequest", "Game.Screens.ScreenViewGeneticReserveDonateRequest" },
+            { "Scr_GenericPopUp", "ScreenViewPopupGeneric" },
+            { "Scr_Habitat", "Game.Screens.ScreenViewHabitat" },
+            { "Scr_Headquarters", "Game.Screens.ScreenViewHeadquarters" },
+            { "Scr_HUD", "Game.Screens.ScreenViewHUD" },
+            { "Scr_IAP", "Game.Screens.ScreenViewIAP" },
+            { "Scr_Inventory", "Game.Screens.ScreenViewInventory" },
+            { "Scr_InvestigationCenter", "Game.Screens.ScreenViewInvestigation" },
+            { "Scr_Languages", "Game.Screens.ScreenViewLanguages" },
+            { "Scr_LeaderboardRewardsPopUp", "Game.Screens.ScreenViewLeaderboardRewardsPopUp" },
+            { "Scr_LevelUp", "Game.Screens.ScreenViewLevelUp" },
+            { "Scr_LoadSaveScene", "Game.Screens.ScreenViewLoadSaveScene" },
+            { "Scr_MailOffice", "Game.Screens.ScreenViewMailOffice" },
+            { "Scr_MailOfficeReward", "Game.Screens.ScreenViewZooReward" },
+            { "Scr_Map", "Game.Screens.ScreenViewMap" },
+            { "Scr_MapHUD", "Game.Screens.ScreenViewMapHUD" },
+            { "Scr_Missions", "Game.Screens.ScreenViewMissions" },
+            { "Scr_MissionsCompleted", "Game.Screens.ScreenViewMissionsCompleted" },
+            { "Scr_NoResources", "Game.Screens.ScreenViewNoResources" },
+            { "Scr_Options", "Game.Screens.ScreenViewOptions" },
+            { "Scr_PopUpNewAchievement", "Game.Screens.ScreenViewNewAchievement" },
+            { "Scr_Profile", "Game.Screens.ScreenViewProfile" },
+            { "Scr_RescueCenter", "Game.Screens.ScreenViewRescueCenter" },
+            { "Scr_RescueTeamPopUp", "Game.Screens.ScreenViewRescueTeamPopUp" },
+            { "Scr_RestoreAccount", "Game.Screens.ScreenViewRestoreAccount" },
+            { "Scr_SelectAnimal", "Game.Screens.ScreenViewSelectAnimal" },
+            { "Scr_ServerPopupInfo", "Game.Screens.ScreenViewServerPopupInfo" },
+            { "Scr_ServerPopupMaintenance", "Game.Screens.ScreenViewServerPopupMaintenance" },
+            { "Scr_ServerPopupPromotion", "Game.Screens.ScreenViewServerPopupPromotion" },
+            { "Scr_ServerPopupUpdate", "Game.Screens.ScreenViewServerPopupUpdate" },
+            { "Scr_Services", "Game.Screens.ScreenViewServices" },
+            { "Scr_Shop", "Game.Screens.ScreenViewShop" },
+            { "Scr_Social", "Game.Screens.ScreenViewSocial" },
+            { "Scr_SpecialOffer", "ScreenViewSpecialOffer" },
+            { "Scr_Splash", "Game.Screens.ScreenViewSplash" },
+            { "Scr_Stats", "Game.Screens.ScreenViewStats" },
+            { "Scr_VideoRewards", "Game.Screens.ScreenViewVideoRewards" },
+            { "Scr_BreedingNewAnimal", "Game.Screens.ScreenViewBreedingNewAnimal" },             // *
+            { "Scr_BreedingPopUp", "Game.Screens.ScreenViewBreedingPopup" },                     // *
+            { "Scr_Credits", "Game.Screens.ScreenViewCredits" },                                 // *
+            { "Scr_Event", "Game.Screens.ScreenViewEvent" },                                     // *
+            { "Scr_Hothouse", "ScreenViewHothouse" },                                            // *
+            { "Scr_Leaderboard", "Game.Screens.ScreenViewLeaderboard" },                         // *
+            { "Scr_ServerLoading", "Game.Screens.ScreenViewServerLoading" },                     // *
+            { "Scr_ServerPopupGeneric", "Game.Screens.ScreenViewServerPopupGeneric" },           // *
+            { "Scr_ServerPopupGenericIcon", "Game.Screens.ScreenViewServerPopupGenericIcon" },   // *
+        };
+
+        private static readonly List<KeyValuePair<string, AsyncOperation>> s_Pending = new List<KeyValuePair<string, AsyncOperation>>();
+        private static readonly List<string> s_Loaded = new List<string>();
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            AsyncOperation op = new AsyncOperation();
+            s_Pending.Add(new KeyValuePair<string, AsyncOperation>(sceneName, op));
+            return op;
+        }
+
+        public static bool UnloadScene(string sceneName) { return s_Loaded.Remove(sceneName); }
+
+        // Called by the frame loop: scenes asked for before this frame appear now.
+        internal static void CompletePending()
+        {
+            KeyValuePair<string, AsyncOperation>[] due = s_Pending.ToArray();
+            s_Pending.Clear();
+            foreach (KeyValuePair<string, AsyncOperation> p in due)
+            {
+                try { CreateContent(p.Key); }
+                catch (Exception e) { Debug.LogException(e); }
+                s_Loaded.Add(p.Key);
+                p.Value.m_IsDone = true;
+            }
+        }
+
+        private static void CreateContent(string sceneName)
+        {
+            GameObject root = new GameObject("Objects");
+            string typeName;
+            if (!s_Scenes.TryGetValue(sceneName, out typeName)) return;
+            Type type = FindType(typeName);
+            if (type == null) { Debug.LogWarning("Scene " + sceneName + ": type " + typeName + " is not loaded"); return; }
+            GameObject go = new GameObject(type.Name);
+            go.SetActive(false);
+            go.transform.SetParent(root.transform, false);
+            Component c = go.AddComponent(type);
+            Host.FillBlankFields(c);
+            go.SetActive(true);
+        }
+
+        internal static Type FindType(string fullName)
+        {
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t = a.GetType(fullName, false);
+                if (t != null) return t;
+            }
+            return null;
+        }
+
+        internal static void Clear() { s_Pending.Clear(); s_Loaded.Clear(); }
+    }
+}
