@@ -251,7 +251,7 @@ public class ScreenControllerPopupGeneric : ScreenController
         _characterType = characterType;
     }
 
-    public void Configure2Buttons(string text, string textButton1, string textButton2, bool hasCloseButton, OnButtonClick onButton1Click, OnButtonClick onButton2Click, OnButtonClick onCloseClick, ScreenViewPopupGeneric.CharacterType characterType = ScreenViewPopupGeneric.CharacterType.Guide)
+    public void Configure2Buttons(string text, string textButton1, string textButton2, bool hasCloseButton, OnButtonClick onButton1Click, OnButtonClick onButton2Click, OnButtonClick onCloseClick = null, ScreenViewPopupGeneric.CharacterType characterType = ScreenViewPopupGeneric.CharacterType.Guide)
     {
         _enabledButtons = 2;
 
@@ -269,7 +269,7 @@ public class ScreenControllerPopupGeneric : ScreenController
         _characterType = characterType;
     }
 
-    public void ConfigurePaymentPop(string text, string textButton1, string textButton2, bool hasCloseButton, OnButtonClick onButton1Click, OnButtonClick onButton2Click, OnButtonClick onCloseClick, ScreenViewPopupGeneric.CharacterType characterType = ScreenViewPopupGeneric.CharacterType.Guide)
+    public void ConfigurePaymentPop(string text, string textButton1, string textButton2, bool hasCloseButton, OnButtonClick onButton1Click, OnButtonClick onButton2Click, OnButtonClick onCloseClick = null, ScreenViewPopupGeneric.CharacterType characterType = ScreenViewPopupGeneric.CharacterType.Guide)
     {
         _enabledButtons = 2;
 

@@ -9,7 +9,7 @@ public static class Utils
     {
         // The subject carries the app version and the user GUID so a message can be matched to an
         // install.
-        string subjectEscaped = EscapeURL(subject + " v " + CurrentVersion.version + " from " + UserPrefs.Registry.UserGuid);
+        string subjectEscaped = EscapeURL(subject + " v " + CurrentVersion.version + " from " + Game.UserPrefs.Registry.UserGuid);
         string bodyEscaped = EscapeURL(body);
         Application.OpenURL("mailto:" + email + "?subject=" + subjectEscaped + "&body=" + bodyEscaped);
     }

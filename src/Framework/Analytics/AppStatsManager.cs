@@ -68,7 +68,7 @@ namespace Framework.Analytics
     }
 
 
-    public void NewEvent(string category, string eventName, string label, System.Nullable<float> value)
+    public void NewEvent(string category, string eventName, string label = null, System.Nullable<float> value = null)
     {
       foreach (IAppStatsProvider provider in _providers)
       {

@@ -168,7 +168,7 @@ namespace Framework.Audio
 		/// Ignored when fadeTime is zero or negative or the target is outside 0..1. Example: volume
 		/// 1.0 to 0.0 over 2 s gives a rate of -0.5 per second.
 		/// </summary>
-		public void SetFade( float volumeTarget, float fadeTime, bool stopAtEnd )
+		public void SetFade( float volumeTarget, float fadeTime, bool stopAtEnd = false )
 		{
 			if( fadeTime > 0.0f && volumeTarget >= 0.0f && volumeTarget <= 1.0f )
 			{

@@ -60,7 +60,7 @@ namespace Framework.Audio
 		#endregion
 		#region Internal API
 
-		public void PreLoadAudio(string bundleName, string soundId, bool locale)
+		public void PreLoadAudio(string bundleName, string soundId, bool locale = false)
 		{
 			LoadAudio (bundleName, soundId, locale);
 		}
@@ -133,7 +133,7 @@ namespace Framework.Audio
 			return null;
 		}
 
-		public void CreateAudioAndPlay( string bundleName, string soundId, string channelName, bool locale, GameObject parent )
+		public void CreateAudioAndPlay( string bundleName, string soundId, string channelName, bool locale = false, GameObject parent = null )
 		{
 			AudioInstance instance = CreateAudio( bundleName, soundId, channelName, locale, true, parent );
 			if( instance != null )

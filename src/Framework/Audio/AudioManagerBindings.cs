@@ -187,7 +187,7 @@ namespace Framework.Audio
 		/// Only the first binding per id is kept; later calls with the same id are ignored. Created
 		/// with autoDiscard off so the instance is reused on every press.
 		/// </summary>
-		public void AddButtonActionBind( ButtonActionId id, string bundle, string audioName, float volume )
+		public void AddButtonActionBind( ButtonActionId id, string bundle, string audioName, float volume = 1.0f )
 		{
 			AudioEntry uiSound = GetUIAudio( id );
 			if( uiSound == null )

@@ -362,7 +362,7 @@ namespace Framework.GUI
             return _screensByType[t][0];
         }
 
-        public ScreenController[] GetScreensByScene(string scene, bool bOnlyActive)
+        public ScreenController[] GetScreensByScene(string scene, bool bOnlyActive = false)
         {
             List<ScreenController> results = new List<ScreenController>(_screens.Count);
             foreach (ScreenController screen in _screens.Keys)

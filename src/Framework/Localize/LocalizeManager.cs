@@ -96,7 +96,7 @@ namespace Framework.Localize
       return key;
     }
 
-    public string GetTimeFormat(float seconds, bool localized)
+    public string GetTimeFormat(float seconds, bool localized = true)
     {
       string _DAY_ABBREV, _HOUR_ABBREV, _MIN_ABBREV, _SECONDS_ABBREV;
       // A missing abbreviation key comes back as the key, e.g. "_DAY_ABBREV".
@@ -139,7 +139,7 @@ namespace Framework.Localize
       
       return fullTime;
     }
-    public string GetTimeFormat(int seconds, bool localized)
+    public string GetTimeFormat(int seconds, bool localized = true)
     {
       // A float holds whole numbers exactly only up to 16,777,216 seconds (about 194 days). Larger
       // counts may round.

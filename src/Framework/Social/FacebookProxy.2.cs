@@ -276,7 +276,7 @@ namespace Framework.Social
 			FacebookCombo.logout();
 		}
 		
-		public	void LaunchShareDialog(FacebookShareParameters parameters, OnFacebookShareDelegate onFacebookShareCallback, object tag)
+		public	void LaunchShareDialog(FacebookShareParameters parameters, OnFacebookShareDelegate onFacebookShareCallback = null, object tag = null)
 		{
 			_onFacebookShareCallback = onFacebookShareCallback;
 			// The tag is handed back unchanged to the share callback; a second share before the

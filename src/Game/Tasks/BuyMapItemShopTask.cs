@@ -91,7 +91,7 @@ namespace Game.Tasks
                         }
                         else
                         {
-                            EngLib.Logging.Log.Error(Name, "costResult is null or values are ignored!");
+                            Framework.Utils.Logging.Log.Error(Name, "costResult is null or values are ignored!");
                         }
 
                         string sArchInstance = message.JSONResponse["ArchetypeInstance"].Value<string>();
@@ -150,16 +150,16 @@ namespace Game.Tasks
                     }
                     catch (Exception e)
                     {
-                        EngLib.Logging.Log.Error(Name, "Response error", e);
+                        Framework.Utils.Logging.Log.Error(Name, "Response error", e);
                     }
                 }
                 else
                 {
-                    EngLib.Logging.Log.Error(Name, string.Format("[SERVER {0}] Request response failed. Error Code: {1}", Game.Network.AppVersion.ServerVersion.ToString(), result));
+                    Framework.Utils.Logging.Log.Error(Name, string.Format("[SERVER {0}] Request response failed. Error Code: {1}", ApplicationVersion.Instance.GetEnvironment().ServerVersion.ToString(), result));
                 }
             }else
             {
-                EngLib.Logging.Log.Info(Name, "Request timed out");
+                Framework.Utils.Logging.Log.Info(Name, "Request timed out");
             }
         }
 

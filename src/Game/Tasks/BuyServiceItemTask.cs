@@ -100,12 +100,12 @@ namespace Game.Tasks
                 }
                 else
                 {
-                    EngLib.Logging.Log.Error(Name, string.Format("[SERVER {0}] Request response failed. Error Code: {1}", Game.Network.AppVersion.ServerVersion.ToString(), result));
+                    Framework.Utils.Logging.Log.Error(Name, string.Format("[SERVER {0}] Request response failed. Error Code: {1}", ApplicationVersion.Instance.GetEnvironment().ServerVersion.ToString(), result));
                 }
             }
             else
             {
-                EngLib.Logging.Log.Info(Name, "Request timed out");
+                Framework.Utils.Logging.Log.Info(Name, "Request timed out");
             }
         }
 

@@ -109,7 +109,7 @@ namespace Game.Tasks
                 }
                 else
                 {
-                    Log.Error(Name, string.Format("[SERVER {0}] Request response failed. Error Code: {1}", Game.Network.AppVersion.ServerVersion.ToString(), result));
+                    Log.Error(Name, string.Format("[SERVER {0}] Request response failed. Error Code: {1}", ApplicationVersion.Instance.GetEnvironment().ServerVersion.ToString(), result));
                 }
             }
             else

@@ -60,19 +60,19 @@ namespace Game.Tasks
             {
                 // A result of 0 is treated as success here, while the other tasks compare against
                 // COMMAND_SUCCESFULL.
-                int result = LinqExtensions.Value<int>(message.JSONResponse["Result"]);
+                int result = Extensions.Value<int>(message.JSONResponse["Result"]);
                 if (result == 0)
                 {
                     //Get the costs
-                    string tmpProcedureCost = LinqExtensions.Value<string>(message.JSONResponse["Currency"]);
-                    string tmpExpirationDate = LinqExtensions.Value<string>(message.JSONResponse["ExpirationDate"]);
+                    string tmpProcedureCost = Extensions.Value<string>(message.JSONResponse["Currency"]);
+                    string tmpExpirationDate = Extensions.Value<string>(message.JSONResponse["ExpirationDate"]);
                     // Currency and ExpirationDate arrive as JSON strings inside the response and
                     // are deserialized again with the game's known-types binder.
                     Currency procedureCost = JsonConvert.DeserializeObject<Currency>(tmpProcedureCost, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
                     DateTime expirationDate = JsonConvert.DeserializeObject<DateTime>(tmpExpirationDate, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
 
                     //Get the stats variations
-                    string sZooStats = LinqExtensions.Value<string>(message.JSONResponse["ZooStats"]);
+                    string sZooStats = Extensions.Value<string>(message.JSONResponse["ZooStats"]);
                     ZooStats receivedZooStats = JsonConvert.DeserializeObject<ZooStats>(sZooStats, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
                     // The server returns stat changes, not totals, so they are added onto the
                     // local stats and the pending local changes are then cleared so they are not

@@ -60,22 +60,22 @@ namespace Game.Tasks
             _bIsFinished = true;
             if (message.State == NetworkMessage.MessageState.HasResponse)
             {
-                int result = LinqExtensions.Value<int>(message.JSONResponse["Result"]);
+                int result = Extensions.Value<int>(message.JSONResponse["Result"]);
                 if (result == (int)ServerCommadResults.COMMAND_SUCCESFULL)
                 {
                     // The user's currency is captured before the new server state replaces
                     // anything, so the amount spent can be worked out below.
                     Currency costRes = Singleton<BoardBehaviour>.Instance.User.Currency;
                     //Get the new server user state
-                    string sServerUserState = LinqExtensions.Value<string>(message.JSONResponse["ServerUserState"]);
+                    string sServerUserState = Extensions.Value<string>(message.JSONResponse["ServerUserState"]);
 
 
                     //Get the animal result
-                    float animalFoodResult = LinqExtensions.Value<float>(message.JSONResponse["AnimalFood"]);
-                    int animalLevelResult = LinqExtensions.Value<int>(message.JSONResponse["AnimalLevel"]);
+                    float animalFoodResult = Extensions.Value<float>(message.JSONResponse["AnimalFood"]);
+                    int animalLevelResult = Extensions.Value<int>(message.JSONResponse["AnimalLevel"]);
 
                     //Get the stats variations
-                    string sZooStats = LinqExtensions.Value<string>(message.JSONResponse["ZooStats"]);
+                    string sZooStats = Extensions.Value<string>(message.JSONResponse["ZooStats"]);
                     ZooStats receivedZooStats = JsonConvert.DeserializeObject<ZooStats>(sZooStats, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
                     Singleton<BoardBehaviour>.Instance.ZooBoard.ZooStats.AddDifferential(receivedZooStats);
                     // Pending local stat changes are cleared after the server differential is
@@ -91,14 +91,14 @@ namespace Game.Tasks
                     GameAppStatsProxy.AddSinkActionResource(GameAppStatsProxy.Action.FeedAnimal, _animalInstance, spentInFood);
 
                 }
-                else if (LinqExtensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.NOT_ENOUGH_INVENTORY_ITEMS)
+                else if (Extensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.NOT_ENOUGH_INVENTORY_ITEMS)
                 {
                     
                     // A NOT_ENOUGH_INVENTORY_ITEMS result sets NotEnoughFood so the UI can tell a
                     // lack of food apart from other failures.
                     _result = new FeedAnimalTaskResult() { ResultCode = result, NotEnoughFood = true, IsOK = false, Animal = _animalInstance };
                 }
-                else if (LinqExtensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.ALREADY_MAX_CAPACITY)
+                else if (Extensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.ALREADY_MAX_CAPACITY)
                 {
                     
                     // ALREADY_MAX_CAPACITY fails with NotEnoughFood set to false; only ResultCode

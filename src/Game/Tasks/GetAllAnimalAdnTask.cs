@@ -70,7 +70,7 @@ namespace Game.Tasks
 
                     // The payload is a JSON string inside the response and is deserialized a
                     // second time.
-                    string allAnimalAdnResponse = LinqExtensions.Value<string>(message.JSONResponse["AllAnimalAdnResponse"]);
+                    string allAnimalAdnResponse = Extensions.Value<string>(message.JSONResponse["AllAnimalAdnResponse"]);
                     result._allAnimalAdnResponse = CommandBuilder.Deserialize<AllAnimalAdnResponse>(allAnimalAdnResponse);
 
                     _result = result;

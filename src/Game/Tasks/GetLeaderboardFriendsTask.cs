@@ -77,7 +77,7 @@ namespace Game.Tasks
                     GetLeaderboardFriendTaskResult result = _result as GetLeaderboardFriendTaskResult;
 
                     // Response Variable
-                    string friendsInformationResponse = LinqExtensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
+                    string friendsInformationResponse = Extensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
                     result.FriendsInformationResponse = Game.Network.CommandBuilder.Deserialize<Game.Docs.Shared.FriendsInformationResponse>(friendsInformationResponse);
 
                     // Assign the result

@@ -79,16 +79,16 @@ namespace Game.Tasks
                     GetLeaderboardGeneralTaskResult result = _result as GetLeaderboardGeneralTaskResult;
 
                     // Response Variable
-                    string friendsInformationResponse = LinqExtensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
+                    string friendsInformationResponse = Extensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
                     // The friends payload is a nested JSON string deserialized with the command
                     // builder.
                     result.FriendsInformationResponse = Game.Network.CommandBuilder.Deserialize<Game.Docs.Shared.FriendsInformationResponse>(friendsInformationResponse);
 
                     // Has rewards Unclaimed
-                    result.HasRewardsUnclaimed = LinqExtensions.Value<bool>(message.JSONResponse["HasRewardsUnclaimed"]);
+                    result.HasRewardsUnclaimed = Extensions.Value<bool>(message.JSONResponse["HasRewardsUnclaimed"]);
 
                     // Time to finish leaderboards
-                    result.NextFinishLeaderboards = LinqExtensions.Value<int>(message.JSONResponse["NextFinishLeaderboards"]);
+                    result.NextFinishLeaderboards = Extensions.Value<int>(message.JSONResponse["NextFinishLeaderboards"]);
 
                     // Assign the result
                     _result = result;

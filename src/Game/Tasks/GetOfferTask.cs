@@ -64,7 +64,7 @@ namespace Game.Tasks
                     GetOfferTaskResult result = this._result as GetOfferTaskResult;
 
                     // The offer arrives as a JSON string inside the response.
-                    string Offer = LinqExtensions.Value<string>(message.JSONResponse["Offer"]);
+                    string Offer = Extensions.Value<string>(message.JSONResponse["Offer"]);
                     // The offer is deserialized into an OfferInstance and stored on the result.
                     result._OfferInstance = Game.Network.CommandBuilder.Deserialize<OfferInstance>(Offer);
 

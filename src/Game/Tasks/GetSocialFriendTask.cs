@@ -64,12 +64,12 @@ namespace Game.Tasks
             if (message.State == NetworkMessage.MessageState.HasResponse)
             {
                 // "Result" is read straight from the JSON here rather than from ResultCode.
-                if (LinqExtensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.COMMAND_SUCCESFULL)
+                if (Extensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.COMMAND_SUCCESFULL)
                 {
                     // A fresh result is created, replacing the one built from GetResultType.
                     GetSocialFriendTaskResult result = new GetSocialFriendTaskResult();
 
-                    string friendsInformationResponse = LinqExtensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
+                    string friendsInformationResponse = Extensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
                     result.FriendsInformationResponse = Game.Network.CommandBuilder.Deserialize<Game.Docs.Shared.FriendsInformationResponse>(friendsInformationResponse);
                     
                     _result = result;

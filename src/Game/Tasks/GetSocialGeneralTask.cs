@@ -55,13 +55,13 @@ namespace Game.Tasks
             if (message.State == NetworkMessage.MessageState.HasResponse)
             {
                 // Success is checked by reading "Result" from the JSON directly.
-                if (LinqExtensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.COMMAND_SUCCESFULL)
+                if (Extensions.Value<int>(message.JSONResponse["Result"]) == (int)ServerCommadResults.COMMAND_SUCCESFULL)
                 {
                     // A new result object replaces the base result, so any fields the base set on
                     // it are lost.
                     GetSocialGeneralTaskResult result = new GetSocialGeneralTaskResult();
 
-                    string friendsInformationResponse = LinqExtensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
+                    string friendsInformationResponse = Extensions.Value<string>(message.JSONResponse["FriendsInformationResponse"]);
                     result.FriendsInformationResponse = Game.Network.CommandBuilder.Deserialize<Game.Docs.Shared.FriendsInformationResponse>(friendsInformationResponse);
 
 

@@ -60,7 +60,7 @@ namespace Game.Tasks
                     result.IsOK = true;
 
                     // The habitat is read from the "HabitatVideo" key as a JSON string.
-                    string habitatInstance = LinqExtensions.Value<string>(message.JSONResponse["HabitatVideo"]);
+                    string habitatInstance = Extensions.Value<string>(message.JSONResponse["HabitatVideo"]);
                     result.habitatInstance = CommandBuilder.Deserialize<HabitatInstance>(habitatInstance);
 
                     _result = result;

@@ -139,7 +139,7 @@ namespace Game.Docs.Shared
 		                       string special04,
 		                       string icon,
 		                       int stars,
-		                       LeaderboardRewards.LeaderboardType LeaderboardType = LeaderboardRewards.LeaderboardType.animalsReleased)
+		                       LeaderboardRewards.LeaderboardType LeaderboardType = LeaderboardRewards.LeaderboardType.AnimalsReleased)
 		{
 			_day = day;
 			_rewardCoins = rewardCoins;

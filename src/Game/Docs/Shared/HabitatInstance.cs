@@ -465,7 +465,7 @@ namespace Game.Docs.Shared
         /// </summary>
         public static float CalculateCoinsCap(HabitatArchetype habitatArchetype, Dictionary<string, float> globalParams, List<string> boughtUpgrades)
         {
-            var ret = habitatArchetype.CapCoins;
+            float ret = habitatArchetype.CapCoins;
             if (boughtUpgrades.Contains(habitatArchetype.HabitatType.ToString() + "_CapCoin2"))
             {
                 ret += habitatArchetype.CapCoins * globalParams["CapCoin2"] / 100f;

@@ -1,0 +1,13 @@
+/// <summary>
+/// What the board is doing: BoardBehaviour keeps a stack of these (ZooState is the top).
+/// </summary>
+public enum eZooStates
+{
+    Idle,
+    Normal,
+    Buy,
+    BuildingEdition,
+    SilentEdition,
+    PlaceFromInventory,
+    FeedingAnimal
+}
