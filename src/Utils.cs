@@ -14,6 +14,11 @@ public static class Utils
         Application.OpenURL("mailto:" + email + "?subject=" + subjectEscaped + "&body=" + bodyEscaped);
     }
 
+    public static void Log(string message)
+    {
+        Debug.Log(message);
+    }
+
     public static string EscapeURL(string url)
     {
         return WWW.EscapeURL(url).Replace("+", "%20");

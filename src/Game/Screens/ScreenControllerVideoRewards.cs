@@ -194,7 +194,7 @@ namespace Game.Screens
 
 				if(reward != null)
 				{
-					BuyResourcesTask adsResource = new BuyResourcesTask(reward, BuyResourcesTask.SoftCurrencySource.AdsRewards);
+					BuyResourcesTask adsResource = new BuyResourcesTask(reward);
 					// AdsWatched only advances once the grant succeeds. DateWatched is set only
 					// when it is empty, so it keeps the time of the first reward in the run.
 					adsResource.OnTaskEnded += (TaskResult result) => { 

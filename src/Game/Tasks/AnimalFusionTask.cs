@@ -33,7 +33,7 @@ namespace Game.Tasks
 
         public override void BeginTask()
         {
-            NetworkMessage command = CommandBuilder.BuildCommandAnimalsFusion(_habitat.Id, _animal1.Id, _animal2.Id);
+            var command = CommandBuilder.BuildCommandAnimalsFusion(_habitat.Id, _animal1.Id, _animal2.Id);
             NetworkScheduler.MessageResponseHandler delCall = new NetworkScheduler.MessageResponseHandler(this.OnAnimalFusionResponse);
             Singleton<NetworkScheduler>.Instance.ScheduleMessage(command, delCall);
         }

@@ -31,7 +31,7 @@ namespace Game.Tasks
 
         public override void BeginTask()
         {
-            NetworkMessage command = CommandBuilder.BuildCommandAutoCollect(_request);
+            var command = CommandBuilder.BuildCommandAutoCollect(_request);
             NetworkScheduler.MessageResponseHandler delCall = new NetworkScheduler.MessageResponseHandler(this.OnAutoCollectResponse);
             Singleton<NetworkScheduler>.Instance.ScheduleMessage(command, delCall);
         }

@@ -50,7 +50,7 @@ namespace Game.Tasks
         private bool _fromBreedingCenter;
         private AnimalInstance _fromGeneticCenterInstance;
 
-        public BuyAnimalShopTask(AnimalArchetype archetype, string strFromCrossBreedId, AnimalInstance fromGeneticCenter)
+        public BuyAnimalShopTask(AnimalArchetype archetype, string strFromCrossBreedId, AnimalInstance fromGeneticCenter = null)
         {
             _archetype = archetype;
             _strFromCrossBreedId = strFromCrossBreedId;

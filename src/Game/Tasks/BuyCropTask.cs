@@ -39,7 +39,7 @@ namespace Game.Tasks
 
         public override void BeginTask()
         {
-            NetworkMessage command = CommandBuilder.BuildCommandBuyCrop(_archetype.Id, _collectorBehaviour.BuildingInstance.Id);
+            var command = CommandBuilder.BuildCommandBuyCrop(_archetype.Id, _collectorBehaviour.BuildingInstance.Id);
             NetworkScheduler.MessageResponseHandler delCall = new NetworkScheduler.MessageResponseHandler(this.OnRequestBuyCropResponse);
             Singleton<NetworkScheduler>.Instance.ScheduleMessage(command, delCall);
         }

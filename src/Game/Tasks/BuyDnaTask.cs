@@ -22,7 +22,7 @@ namespace Game.Tasks
 		}
 		public override void BeginTask()
 		{
-			NetworkMessage networkMessage = CommandBuilder.BuildCOmmandBuyDna(this._archetypeID, this._dnaToBuy);
+			var networkMessage = CommandBuilder.BuildCOmmandBuyDna(this._archetypeID, this._dnaToBuy);
 			Singleton<NetworkScheduler>.Instance.ScheduleMessage(networkMessage, new NetworkScheduler.MessageResponseHandler(this.OnBuyDnaEnd), -1f);
 		}
 		public override void EndTask(bool bSave = true)

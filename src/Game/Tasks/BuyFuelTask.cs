@@ -23,7 +23,7 @@ namespace Game.Tasks
 		public override void BeginTask()
 		{
 			string rescueTeamId = Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Id.ToString();
-			NetworkMessage networkMessage = CommandBuilder.BuildCommandBuyFuel(rescueTeamId);
+			var networkMessage = CommandBuilder.BuildCommandBuyFuel(rescueTeamId);
 			Singleton<NetworkScheduler>.Instance.ScheduleMessage(networkMessage, new NetworkScheduler.MessageResponseHandler(this.OnRequestUpdate), -1f);
 		}
 		public override void UpdateTask(float fElapsed)

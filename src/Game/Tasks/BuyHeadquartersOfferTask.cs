@@ -28,7 +28,7 @@ namespace Game.Tasks
 		{
 			string headquartersInstanceId = Singleton<BoardBehaviour>.Instance.ZooBoard.Headquarters.Id.ToString();
 			string rescueTeamId = Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Id.ToString();
-			NetworkMessage networkMessage = CommandBuilder.BuildCommandBuyHeadquartersOffer(headquartersInstanceId, rescueTeamId, this._offer);
+			var networkMessage = CommandBuilder.BuildCommandBuyHeadquartersOffer(headquartersInstanceId, rescueTeamId, this._offer);
 			Singleton<NetworkScheduler>.Instance.ScheduleMessage(networkMessage, new NetworkScheduler.MessageResponseHandler(this.OnUpdateHeadquarters), -1f);
 		}
 		public override void EndTask(bool bSave = true)

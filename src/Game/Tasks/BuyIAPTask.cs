@@ -54,7 +54,7 @@ namespace Game.Tasks
 			{
 				// Cleared before sending so the request goes out once per raised flag.
 				this._launchCommand = false;
-				NetworkMessage networkMessage = CommandBuilder.BuildCommandBuyIAP(this._request);
+				var networkMessage = CommandBuilder.BuildCommandBuyIAP(this._request);
 				Singleton<NetworkScheduler>.Instance.ScheduleMessage(networkMessage, new NetworkScheduler.MessageResponseHandler(this.OnRequestBuyIAPResponse), -1f);
 			}
 		}

@@ -28,7 +28,7 @@ namespace Game.Tasks
 		}
 		public override void BeginTask()
 		{
-			NetworkMessage networkMessage = CommandBuilder.BuildCommandBuyInvestigation(this._archetype.Id, this._collectorBehaviour.BuildingInstance.Id);
+			var networkMessage = CommandBuilder.BuildCommandBuyInvestigation(this._archetype.Id, this._collectorBehaviour.BuildingInstance.Id);
 			Singleton<NetworkScheduler>.Instance.ScheduleMessage(networkMessage, new NetworkScheduler.MessageResponseHandler(this.OnRequestBuyInvestigationResponse), -1f);
 		}
 		public override void UpdateTask(float fElapsed)

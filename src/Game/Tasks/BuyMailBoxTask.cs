@@ -32,7 +32,7 @@ namespace Game.Tasks
 		}
 		public override void BeginTask()
 		{
-			NetworkMessage networkMessage = CommandBuilder.BuildCommandBuyMailBox(this._type, this._cost, this._viaDailyReward);
+			var networkMessage = CommandBuilder.BuildCommandBuyMailBox(this._type, this._cost, this._viaDailyReward);
 			Singleton<NetworkScheduler>.Instance.ScheduleMessage(networkMessage, new NetworkScheduler.MessageResponseHandler(this.OnRequestBuyMailBoxResponse), -1f);
 		}
 		public override void UpdateTask(float fElapsed)

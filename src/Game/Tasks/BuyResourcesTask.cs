@@ -25,7 +25,7 @@ namespace Game.Tasks
         private Currency _currency;
         private int _iLevelsToAdd;
 
-        public BuyResourcesTask(Currency currencyResult, int iLevelsToAdd)
+        public BuyResourcesTask(Currency currencyResult, int iLevelsToAdd = 0)
         {
             _currency = currencyResult;
             _iLevelsToAdd = iLevelsToAdd;

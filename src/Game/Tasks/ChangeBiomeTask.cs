@@ -13,6 +13,14 @@ namespace Game.Tasks
 {
     public class ChangeBiomeTaskResult : TaskResult
     {
+        /// <summary>
+        /// ResultCode values the biome screen tells apart.
+        /// </summary>
+        public static class ResultCodeType
+        {
+            public const int UserHasNoMoneyError = Game.Network.NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins;
+        }
+
         public ServerUserState NewServerUserState = null;
     }
 

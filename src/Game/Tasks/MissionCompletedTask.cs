@@ -37,7 +37,7 @@ namespace Game.Tasks
         int _iScore = 0;
         bool _bIsDeclined        = false;
 
-        public MissionCompletedTask( MissionInstance missionInstance,  MissionArchetype missionArchetype, int iScore, bool bIsDeclined)
+        public MissionCompletedTask( MissionInstance missionInstance,  MissionArchetype missionArchetype, int iScore, bool bIsDeclined = false)
         {
             _missionInstance = missionInstance;
             _missionArchetype = missionArchetype;

@@ -17,6 +17,14 @@ namespace Game.Tasks
         {
         }
 
+        /// <summary>
+        /// The task's name, as its log lines are tagged.
+        /// </summary>
+        protected string Name
+        {
+            get { return GetType().Name; }
+        }
+
         public override void BeginTask()
         {
         }
@@ -37,16 +45,16 @@ namespace Game.Tasks
                 // _result must already exist here, since only its code is written.
                 _result.ResultCode = message.JSONResponse["Result"].Value<int>();
 
-                if (_result.ResultCode == (int)Terminals.ECommandResult.RequestExpired)
+                if (_result.ResultCode == (int)Framework.Network.Terminals.ECommandResult.RequestExpired)
                 {
                 }
-                else if (_result.ResultCode == (int)Terminals.ECommandResult.LockedBoardForCheat)
+                else if (_result.ResultCode == (int)Framework.Network.Terminals.ECommandResult.LockedBoardForCheat)
                 {
                 }
-                else if (_result.ResultCode == (int)Terminals.ECommandResult.RepeatedRID)
+                else if (_result.ResultCode == (int)Framework.Network.Terminals.ECommandResult.RepeatedRID)
                 {
                 }
-                else if (_result.ResultCode == (int)Terminals.ECommandResult.ServerDown)
+                else if (_result.ResultCode == (int)Framework.Network.Terminals.ECommandResult.ServerDown)
                 {
                     Game.Screens.ScreenControllerServerPopupMaintenance.Show();
                 }

@@ -25,7 +25,7 @@ namespace Game.Tasks
         {
             // The nick has to be set on the animal before the task begins, because the request
             // reads it from the instance.
-            NetworkMessage message = CommandBuilder.BuildCommandSetAnimalInstanceNick( _selectedAnimal.Id.ToString(), _selectedAnimal.Nick );
+            var message = CommandBuilder.BuildCommandSetAnimalInstanceNick( _selectedAnimal.Id.ToString(), _selectedAnimal.Nick );
 
             Singleton<NetworkScheduler>.Instance.ScheduleMessage( message, OnRequestSetAnimalInstanceNickResponse );
         }

@@ -41,7 +41,7 @@ namespace Game.Tasks
 
         public override void BeginTask()
         {
-            NetworkMessage message = CommandBuilder.BuildCommandSkipTime(_archetypeInstance, _archetypeID, _skipParam, _iSkipTimeCost);
+            var message = CommandBuilder.BuildCommandSkipTime(_archetypeInstance, _archetypeID, _skipParam, _iSkipTimeCost);
 
             Singleton<NetworkScheduler>.Instance.ScheduleMessage(message, OnRequestSkipTimeResponse);
         }
@@ -75,7 +75,7 @@ namespace Game.Tasks
                         DateTime expirationDate = CommandBuilder.Deserialize<DateTime>(message.JSONResponse["ExpirationDate"].Value<string>());
 
                         var zooStatsJson = message.JSONResponse["ZooStats"].Value<string>();
-                        var zooStats = Newtonsoft.Json.JsonConvert.DeserializeObject<ZooStats>(zooStatsJson, Game.Tasks.CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
+                        var zooStats = Newtonsoft.Json.JsonConvert.DeserializeObject<ZooStats>(zooStatsJson, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
                         			
                         // Stats are applied before the result is built, so a later exception can
                         // leave stats changed while the task reports no success.

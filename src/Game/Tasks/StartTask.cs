@@ -113,7 +113,7 @@ namespace Game.Tasks
                         {
                             _requestBioma = true;
 
-                            ScreenControllerSelectBioma.Show(OnSelectBiomaCallback, isFirstTime:  false);
+                            ScreenControllerSelectBioma.Show(OnSelectBiomaCallback, bBuyMode: false);
                         }
                         else if (_requestUser == false && _biomaType != BiomaType.None)
                         {
@@ -767,7 +767,7 @@ namespace Game.Tasks
                         {
                             // The comparison is exact and case-sensitive. Any other value,
                             // including null, is treated as non-consumable.
-                            ProductData.Type _type = string.Equals(_package.PurchaseType, "Consumable") == true ? ProductData.Type.Consumable : ProductData.Type.NoConsumable;
+                            ProductData.Type _type = string.Equals(_package.PurchaseType, "Consumable") == true ? ProductData.Type.Consumable : ProductData.Type.NonConsumable;
 
                             _products.Add(new ProductData(_package.ID, _package.AndroidId, _package.iOS_Id, _type, _package.Show));
                         }

@@ -7,6 +7,10 @@ namespace Framework.Utils.Tasks {
     /// </summary>
     public class TaskResult {
 
+        public enum ResultType {
+            OK = 0
+        }
+
         public bool IsOK;
         public int ResultCode;
 
