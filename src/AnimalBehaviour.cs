@@ -42,7 +42,7 @@ public class AnimalBehaviour : MonoBehaviour
 		get{ return _animalArquetype; } 
 	}
 
-    public void AddAnimal( AnimalInstance animalInstance, AnimalArchetype animalArchetype, int indexPosition, bool forceAdult, bool showWelcome )
+    public void AddAnimal( AnimalInstance animalInstance, AnimalArchetype animalArchetype, int indexPosition, bool forceAdult, bool showWelcome = false )
     {
         Vector3 bubblePosition;
         AddAnimal(animalInstance, animalArchetype, indexPosition, forceAdult, showWelcome, out bubblePosition);

@@ -23,6 +23,18 @@ using UnityEngine;
 [RequireComponent(typeof(BoxCollider))]
 public class BoardBehaviour : Singleton<BoardBehaviour>
 {
+    public delegate void BoardPushStateDelegate(eZooStates state);
+    public delegate void BoardPopStateDelegate(eZooStates oldState, eZooStates newState);
+    public delegate void BoardLoadedDelegate();
+    public delegate void BoardUnLoadedDelegate();
+    public delegate void NewBuildingDelegate(PlaceableBehaviour instance);
+    public delegate void DeleteBuildingDelegate(PlaceableBehaviour instance);
+    public delegate void BuildingSelectionDelegate(PlaceableBehaviour oldInstance, PlaceableBehaviour newInstance);
+    public delegate void MoveInstanceDelegate(PlaceableBehaviour instance, bool purchased, bool goodPlace);
+    public delegate void PlaceInstanceDelegate(PlaceableBehaviour instance);
+    public delegate void RevertChangesDelegate();
+    public delegate void RevertBuildingChangesDelegate(PlaceableBehaviour instance);
+
     public event BoardPushStateDelegate         OnBoardPushState;
     public event BoardPopStateDelegate          OnBoardPopState;
     public event BoardLoadedDelegate            OnBoardLoaded;
@@ -1507,7 +1519,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
         _buyInfo = BuyStateInfo.Unknown;
     }
 
-    public void SetupBoard(ZooBoard zoo, bool visitMode, UserInfo foreignerInfo)
+    public void SetupBoard(ZooBoard zoo, bool visitMode = false, UserInfo foreignerInfo = null)
     {
         //Sends an event to notify that the previous board is going to unload
         if (_zooBoard != null && OnBoardUnLoaded != null)

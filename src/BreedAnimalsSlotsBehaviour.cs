@@ -13,7 +13,7 @@ public class BreedAnimalsSlotsBehaviour : MonoBehaviour
     [SerializeField]
     private HorizontalLayoutGroup _horizontalLayoutGroup = null;
 
-    public void Setup(GameObject sceneRoot, List<ArchetypeInstance> listAnimalInstances, Controller.OnInputClickDelegate onAnimalButtonClickCallback, Controller.OnBeginDragDelegate onAnimalButtonBeginDragCallback)
+    public void Setup(GameObject sceneRoot, List<ArchetypeInstance> listAnimalInstances, Framework.GUI.Controller.OnInputClickDelegate onAnimalButtonClickCallback, Framework.GUI.Controller.OnBeginDragDelegate onAnimalButtonBeginDragCallback)
     {
         Scene.ResizeGridItems(_horizontalLayoutGroup.gameObject, listAnimalInstances.Count, "main", "Assets/Game/Prefabs/Main/Breed_AnimalSlot.prefab", sceneRoot, true);
 
@@ -30,7 +30,7 @@ public class BreedAnimalsSlotsBehaviour : MonoBehaviour
         }
     }
 
-    public void Setup(GameObject sceneRoot, List<AnimalInstance> listAnimalInstances, Controller.OnInputClickDelegate onAnimalButtonClickCallback, Controller.OnBeginDragDelegate onAnimalButtonBeginDragCallback)
+    public void Setup(GameObject sceneRoot, List<AnimalInstance> listAnimalInstances, Framework.GUI.Controller.OnInputClickDelegate onAnimalButtonClickCallback, Framework.GUI.Controller.OnBeginDragDelegate onAnimalButtonBeginDragCallback)
     {
         Scene.ResizeGridItems(_horizontalLayoutGroup.gameObject, listAnimalInstances.Count, "main", "Assets/Game/Prefabs/Main/Breed_AnimalSlot.prefab", sceneRoot, true);
 

@@ -34,7 +34,7 @@ public class BreedingCenterBehaviour : CollectorBehaviour
                 BreedInstance breed = null;
                 if (Singleton<BoardBehaviour>.Instance.ZooBoard.BreedInstances.TryGetValue(slot.BreedInstanceId, out breed))
 				{
-                    float dtFinish = breed.DateToCollect.SecondsLeft();
+                    float dtFinish = TimeSpanGame.SecondsLeft(breed.DateToCollect);
 					if (dtFinish <= 0)
 					{
                         bFinished = true;						

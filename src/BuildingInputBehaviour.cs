@@ -157,7 +157,7 @@ public class BuildingInputBehaviour : MonoBehaviour
 		}
 
 		// Taps are ignored while editing, buying or placing.
-		if (Singleton<BoardBehaviour>.Instance.ZooState != eZooStates.Idle)
+		if (Singleton<BoardBehaviour>.Instance.ZooState != eZooStates.Normal)
 		{
 			return;
 		}
@@ -430,7 +430,7 @@ public class BuildingInputBehaviour : MonoBehaviour
 					else
 					{
 						ScreenControllerPopupGeneric popup = ScreenControllerPopupGeneric.GetGlobal();
-						ArchetypeDatabase archetypeDatabase = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
+						archetypeDatabase = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
 						string missionName = Singleton<LocalizeManager>.Instance.GetText(archetypeDatabase.Missions["Mission_Campaign_217"].Name);
 						string centerName = Singleton<LocalizeManager>.Instance.GetText("_HEADER_MAILOFFICE");
 						string message = "<b>" + centerName + "</b>\n" + string.Format(Singleton<LocalizeManager>.Instance.GetText("_MISSION_UNLOCK_BUILDING"),

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using Game.Docs.Shared.Archetypes;
 
 /// <summary>
 /// Matches enum values against string tags by the enum member name, so renaming a member changes

@@ -18,7 +18,7 @@ public class NewAnimalRenderTextureController : MonoBehaviour
         // The instance's archetype must be an AnimalArchetype; rarity is applied after the model
         // exists.
         SetAnimal(animalInstance.Archetype as AnimalArchetype);
-        _animalBehaviour.CheckAnimalRarity(animalInstance);
+        _animalBehaviour.CheckAnimalRarity(animalInstance, 0);
     }
 
     public void SetAnimal(AnimalArchetype animalArchetype)

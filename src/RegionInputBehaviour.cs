@@ -127,7 +127,7 @@ public class RegionInputBehaviour : MonoBehaviour {
       }
 
       /*Region can only be unlocked if there is no current max level visit mode  or zoo visit mode */
-			if(Singleton<BoardBehaviour>.Instance.ZooState != BoardBehaviour.eZooState.ZOO_NORMAL)
+			if(Singleton<BoardBehaviour>.Instance.ZooState != eZooStates.Normal)
 			{
 				_unlockRegionButton.Hidden();
 				return;

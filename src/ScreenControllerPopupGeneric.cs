@@ -234,7 +234,7 @@ public class ScreenControllerPopupGeneric : ScreenController
             }, null, characterType);
     }
 
-    public void Configure1Button(string text, string textButton, bool hasCloseButton, OnButtonClick onButtonClick, OnButtonClick onCloseClick, ScreenViewPopupGeneric.CharacterType characterType = ScreenViewPopupGeneric.CharacterType.Guide)
+    public void Configure1Button(string text, string textButton, bool hasCloseButton = false, OnButtonClick onButtonClick = null, OnButtonClick onCloseClick = null, ScreenViewPopupGeneric.CharacterType characterType = ScreenViewPopupGeneric.CharacterType.Guide)
     {
         _enabledButtons = 1;
 

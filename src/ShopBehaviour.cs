@@ -147,7 +147,7 @@ public class ShopBehaviour : CollectorBehaviour
             }
             else
             {
-                Log.Warning("OnReclaimMapItemTaskEnded() not IsOK: " + reclaimResult.WebResponse.Response);
+                Log.Warning("OnReclaimMapItemTaskEnded() not IsOK: " + reclaimResult.ResultCode);
             }
         }
         else

@@ -3,7 +3,6 @@
 /// </summary>
 public enum eZooStates
 {
-    Idle,
     Normal,
     Buy,
     BuildingEdition,

@@ -231,7 +231,7 @@ namespace Game {
 
 							// Only operative shops without an item qualify, so each shop holds at
 							// most one.
-							if ( HasEventInput( shopList[ i ] ) || BoardBehaviour.Instance.ZooState != BoardBehaviour.eZooState.Normal || shopList[ i ].BuildingInstance.ConstructionState != BuildingInstance.eConstructionState.Operative ) {
+							if ( HasEventInput( shopList[ i ] ) || BoardBehaviour.Instance.ZooState != eZooStates.Normal || shopList[ i ].BuildingInstance.ConstructionState != BuildingInstance.eConstructionState.Operative ) {
 								shopList.RemoveAt( i );
 							}
 						}
@@ -267,7 +267,7 @@ namespace Game {
 
 						for ( int i = habitatList.Count - 1; i >= 0; --i ) {
 
-							if ( HasEventInput( habitatList[ i ] ) || BoardBehaviour.Instance.ZooState != BoardBehaviour.eZooState.Normal ) {
+							if ( HasEventInput( habitatList[ i ] ) || BoardBehaviour.Instance.ZooState != eZooStates.Normal ) {
 								habitatList.RemoveAt( i );
 							}
 						}
@@ -335,7 +335,7 @@ namespace Game {
 
 						for ( int i = visuals.Count - 1; i >= 0; --i ) {
 
-							if ( HasEventInput( visuals[ i ] ) || BoardBehaviour.Instance.ZooState != BoardBehaviour.eZooState.Normal ) {
+							if ( HasEventInput( visuals[ i ] ) || BoardBehaviour.Instance.ZooState != eZooStates.Normal ) {
 								visuals.RemoveAt( i );
 							}
 						}

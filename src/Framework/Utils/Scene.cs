@@ -85,7 +85,7 @@ namespace Framework.Utils {
         /// <typeparam name="T">Component to find</typeparam>
         /// <param name="current">Object to check</param>
         /// <returns>Component on object (including childs)</returns>
-        public static T SearchForComponentByGameObject<T>(GameObject current) where T : Component {
+        public static T SearchForComponentByGameObject<T>(this GameObject current) where T : Component {
             // The first hit in depth-first order is returned, so a component deep in child 0's
             // branch beats one directly on child 1.
             T component = current.GetComponent<T>();
@@ -160,7 +160,7 @@ namespace Framework.Utils {
         /// </summary>
         /// <param name="gridObj">Dialog/Combo object</param>
         /// <param name="itemCounter">Number of items</param>
-        public static void ResizeGridItems(GameObject gridObj, int itemCounter) {
+        public static void ResizeGridItems(this GameObject gridObj, int itemCounter) {
             if (gridObj == null) {
                 return;
             }
@@ -261,7 +261,7 @@ namespace Framework.Utils {
         /// <typeparam name="T">Component to add</typeparam>
         /// <param name="objectToAddComponent">Component to add</param>
         /// <returns>Component added</returns>
-        public static T AddOrGetComponent<T>(GameObject objectToAddComponent) where T : Component {
+        public static T AddOrGetComponent<T>(this GameObject objectToAddComponent) where T : Component {
             T returnComponent = objectToAddComponent.GetComponent<T>();
             if(returnComponent!=null) {
                 return returnComponent;

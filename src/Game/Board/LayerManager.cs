@@ -11,6 +11,15 @@ namespace Game.Board
     public class LayerManager : MonoBehaviour
     {
         /// <summary>
+        /// Texture indices for AddLayer: Grid is the first texture, the one the board gives both its
+        /// layers before the road type picks the roads texture.
+        /// </summary>
+        public static class RenderingLayer
+        {
+            public const int Grid = 0;
+        }
+
+        /// <summary>
         /// Class attributes
         /// </summary>
 

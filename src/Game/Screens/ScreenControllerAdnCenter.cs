@@ -439,9 +439,9 @@ namespace Game.Screens
                 HabitatArchetype habitatArch = archetypeDB.Archetypes[(_selectedAnimal.Archetype as AnimalArchetype).HabitatID] as HabitatArchetype;
                 // Only the part before the first underscore of the habitat id is used as its
                 // localization key.
-                string[] habitat = habitatArch.Id.Split('_');
+                string[] habitatIdParts = habitatArch.Id.Split('_');
 
-                _view.AnimalHabitat.text = Singleton<LocalizeManager>.Instance.GetText("_" + habitat[0].ToUpper());
+                _view.AnimalHabitat.text = Singleton<LocalizeManager>.Instance.GetText("_" + habitatIdParts[0].ToUpper());
                 _view.AnimalCoinsPerHour.text = habitatArch.CapCoins.GetCurrencyFormat('M') + "/h";
 
                 _view.CoinImage.enabled = !_selectedAnimal.Archetype.IsSpecial;

@@ -7,6 +7,7 @@ namespace Game.Screens
     using UnityEngine.UI;
     using UnityEngine.EventSystems;
     using Framework.GUI;
+    using Framework.GUI.Controller;
     using Game.Docs.Shared;
     using Framework.Utils.Tasks;
     using Image = UnityEngine.UI.Image;

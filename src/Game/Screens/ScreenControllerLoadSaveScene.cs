@@ -171,7 +171,7 @@ namespace Game.Screens
 		{
 			// Makes the grid hold exactly one child per saved zoo, so GetChild(count) below stays
 			// in range.
-			Utils.Scene.ResizeGridItems(_view.ScrollScenes.content.gameObject, _zoos.Zoos.Count);
+			Framework.Utils.Scene.ResizeGridItems(_view.ScrollScenes.content.gameObject, _zoos.Zoos.Count);
 			var count = 0;
 			// Rows are filled in dictionary enumeration order; the row at index count gets the
 			// count-th entry.

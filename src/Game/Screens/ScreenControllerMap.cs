@@ -448,9 +448,9 @@ namespace Game.Screens
 
                 ScreenView.OnBlockedAndInsteresting -= ScreenView_OnBlockedAndInsteresting;
             }
-            // The camera is free to move only while the map has focus; otherwise it is held
-            // focused on a point.
-            Singleton<BoardBehaviour>.Instance.CameraBehaviour.SetState((bEnable) ? ZooCameraBehaviour.State.Free : ZooCameraBehaviour.State.FocusInPoint);
+            // The camera is free to move only while the map has focus; otherwise its scroll and
+            // zoom are blocked.
+            Singleton<BoardBehaviour>.Instance.CameraBehaviour.SetState((bEnable) ? ZooCameraBehaviour.State.Normal : ZooCameraBehaviour.State.Block);
         }
         #endregion
 

@@ -126,7 +126,7 @@ namespace Game.Screens
                 // another zoo.
                 if (Singleton<BoardBehaviour>.Instance.User.Level >= 3 &&
                     !Singleton<BoardBehaviour>.Instance.MissionManager.IsTutorialActive() &&
-                    Singleton<BoardBehaviour>.Instance.ZooState == BoardBehaviour.ZooBoardState.Normal)
+                    Singleton<BoardBehaviour>.Instance.ZooState == eZooStates.Normal)
                 {
                     _view.DailyMissionButton.gameObject.SetActive(true);
                 }

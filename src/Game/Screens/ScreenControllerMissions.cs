@@ -125,7 +125,7 @@ namespace Game.Screens
 
         #endregion ScreenController
 
-        public void SetMissionInstanceID(Guid id, bool updateScreen)
+        public void SetMissionInstanceID(Guid id, bool updateScreen = false)
         {
             _missionInstanceID = id;
             if (updateScreen)

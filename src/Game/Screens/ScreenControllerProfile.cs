@@ -382,7 +382,7 @@ namespace Game.Screens
 		void OnChangeBiomeButtonClickCallback(IControlInput controlInput, PointerEventData eventData)
 		{
 			// Unlike the other navigation buttons, this one has no transition guard.
-			ScreenControllerSelectBioma.Show();
+			ScreenControllerSelectBioma.Show(null, true);
 		}
 		
 		void OnCollectionsButtonClickCallback(IControlInput controlInput, PointerEventData eventData)
@@ -447,7 +447,7 @@ namespace Game.Screens
 				
 				// The grid must be resized to the list count first, because GetChild(i) below
 				// expects one child per archetype.
-				Utils.Scene.ResizeGridItems(_view.ScrollUnlocks.content.gameObject, archetypes.Count);
+				Framework.Utils.Scene.ResizeGridItems(_view.ScrollUnlocks.content.gameObject, archetypes.Count);
 				
 				Dictionary<int, AnimalArchetype> animals = new Dictionary<int, AnimalArchetype>();
 				

@@ -257,7 +257,7 @@ namespace Game.Screens
 					// Menus close first, then the board enters its placement state for the chosen
 					// archetype.
 					Singleton<ScreenManager>.Instance.CloseScreen(ScreenChannels.MENUS);
-					Singleton<BoardBehaviour>.Instance.PushStateBuyBuilding(BuyStateInfo.FromServices, Guid.Empty, archetype as PlaceableArchetype);
+					Singleton<BoardBehaviour>.Instance.PushStateBuyBuilding(BuyStateInfo.FromServices, Guid.Empty, archetype as PlaceableArchetype, null);
 				}
 				else if (gameUser.Currency.PremiumCoins < buildingArchetype.Cost.PremiumCoins)
 				{

@@ -208,7 +208,7 @@ namespace Game.Screens
                     popup.ShowWithoutTransition(ScreenChannels.POPUPMESSAGES);
 
                     foreach(AnimalInstance animal in buyIAPTaskResult.NewAnimalsRewarded) {
-                        BoardBehaviour.Instance.MissionManager.AnimalAdded(animal.ArchetypeID);
+                        BoardBehaviour.Instance.MissionManager.AnimalAdded(animal.ArchetypeID, false, false);
                     }
                 }
             } else if (buyIAPTaskResult.ResultCode == 23 ||

@@ -212,10 +212,10 @@ namespace Game.Screens {
 
                 Singleton<FacebookProxy>.Instance.LaunchShareDialog(
                 new FacebookShareParameters(
-                    linkName: LocalizeManager.Instance.GetText("_HEADER_SHARE_TEXT_ANIMAL"),
-                    linkDescription: Singleton<LocalizeManager>.Instance.GetText("_SHARE_TEXT_ANIMAL"),
-                    linkUrl: "http://link.zoo-game.example/share",
-                    picture: "https://cdn.zoo-game.example/Zoo/Facebook/Images/share_level.jpg"),
+                    title: LocalizeManager.Instance.GetText("_HEADER_SHARE_TEXT_ANIMAL"),
+                    description: Singleton<LocalizeManager>.Instance.GetText("_SHARE_TEXT_ANIMAL"),
+                    contentUrl: "http://link.zoo-game.example/share",
+                    imageUrl: "https://cdn.zoo-game.example/Zoo/Facebook/Images/share_level.jpg"),
                     shareDelegate,
                     null
                 );

@@ -44,7 +44,7 @@ namespace Game.Screens
                 case eCurrencyType.food: headerText += "FOOD"; break;
             }
 
-            _headerText.text = Patterns.Singleton<LocalizeManager>.Instance.GetText(headerText);
+            _headerText.text = Framework.Utils.Patterns.Singleton<LocalizeManager>.Instance.GetText(headerText);
         }
 
         /// <summary>
