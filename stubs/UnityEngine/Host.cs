@@ -83,50 +83,65 @@ namespace UnityEngine
         /// after the field; concrete component fields a child carrying that component, itself filled
         /// (to depth 4, never the same type twice on one path); other engine objects a blank
         /// instance; arrays and lists empty; strings "". Abstract and interface types stay null.</summary>
-        public static void FillBlankFields(Component component)
+        public static void FillBlankFields(Component component, GameObject sceneRoot = null)
         {
             if (Object.IsNull(component)) return;
             HashSet<Type> path = new HashSet<Type> { component.GetType() };
-            Fill(component, 0, path);
+            Fill(component, 0, path, sceneRoot);
         }
 
-        private static void Fill(Component owner, int depth, HashSet<Type> path)
+        private static void Fill(Component owner, int depth, HashSet<Type> path, GameObject sceneRoot)
         {
             foreach (FieldInfo f in Serialized.Fields(owner.GetType()))
             {
                 if (f.DeclaringType.Assembly == Serialized.EngineAssembly && f.GetCustomAttribute<BlankFill>() == null) continue;
                 object current = f.GetValue(owner);
-                if (current is Object o ? !Object.IsNull(o) : current != null) continue;
                 Type t = f.FieldType;
+                if (current is Array array && typeof(Object).IsAssignableFrom(t.GetElementType()))
+                {
+                    // Elements a fixed-size array leaves null are blank too, as the scene holds them.
+                    for (int i = 0; i < array.Length; i++)
+                        if (Object.IsNull(array.GetValue(i) as Object)) array.SetValue(Blank(owner, t.GetElementType(), f.Name + i, depth, path, sceneRoot), i);
+                    continue;
+                }
+                if (current is Object o ? !Object.IsNull(o) : current != null) continue;
                 object value = null;
                 if (t == typeof(string)) value = "";
                 else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
                 else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
-                else if (t == typeof(GameObject)) value = NewChild(owner, f.Name, true);
-                else if (typeof(Transform).IsAssignableFrom(t)) value = NewChild(owner, f.Name, true).transform;
-                else if (typeof(Component).IsAssignableFrom(t))
-                {
-                    if (t.IsAbstract || depth + 1 > 4 || path.Contains(t)) continue;
-                    GameObject child = NewChild(owner, f.Name, false);
-                    Component c = child.AddComponent(t);
-                    path.Add(t);
-                    Fill(c, depth + 1, path);
-                    path.Remove(t);
-                    child.SetActive(true);
-                    value = c;
-                }
-                else if (typeof(Object).IsAssignableFrom(t))
-                {
-                    if (t == typeof(Texture)) t = typeof(Texture2D);
-                    if (t.IsAbstract || t == typeof(Object) || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
-                    Object blank = (Object)Activator.CreateInstance(t, true);
-                    blank.name = f.Name;
-                    blank.m_IsAsset = true;
-                    value = blank;
-                }
-                else continue;
-                f.SetValue(owner, value);
+                else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneRoot);
+                if (value != null) f.SetValue(owner, value);
             }
+        }
+
+        // A blank engine object of type t for a field of owner: a scene's own component of that
+        // type when there is one, else a new child or asset named after the field.
+        private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, GameObject sceneRoot)
+        {
+            if (t == typeof(GameObject)) return NewChild(owner, name, true);
+            if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
+            if (typeof(Component).IsAssignableFrom(t))
+            {
+                if (sceneRoot != null)
+                {
+                    Component linked = Array.Find(sceneRoot.GetComponentsInChildren<Component>(true), c => t.IsInstanceOfType(c));
+                    if (linked != null && linked != owner) return linked;
+                }
+                if (t.IsAbstract || depth + 1 > 4 || path.Contains(t)) return null;
+                GameObject child = NewChild(owner, name, false);
+                Component c = child.AddComponent(t);
+                path.Add(t);
+                Fill(c, depth + 1, path, null);
+                path.Remove(t);
+                child.SetActive(true);
+                return c;
+            }
+            if (t == typeof(Texture)) t = typeof(Texture2D);
+            if (t.IsAbstract || t == typeof(Object) || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+            Object blank = (Object)Activator.CreateInstance(t, true);
+            blank.name = name;
+            blank.m_IsAsset = true;
+            return blank;
         }
 
         private static GameObject NewChild(Component owner, string name, bool active)

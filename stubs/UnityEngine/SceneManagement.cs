@@ -13,7 +13,8 @@ namespace UnityEngine.SceneManagement
     {
         // Scene name -> full name of the component the scene carries (resolved at run time in the
         // loaded assemblies). From each ScreenController's SceneName and the view it uses; the
-        // nine marked * have no controller in src/ and take the name of their view.
+        // nine marked * have no controller in src/ and take the name of their view. A scene with
+        // more objects lists them separated by ';', the components of one object by '+'.
         private static readonly Dictionary<string, string> s_Scenes = new Dictionary<string, string>
         {
             { "Scr_Achievements", "Game.Screens.ScreenViewAchievements" },
@@ -45,7 +46,7 @@ namespace UnityEngine.SceneManagement
             { "Scr_LoadSaveScene", "Game.Screens.ScreenViewLoadSaveScene" },
             { "Scr_MailOffice", "Game.Screens.ScreenViewMailOffice" },
             { "Scr_MailOfficeReward", "Game.Screens.ScreenViewZooReward" },
-            { "Scr_Map", "Game.Screens.ScreenViewMap" },
+            { "Scr_Map", "Game.Screens.ScreenViewMap;BoardBehaviour;ZooCameraBehaviour+UnityEngine.Camera" },
             { "Scr_MapHUD", "Game.Screens.ScreenViewMapHUD" },
             { "Scr_Missions", "Game.Screens.ScreenViewMissions" },
             { "Scr_MissionsCompleted", "Game.Screens.ScreenViewMissionsCompleted" },
@@ -108,16 +109,31 @@ namespace UnityEngine.SceneManagement
         private static void CreateContent(string sceneName)
         {
             GameObject root = new GameObject("Objects");
-            string typeName;
-            if (!s_Scenes.TryGetValue(sceneName, out typeName)) return;
-            Type type = FindType(typeName);
-            if (type == null) { Debug.LogWarning("Scene " + sceneName + ": type " + typeName + " is not loaded"); return; }
-            GameObject go = new GameObject(type.Name);
-            go.SetActive(false);
-            go.transform.SetParent(root.transform, false);
-            Component c = go.AddComponent(type);
-            Host.FillBlankFields(c);
-            go.SetActive(true);
+            string entry;
+            if (!s_Scenes.TryGetValue(sceneName, out entry)) return;
+            List<GameObject> objects = new List<GameObject>();
+            List<Component> components = new List<Component>();
+            foreach (string objectEntry in entry.Split(';'))
+            {
+                GameObject go = null;
+                foreach (string typeName in objectEntry.Split('+'))
+                {
+                    Type type = FindType(typeName);
+                    if (type == null) { Debug.LogWarning("Scene " + sceneName + ": type " + typeName + " is not loaded"); continue; }
+                    if (go == null)
+                    {
+                        go = new GameObject(type.Name);
+                        go.SetActive(false);
+                        go.transform.SetParent(root.transform, false);
+                        objects.Add(go);
+                    }
+                    components.Add(go.AddComponent(type));
+                }
+            }
+            // Serialized references between the scene's own objects are linked before blank ones
+            // are made, as the scene file would hold them.
+            foreach (Component c in components) Host.FillBlankFields(c, root);
+            foreach (GameObject go in objects) go.SetActive(true);
         }
 
         internal static Type FindType(string fullName)

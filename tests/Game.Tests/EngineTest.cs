@@ -41,15 +41,12 @@ namespace Game.Tests
         /// </summary>
         protected static void RunUntil(Func<bool> condition, int maxFrames = 600)
         {
-            for (int i = 0; i < maxFrames && !condition(); i++)
+            for (int frame = 0; !condition(); frame++)
             {
+                Assert.True(frame < maxFrames, "condition not met after " + maxFrames + " frames");
                 Host.Frame();
-                if (!condition())
-                {
-                    System.Threading.Thread.Sleep(1);
-                }
+                System.Threading.Thread.Sleep(1);
             }
-            Assert.True(condition(), "condition not met after " + maxFrames + " frames");
         }
     }
 }

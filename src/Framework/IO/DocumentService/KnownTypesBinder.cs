@@ -6,6 +6,16 @@ namespace Framework.IO.DocumentService
 {
     public class KnownTypesBinder : SerializationBinder
     {
+        /// <summary>
+        /// Writes a type under its full and assembly names, which BindToType reads back. (Json.NET
+        /// on .NET Core takes a binder's empty answer literally instead of falling back to them.)
+        /// </summary>
+        public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
+        {
+            assemblyName = serializedType.Assembly.FullName;
+            typeName = serializedType.FullName;
+        }
+
         public override Type BindToType(string assemblyName, string typeName)
         {
             // Both names have the backend assembly name swapped for the running one, so types
