@@ -83,25 +83,46 @@ namespace UnityEngine
         /// after the field; concrete component fields a child carrying that component, itself filled
         /// (to depth 4, never the same type twice on one path); other engine objects a blank
         /// instance; arrays and lists empty; strings "". Abstract and interface types stay null.</summary>
-        public static void FillBlankFields(Component component, GameObject sceneRoot = null)
+        public static void FillBlankFields(Component component, IList<Component> sceneComponents = null)
         {
             if (Object.IsNull(component)) return;
             HashSet<Type> path = new HashSet<Type> { component.GetType() };
-            Fill(component, 0, path, sceneRoot);
+            Fill(component, 0, path, sceneComponents);
         }
 
-        private static void Fill(Component owner, int depth, HashSet<Type> path, GameObject sceneRoot)
+        private static void Fill(Component owner, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
             foreach (FieldInfo f in Serialized.Fields(owner.GetType()))
             {
                 if (f.DeclaringType.Assembly == Serialized.EngineAssembly && f.GetCustomAttribute<BlankFill>() == null) continue;
                 object current = f.GetValue(owner);
                 Type t = f.FieldType;
-                if (current is Array array && typeof(Object).IsAssignableFrom(t.GetElementType()))
+                Type element = t.IsArray ? t.GetElementType() : Serialized.IsList(t) ? t.GetGenericArguments()[0] : null;
+                if (element != null && typeof(Object).IsAssignableFrom(element))
                 {
-                    // Elements a fixed-size array leaves null are blank too, as the scene holds them.
-                    for (int i = 0; i < array.Length; i++)
-                        if (Object.IsNull(array.GetValue(i) as Object)) array.SetValue(Blank(owner, t.GetElementType(), f.Name + i, depth, path, sceneRoot), i);
+                    // A collection of engine objects holds at least the one blank element its
+                    // content would, and a fixed-size array a blank for each null element.
+                    System.Collections.IList items = (System.Collections.IList)current;
+                    if (items == null || items.Count == 0)
+                    {
+                        // The scene's own listed components of that type, else one blank.
+                        List<Object> content = new List<Object>();
+                        if (sceneComponents != null)
+                            foreach (Component linked in sceneComponents)
+                                if (linked != owner && element.IsInstanceOfType(linked)) content.Add(linked);
+                        if (content.Count == 0)
+                        {
+                            Object blank = Blank(owner, element, f.Name + 0, depth, path, sceneComponents);
+                            if (blank != null) content.Add(blank);
+                        }
+                        if (content.Count == 0) { if (items == null) f.SetValue(owner, t.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(t)); continue; }
+                        items = t.IsArray ? (System.Collections.IList)Array.CreateInstance(element, content.Count) : (System.Collections.IList)Activator.CreateInstance(t);
+                        for (int i = 0; i < content.Count; i++)
+                            if (t.IsArray) items[i] = content[i]; else items.Add(content[i]);
+                        f.SetValue(owner, items);
+                    }
+                    for (int i = 0; i < items.Count; i++)
+                        if (Object.IsNull(items[i] as Object)) items[i] = Blank(owner, element, f.Name + i, depth, path, sceneComponents);
                     continue;
                 }
                 if (current is Object o ? !Object.IsNull(o) : current != null) continue;
@@ -109,23 +130,23 @@ namespace UnityEngine
                 if (t == typeof(string)) value = "";
                 else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
                 else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
-                else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneRoot);
+                else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneComponents);
                 if (value != null) f.SetValue(owner, value);
             }
         }
 
-        // A blank engine object of type t for a field of owner: a scene's own component of that
-        // type when there is one, else a new child or asset named after the field.
-        private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, GameObject sceneRoot)
+        // A blank engine object of type t for a field of owner: one of the scene's own listed
+        // components of that type when there is one, else a new child or asset named after the field.
+        private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
             if (t == typeof(GameObject)) return NewChild(owner, name, true);
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
             {
-                if (sceneRoot != null)
+                if (sceneComponents != null)
                 {
-                    Component linked = Array.Find(sceneRoot.GetComponentsInChildren<Component>(true), c => t.IsInstanceOfType(c));
-                    if (linked != null && linked != owner) return linked;
+                    foreach (Component linked in sceneComponents)
+                        if (linked != owner && t.IsInstanceOfType(linked)) return linked;
                 }
                 if (t.IsAbstract || depth + 1 > 4 || path.Contains(t)) return null;
                 GameObject child = NewChild(owner, name, false);

@@ -57,11 +57,11 @@ namespace Framework.IO
     }
     public void Update()
     {
-      // A new load starts only when nothing is pending, so one scene loads at a time. The most
-      // recently queued request starts first.
+      // A new load starts only when nothing is pending, so one scene loads at a time, in the
+      // order they were asked for.
       if (_loadScenes.Count > 0 && _pendingScenes.Count == 0)
       {
-        int index = _loadScenes.Count - 1;
+        int index = 0;
         while (index >= 0) 
         {
           KeyValuePair<StreamingSceneInfo, StreamingTypes.OnLoad> scene = _loadScenes[index];
