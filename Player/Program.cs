@@ -85,7 +85,8 @@ public static class Program
         {
             typeof(ApplicationVersion), typeof(TaskManager), typeof(NetworkScheduler), typeof(DocumentService),
             typeof(LocalizeManager), typeof(ScreenManager), typeof(ControlInputBindings), typeof(AudioManager),
-            typeof(AudioManagerBindings), typeof(SoundManager), typeof(AssetBundleManager), typeof(GameObjectManager),
+            typeof(ScreenManagerBindings), typeof(AudioManagerBindings), typeof(SoundManager), typeof(AssetBundleManager),
+            typeof(GameObjectManager), typeof(GameObjectManagerBindings),
             typeof(AppStatsManager), typeof(AppStatsGameAnalytics), typeof(ZooPushNotificationsProxy), typeof(IAPProxy),
             typeof(FacebookProxy), typeof(GooglePlayProxy), typeof(AchievementProxy), typeof(LeaderboardProxy),
             typeof(NoConnectionHandler), typeof(MissionWatcher), typeof(ZooEventWatcher), typeof(FreeVideoWatcher),

@@ -18,11 +18,11 @@ namespace UnityEngine
             Engine.CreatingAssets++;
             try
             {
-                if (type == null || type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, true);
+                if (type == null || type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, true) { m_Placeholder = true };
                 if (typeof(Component).IsAssignableFrom(type))
                 {
                     if (type.IsAbstract) return null;
-                    GameObject go = new GameObject(name, true);
+                    GameObject go = new GameObject(name, true) { m_Placeholder = true };
                     return typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
                 }
                 if (type == typeof(Texture)) type = typeof(Texture2D);
@@ -90,10 +90,15 @@ namespace UnityEngine
             return new AssetBundleRequest { m_All = o == null ? new Object[0] : new[] { o }, m_IsDone = true };
         }
 
+        // A sheet's placeholder holds SheetSlices blank slices, as many as any caller reads.
+        private const int SheetSlices = 16;
+
         public T[] LoadAssetWithSubAssets<T>(string name) where T : Object
         {
-            T o = LoadAsset<T>(name);
-            return o == null ? new T[0] : new[] { o };
+            if (LoadAsset<T>(name) == null) return new T[0];
+            T[] slices = new T[SheetSlices];
+            for (int i = 0; i < slices.Length; i++) slices[i] = LoadAsset<T>(name + "_" + i);
+            return slices;
         }
 
         public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name) where T : Object { return LoadAssetAsync<T>(name); }

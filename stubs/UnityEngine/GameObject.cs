@@ -81,14 +81,24 @@ namespace UnityEngine
         {
             foreach (Component c in m_Components)
                 if (c is T t && !c.m_Destroyed) return t;
-            return default(T);
+            return (T)(object)Placeholder(typeof(T));
         }
 
         public Component GetComponent(Type type)
         {
             foreach (Component c in m_Components)
                 if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
-            return null;
+            return Placeholder(type);
+        }
+
+        // A prefab's placeholder carries whatever component its code asks it for, blank as the
+        // prefab's art would be; any other object has only what was added to it.
+        private Component Placeholder(Type type)
+        {
+            if (!m_Placeholder || m_Destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
+            Component c = AddComponent(type);
+            Host.FillBlankFields(c);
+            return c;
         }
 
         public T[] GetComponents<T>()

@@ -90,6 +90,8 @@ namespace UnityEngine
             Fill(component, 0, path, sceneComponents);
         }
 
+        private const int BlankCollectionCount = 4;
+
         private static void Fill(Component owner, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
             foreach (FieldInfo f in Serialized.Fields(owner.GetType()))
@@ -100,8 +102,9 @@ namespace UnityEngine
                 Type element = t.IsArray ? t.GetElementType() : Serialized.IsList(t) ? t.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element))
                 {
-                    // A collection of engine objects holds at least the one blank element its
-                    // content would, and a fixed-size array a blank for each null element.
+                    // An empty collection of engine objects holds the scene's own listed objects of
+                    // that type, else BlankCollectionCount blanks (as many as the views' code reads
+                    // by index); a fixed-size array a blank for each null element.
                     System.Collections.IList items = (System.Collections.IList)current;
                     if (items == null || items.Count == 0)
                     {
@@ -110,9 +113,9 @@ namespace UnityEngine
                         if (sceneComponents != null)
                             foreach (Component linked in sceneComponents)
                                 if (linked != owner && element.IsInstanceOfType(linked)) content.Add(linked);
-                        if (content.Count == 0)
+                        for (int i = 0; content.Count == i && i < BlankCollectionCount; i++)
                         {
-                            Object blank = Blank(owner, element, f.Name + 0, depth, path, sceneComponents);
+                            Object blank = Blank(owner, element, f.Name + i, depth, path, sceneComponents);
                             if (blank != null) content.Add(blank);
                         }
                         if (content.Count == 0) { if (items == null) f.SetValue(owner, t.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(t)); continue; }
@@ -152,7 +155,8 @@ namespace UnityEngine
                 GameObject child = NewChild(owner, name, false);
                 Component c = child.AddComponent(t);
                 path.Add(t);
-                Fill(c, depth + 1, path, null);
+                foreach (Component added in child.GetComponents<Component>())
+                    if (!(added is Transform)) Fill(added, depth + 1, path, null);
                 path.Remove(t);
                 child.SetActive(true);
                 return c;

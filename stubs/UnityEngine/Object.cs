@@ -13,6 +13,8 @@ namespace UnityEngine
         internal bool m_Destroyed;
         internal bool m_PendingDestroy;
         internal bool m_IsAsset;
+        // Set on a prefab's blank placeholder and its clones and children: see Transform.GetChild/Find.
+        internal bool m_Placeholder;
 
         public string name
         {
@@ -184,6 +186,7 @@ namespace UnityEngine
         {
             GameObject dst = new GameObject(src.name, detached: true);
             dst.m_ActiveSelf = src.m_ActiveSelf;
+            dst.m_Placeholder = src.m_Placeholder;
             dst.layer = src.layer;
             map[src] = dst;
             Transform st = src.transform, dt = dst.transform;

@@ -132,7 +132,9 @@ namespace UnityEngine.SceneManagement
             }
             // Serialized references between the scene's own objects are linked before blank ones
             // are made, as the scene file would hold them.
-            foreach (Component c in components) Host.FillBlankFields(c, components);
+            foreach (GameObject go in objects)
+                foreach (Component c in go.GetComponents<Component>())
+                    if (!(c is Transform)) Host.FillBlankFields(c, components);
             foreach (GameObject go in objects) go.SetActive(true);
         }
 

@@ -118,10 +118,31 @@ namespace UnityEngine
 
         public int childCount { get { return m_Children.Count; } }
 
+        // A prefab's placeholder holds whatever children its code looks for: asked for a child
+        // past its count, or by a name it lacks, it grows blank ones. A child named for a sprite,
+        // an image or a text carries that component.
         public Transform GetChild(int index)
         {
+            while (gameObject.m_Placeholder && index >= m_Children.Count) Grow("Child" + m_Children.Count);
             if (index < 0 || index >= m_Children.Count) throw new System.ArgumentOutOfRangeException("index", "Transform child out of bounds");
             return m_Children[index];
+        }
+
+        private Transform Grow(string childName)
+        {
+            bool asset = gameObject.m_IsAsset;
+            if (asset) Engine.CreatingAssets++;
+            try
+            {
+                GameObject child = new GameObject(childName, true) { m_Placeholder = true };
+                child.transform.Reparent(this, false);
+                if (childName.StartsWith("Sprite")) child.GetComponent<SpriteRenderer>();
+                else if (childName.StartsWith("Image")) child.GetComponent<UI.Image>();
+                else if (childName.StartsWith("Text")) child.GetComponent<UI.Text>();
+                if (!asset) Engine.Activate(child);
+                return child.transform;
+            }
+            finally { if (asset) Engine.CreatingAssets--; }
         }
 
         public Transform Find(string n)
@@ -133,6 +154,7 @@ namespace UnityEngine
                 Transform next = null;
                 foreach (Transform c in current.m_Children)
                     if (c.name == part && !c.m_Destroyed) { next = c; break; }
+                if (next == null && current.gameObject.m_Placeholder) next = current.Grow(part);
                 if (next == null) return null;
                 current = next;
             }
