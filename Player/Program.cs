@@ -20,153 +20,156 @@ using Framework.Utils.Tasks;
 using Game;
 using UnityEngine;
 
-/// <summary>
-/// The start. Unity would load the first scene and call its components; this puts up the boot
-/// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-/// reads typed commands from standard input: tap NAME, frames N, screen, quit.
-/// </summary>
-public static class Program
+namespace Player
 {
-    private const float FrameSeconds = 1f / 30f;
-
-    public static int Main(string[] args)
+    /// <summary>
+    /// The start. Unity would load the first scene and call its components; this puts up the boot
+    /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
+    /// reads typed commands from standard input: tap NAME, frames N, screen, quit.
+    /// </summary>
+    public static class Program
     {
-        Boot();
+        private const float FrameSeconds = 1f / 30f;
 
-        BlockingCollection<string> commands = new BlockingCollection<string>();
-        Thread reader = new Thread(() =>
+        public static int Main(string[] args)
         {
-            string line;
-            while ((line = Console.ReadLine()) != null)
-            {
-                commands.Add(line);
-            }
-            commands.CompleteAdding();
-        });
-        reader.IsBackground = true;
-        reader.Start();
+            Boot();
 
-        int framesToRun = 0;
-        while (true)
-        {
-            Frame();
-            if (framesToRun > 0)
+            BlockingCollection<string> commands = new BlockingCollection<string>();
+            Thread reader = new Thread(() =>
             {
-                framesToRun--;
-                continue;
-            }
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    commands.Add(line);
+                }
+                commands.CompleteAdding();
+            });
+            reader.IsBackground = true;
+            reader.Start();
 
-            string command;
-            if (commands.TryTake(out command))
+            int framesToRun = 0;
+            while (true)
             {
-                if (!Run(command, out framesToRun))
+                Frame();
+                if (framesToRun > 0)
+                {
+                    framesToRun--;
+                    continue;
+                }
+
+                string command;
+                if (commands.TryTake(out command))
+                {
+                    if (!Run(command, out framesToRun))
+                    {
+                        break;
+                    }
+                }
+                else if (commands.IsCompleted)
                 {
                     break;
                 }
             }
-            else if (commands.IsCompleted)
+
+            Host.Reset();
+            return 0;
+        }
+
+        /// <summary>
+        /// The boot objects, each on its own object as the first scene holds them: all are added
+        /// before any wakes, their serialized fields linked to one another or filled blank as the
+        /// scene would hold them; StartUp comes last so every manager is awake before it.
+        /// </summary>
+        public static void Boot()
+        {
+            System.Type[] boot =
             {
-                break;
+                typeof(ApplicationVersion), typeof(TaskManager), typeof(NetworkScheduler), typeof(DocumentService),
+                typeof(LocalizeManager), typeof(ScreenManager), typeof(ControlInputBindings), typeof(AudioManager),
+                typeof(ScreenManagerBindings), typeof(AudioManagerBindings), typeof(SoundManager), typeof(AssetBundleManager),
+                typeof(GameObjectManager), typeof(GameObjectManagerBindings),
+                typeof(AppStatsManager), typeof(AppStatsGameAnalytics), typeof(ZooPushNotificationsProxy), typeof(IAPProxy),
+                typeof(FacebookProxy), typeof(GooglePlayProxy), typeof(AchievementProxy), typeof(LeaderboardProxy),
+                typeof(NoConnectionHandler), typeof(MissionWatcher), typeof(ZooEventWatcher), typeof(FreeVideoWatcher),
+                typeof(GeneticReserveWatcher), typeof(BonusInfoManager), typeof(StartUp),
+            };
+            List<Component> components = new List<Component>();
+            foreach (System.Type type in boot)
+            {
+                GameObject gameObject = new GameObject(type.Name);
+                gameObject.SetActive(false);
+                components.Add(gameObject.AddComponent(type));
+            }
+            foreach (Component component in components)
+            {
+                Host.FillBlankFields(component, components);
+            }
+            foreach (Component component in components)
+            {
+                component.gameObject.SetActive(true);
             }
         }
 
-        Host.Reset();
-        return 0;
-    }
-
-    /// <summary>
-    /// The boot objects, each on its own object as the first scene holds them: all are added
-    /// before any wakes, their serialized fields linked to one another or filled blank as the
-    /// scene would hold them; StartUp comes last so every manager is awake before it.
-    /// </summary>
-    public static void Boot()
-    {
-        System.Type[] boot =
+        /// <summary>
+        /// Runs one typed command; false for quit. frames N asks the loop to run N frames first.
+        /// </summary>
+        public static bool Run(string command, out int frames)
         {
-            typeof(ApplicationVersion), typeof(TaskManager), typeof(NetworkScheduler), typeof(DocumentService),
-            typeof(LocalizeManager), typeof(ScreenManager), typeof(ControlInputBindings), typeof(AudioManager),
-            typeof(ScreenManagerBindings), typeof(AudioManagerBindings), typeof(SoundManager), typeof(AssetBundleManager),
-            typeof(GameObjectManager), typeof(GameObjectManagerBindings),
-            typeof(AppStatsManager), typeof(AppStatsGameAnalytics), typeof(ZooPushNotificationsProxy), typeof(IAPProxy),
-            typeof(FacebookProxy), typeof(GooglePlayProxy), typeof(AchievementProxy), typeof(LeaderboardProxy),
-            typeof(NoConnectionHandler), typeof(MissionWatcher), typeof(ZooEventWatcher), typeof(FreeVideoWatcher),
-            typeof(GeneticReserveWatcher), typeof(BonusInfoManager), typeof(StartUp),
-        };
-        List<Component> components = new List<Component>();
-        foreach (System.Type type in boot)
-        {
-            GameObject gameObject = new GameObject(type.Name);
-            gameObject.SetActive(false);
-            components.Add(gameObject.AddComponent(type));
-        }
-        foreach (Component component in components)
-        {
-            Host.FillBlankFields(component, components);
-        }
-        foreach (Component component in components)
-        {
-            component.gameObject.SetActive(true);
-        }
-    }
-
-    /// <summary>
-    /// Runs one typed command; false for quit. frames N asks the loop to run N frames first.
-    /// </summary>
-    public static bool Run(string command, out int frames)
-    {
-        frames = 0;
-        string[] parts = command.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-        if (parts.Length == 0)
-        {
+            frames = 0;
+            string[] parts = command.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "frames":
+                    if (parts.Length < 2 || !int.TryParse(parts[1], out frames))
+                    {
+                        Console.WriteLine("usage: frames N");
+                    }
+                    break;
+                case "tap":
+                    if (parts.Length < 2)
+                    {
+                        Console.WriteLine("usage: tap NAME");
+                    }
+                    else if (!Host.Tap(parts[1]))
+                    {
+                        Console.WriteLine("no active object named " + parts[1]);
+                    }
+                    break;
+                case "screen":
+                    GameObject screens = GameObject.Find("Screens");
+                    Console.Write(screens != null ? Host.Dump(screens) : string.Empty);
+                    Console.WriteLine(".");
+                    break;
+                default:
+                    Console.WriteLine("commands: tap NAME, frames N, screen, quit");
+                    break;
+            }
             return true;
         }
-        switch (parts[0])
-        {
-            case "quit":
-                return false;
-            case "frames":
-                if (parts.Length < 2 || !int.TryParse(parts[1], out frames))
-                {
-                    Console.WriteLine("usage: frames N");
-                }
-                break;
-            case "tap":
-                if (parts.Length < 2)
-                {
-                    Console.WriteLine("usage: tap NAME");
-                }
-                else if (!Host.Tap(parts[1]))
-                {
-                    Console.WriteLine("no active object named " + parts[1]);
-                }
-                break;
-            case "screen":
-                GameObject screens = GameObject.Find("Screens");
-                Console.Write(screens != null ? Host.Dump(screens) : string.Empty);
-                Console.WriteLine(".");
-                break;
-            default:
-                Console.WriteLine("commands: tap NAME, frames N, screen, quit");
-                break;
-        }
-        return true;
-    }
 
-    private static readonly Stopwatch Clock = Stopwatch.StartNew();
-    private static double _nextFrame;
+        private static readonly Stopwatch Clock = Stopwatch.StartNew();
+        private static double _nextFrame;
 
-    private static void Frame()
-    {
-        Host.Frame(FrameSeconds);
-        _nextFrame += FrameSeconds;
-        double wait = _nextFrame - Clock.Elapsed.TotalSeconds;
-        if (wait > 0)
+        private static void Frame()
         {
-            Thread.Sleep(TimeSpan.FromSeconds(wait));
-        }
-        else
-        {
-            _nextFrame = Clock.Elapsed.TotalSeconds;
+            Host.Frame(FrameSeconds);
+            _nextFrame += FrameSeconds;
+            double wait = _nextFrame - Clock.Elapsed.TotalSeconds;
+            if (wait > 0)
+            {
+                Thread.Sleep(TimeSpan.FromSeconds(wait));
+            }
+            else
+            {
+                _nextFrame = Clock.Elapsed.TotalSeconds;
+            }
         }
     }
 }

@@ -40,6 +40,14 @@ public class ServerHost
     public string URL { get; private set; }
 
     /// <summary>
+    /// The dispatcher and its store, for a caller in the same process to look into.
+    /// </summary>
+    public ZooServer Server
+    {
+        get { return _server; }
+    }
+
+    /// <summary>
     /// Listens on the Testing environment's ApplicationURL of the settings file beside the
     /// assembly.
     /// </summary>

@@ -321,7 +321,7 @@ public partial class ZooServer : CommandProcessorZoo
         return result;
     }
 
-    private ZooUser Find(string strUserGuid)
+    public ZooUser Find(string strUserGuid)
     {
         Guid guid;
         ZooUser user;

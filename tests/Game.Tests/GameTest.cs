@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using Framework.GUI;
+using Game.Screens;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A test against the server stand-in, started in this process on a port of its own: this
+    /// run's copy of the application's setting is pointed at it.
+    /// </summary>
+    public abstract class GameTest : EngineTest
+    {
+        protected readonly ServerHost Server = new ServerHost();
+
+        protected GameTest()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string settings = Path.Combine(AppContext.BaseDirectory, "ApplicationVersion.json");
+            File.WriteAllText(settings, Regex.Replace(File.ReadAllText(settings), @"127\.0\.0\.1:\d+", "127.0.0.1:" + port));
+            Server.Start();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Server.Stop();
+        }
+
+        protected static bool Loaded<T>() where T : ScreenController, new()
+        {
+            T screen = ScreenManager.Instance.GetScreen<T>();
+            return screen != null && ScreenManager.Instance.HasScreenFinishedLoading(screen);
+        }
+
+        /// <summary>
+        /// The Player's boot, then a first start as a user goes through it: the welcome tips,
+        /// the jungle biome, to the loaded map and HUD.
+        /// </summary>
+        protected void StartToMap()
+        {
+            Player.Program.Boot();
+            RunUntil(() => Loaded<ScreenControllerCharacterTip>() && ScreenManager.Instance.IsScreenVisible<ScreenControllerCharacterTip>(), 900);
+            RunUntil(() => { Host.Tap("_continueButton"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerCharacterTip>(); });
+            RunUntil(() => Host.Tap("_buttonJungle"));
+            RunUntil(() => Host.Tap("_buttonConfirmation"));
+            RunUntil(() => Loaded<ScreenControllerMap>() && Loaded<ScreenControllerHUD>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+        }
+    }
+}
