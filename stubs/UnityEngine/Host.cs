@@ -175,7 +175,8 @@ namespace UnityEngine
             if (asset) Engine.CreatingAssets++;
             try
             {
-                GameObject go = new GameObject(name, true);
+                // A placeholder's blank children are placeholders too, as its grown ones are.
+                GameObject go = new GameObject(name, true) { m_Placeholder = owner.gameObject.m_Placeholder };
                 go.m_ActiveSelf = active;
                 go.transform.Reparent(owner.transform, false);
                 if (active) Engine.Activate(go);
