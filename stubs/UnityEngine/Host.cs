@@ -142,7 +142,9 @@ namespace UnityEngine
         // components of that type when there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
-            if (t == typeof(GameObject)) return NewChild(owner, name, true);
+            // A GameObject field holds what the editor placed there, often a prefab's instance: a
+            // placeholder, carrying whatever its code asks it for.
+            if (t == typeof(GameObject)) { GameObject go = NewChild(owner, name, true); go.m_Placeholder = true; return go; }
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
             {
