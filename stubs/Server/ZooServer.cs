@@ -195,6 +195,7 @@ public partial class ZooServer : CommandProcessorZoo
         }
         user.User.LastLoginDate = now;
         user.User.LoginCounter++;
+        Visits(user);
 
         loginResult.DocArchetypes = _content.Zipped("ArchetypeDB");
         loginResult.DocZooDB = _content.Zipped("ZooDB");
