@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine, host side (not Unity API): what the Unity player itself would do.
-// The program or a test drives frames, delivers taps, reads a text dump in place of the renderer,
-// pauses, resets between cases, and fills blank serialized fields.
+// The program or a test drives frames, delivers taps and typed text, reads a text dump in place of
+// the renderer, pauses, resets between cases, and fills blank serialized fields.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -40,8 +40,26 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Types <paramref name="text"/> into the input field of the first active live object
+        /// named <paramref name="name"/> and ends the edit, as the user's keyboard would: the field's
+        /// text is set and its onEndEdit fires. False when there is no such enabled field.</summary>
+        public static bool TypeText(string name, string text)
+        {
+            foreach (GameObject g in Engine.LiveObjects())
+            {
+                if (g.name != name) continue;
+                UI.InputField field = g.GetComponent<UI.InputField>();
+                if (field == null || !field.isActiveAndEnabled) return false;
+                field.text = text;
+                field.onEndEdit.Invoke(field.text);
+                return true;
+            }
+            return false;
+        }
+
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
-        /// per line, indented two spaces a level, with the text of a Text component after the name.</summary>
+        /// per line, indented two spaces a level, with the text of a Text component (or else of an input
+        /// field) after the name.</summary>
         public static string Dump(GameObject root = null)
         {
             StringBuilder sb = new StringBuilder();
@@ -54,8 +72,11 @@ namespace UnityEngine
         {
             if (go.m_Destroyed || !go.m_ActiveSelf) return;
             sb.Append(' ', depth * 2).Append(go.name);
-            UI.Text text = go.GetComponent<UI.Text>();
-            if (text != null) sb.Append(": \"").Append(text.text).Append('"');
+            // Looked up without growing anything on a placeholder: the dump only reads.
+            UI.Text[] text = go.GetComponents<UI.Text>();
+            UI.InputField[] field = go.GetComponents<UI.InputField>();
+            if (text.Length > 0) sb.Append(": \"").Append(text[0].text).Append('"');
+            else if (field.Length > 0) sb.Append(": \"").Append(field[0].text).Append('"');
             sb.Append('\n');
             foreach (Transform child in go.transform.m_Children.ToArray()) DumpObject(child.gameObject, depth + 1, sb);
         }
@@ -142,9 +163,7 @@ namespace UnityEngine
         // components of that type when there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
-            // A GameObject field holds what the editor placed there, often a prefab's instance: a
-            // placeholder, carrying whatever its code asks it for.
-            if (t == typeof(GameObject)) { GameObject go = NewChild(owner, name, true); go.m_Placeholder = true; return go; }
+            if (t == typeof(GameObject)) return NewChild(owner, name, true);
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
             {
@@ -177,8 +196,9 @@ namespace UnityEngine
             if (asset) Engine.CreatingAssets++;
             try
             {
-                // A placeholder's blank children are placeholders too, as its grown ones are.
-                GameObject go = new GameObject(name, true) { m_Placeholder = owner.gameObject.m_Placeholder };
+                // What the editor placed in a field, often a prefab's instance, is a placeholder:
+                // it carries whatever children and components its code asks it for.
+                GameObject go = new GameObject(name, true) { m_Placeholder = true };
                 go.m_ActiveSelf = active;
                 go.transform.Reparent(owner.transform, false);
                 if (active) Engine.Activate(go);

@@ -13,7 +13,8 @@ namespace UnityEngine
         internal bool m_Destroyed;
         internal bool m_PendingDestroy;
         internal bool m_IsAsset;
-        // Set on a prefab's blank placeholder and its clones and children: see Transform.GetChild/Find.
+        // Set on a prefab's blank placeholder, a blank object filled into a field, and their clones and
+        // children: see Transform.GetChild/Find.
         internal bool m_Placeholder;
 
         public string name
