@@ -25,7 +25,8 @@ namespace Player
     /// <summary>
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-    /// reads typed commands from standard input: tap NAME, frames N, screen, quit.
+    /// reads typed commands from standard input: tap NAME, type NAME TEXT, pause, resume, frames N,
+    /// screen, quit.
     /// </summary>
     public static class Program
     {
@@ -142,13 +143,28 @@ namespace Player
                         Console.WriteLine("no active object named " + parts[1]);
                     }
                     break;
+                case "type":
+                    string[] typed = parts.Length < 2 ? new string[0] : parts[1].Split(new[] { ' ' }, 2);
+                    if (typed.Length < 2)
+                    {
+                        Console.WriteLine("usage: type NAME TEXT");
+                    }
+                    else if (!Host.TypeText(typed[0], typed[1]))
+                    {
+                        Console.WriteLine("no active input field named " + typed[0]);
+                    }
+                    break;
+                case "pause":
+                case "resume":
+                    Host.Pause(parts[0] == "pause");
+                    break;
                 case "screen":
                     GameObject screens = GameObject.Find("Screens");
                     Console.Write(screens != null ? Host.Dump(screens) : string.Empty);
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME, type NAME TEXT, pause, resume, frames N, screen, quit");
                     break;
             }
             return true;
