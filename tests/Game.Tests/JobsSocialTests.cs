@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using Framework.GUI;
+using Game.Docs.Shared;
+using Game.Network;
+using Game.Screens;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs 34-39: social, account, settings, tools and what runs by itself.
+    /// </summary>
+    public class JobsSocialTests : GameTest
+    {
+        private static bool Visible<T>() where T : ScreenController, new()
+        {
+            return Loaded<T>() && ScreenManager.Instance.IsScreenVisible<T>();
+        }
+
+        /// <summary>
+        /// Taps until the screen the tap opens is shown (taps during a transition are ignored).
+        /// </summary>
+        private static void Open<T>(string button) where T : ScreenController, new()
+        {
+            RunUntil(() => { Host.Tap(button); return Visible<T>(); });
+        }
+
+        /// <summary>
+        /// A second player on the same server: the Player's start again with a data folder of its own.
+        /// </summary>
+        private void StartAnotherPlayer()
+        {
+            Host.Reset();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateDirectory(Path.Combine(DataPath, "other")).FullName);
+            StartToMap();
+        }
+
+        [Fact]
+        public void VisitAnotherZooCollectThereAndComeBack()
+        {
+            StartToMap();
+            Guid friend = Game.UserPrefs.Registry.UserGuid;
+            // The friend buys a monkey (it comes with its habitat) and two hours go by: the habitat is full.
+            JObject buy = CommandBuilder.BuildCommandBuyMapItemShop("Monkey", 10, 10, string.Empty, string.Empty, null, false);
+            buy["Guid"] = friend.ToString();
+            buy["PersistentID"] = 1000;
+            bool decodingError;
+            Assert.Contains("\"Result\": \"0\"", Server.Server.Process(buy.ToString(), out decodingError));
+            Server.Server.Find(friend.ToString()).Board.Instances.Values.OfType<HabitatInstance>().Single().LastCoinsAccumDate = DateTime.UtcNow.AddHours(-2);
+
+            StartAnotherPlayer();
+            ZooServer.ZooUser me = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
+            float coins = me.User.Coins;
+            Open<ScreenControllerProfile>("_profileButton");
+            Open<ScreenControllerSocial>("_socialButton");
+            RunUntil(() => Host.Dump(ScreenControllerSocial.Controller.gameObject).Contains("_nameText: \"" + Server.Server.Find(friend.ToString()).User.UserName + "\""));
+            Host.Tap("_visitButton");
+            RunUntil(() => BoardBehaviour.Instance.IsVisitMode && Host.Dump(ScreenControllerMap.Controller.gameObject).Contains("Monkey(Clone)"));
+            Assert.Equal(friend, me.Visiting);
+
+            RunUntil(() => { Host.Tap("JungleHabitat"); return me.User.Coins > coins; });
+            RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)me.User.Coins).ToString("#,0") + "\""));
+
+            Host.Tap("_backVisitModeButton");
+            RunUntil(() => me.Visiting == Guid.Empty && Host.Dump(ScreenControllerSocial.Controller.gameObject).Contains("_visitCountText: \"4\""));
+            Assert.Contains(friend, me.User.VisitInformation.UsersVisited);
+            Assert.False(BoardBehaviour.Instance.IsVisitMode);
+            Assert.Contains("_visitButtonOff", Host.Dump(ScreenControllerSocial.Controller.gameObject));
+        }
+    }
+}
