@@ -71,5 +71,31 @@ namespace Game.Tests
             Assert.False(BoardBehaviour.Instance.IsVisitMode);
             Assert.Contains("_visitButtonOff", Host.Dump(ScreenControllerSocial.Controller.gameObject));
         }
+        [Fact]
+        public void ProfileRefusesTheFacebookLinkAndNamesTheZoo()
+        {
+            StartToMap();
+            ZooServer.ZooUser me = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
+            Open<ScreenControllerProfile>("_profileButton");
+
+            // The sign-in stand-in answers not signed in: the account stays unlinked and no
+            // restore is offered.
+            Host.Tap("_facebookLinkButton");
+            Host.Frames(30);
+            Assert.Contains("_facebookLinkButtonText: \"_LINKACCOUNT\"", Host.Dump(ScreenControllerProfile.Controller.gameObject));
+            Assert.Equal(string.Empty, me.User.FacebookID);
+            Assert.Null(ScreenControllerRestoreAccount.Controller);
+
+            Assert.True(Host.TypeText("_zooNameInputField", "Lemur Park"));
+            RunUntil(() => me.Board.ZooName == "Lemur Park" && BoardBehaviour.Instance.ZooBoard.ZooName == "Lemur Park");
+            Assert.Equal("Lemur Park", me.User.UserName);
+
+            // The next start shows the name the server keeps.
+            Host.Reset();
+            Player.Program.Boot();
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+            Open<ScreenControllerProfile>("_profileButton");
+            Assert.Contains("_zooNameInputField: \"Lemur Park\"", Host.Dump(ScreenControllerProfile.Controller.gameObject));
+        }
     }
 }
