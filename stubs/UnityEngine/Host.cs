@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine, host side (not Unity API): what the Unity player itself would do.
-// The program or a test drives frames, delivers taps and typed text, reads a text dump in place of
-// the renderer, pauses, resets between cases, and fills blank serialized fields.
+// The program or a test drives frames, delivers taps, typed text and slides, reads a text dump in
+// place of the renderer, pauses, resets between cases, and fills blank serialized fields.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -17,14 +17,15 @@ namespace UnityEngine
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(1f / 30f); }
 
-        /// <summary>Delivers pointer down, up and click to the first active live object named
-        /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
-        /// handles each event as Unity's input module does. False when there is no such object.</summary>
-        public static bool Tap(string name)
+        /// <summary>Delivers pointer down, up and click to the first (or <paramref name="nth"/>) active
+        /// live object named <paramref name="name"/> (depth-first over the roots, as the dump lists
+        /// them), bubbling to the first ancestor that handles each event as Unity's input module does.
+        /// False when there is no such object.</summary>
+        public static bool Tap(string name, int nth = 1)
         {
             GameObject go = null;
             foreach (GameObject g in Engine.LiveObjects())
-                if (g.name == name) { go = g; break; }
+                if (g.name == name && --nth == 0) { go = g; break; }
             if (go == null) return false;
 
             Vector3 p = go.transform.position;
@@ -57,9 +58,25 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>Drags the slider of the first active live object named <paramref name="name"/> to
+        /// <paramref name="value"/> (clamped to its range), as the user's finger would. False when there
+        /// is no such enabled slider.</summary>
+        public static bool Slide(string name, float value)
+        {
+            foreach (GameObject g in Engine.LiveObjects())
+            {
+                if (g.name != name) continue;
+                UI.Slider slider = g.GetComponent<UI.Slider>();
+                if (slider == null || !slider.isActiveAndEnabled) return false;
+                slider.value = value;
+                return true;
+            }
+            return false;
+        }
+
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
         /// per line, indented two spaces a level, with the text of a Text component (or else of an input
-        /// field) after the name.</summary>
+        /// field, or a slider's value) after the name.</summary>
         public static string Dump(GameObject root = null)
         {
             StringBuilder sb = new StringBuilder();
@@ -75,8 +92,10 @@ namespace UnityEngine
             // Looked up without growing anything on a placeholder: the dump only reads.
             UI.Text[] text = go.GetComponents<UI.Text>();
             UI.InputField[] field = go.GetComponents<UI.InputField>();
+            UI.Slider[] slider = go.GetComponents<UI.Slider>();
             if (text.Length > 0) sb.Append(": \"").Append(text[0].text).Append('"');
             else if (field.Length > 0) sb.Append(": \"").Append(field[0].text).Append('"');
+            else if (slider.Length > 0) sb.Append(": ").Append(slider[0].value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             sb.Append('\n');
             foreach (Transform child in go.transform.m_Children.ToArray()) DumpObject(child.gameObject, depth + 1, sb);
         }
