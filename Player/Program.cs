@@ -25,8 +25,8 @@ namespace Player
     /// <summary>
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-    /// reads typed commands from standard input: tap NAME, type NAME TEXT, pause, resume, frames N,
-    /// screen, quit.
+    /// reads typed commands from standard input: tap NAME [N], type NAME TEXT, slide NAME VALUE, pause,
+    /// resume, frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -134,13 +134,22 @@ namespace Player
                     }
                     break;
                 case "tap":
-                    if (parts.Length < 2)
+                    // tap NAME N taps the N-th object of that name in the dump's order.
+                    int nth = 1, counted;
+                    string name = parts.Length < 2 ? null : parts[1];
+                    int space = name == null ? -1 : name.LastIndexOf(' ');
+                    if (space > 0 && int.TryParse(name.Substring(space + 1), out counted))
                     {
-                        Console.WriteLine("usage: tap NAME");
+                        name = name.Substring(0, space);
+                        nth = counted;
                     }
-                    else if (!Host.Tap(parts[1]))
+                    if (name == null || nth < 1)
                     {
-                        Console.WriteLine("no active object named " + parts[1]);
+                        Console.WriteLine("usage: tap NAME [N]");
+                    }
+                    else if (!Host.Tap(name, nth))
+                    {
+                        Console.WriteLine("no active object named " + name);
                     }
                     break;
                 case "type":
@@ -154,6 +163,18 @@ namespace Player
                         Console.WriteLine("no active input field named " + typed[0]);
                     }
                     break;
+                case "slide":
+                    string[] slid = parts.Length < 2 ? new string[0] : parts[1].Split(new[] { ' ' }, 2);
+                    float value;
+                    if (slid.Length < 2 || !float.TryParse(slid[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                    {
+                        Console.WriteLine("usage: slide NAME VALUE");
+                    }
+                    else if (!Host.Slide(slid[0], value))
+                    {
+                        Console.WriteLine("no active slider named " + slid[0]);
+                    }
+                    break;
                 case "pause":
                 case "resume":
                     Host.Pause(parts[0] == "pause");
@@ -164,7 +185,7 @@ namespace Player
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME, type NAME TEXT, pause, resume, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME [N], type NAME TEXT, slide NAME VALUE, pause, resume, frames N, screen, quit");
                     break;
             }
             return true;
