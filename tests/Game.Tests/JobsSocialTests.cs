@@ -97,5 +97,32 @@ namespace Game.Tests
             Open<ScreenControllerProfile>("_profileButton");
             Assert.Contains("_zooNameInputField: \"Lemur Park\"", Host.Dump(ScreenControllerProfile.Controller.gameObject));
         }
+        [Fact]
+        public void OptionsAndLanguageAreSavedWhenTheOptionsClose()
+        {
+            StartToMap();
+            ZooServer.ZooUser me = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
+            Open<ScreenControllerOptions>("_settingsButton");
+
+            // Music off: the slider is dragged to its end and released.
+            Assert.True(Host.Slide("_musicSlider", 0.2f));
+            Host.Tap("_musicControlInput");
+            Assert.Contains("_musicSlider: 0", Host.Dump(ScreenControllerOptions.Controller.gameObject));
+
+            // The second of the languages the game holds.
+            Open<ScreenControllerLanguages>("_languageButton");
+            Host.Tap("_toggle", 3);
+            Assert.Contains("_textSelect: \"_LANGUAGE__languages1\"", Host.Dump(ScreenControllerOptions.Controller.gameObject));
+            Assert.Equal("_languages1", Game.UserPrefs.Registry.UserLanguage);
+            RunUntil(() => { Host.Tap("_closeButton", 2); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerLanguages>(); });
+
+            Open<ScreenControllerCredits>("_creditsButton");
+            RunUntil(() => { Host.Tap("_closeButton"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerCredits>(); });
+            RunUntil(() => { Host.Tap("_closeButton"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerOptions>(); });
+
+            RunUntil(() => me.Options.Language == "_languages1");
+            Assert.False(me.Options.Music);
+            Assert.True(me.Options.Sound);
+        }
     }
 }
