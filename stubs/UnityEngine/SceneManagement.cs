@@ -17,7 +17,7 @@ namespace UnityEngine.SceneManagement
         // more objects lists them separated by ';', the components of one object by '+'.
         private static readonly Dictionary<string, string> s_Scenes = new Dictionary<string, string>
         {
-            { "Scr_Achievements", "Game.Screens.ScreenViewAchievements" },
+            { "Scr_Achievements", "Game.Screens.ScreenViewAchievements;UnityEngine.UI.ScrollRect+ScrollAchievementsController" },
             { "Scr_AdnCenter", "Game.Screens.ScreenViewAdnCenter" },
             { "Scr_AdnPopup", "Game.Screens.ScreenViewAdnPopup" },
             { "Scr_AlreadyBuildingPopUp", "Game.Screens.ScreenViewAlreadyBuildingPopUp" },
