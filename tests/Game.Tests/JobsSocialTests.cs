@@ -124,5 +124,34 @@ namespace Game.Tests
             Assert.False(me.Options.Music);
             Assert.True(me.Options.Sound);
         }
+        [Fact]
+        public void BrowseTheWelcomeTipsAchievementsAndCollection()
+        {
+            Player.Program.Boot();
+            RunUntil(() => Visible<ScreenControllerCharacterTip>() && Host.Dump(ScreenControllerCharacterTip.Controller.gameObject).Contains("_message: \"_TUTORIAL_WELCOME_1\""), 900);
+            foreach (string tip in new[] { "_TUTORIAL_WELCOME_2", "_TUTORIAL_WELCOME_3" })
+            {
+                RunUntil(() => { Host.Tap("_continueButton"); return Host.Dump(ScreenControllerCharacterTip.Controller.gameObject).Contains("_message: \"" + tip + "\""); });
+            }
+            RunUntil(() => { Host.Tap("_continueButton"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerCharacterTip>(); });
+            RunUntil(() => Host.Tap("_buttonJungle"));
+            RunUntil(() => Host.Tap("_buttonConfirmation"));
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+
+            // The content's one achievement, with its reward.
+            Open<ScreenControllerAchievements>("_achievementsButton");
+            string achievements = Host.Dump(ScreenControllerAchievements.Controller.gameObject);
+            Assert.Contains("_achievementTitle: \"_MISSION_ACHIEVEMENT_001\"", achievements);
+            Assert.Contains("_achievementXP: \"20\"", achievements);
+            RunUntil(() => { Host.Tap("_exitButton"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerAchievements>(); });
+
+            // The content's one collection, its animals named.
+            Open<ScreenControllerProfile>("_profileButton");
+            Open<ScreenControllerCollection>("_collectionsButton");
+            string collection = Host.Dump(ScreenControllerCollection.Controller.gameObject);
+            Assert.Contains("_titleText: \"_COLLECTION_TITLE_SAVANNAHCOLLECTION\"", collection);
+            Assert.Contains("_nameText: \"_LION\"", collection);
+            Assert.Contains("_nameText: \"_ZEBRA\"", collection);
+        }
     }
 }
