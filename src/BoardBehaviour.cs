@@ -2643,8 +2643,8 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
             // Width 48 the first entry is 0x10000 | (8 * 48) = 65536 + 384 = 65920.
             _zooBoard.Roads.Add(0x10000 | (((middleR + i) * Width) + 0));
             // This runs once per added entry, so the whole road list is validated again on every
-            // pass.
-            ApplyRoadsValidate(_zooBoard.Roads);
+            // pass (against a copy: the list is changed while it is read).
+            ApplyRoadsValidate(new List<int>(_zooBoard.Roads));
         }
         //Create submit task.
         this.SubmitChanges(onSubmit);
