@@ -325,6 +325,15 @@ public partial class ZooServer
         {
             zooReward = Grant(user, archetype is AnimalArchetype ? new ZooReward { AnimalId = archetype.Id } : new ZooReward { BuildingId = archetype.Id });
         }
+        else if (cheatCode == "Street Fix")
+        {
+            // The client has put every building into the inventory: the roads go back to a new
+            // zoo's, which the client lays anew as it restarts.
+            ZooBoard fresh = new ZooBoard(user.User.BiomaType);
+            fresh.GenerateDefault();
+            user.Board.Roads.Clear();
+            user.Board.Roads.AddRange(fresh.Roads);
+        }
         else if (parts.Length == 2 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount) && amount > 0)
         {
             switch (parts[0].ToLowerInvariant())
