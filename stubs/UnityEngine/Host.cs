@@ -43,7 +43,8 @@ namespace UnityEngine
 
         /// <summary>Types <paramref name="text"/> into the input field of the first active live object
         /// named <paramref name="name"/> and ends the edit, as the user's keyboard would: the field's
-        /// text is set and its onEndEdit fires. False when there is no such enabled field.</summary>
+        /// text is set, the object, selected while typing, gets OnUpdateSelected, and its onEndEdit
+        /// fires. False when there is no such enabled field.</summary>
         public static bool TypeText(string name, string text)
         {
             foreach (GameObject g in Engine.LiveObjects())
@@ -52,6 +53,7 @@ namespace UnityEngine
                 UI.InputField field = g.GetComponent<UI.InputField>();
                 if (field == null || !field.isActiveAndEnabled) return false;
                 field.text = text;
+                ExecuteEvents.Execute(g, new BaseEventData(EventSystem.current), ExecuteEvents.updateSelectedHandler);
                 field.onEndEdit.Invoke(field.text);
                 return true;
             }
