@@ -26,7 +26,7 @@ namespace Player
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
     /// reads typed commands from standard input: tap NAME [N], type NAME TEXT, slide NAME VALUE, pause,
-    /// resume, frames N, screen, quit.
+    /// resume, cheats, removeusers, frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -175,6 +175,15 @@ namespace Player
                         Console.WriteLine("no active slider named " + slid[0]);
                     }
                     break;
+                // Developer tools the game's code opens nowhere (its developers reached them from
+                // the editor): the cheats screen, on the menus channel it closes, and the removal
+                // of the users listed in the working folder's file.
+                case "cheats":
+                    ScreenManager.Instance.ShowScreen(ScreenManager.Instance.LoadOrGetScreen<Game.Screens.ScreenControllerCheats>(false), new ScreenManager.ShowParameters(Game.Screens.ScreenChannels.MENUS));
+                    break;
+                case "removeusers":
+                    new RemoveUsersFromFile();
+                    break;
                 case "pause":
                 case "resume":
                     Host.Pause(parts[0] == "pause");
@@ -185,7 +194,7 @@ namespace Player
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME [N], type NAME TEXT, slide NAME VALUE, pause, resume, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME [N], type NAME TEXT, slide NAME VALUE, pause, resume, cheats, removeusers, frames N, screen, quit");
                     break;
             }
             return true;
