@@ -16,9 +16,12 @@ namespace Game.Tests
     /// </summary>
     public class JobsSocialTests : GameTest
     {
+        /// <summary>
+        /// Shown, with its transition over (it has the focus its buttons need).
+        /// </summary>
         private static bool Visible<T>() where T : ScreenController, new()
         {
-            return Loaded<T>() && ScreenManager.Instance.IsScreenVisible<T>();
+            return Loaded<T>() && ScreenManager.Instance.IsScreenVisible<T>() && !ScreenManager.Instance.IsInTransitionOrLoadingState();
         }
 
         /// <summary>
@@ -71,6 +74,7 @@ namespace Game.Tests
             Assert.False(BoardBehaviour.Instance.IsVisitMode);
             Assert.Contains("_visitButtonOff", Host.Dump(ScreenControllerSocial.Controller.gameObject));
         }
+
         [Fact]
         public void ProfileRefusesTheFacebookLinkAndNamesTheZoo()
         {
@@ -97,6 +101,7 @@ namespace Game.Tests
             Open<ScreenControllerProfile>("_profileButton");
             Assert.Contains("_zooNameInputField: \"Lemur Park\"", Host.Dump(ScreenControllerProfile.Controller.gameObject));
         }
+
         [Fact]
         public void OptionsAndLanguageAreSavedWhenTheOptionsClose()
         {
@@ -124,6 +129,7 @@ namespace Game.Tests
             Assert.False(me.Options.Music);
             Assert.True(me.Options.Sound);
         }
+
         [Fact]
         public void BrowseTheWelcomeTipsAchievementsAndCollection()
         {
@@ -152,6 +158,75 @@ namespace Game.Tests
             Assert.Contains("_titleText: \"_COLLECTION_TITLE_SAVANNAHCOLLECTION\"", collection);
             Assert.Contains("_nameText: \"_LION\"", collection);
             Assert.Contains("_nameText: \"_ZEBRA\"", collection);
+        }
+
+        [Fact]
+        public void DeveloperToolsCheatSaveLoadDeleteZoosRemoveUsersAndDeleteTheUser()
+        {
+            StartToMap();
+            Guid other = Game.UserPrefs.Registry.UserGuid;
+            StartAnotherPlayer();
+            ZooServer.ZooUser me = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
+            float coins = me.User.Coins;
+
+            // The profile's cheat popup: a code the server pays.
+            Open<ScreenControllerProfile>("_profileButton");
+            Open<ScreenControllerCheatPopUp>("_cheatButton");
+            Assert.True(Host.TypeText("_cheatInputField", "coins 500"));
+            Host.Tap("_cheatButton", 2);
+            RunUntil(() => !ScreenManager.Instance.IsScreenVisible<ScreenControllerCheatPopUp>() && me.User.Coins == coins + 500);
+
+            // The street fix: the buildings go to the inventory, the server puts back a new zoo's
+            // roads and the game restarts and lays them anew.
+            Open<ScreenControllerCheatPopUp>("_cheatButton");
+            Host.TypeText("_cheatInputField", "Street Fix");
+            Host.Tap("_cheatButton", 2);
+            RunUntil(() => Loaded<ScreenControllerMap>() && ScreenManager.Instance.IsScreenVisible<ScreenControllerMap>() && !ScreenManager.Instance.IsScreenVisible<ScreenControllerProfile>(), 900);
+            RunUntil(() => me.Board.Roads.Count == 7);
+            Assert.Equal(me.Board.Roads.OrderBy(r => r), BoardBehaviour.Instance.ZooBoard.Roads.Distinct().OrderBy(r => r));
+
+            // The cheats screen: a level up, then a zoo saved, loaded (a copy the game restarts as) and deleted.
+            int frames;
+            Player.Program.Run("cheats", out frames);
+            RunUntil(() => Visible<ScreenControllerCheats>());
+            Host.Tap("_cheat2Button");
+            RunUntil(() => me.User.Level == 2 && Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_levelText: \"2\"") && Visible<ScreenControllerLevelUp>());
+            RunUntil(() => { Host.Tap("_claimButton"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerLevelUp>(); });
+            Open<ScreenControllerLoadSaveScene>("_loadSaveButton");
+            RunUntil(() => Visible<ScreenControllerPopupGeneric>());
+            Assert.Contains("_text: \"No available zoos to load\"", Host.Dump(GameObject.Find("Screens")));
+            RunUntil(() => { Host.Tap("_button2"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerPopupGeneric>(); });
+            RunUntil(() => Visible<ScreenControllerLoadSaveScene>());
+            Assert.True(Host.TypeText("_sceneNameInputField", "Level two"));
+            Host.Tap("_buttonSaveScene");
+            RunUntil(() => Host.Dump(ScreenControllerLoadSaveScene.Controller.gameObject).Contains("SceneName: \"SAVE Level two\""));
+            Host.Tap("ButtonLoad");
+            RunUntil(() => Game.UserPrefs.Registry.UserGuid != me.User.UserGuid && Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+            ZooServer.ZooUser copy = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
+            Assert.Equal(2, copy.User.Level);
+            Player.Program.Run("cheats", out frames);
+            Open<ScreenControllerLoadSaveScene>("_loadSaveButton");
+            RunUntil(() => Host.Tap("ButtonDelete"));
+            RunUntil(() => copy.SavedZoos.Count == 0);
+
+            // The users listed in the working folder's file are removed.
+            File.WriteAllText("hackers_alt.txt", other + "\n");
+            try
+            {
+                Player.Program.Run("removeusers", out frames);
+                RunUntil(() => Server.Server.Find(other.ToString()) == null);
+            }
+            finally
+            {
+                File.Delete("hackers_alt.txt");
+            }
+
+            // Deleting the user's data starts the game anew as a new player.
+            Player.Program.Run("cheats", out frames);
+            RunUntil(() => Visible<ScreenControllerCheats>());
+            Host.Tap("_resetProfileButton");
+            RunUntil(() => Server.Server.Find(copy.User.UserGuid.ToString()) == null && Visible<ScreenControllerSelectBioma>(), 900);
+            Assert.Equal(Guid.Empty, Game.UserPrefs.Registry.UserGuid);
         }
     }
 }
