@@ -106,6 +106,16 @@ namespace Player
             {
                 Host.FillBlankFields(component, components);
             }
+            // The scene's analytics provider reports both screen views and events.
+            foreach (Component component in components)
+            {
+                AppStatsGameAnalytics analytics = component as AppStatsGameAnalytics;
+                if (analytics != null)
+                {
+                    analytics.EnablePageEvents = true;
+                    analytics.EnableEvents = true;
+                }
+            }
             foreach (Component component in components)
             {
                 component.gameObject.SetActive(true);
