@@ -228,5 +228,62 @@ namespace Game.Tests
             RunUntil(() => Server.Server.Find(copy.User.UserGuid.ToString()) == null && Visible<ScreenControllerSelectBioma>(), 900);
             Assert.Equal(Guid.Empty, Game.UserPrefs.Registry.UserGuid);
         }
+
+        [Fact]
+        public void StatsMissionsDailyResetPauseResumeAndLostConnectionRunByThemselves()
+        {
+            int recorded = GameAnalyticsSDK.GameAnalytics.RecordedEvents.Count;
+            StartToMap();
+            ZooServer.ZooUser me = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
+            // At boot: the missions are activated on the server; no pending purchase (nothing was paid)
+            // is confirmed; the analytics record the screens and the biome chosen.
+            RunUntil(() => me.Missions.ActiveMissions.Any(m => m.ArchetypeID == "Mission_Campaign_001"));
+            Assert.Empty(me.User.PurchaseInformation.Purchases);
+            string[] events = GameAnalyticsSDK.GameAnalytics.RecordedEvents.Skip(recorded).ToArray();
+            Assert.Contains("Design|Bioma:SelectBioma:Jungle", events);
+            Assert.Contains("Design|Screen:Scr_Map", events);
+
+            // A day goes by, yesterday's daily mission done; the player has a monkey. The next start
+            // resets the daily missions and syncs the stats.
+            JObject buy = CommandBuilder.BuildCommandBuyMapItemShop("Monkey", 10, 10, string.Empty, string.Empty, null, false);
+            buy["Guid"] = me.User.UserGuid.ToString();
+            buy["PersistentID"] = 1000;
+            bool decodingError;
+            Server.Server.Process(buy.ToString(), out decodingError);
+            HabitatInstance habitat = me.Board.Instances.Values.OfType<HabitatInstance>().Single();
+            me.User.LastLoginDate = DateTime.UtcNow.AddDays(-1);
+            me.Stats.SetSpecificStat(ZooStats.eStat.MissionAccomplished, "Mission_Daily_001", 1);
+            Host.Reset();
+            Player.Program.Boot();
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+            RunUntil(() => me.Stats.GetSpecificStat(ZooStats.eStat.MissionAccomplished, "Mission_Daily_001") == 0);
+
+            // Auto-collect bought (it collects at once); back on the map, the player leaves: reminders
+            // are scheduled, and while away an hour goes by. Back: the reminders are cancelled, the
+            // server time asked, the zoo collected.
+            Open<ScreenControllerAutocollect>("_specialShopButton");
+            Host.Tap("_packageButtons1");
+            RunUntil(() => BoardBehaviour.Instance.ZooBoard.AutoCollectEnabled && habitat.LastCoinsAccumDate >= me.Board.AutoCollect.AutoCollectStartDate);
+            RunUntil(() => { Host.Tap("_closeButton"); return Visible<ScreenControllerMap>(); });
+            Host.Pause(true);
+            Assert.Contains(LocalNotifications.Scheduled, n => n.Id == 2);
+            habitat.LastCoinsAccumDate = DateTime.UtcNow.AddHours(-1);
+            float coins = me.User.Coins;
+            Host.Pause(false);
+            Assert.Empty(LocalNotifications.Scheduled);
+            RunUntil(() => me.User.Coins >= coins + habitat.CapCoins);
+            RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)me.User.Coins).ToString("#,0") + "\""));
+
+            // The server goes away: the next request gives up and the game offers to retry. The server
+            // is back with an empty store, so the retried start begins a new player.
+            Framework.Network.NetworkScheduler.Instance.TimeoutSeconds = 0.2f;
+            Server.Stop();
+            Host.Pause(true);
+            Host.Pause(false);
+            RunUntil(() => Visible<ScreenControllerPopupGeneric>() && Host.Dump(GameObject.Find("Screens")).Contains("_text: \"_ERROR_SERVER_DOWN\""), 5000);
+            Server.Start();
+            Host.Tap("_button2");
+            RunUntil(() => Visible<ScreenControllerSelectBioma>(), 900);
+        }
     }
 }
