@@ -25,7 +25,8 @@ namespace Player
     /// <summary>
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-    /// reads typed commands from standard input: tap NAME, frames N, screen, quit.
+    /// reads typed commands from standard input: tap NAME [N], type NAME TEXT, slide NAME VALUE, pause,
+    /// resume, cheats, removeusers, frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -105,6 +106,16 @@ namespace Player
             {
                 Host.FillBlankFields(component, components);
             }
+            // The scene's analytics provider reports both screen views and events.
+            foreach (Component component in components)
+            {
+                AppStatsGameAnalytics analytics = component as AppStatsGameAnalytics;
+                if (analytics != null)
+                {
+                    analytics.EnablePageEvents = true;
+                    analytics.EnableEvents = true;
+                }
+            }
             foreach (Component component in components)
             {
                 component.gameObject.SetActive(true);
@@ -133,14 +144,59 @@ namespace Player
                     }
                     break;
                 case "tap":
-                    if (parts.Length < 2)
+                    // tap NAME N taps the N-th object of that name in the dump's order.
+                    int nth = 1, counted;
+                    string name = parts.Length < 2 ? null : parts[1];
+                    int space = name == null ? -1 : name.LastIndexOf(' ');
+                    if (space > 0 && int.TryParse(name.Substring(space + 1), out counted))
                     {
-                        Console.WriteLine("usage: tap NAME");
+                        name = name.Substring(0, space);
+                        nth = counted;
                     }
-                    else if (!Host.Tap(parts[1]))
+                    if (name == null || nth < 1)
                     {
-                        Console.WriteLine("no active object named " + parts[1]);
+                        Console.WriteLine("usage: tap NAME [N]");
                     }
+                    else if (!Host.Tap(name, nth))
+                    {
+                        Console.WriteLine("no active object named " + name);
+                    }
+                    break;
+                case "type":
+                    string[] typed = parts.Length < 2 ? new string[0] : parts[1].Split(new[] { ' ' }, 2);
+                    if (typed.Length < 2)
+                    {
+                        Console.WriteLine("usage: type NAME TEXT");
+                    }
+                    else if (!Host.TypeText(typed[0], typed[1]))
+                    {
+                        Console.WriteLine("no active input field named " + typed[0]);
+                    }
+                    break;
+                case "slide":
+                    string[] slid = parts.Length < 2 ? new string[0] : parts[1].Split(new[] { ' ' }, 2);
+                    float value;
+                    if (slid.Length < 2 || !float.TryParse(slid[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                    {
+                        Console.WriteLine("usage: slide NAME VALUE");
+                    }
+                    else if (!Host.Slide(slid[0], value))
+                    {
+                        Console.WriteLine("no active slider named " + slid[0]);
+                    }
+                    break;
+                // Developer tools the game's code opens nowhere (its developers reached them from
+                // the editor): the cheats screen, on the menus channel it closes, and the removal
+                // of the users listed in the working folder's file.
+                case "cheats":
+                    ScreenManager.Instance.ShowScreen(ScreenManager.Instance.LoadOrGetScreen<Game.Screens.ScreenControllerCheats>(false), new ScreenManager.ShowParameters(Game.Screens.ScreenChannels.MENUS));
+                    break;
+                case "removeusers":
+                    new RemoveUsersFromFile();
+                    break;
+                case "pause":
+                case "resume":
+                    Host.Pause(parts[0] == "pause");
                     break;
                 case "screen":
                     GameObject screens = GameObject.Find("Screens");
@@ -148,7 +204,7 @@ namespace Player
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME [N], type NAME TEXT, slide NAME VALUE, pause, resume, cheats, removeusers, frames N, screen, quit");
                     break;
             }
             return true;

@@ -17,7 +17,7 @@ namespace UnityEngine.SceneManagement
         // more objects lists them separated by ';', the components of one object by '+'.
         private static readonly Dictionary<string, string> s_Scenes = new Dictionary<string, string>
         {
-            { "Scr_Achievements", "Game.Screens.ScreenViewAchievements" },
+            { "Scr_Achievements", "Game.Screens.ScreenViewAchievements;UnityEngine.UI.ScrollRect+ScrollAchievementsController" },
             { "Scr_AdnCenter", "Game.Screens.ScreenViewAdnCenter" },
             { "Scr_AdnPopup", "Game.Screens.ScreenViewAdnPopup" },
             { "Scr_AlreadyBuildingPopUp", "Game.Screens.ScreenViewAlreadyBuildingPopUp" },
@@ -63,7 +63,7 @@ namespace UnityEngine.SceneManagement
             { "Scr_ServerPopupPromotion", "Game.Screens.ScreenViewServerPopupPromotion" },
             { "Scr_ServerPopupUpdate", "Game.Screens.ScreenViewServerPopupUpdate" },
             { "Scr_Services", "Game.Screens.ScreenViewServices" },
-            { "Scr_Shop", "Game.Screens.ScreenViewShop" },
+            { "Scr_Shop", "Game.Screens.ScreenViewShop;UnityEngine.UI.ScrollRect+Game.Screens.Components.ScrollItemsShopBehaviour;ShopRenderTextureController" },
             { "Scr_Social", "Game.Screens.ScreenViewSocial" },
             { "Scr_SpecialOffer", "ScreenViewSpecialOffer" },
             { "Scr_Splash", "Game.Screens.ScreenViewSplash" },
