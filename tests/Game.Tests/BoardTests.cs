@@ -21,7 +21,7 @@ namespace Game.Tests
             // In the first region, which a new zoo has unlocked.
             int x = 1;
             int y = 1;
-            HabitatInstance habitat = new HabitatInstance { Id = Guid.NewGuid(), ArchetypeID = "JungleHabitat", X = x, Y = y, ConstructionState = BuildingInstance.eConstructionState.Operative, LastCoinsAccumDate = DateTime.UtcNow.AddDays(-1) };
+            HabitatInstance habitat = new HabitatInstance { Id = Guid.NewGuid(), ArchetypeID = "JungleHabitat", X = x, Y = y, ConstructionState = BuildingInstance.eConstructionState.Operative, LastCoinsAccumDate = DateTime.UtcNow.AddDays(-1), YieldPerSec = 0.01f, CapCoins = 100, XPCap = 10 };
             AnimalInstance monkey = new AnimalInstance { Id = Guid.NewGuid(), ArchetypeID = "Monkey" };
             habitat.AddAnimalInstance(monkey);
             shop = new ShopInstance { Id = Guid.NewGuid(), ArchetypeID = "IceCreamShop", X = x + 6, Y = y };
@@ -51,6 +51,23 @@ namespace Game.Tests
 
             Assert.False(BoardBehaviour.Instance.CanPlaceBuilding(shopBehaviour, habitat.X + 2, habitat.Y + 2));
             Assert.True(BoardBehaviour.Instance.CanPlaceBuilding(shopBehaviour, shop.X, shop.Y));
+        }
+
+        [Fact]
+        public void HabitatAccruesUpToItsCapAndCollectsIt()
+        {
+            ShopInstance shop;
+            HabitatInstance habitat = AddHabitatAndShop(out shop);
+            HabitatBehaviour habitatBehaviour = (HabitatBehaviour)BoardBehaviour.Instance.GetBehaviourByArchetypeInstanceId(habitat.Id);
+            ZooServer.ZooUser stored = Server.Server.Find(BoardBehaviour.Instance.User.UserGuid.ToString());
+            float coins = stored.User.Coins;
+
+            RunUntil(() => habitatBehaviour.State == eCollectorState.Collect);
+            habitatBehaviour.DoCollect();
+            RunUntil(() => habitatBehaviour.State == eCollectorState.Collecting);
+
+            Assert.Equal(coins + habitat.CapCoins, stored.User.Coins);
+            Assert.Equal(stored.User.Coins, BoardBehaviour.Instance.User.Coins);
         }
     }
 }
