@@ -13,6 +13,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
+        // One of the groups a prefab's blank parts sit in (see Host.NewChild).
+        internal bool m_BlankGroup;
         private readonly Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }

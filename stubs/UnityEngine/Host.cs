@@ -41,7 +41,8 @@ namespace UnityEngine
         }
 
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
-        /// per line, indented two spaces a level, with the text of a Text component after the name.</summary>
+        /// per line, indented two spaces a level, with the text of a Text component after the name;
+        /// a prefab's blank groups are left out, their content shown at their level.</summary>
         public static string Dump(GameObject root = null)
         {
             StringBuilder sb = new StringBuilder();
@@ -53,6 +54,11 @@ namespace UnityEngine
         private static void DumpObject(GameObject go, int depth, StringBuilder sb)
         {
             if (go.m_Destroyed || !go.m_ActiveSelf) return;
+            if (go.m_BlankGroup)
+            {
+                foreach (Transform child in go.transform.m_Children.ToArray()) DumpObject(child.gameObject, depth, sb);
+                return;
+            }
             sb.Append(' ', depth * 2).Append(go.name);
             UI.Text text = go.GetComponent<UI.Text>();
             if (text != null) sb.Append(": \"").Append(text.text).Append('"');
@@ -178,9 +184,18 @@ namespace UnityEngine
             try
             {
                 // A prefab's blank parts are part of the prefab: they grow what their code asks for.
+                // Each sits two blank groups down, as a prefab's parts sit in panels, so code that
+                // shows or hides a part's parent or grandparent leaves the prefab's root alone.
+                Transform parent = owner.transform;
+                for (int i = 0; owner.gameObject.m_Placeholder && i < 2; i++)
+                {
+                    GameObject group = new GameObject("GameObject", true) { m_Placeholder = true, m_BlankGroup = true };
+                    group.transform.Reparent(parent, false);
+                    parent = group.transform;
+                }
                 GameObject go = new GameObject(name, true) { m_Placeholder = owner.gameObject.m_Placeholder };
                 go.m_ActiveSelf = active;
-                go.transform.Reparent(owner.transform, false);
+                go.transform.Reparent(parent, false);
                 if (active) Engine.Activate(go);
                 return go;
             }

@@ -187,6 +187,7 @@ namespace UnityEngine
             GameObject dst = new GameObject(src.name, detached: true);
             dst.m_ActiveSelf = src.m_ActiveSelf;
             dst.m_Placeholder = src.m_Placeholder;
+            dst.m_BlankGroup = src.m_BlankGroup;
             dst.layer = src.layer;
             map[src] = dst;
             Transform st = src.transform, dt = dst.transform;
