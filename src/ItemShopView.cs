@@ -160,6 +160,7 @@ public class ItemShopView : MonoBehaviour
 		_offerPanel.SetActive(false);
 		_lockByMaintenanceGameObject.SetActive(false);
 		_lockByGeneticReserveGameObject.gameObject.SetActive(false);
+		_lockByBuildingButton.gameObject.SetActive(false);
 		_buyButton.gameObject.SetActive(true);
 		_firstBackground.sprite = _defaultBackground;
 		_secondBackground.sprite = _defaultBackground;
