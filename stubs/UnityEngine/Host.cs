@@ -145,11 +145,15 @@ namespace UnityEngine
         }
 
         // A blank engine object of type t for a field of owner: one of the scene's own listed
-        // components of that type when there is one, else a new child or asset named after the field.
+        // components of that type (for a GameObject, the scene's object named after the field) when
+        // there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
             // A GameObject field stands for an object whose content only the editor knows: like a
             // prefab's placeholder it holds what its code asks for.
+            if (t == typeof(GameObject) && sceneComponents != null)
+                foreach (Component linked in sceneComponents)
+                    if (linked != owner && linked.gameObject.name == name) return linked.gameObject;
             if (t == typeof(GameObject)) { GameObject go = NewChild(owner, name, true); go.m_Placeholder = true; return go; }
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
