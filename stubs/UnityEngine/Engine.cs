@@ -33,7 +33,7 @@ namespace UnityEngine
                     yield return go;
         }
 
-        private static IEnumerable<GameObject> Walk(GameObject go)
+        internal static IEnumerable<GameObject> Walk(GameObject go)
         {
             if (go.m_Destroyed || !go.m_ActiveSelf) yield break;
             yield return go;

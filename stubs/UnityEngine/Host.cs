@@ -19,13 +19,20 @@ namespace UnityEngine
 
         /// <summary>Delivers pointer down, up and click to the first active live object named
         /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
-        /// handles each event as Unity's input module does. False when there is no such object.</summary>
+        /// handles each event as Unity's input module does. A name "A/B" is the first B under the
+        /// first A. False when there is no such object.</summary>
         public static bool Tap(string name)
         {
             GameObject go = null;
-            foreach (GameObject g in Engine.LiveObjects())
-                if (g.name == name) { go = g; break; }
-            if (go == null) return false;
+            IEnumerable<GameObject> scope = Engine.LiveObjects();
+            foreach (string part in name.Split('/'))
+            {
+                go = null;
+                foreach (GameObject g in scope)
+                    if (g.name == part) { go = g; break; }
+                if (go == null) return false;
+                scope = Engine.Walk(go);
+            }
 
             Vector3 p = go.transform.position;
             PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(p.x, p.y), pressPosition = new Vector2(p.x, p.y) };
