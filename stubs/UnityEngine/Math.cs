@@ -324,5 +324,6 @@ namespace UnityEngine
     {
         public Collider collider { get; set; }
         public Vector3 point { get; set; }
+        public float distance { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: rendering, animation, audio, particles and physics, all plain
 // (stored values, no output). Camera maps points with a simple orthographic projection; rays hit
-// nothing.
+// box colliders only.
 using System;
 using System.Collections.Generic;
 
@@ -267,7 +267,40 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            List<RaycastHit> hits = Hits(ray, maxDistance, layerMask);
+            hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
+            return hits.Count > 0;
+        }
+
+        // The live box colliders on the mask's layers that the ray crosses (the board's input plane
+        // among them), the nearest first; no other collider shape is hit.
+        internal static List<RaycastHit> Hits(Ray ray, float maxDistance, int layerMask)
+        {
+            List<RaycastHit> hits = new List<RaycastHit>();
+            foreach (Component c in Engine.LiveComponents())
+            {
+                BoxCollider box = c as BoxCollider;
+                if (box == null || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
+                Vector3 o = box.transform.InverseTransformPoint(ray.origin);
+                Vector3 d = box.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+                float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z };
+                float[] min = { box.center.x - box.size.x / 2f, box.center.y - box.size.y / 2f, box.center.z - box.size.z / 2f };
+                float[] max = { box.center.x + box.size.x / 2f, box.center.y + box.size.y / 2f, box.center.z + box.size.z / 2f };
+                float near = 0f, far = maxDistance;
+                for (int i = 0; i < 3 && near <= far; i++)
+                {
+                    if (ds[i] == 0f) { if (os[i] < min[i] || os[i] > max[i]) near = far + 1f; continue; }
+                    float t1 = (min[i] - os[i]) / ds[i], t2 = (max[i] - os[i]) / ds[i];
+                    near = Mathf.Max(near, Mathf.Min(t1, t2));
+                    far = Mathf.Min(far, Mathf.Max(t1, t2));
+                }
+                if (near <= far) hits.Add(new RaycastHit { collider = box, point = ray.origin + ray.direction * near, distance = near });
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits;
+        }
     }
 
     public struct LayerMask
