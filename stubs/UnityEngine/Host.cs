@@ -20,22 +20,27 @@ namespace UnityEngine
         /// <summary>Delivers pointer down, up and click to the first active live object named
         /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
         /// handles each event as Unity's input module does. A name "A/B" is the first B under the
-        /// first A. False when there is no such object.</summary>
+        /// first A. An object that handles neither is tapped through, as by a physics raycaster: the
+        /// tap lands at its point on the screen on the nearest box collider under it that does.
+        /// False when there is no such object.</summary>
         public static bool Tap(string name)
         {
-            GameObject go = null;
-            IEnumerable<GameObject> scope = Engine.LiveObjects();
-            foreach (string part in name.Split('/'))
-            {
-                go = null;
-                foreach (GameObject g in scope)
-                    if (g.name == part) { go = g; break; }
-                if (go == null) return false;
-                scope = Engine.Walk(go);
-            }
+            GameObject go = Find(name);
+            if (go == null) return false;
 
             Vector3 p = go.transform.position;
             PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(p.x, p.y), pressPosition = new Vector2(p.x, p.y) };
+            if (ExecuteEvents.GetEventHandler<IPointerDownHandler>(go) == null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == null && Camera.main != null)
+            {
+                Vector3 screen = Camera.main.WorldToScreenPoint(p);
+                foreach (RaycastHit hit in Physics.Hits(Camera.main.ScreenPointToRay(screen), Mathf.Infinity, ~0))
+                {
+                    if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit.collider.gameObject) == null) continue;
+                    go = hit.collider.gameObject;
+                    data.position = data.pressPosition = new Vector2(screen.x, screen.y);
+                    break;
+                }
+            }
             GameObject pressed = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
             if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerDownHandler);
             else pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
@@ -45,6 +50,49 @@ namespace UnityEngine
             if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == pressed)
                 ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
             return true;
+        }
+
+        /// <summary>A finger pressed on the object named <paramref name="name"/> and dragged onto the
+        /// place of the one named <paramref name="target"/> (names as in Tap), at their points on
+        /// the main camera's screen: pointer down, begin drag and drag at the first, drag and end
+        /// drag at the second, pointer up, bubbling as in Tap. False when either is missing.</summary>
+        public static bool Drag(string name, string target)
+        {
+            GameObject go = Find(name), to = Find(target);
+            if (go == null || to == null || Camera.main == null) return false;
+
+            Vector3 a = Camera.main.WorldToScreenPoint(go.transform.position), b = Camera.main.WorldToScreenPoint(to.transform.position);
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(a.x, a.y), pressPosition = new Vector2(a.x, a.y) };
+            GameObject pressed = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
+            if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerDownHandler);
+            GameObject dragged = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+            if (dragged != null)
+            {
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+                data.delta = new Vector2(b.x - a.x, b.y - a.y);
+                data.position = new Vector2(b.x, b.y);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+            }
+            if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+            return true;
+        }
+
+        // The first active live object named by a name or an "A/B" path (see Tap).
+        private static GameObject Find(string name)
+        {
+            GameObject go = null;
+            IEnumerable<GameObject> scope = Engine.LiveObjects();
+            foreach (string part in name.Split('/'))
+            {
+                go = null;
+                foreach (GameObject g in scope)
+                    if (g.name == part) { go = g; break; }
+                if (go == null) return null;
+                scope = Engine.Walk(go);
+            }
+            return go;
         }
 
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
