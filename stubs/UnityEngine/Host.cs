@@ -19,25 +19,23 @@ namespace UnityEngine
 
         /// <summary>Delivers pointer down, up and click to the first active live object named
         /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
-        /// handles each event as Unity's input module does. A name "A/B" is the first B under the
-        /// first A. An object that handles neither is tapped through, as by a physics raycaster: the
-        /// tap lands at its point on the screen on the nearest box collider under it that does.
-        /// False when there is no such object.</summary>
+        /// handles each event as Unity's input module does, at the object's point on the main
+        /// camera's screen. A name "A/B" is the first B under the first A. An object that handles
+        /// neither is tapped through, as by a physics raycaster: the tap lands on the nearest box
+        /// collider under that point that does. False when there is no such object.</summary>
         public static bool Tap(string name)
         {
             GameObject go = Find(name);
             if (go == null) return false;
 
-            Vector3 p = go.transform.position;
+            Vector3 p = Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position;
             PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(p.x, p.y), pressPosition = new Vector2(p.x, p.y) };
             if (ExecuteEvents.GetEventHandler<IPointerDownHandler>(go) == null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == null && Camera.main != null)
             {
-                Vector3 screen = Camera.main.WorldToScreenPoint(p);
-                foreach (RaycastHit hit in Physics.Hits(Camera.main.ScreenPointToRay(screen), Mathf.Infinity, ~0))
+                foreach (RaycastHit hit in Physics.Hits(Camera.main.ScreenPointToRay(p), Mathf.Infinity, ~0))
                 {
                     if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit.collider.gameObject) == null) continue;
                     go = hit.collider.gameObject;
-                    data.position = data.pressPosition = new Vector2(screen.x, screen.y);
                     break;
                 }
             }
