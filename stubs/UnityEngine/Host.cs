@@ -141,7 +141,9 @@ namespace UnityEngine
         /// objects, as a scene or prefab would have: GameObject/Transform fields get a new child named
         /// after the field; concrete component fields a child carrying that component, itself filled
         /// (to depth 4, never the same type twice on one path); other engine objects a blank
-        /// instance; arrays and lists empty; strings "". Abstract and interface types stay null.</summary>
+        /// instance; arrays of the engine's values (colours, vectors) as many defaults as blank
+        /// collections hold, other arrays and lists empty; strings "". Abstract and interface types
+        /// stay null.</summary>
         public static void FillBlankFields(Component component, IList<Component> sceneComponents = null)
         {
             if (Object.IsNull(component)) return;
@@ -190,7 +192,7 @@ namespace UnityEngine
                 if (current is Object o ? !Object.IsNull(o) : current != null) continue;
                 object value = null;
                 if (t == typeof(string)) value = "";
-                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), t.GetElementType().IsValueType && t.GetElementType().Assembly == Serialized.EngineAssembly ? BlankCollectionCount : 0);
                 else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
                 else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneComponents);
                 if (value != null) f.SetValue(owner, value);
