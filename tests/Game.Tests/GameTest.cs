@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Framework.GUI;
+using Framework.Network;
 using Game.Screens;
 using UnityEngine;
 
@@ -28,9 +31,17 @@ namespace Game.Tests
             Server.Start();
         }
 
+        /// <summary>
+        /// The client's network thread outlives its scheduler by the message it may be sending; the
+        /// server answers that one before it stops, as a listener closed under a request would
+        /// answer it with an empty or error page.
+        /// </summary>
         public override void Dispose()
         {
+            Thread network = NetworkScheduler.Instance == null ? null
+                : (Thread)typeof(NetworkScheduler).GetField("_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NetworkScheduler.Instance);
             base.Dispose();
+            network?.Join(10000);
             Server.Stop();
         }
 
