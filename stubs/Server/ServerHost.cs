@@ -48,6 +48,17 @@ public class ServerHost
     }
 
     /// <summary>
+    /// Runs read on the dispatcher and its store while no command is being worked on them.
+    /// </summary>
+    public T Read<T>(Func<ZooServer, T> read)
+    {
+        lock (_lock)
+        {
+            return read(_server);
+        }
+    }
+
+    /// <summary>
     /// Listens on the Testing environment's ApplicationURL of the settings file beside the
     /// assembly.
     /// </summary>
