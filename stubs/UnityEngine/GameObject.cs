@@ -13,6 +13,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
+        // One of the groups a prefab's blank parts sit in (see Host.NewChild).
+        internal bool m_BlankGroup;
         private readonly Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
@@ -92,9 +94,11 @@ namespace UnityEngine
         }
 
         // A prefab's placeholder carries whatever component its code asks it for, blank as the
-        // prefab's art would be; any other object has only what was added to it.
+        // prefab's art would be; any other object has only what was added to it. A blank group
+        // between a part and its owner belongs to the owner: it answers with its owner's.
         private Component Placeholder(Type type)
         {
+            if (m_BlankGroup && transform.parent != null) return transform.parent.gameObject.GetComponent(type);
             if (!m_Placeholder || m_Destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
             Component c = AddComponent(type);
             Host.FillBlankFields(c);

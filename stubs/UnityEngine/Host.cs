@@ -19,17 +19,27 @@ namespace UnityEngine
 
         /// <summary>Delivers pointer down, up and click to the first (or <paramref name="nth"/>) active
         /// live object named <paramref name="name"/> (depth-first over the roots, as the dump lists
-        /// them), bubbling to the first ancestor that handles each event as Unity's input module does.
-        /// False when there is no such object.</summary>
+        /// them), bubbling to the first ancestor that handles each event as Unity's input module does,
+        /// at the object's point on the main camera's screen. A name "A/B" is a B under the first A.
+        /// An object that handles neither is tapped through, as by a physics raycaster: the tap lands
+        /// on the nearest box collider under that point that does. False when there is no such
+        /// object.</summary>
         public static bool Tap(string name, int nth = 1)
         {
-            GameObject go = null;
-            foreach (GameObject g in Engine.LiveObjects())
-                if (g.name == name && --nth == 0) { go = g; break; }
+            GameObject go = Find(name, nth);
             if (go == null) return false;
 
-            Vector3 p = go.transform.position;
+            Vector3 p = Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position;
             PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(p.x, p.y), pressPosition = new Vector2(p.x, p.y) };
+            if (ExecuteEvents.GetEventHandler<IPointerDownHandler>(go) == null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == null && Camera.main != null)
+            {
+                foreach (RaycastHit hit in Physics.Hits(Camera.main.ScreenPointToRay(p), Mathf.Infinity, ~0))
+                {
+                    if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit.collider.gameObject) == null) continue;
+                    go = hit.collider.gameObject;
+                    break;
+                }
+            }
             GameObject pressed = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
             if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerDownHandler);
             else pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
@@ -76,9 +86,55 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>A finger pressed on the object named <paramref name="name"/> and dragged onto the
+        /// place of the one named <paramref name="target"/> (names as in Tap), at their points on
+        /// the main camera's screen: pointer down, begin drag and drag at the first, drag and end
+        /// drag at the second, pointer up, bubbling as in Tap. False when either is missing.</summary>
+        public static bool Drag(string name, string target)
+        {
+            GameObject go = Find(name, 1), to = Find(target, 1);
+            if (go == null || to == null || Camera.main == null) return false;
+
+            Vector3 a = Camera.main.WorldToScreenPoint(go.transform.position), b = Camera.main.WorldToScreenPoint(to.transform.position);
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(a.x, a.y), pressPosition = new Vector2(a.x, a.y) };
+            GameObject pressed = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
+            if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerDownHandler);
+            GameObject dragged = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+            if (dragged != null)
+            {
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+                data.delta = new Vector2(b.x - a.x, b.y - a.y);
+                data.position = new Vector2(b.x, b.y);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+            }
+            if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+            return true;
+        }
+
+        // The nth active live object named by a name or an "A/B" path (see Tap).
+        private static GameObject Find(string name, int nth)
+        {
+            GameObject go = null;
+            IEnumerable<GameObject> scope = Engine.LiveObjects();
+            string[] parts = name.Split('/');
+            for (int p = 0; p < parts.Length; p++)
+            {
+                go = null;
+                int skip = p == parts.Length - 1 ? nth : 1;
+                foreach (GameObject g in scope)
+                    if (g.name == parts[p] && --skip == 0) { go = g; break; }
+                if (go == null) return null;
+                scope = Engine.Walk(go);
+            }
+            return go;
+        }
+
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
         /// per line, indented two spaces a level, with the text of a Text component (or else of an input
-        /// field, or a slider's value) after the name.</summary>
+        /// field, or a slider's value) after the name; a prefab's blank groups are left out, their
+        /// content shown at their level.</summary>
         public static string Dump(GameObject root = null)
         {
             StringBuilder sb = new StringBuilder();
@@ -90,6 +146,11 @@ namespace UnityEngine
         private static void DumpObject(GameObject go, int depth, StringBuilder sb)
         {
             if (go.m_Destroyed || !go.m_ActiveSelf) return;
+            if (go.m_BlankGroup)
+            {
+                foreach (Transform child in go.transform.m_Children.ToArray()) DumpObject(child.gameObject, depth, sb);
+                return;
+            }
             sb.Append(' ', depth * 2).Append(go.name);
             // Looked up without growing anything on a placeholder: the dump only reads.
             UI.Text[] text = go.GetComponents<UI.Text>();
@@ -124,7 +185,9 @@ namespace UnityEngine
         /// objects, as a scene or prefab would have: GameObject/Transform fields get a new child named
         /// after the field; concrete component fields a child carrying that component, itself filled
         /// (to depth 4, never the same type twice on one path); other engine objects a blank
-        /// instance; arrays and lists empty; strings "". Abstract and interface types stay null.</summary>
+        /// instance; arrays of the engine's values (colours, vectors) as many defaults as blank
+        /// collections hold, other arrays and lists empty; strings "". Abstract and interface types
+        /// stay null.</summary>
         public static void FillBlankFields(Component component, IList<Component> sceneComponents = null)
         {
             if (Object.IsNull(component)) return;
@@ -173,7 +236,7 @@ namespace UnityEngine
                 if (current is Object o ? !Object.IsNull(o) : current != null) continue;
                 object value = null;
                 if (t == typeof(string)) value = "";
-                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), t.GetElementType().IsValueType && t.GetElementType().Assembly == Serialized.EngineAssembly ? BlankCollectionCount : 0);
                 else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
                 else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneComponents);
                 if (value != null) f.SetValue(owner, value);
@@ -181,9 +244,13 @@ namespace UnityEngine
         }
 
         // A blank engine object of type t for a field of owner: one of the scene's own listed
-        // components of that type when there is one, else a new child or asset named after the field.
+        // components of that type (for a GameObject, the scene's object named after the field) when
+        // there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
+            if (t == typeof(GameObject) && sceneComponents != null)
+                foreach (Component linked in sceneComponents)
+                    if (linked != owner && linked.gameObject.name == name) return linked.gameObject;
             if (t == typeof(GameObject)) return NewChild(owner, name, true);
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
@@ -217,11 +284,21 @@ namespace UnityEngine
             if (asset) Engine.CreatingAssets++;
             try
             {
-                // What the editor placed in a field, often a prefab's instance, is a placeholder:
-                // it carries whatever children and components its code asks it for.
+                // A blank part of a scene or prefab sits two blank groups down, as its parts sit in
+                // panels, so code that shows or hides a part's parent or grandparent leaves the
+                // view or the prefab's root alone.
+                Transform parent = owner.transform;
+                for (int i = 0; i < 2; i++)
+                {
+                    GameObject group = new GameObject("GameObject", true) { m_Placeholder = true, m_BlankGroup = true };
+                    group.transform.Reparent(parent, false);
+                    parent = group.transform;
+                }
+                // A blank object stands for one whose content only the editor knows: like a
+                // prefab's placeholder it holds the children and components its code asks for.
                 GameObject go = new GameObject(name, true) { m_Placeholder = true };
                 go.m_ActiveSelf = active;
-                go.transform.Reparent(owner.transform, false);
+                go.transform.Reparent(parent, false);
                 if (active) Engine.Activate(go);
                 return go;
             }
