@@ -47,7 +47,7 @@ namespace UnityEngine.SceneManagement
             { "Scr_LoadSaveScene", "Game.Screens.ScreenViewLoadSaveScene" },
             { "Scr_MailOffice", "Game.Screens.ScreenViewMailOffice" },
             { "Scr_MailOfficeReward", "Game.Screens.ScreenViewZooReward" },
-            { "Scr_Map", "Game.Screens.ScreenViewMap;BoardBehaviour+RegionInputBehaviour;ZooCameraBehaviour+UnityEngine.Camera;UnlockRegionButton;_groupEditionMode:EditionModeBehaviour;_groupBuyMode:BuyModeBehaviour;_groupPlaceFromInventoryMode:PlaceFromInventoryModeBehaviour" },
+            { "Scr_Map", "BoardBehaviour+RegionInputBehaviour;ZooCameraBehaviour+UnityEngine.Camera;Game.Screens.ScreenViewMap;UnlockRegionButton;_groupEditionMode:EditionModeBehaviour;_groupBuyMode:BuyModeBehaviour;_groupPlaceFromInventoryMode:PlaceFromInventoryModeBehaviour" },
             { "Scr_MapHUD", "Game.Screens.ScreenViewMapHUD" },
             { "Scr_Missions", "Game.Screens.ScreenViewMissions" },
             { "Scr_MissionsCompleted", "Game.Screens.ScreenViewMissionsCompleted" },
