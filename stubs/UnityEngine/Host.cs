@@ -142,7 +142,9 @@ namespace UnityEngine
         // components of that type when there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
-            if (t == typeof(GameObject)) return NewChild(owner, name, true);
+            // A GameObject field stands for an object whose content only the editor knows: like a
+            // prefab's placeholder it holds what its code asks for.
+            if (t == typeof(GameObject)) { GameObject go = NewChild(owner, name, true); go.m_Placeholder = true; return go; }
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
             {
@@ -175,7 +177,8 @@ namespace UnityEngine
             if (asset) Engine.CreatingAssets++;
             try
             {
-                GameObject go = new GameObject(name, true);
+                // A prefab's blank parts are part of the prefab: they grow what their code asks for.
+                GameObject go = new GameObject(name, true) { m_Placeholder = owner.gameObject.m_Placeholder };
                 go.m_ActiveSelf = active;
                 go.transform.Reparent(owner.transform, false);
                 if (active) Engine.Activate(go);

@@ -63,7 +63,7 @@ namespace UnityEngine.SceneManagement
             { "Scr_ServerPopupPromotion", "Game.Screens.ScreenViewServerPopupPromotion" },
             { "Scr_ServerPopupUpdate", "Game.Screens.ScreenViewServerPopupUpdate" },
             { "Scr_Services", "Game.Screens.ScreenViewServices" },
-            { "Scr_Shop", "Game.Screens.ScreenViewShop" },
+            { "Scr_Shop", "Game.Screens.ScreenViewShop;UnityEngine.UI.ScrollRect+Game.Screens.Components.ScrollItemsShopBehaviour;ShopRenderTextureController" },
             { "Scr_Social", "Game.Screens.ScreenViewSocial" },
             { "Scr_SpecialOffer", "ScreenViewSpecialOffer" },
             { "Scr_Splash", "Game.Screens.ScreenViewSplash" },
