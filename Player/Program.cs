@@ -25,7 +25,7 @@ namespace Player
     /// <summary>
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-    /// reads typed commands from standard input: tap NAME, frames N, screen, quit.
+    /// reads typed commands from standard input: tap NAME, type NAME TEXT, frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -142,13 +142,24 @@ namespace Player
                         Console.WriteLine("no active object named " + parts[1]);
                     }
                     break;
+                case "type":
+                    string[] field = parts.Length < 2 ? new string[0] : parts[1].Split(new[] { ' ' }, 2);
+                    if (field.Length < 2)
+                    {
+                        Console.WriteLine("usage: type NAME TEXT");
+                    }
+                    else if (!Host.TypeText(field[0], field[1]))
+                    {
+                        Console.WriteLine("no active input field named " + field[0]);
+                    }
+                    break;
                 case "screen":
                     GameObject screens = GameObject.Find("Screens");
                     Console.Write(screens != null ? Host.Dump(screens) : string.Empty);
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME, type NAME TEXT, frames N, screen, quit");
                     break;
             }
             return true;

@@ -19,12 +19,14 @@ namespace UnityEngine
 
         /// <summary>Delivers pointer down, up and click to the first active live object named
         /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
-        /// handles each event as Unity's input module does. False when there is no such object.</summary>
+        /// handles each event as Unity's input module does. A name "a/b" is an object b with an
+        /// ancestor a (for one of several same-named buttons). False when there is no such object.</summary>
         public static bool Tap(string name)
         {
+            string[] path = name.Split('/');
             GameObject go = null;
             foreach (GameObject g in Engine.LiveObjects())
-                if (g.name == name) { go = g; break; }
+                if (g.name == path[path.Length - 1] && HasAncestors(g.transform, path)) { go = g; break; }
             if (go == null) return false;
 
             Vector3 p = go.transform.position;
@@ -37,6 +39,33 @@ namespace UnityEngine
             ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
             if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == pressed)
                 ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
+            return true;
+        }
+
+        /// <summary>Types <paramref name="text"/> into the input field of the first active live
+        /// object named <paramref name="name"/> (as for Tap) and ends the edit, as a player typing
+        /// and leaving the field would. False when there is no such field.</summary>
+        public static bool TypeText(string name, string text)
+        {
+            string[] path = name.Split('/');
+            foreach (GameObject g in Engine.LiveObjects())
+            {
+                UI.InputField field = g.name == path[path.Length - 1] && HasAncestors(g.transform, path) ? g.GetComponent<UI.InputField>() : null;
+                if (field == null) continue;
+                field.text = text;
+                field.onEndEdit.Invoke(field.text);
+                return true;
+            }
+            return false;
+        }
+
+        private static bool HasAncestors(Transform t, string[] path)
+        {
+            for (int i = path.Length - 2; i >= 0; i--)
+            {
+                do t = t.parent; while (t != null && t.gameObject.name != path[i]);
+                if (t == null) return false;
+            }
             return true;
         }
 
@@ -90,7 +119,7 @@ namespace UnityEngine
             Fill(component, 0, path, sceneComponents);
         }
 
-        private const int BlankCollectionCount = 4;
+        private const int BlankCollectionCount = 6;
 
         private static void Fill(Component owner, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
