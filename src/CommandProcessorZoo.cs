@@ -1100,7 +1100,7 @@ public abstract class CommandProcessorZoo : CommandProcessor
 			
 			iCommandResult = DOCommandUpdateHeadquarters(strUserGuid, headquartersID, out lastReset, out offersReset);
 			
-			string strLastReset = JsonConvert.SerializeObject(lastReset, Formatting.None, CommandProcessorZoo.GetSerializationSettings(GetSerializationBinder()));
+			string strLastReset = lastReset.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			jsonResponse.Add("LastReset", strLastReset);
 			jsonResponse.Add("NeedsReset", offersReset);
 			jsonResponse.Add("Result", iCommandResult.ToString());
@@ -1142,7 +1142,7 @@ public abstract class CommandProcessorZoo : CommandProcessor
 			
 			iCommandResult = DoCommandResetHeadquarters(strUserGuid, instanceID, cost, out userState, out lastReset);
 			
-			jsonResponse.Add("LastReset", JsonConvert.SerializeObject(lastReset, Formatting.None, CommandProcessorZoo.GetSerializationSettings(GetSerializationBinder())));
+			jsonResponse.Add("LastReset", lastReset.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			jsonResponse.Add("ServerUserState", JsonConvert.SerializeObject(userState , Formatting.None, CommandProcessorZoo.GetSerializationSettings(GetSerializationBinder())));
 			jsonResponse.Add("Result", iCommandResult.ToString());
 		}

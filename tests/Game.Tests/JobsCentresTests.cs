@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Linq;
+using Framework.GUI;
+using Game.Docs.Shared;
+using Game.Screens;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The special buildings' jobs (nests, DNA centre, stats lab, genetic reserve, investigation,
+    /// rescue team, headquarters), each from a first start as a user goes through it.
+    /// </summary>
+    public class JobsCentresTests : GameTest
+    {
+        private ZooServer.ZooUser _stored;
+
+        /// <summary>
+        /// The first start to the map, the day's reward closed, as a user sees it.
+        /// </summary>
+        private void StartAndCloseRewards()
+        {
+            StartToMap();
+            _stored = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
+            RunUntil(() => ScreenManager.Instance.IsScreenVisible<ScreenControllerDailyRewards>());
+            // Its buttons answer two seconds after it shows.
+            RunUntil(() => { Host.Tap("ScreenViewDailyRewards/_exitButton"); return !ScreenManager.Instance.IsScreenVisible<ScreenControllerDailyRewards>(); });
+            RunUntil(() => Still());
+        }
+
+        /// <summary>
+        /// A code typed in the profile's cheat popup, as a developer grants a test's means.
+        /// </summary>
+        private void Cheat(string code)
+        {
+            TapUntil("_profileButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerProfile>());
+            TapUntil("ScreenViewProfile/_cheatButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerCheatPopUp>());
+            Assert.True(Host.TypeText("_cheatInputField", code));
+            TapUntil("ScreenViewCheatPopUp/_cheatButton", () => !ScreenManager.Instance.IsScreenVisible<ScreenControllerCheatPopUp>());
+            TapUntil("ScreenViewProfile/_exitButton", () => !ScreenManager.Instance.IsScreenVisible<ScreenControllerProfile>());
+        }
+
+        /// <summary>
+        /// Taps the object once the screens are still, then runs until the condition holds and
+        /// they are still again.
+        /// </summary>
+        private static void TapUntil(string name, System.Func<bool> condition)
+        {
+            RunUntil(() => Still());
+            Assert.True(Host.Tap(name), name);
+            RunUntil(() => condition() && Still());
+        }
+
+        /// <summary>
+        /// The server's one instance of a special building in the stored zoo.
+        /// </summary>
+        private T Stored<T>() where T : BuildingInstance
+        {
+            return _stored.Board.Instances.Values.OfType<T>().Single();
+        }
+
+        /// <summary>
+        /// No screen changes: a tap reaches the screen on top.
+        /// </summary>
+        private static bool Still()
+        {
+            return !ScreenManager.Instance.IsInTransitionOrLoadingState();
+        }
+
+        private static string Dump<T>() where T : ScreenController, new()
+        {
+            return Host.Dump(ScreenManager.Instance.GetScreen<T>().View.gameObject);
+        }
+
+        [Fact]
+        public void HeadquartersMakesSellsAndResetsItsOffers()
+        {
+            StartAndCloseRewards();
+            Cheat("tickets 100");
+
+            Host.Tap("Headquarters");
+            HeadquartersInstance headquarters = Stored<HeadquartersInstance>();
+            // The offers are shown, and answer taps, once the server has saved them.
+            RunUntil(() => headquarters.Offers.Count == HeadquartersInstance.k_maxOffers && ScreenManager.Instance.IsScreenVisible<ScreenControllerHeadquarters>()
+                           && !Dump<ScreenControllerHeadquarters>().Contains("nameText: \"\""));
+
+            // Fuel or DNA, paid in premium coins, is among any six offers of this content.
+            List<HeadquartersOffer> offers = headquarters.Offers;
+            int bought = offers.FindIndex(o => o.offerType == HeadquartersOffer.OfferType.Dna || o.offerType == HeadquartersOffer.OfferType.Fuel);
+            float tickets = _stored.User.Currency.PremiumCoins;
+            Assert.Contains("_items" + bought + "\n", Dump<ScreenControllerHeadquarters>());
+            Host.Tap("_items" + bought + "/_buyButton");
+            RunUntil(() => offers[bought].consumed && !Dump<ScreenControllerHeadquarters>().Contains("_items" + bought + "\n"));
+            Assert.True(_stored.User.Currency.PremiumCoins < tickets);
+
+            tickets = _stored.User.Currency.PremiumCoins;
+            Host.Tap("_resetButton");
+            RunUntil(() => Host.Tap("_payButton"));
+            RunUntil(() => headquarters.Offers != offers && Dump<ScreenControllerHeadquarters>().Contains("_items" + bought + "\n"));
+            Assert.Equal(HeadquartersInstance.k_maxOffers, headquarters.Offers.Count);
+            Assert.DoesNotContain(headquarters.Offers, o => o.consumed);
+            Assert.True(_stored.User.Currency.PremiumCoins < tickets);
+        }
+    }
+}
