@@ -120,7 +120,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
-            Collect(this, includeInactive, list);
+            GetComponentsInChildren(includeInactive, list);
             return list.ToArray();
         }
 
@@ -128,6 +128,12 @@ namespace UnityEngine
         {
             result.Clear();
             Collect(this, includeInactive, result);
+            // Items of a list made from a prefab's placeholder carry what the list's code asks
+            // them for: each item among the children grows one.
+            if (result.Count > 0) return;
+            foreach (Transform child in m_Transform.m_Children)
+                if (child.gameObject.m_PrefabInstance && (includeInactive || child.gameObject.ActiveChain) && child.gameObject.GetComponent(typeof(T)) is T t)
+                    result.Add(t);
         }
 
         private static void Collect<T>(GameObject go, bool includeInactive, List<T> list)

@@ -127,6 +127,8 @@ namespace UnityEngine
             foreach (FieldInfo f in Serialized.Fields(owner.GetType()))
             {
                 if (f.DeclaringType.Assembly == Serialized.EngineAssembly && f.GetCustomAttribute<BlankFill>() == null) continue;
+                // The editor sets no field it hides: the scene holds it empty.
+                if (f.GetCustomAttribute<HideInInspector>() != null) continue;
                 object current = f.GetValue(owner);
                 Type t = f.FieldType;
                 Type element = t.IsArray ? t.GetElementType() : Serialized.IsList(t) ? t.GetGenericArguments()[0] : null;

@@ -15,6 +15,8 @@ namespace UnityEngine
         internal bool m_IsAsset;
         // Set on a prefab's blank placeholder and its clones and children: see Transform.GetChild/Find.
         internal bool m_Placeholder;
+        // Set on the root of a clone of a prefab's placeholder: see GameObject.GetComponentsInChildren.
+        internal bool m_PrefabInstance;
 
         public string name
         {
@@ -151,6 +153,7 @@ namespace UnityEngine
                 if (pair.Key is Component sc && !(sc is Transform))
                     CopyFields(sc, (Component)pair.Value, map);
             root.name = srcGo.name + "(Clone)";
+            root.m_PrefabInstance = srcGo.m_IsAsset && srcGo.m_Placeholder;
 
             Transform rt = root.transform;
             if (position.HasValue)
