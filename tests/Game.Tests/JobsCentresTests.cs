@@ -68,9 +68,13 @@ namespace Game.Tests
             return !ScreenManager.Instance.IsInTransitionOrLoadingState();
         }
 
+        /// <summary>
+        /// The screen's view as the dump shows it; empty while it is not loaded.
+        /// </summary>
         private static string Dump<T>() where T : ScreenController, new()
         {
-            return Host.Dump(ScreenManager.Instance.GetScreen<T>().View.gameObject);
+            T screen = ScreenManager.Instance.GetScreen<T>();
+            return screen != null && screen.View != null ? Host.Dump(screen.View.gameObject) : string.Empty;
         }
 
         [Fact]
@@ -101,6 +105,38 @@ namespace Game.Tests
             Assert.Equal(HeadquartersInstance.k_maxOffers, headquarters.Offers.Count);
             Assert.DoesNotContain(headquarters.Offers, o => o.consumed);
             Assert.True(_stored.User.Currency.PremiumCoins < tickets);
+        }
+
+        [Fact]
+        public void RescueTeamFuelsStartsAndCompletesAMission()
+        {
+            StartAndCloseRewards();
+            Cheat("tickets 100");
+
+            RescueTeamInstance team = Stored<RescueTeamInstance>();
+            TapUntil("RescueTeam", () => Dump<ScreenControllerRescueCenter>().Contains("_fuelValueText: \"6/6\""));
+
+            TapUntil("MissionPopUpButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerRescueTeamPopUp>());
+            TapUntil("ButtonAccept", () => Dump<ScreenControllerRescueCenter>().Contains("_fuelValueText: \"4/6\""));
+            Assert.Equal(4, team.Fuel);
+            Assert.NotEmpty(team.CurrentMissionId);
+
+            float tickets = _stored.User.Currency.PremiumCoins;
+            TapUntil("_FuelButtonControlInput", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerPopupGeneric>());
+            TapUntil("_payButton", () => Dump<ScreenControllerRescueCenter>().Contains("_fuelValueText: \"6/6\""));
+            Assert.Equal(RescueTeamInstance.k_maxFuel, team.Fuel);
+            Assert.Equal(tickets - 2 * RescueTeamInstance.k_ticketsPerBarrel, _stored.User.Currency.PremiumCoins);
+
+            // Finished at once for premium coins: the rescued animal goes to the inventory, the
+            // reward's coins and food to the HUD, and the reward screen offers to place it.
+            TapUntil("MissionCompleteButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerPopupGeneric>());
+            TapUntil("_button3", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerZooReward>());
+            Assert.Empty(team.CurrentMissionId);
+            Assert.Single(_stored.Board.ZooInventory.AnimalInstances);
+            RunUntil(() => Dump<ScreenControllerZooReward>().Contains("_placeButton"));
+            string coins = "_fremiumCoinText: \"" + ((int)_stored.User.Coins).ToString("#,0") + "\"";
+            RunUntil(() => Dump<ScreenControllerHUD>().Contains(coins));
+            Assert.Contains("timerOFF", Dump<ScreenControllerRescueCenter>());
         }
     }
 }
