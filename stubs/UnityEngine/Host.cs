@@ -83,9 +83,12 @@ namespace UnityEngine
         {
             if (go.m_Destroyed || !go.m_ActiveSelf) return;
             sb.Append(' ', depth * 2).Append(go.name);
-            // Only a Text the object holds: the dump does not make a placeholder grow one.
+            // Only a Text or an input field's text the object holds: the dump does not make a
+            // placeholder grow one.
             UI.Text text = go.GetComponents<UI.Text>().Length > 0 ? go.GetComponents<UI.Text>()[0] : null;
+            UI.InputField field = go.GetComponents<UI.InputField>().Length > 0 ? go.GetComponents<UI.InputField>()[0] : null;
             if (text != null) sb.Append(": \"").Append(text.text).Append('"');
+            else if (field != null) sb.Append(": \"").Append(field.text).Append('"');
             sb.Append('\n');
             foreach (Transform child in go.transform.m_Children.ToArray()) DumpObject(child.gameObject, depth + 1, sb);
         }
@@ -120,7 +123,7 @@ namespace UnityEngine
             Fill(component, 0, path, sceneComponents);
         }
 
-        private const int BlankCollectionCount = 6;
+        private const int BlankCollectionCount = 4;
 
         private static void Fill(Component owner, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
@@ -163,7 +166,8 @@ namespace UnityEngine
                 if (current is Object o ? !Object.IsNull(o) : current != null) continue;
                 object value = null;
                 if (t == typeof(string)) value = "";
-                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                // An array of the engine's colours or vectors holds as many as one of objects.
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), t.GetElementType().IsValueType && t.GetElementType().Assembly == Serialized.EngineAssembly ? BlankCollectionCount : 0);
                 else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
                 else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneComponents);
                 if (value != null) f.SetValue(owner, value);
@@ -174,6 +178,12 @@ namespace UnityEngine
         // components of that type when there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
+            if (sceneComponents != null && (t == typeof(GameObject) || t == typeof(Transform)))
+            {
+                // A scene object named after the field is the one the field holds.
+                foreach (Component linked in sceneComponents)
+                    if (linked.gameObject.name == name) return t == typeof(GameObject) ? (Object)linked.gameObject : linked.transform;
+            }
             if (t == typeof(GameObject)) return NewChild(owner, name, true);
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))

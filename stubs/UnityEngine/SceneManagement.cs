@@ -14,7 +14,8 @@ namespace UnityEngine.SceneManagement
         // Scene name -> full name of the component the scene carries (resolved at run time in the
         // loaded assemblies). From each ScreenController's SceneName and the view it uses; the
         // nine marked * have no controller in src/ and take the name of their view. A scene with
-        // more objects lists them separated by ';', the components of one object by '+'.
+        // more objects lists them separated by ';', the components of one object by '+'; an
+        // object written name=Types is named so, and a GameObject field of that name holds it.
         private static readonly Dictionary<string, string> s_Scenes = new Dictionary<string, string>
         {
             { "Scr_Achievements", "Game.Screens.ScreenViewAchievements" },
@@ -35,7 +36,7 @@ namespace UnityEngine.SceneManagement
             { "Scr_GeneticReserveDonateRequest", "Game.Screens.ScreenViewGeneticReserveDonateRequest" },
             { "Scr_GenericPopUp", "ScreenViewPopupGeneric" },
             { "Scr_Habitat", "Game.Screens.ScreenViewHabitat" },
-            { "Scr_Headquarters", "Game.Screens.ScreenViewHeadquarters" },
+            { "Scr_Headquarters", "Game.Screens.ScreenViewHeadquarters;_items0=HeadquartersItemView;_items1=HeadquartersItemView;_items2=HeadquartersItemView;_items3=HeadquartersItemView;_items4=HeadquartersItemView;_items5=HeadquartersItemView" },
             { "Scr_HUD", "Game.Screens.ScreenViewHUD" },
             { "Scr_IAP", "Game.Screens.ScreenViewIAP" },
             { "Scr_Inventory", "Game.Screens.ScreenViewInventory" },
@@ -46,7 +47,7 @@ namespace UnityEngine.SceneManagement
             { "Scr_LoadSaveScene", "Game.Screens.ScreenViewLoadSaveScene" },
             { "Scr_MailOffice", "Game.Screens.ScreenViewMailOffice" },
             { "Scr_MailOfficeReward", "Game.Screens.ScreenViewZooReward" },
-            { "Scr_Map", "Game.Screens.ScreenViewMap;BoardBehaviour;ZooCameraBehaviour+UnityEngine.Camera" },
+            { "Scr_Map", "Game.Screens.ScreenViewMap;BoardBehaviour;ZooCameraBehaviour+UnityEngine.Camera;_groupPlaceFromInventoryMode=PlaceFromInventoryModeBehaviour" },
             { "Scr_MapHUD", "Game.Screens.ScreenViewMapHUD" },
             { "Scr_Missions", "Game.Screens.ScreenViewMissions" },
             { "Scr_MissionsCompleted", "Game.Screens.ScreenViewMissionsCompleted" },
@@ -116,13 +117,14 @@ namespace UnityEngine.SceneManagement
             foreach (string objectEntry in entry.Split(';'))
             {
                 GameObject go = null;
-                foreach (string typeName in objectEntry.Split('+'))
+                int named = objectEntry.IndexOf('=');
+                foreach (string typeName in objectEntry.Substring(named + 1).Split('+'))
                 {
                     Type type = FindType(typeName);
                     if (type == null) { Debug.LogWarning("Scene " + sceneName + ": type " + typeName + " is not loaded"); continue; }
                     if (go == null)
                     {
-                        go = new GameObject(type.Name);
+                        go = new GameObject(named < 0 ? type.Name : objectEntry.Substring(0, named));
                         go.SetActive(false);
                         go.transform.SetParent(root.transform, false);
                         objects.Add(go);
