@@ -42,6 +42,21 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// An animal granted by a cheat code, placed from the inventory into a new habitat of
+        /// its kind on the board; its stored instance.
+        /// </summary>
+        private AnimalInstance PlaceAnimal(string archetypeId)
+        {
+            Cheat(archetypeId);
+            AnimalInstance animal = _stored.Board.ZooInventory.AnimalInstances.Values.Single(a => a.ArchetypeID == archetypeId);
+            TapUntil("_inventoryButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerInventory>());
+            Host.Tap("ScreenViewInventory/Breed_AnimalSlot(Clone)/_controlInput");
+            TapUntil("ScreenViewInventory/_placeButton", () => BoardBehaviour.Instance.ZooState == eZooStates.PlaceFromInventory);
+            TapUntil("_buttonEditAccept", () => _stored.Board.Instances.ContainsKey(animal.Id));
+            return animal;
+        }
+
+        /// <summary>
         /// Taps the object once the screens are still, then runs until the condition holds and
         /// they are still again.
         /// </summary>
@@ -69,12 +84,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The screen's view as the dump shows it; empty while it is not loaded.
+        /// The screen's objects as the dump shows them; empty while it is not loaded.
         /// </summary>
         private static string Dump<T>() where T : ScreenController, new()
         {
             T screen = ScreenManager.Instance.GetScreen<T>();
-            return screen != null && screen.View != null ? Host.Dump(screen.View.gameObject) : string.Empty;
+            return screen != null && screen.View != null ? Host.Dump(screen.View.transform.parent.gameObject) : string.Empty;
         }
 
         [Fact]
@@ -137,6 +152,30 @@ namespace Game.Tests
             string coins = "_fremiumCoinText: \"" + ((int)_stored.User.Coins).ToString("#,0") + "\"";
             RunUntil(() => Dump<ScreenControllerHUD>().Contains(coins));
             Assert.Contains("timerOFF", Dump<ScreenControllerRescueCenter>());
+        }
+
+        [Fact]
+        public void StatsLabInvestigatesAndRenamesAnAnimal()
+        {
+            StartAndCloseRewards();
+            Cheat("tickets 100");
+            System.Guid id = PlaceAnimal("Zebra").Id;
+
+            TapUntil("AdministrativeCenter", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerStats>());
+            TapUntil("_SelectAnimalButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerSelectAnimal>());
+            TapUntil("ScreenViewSelectAnimal/Breed_AnimalSlot(Clone)/_controlInput", () => Dump<ScreenControllerStats>().Contains("_AnimalText: \"_ZEBRA\""));
+            Assert.False(((AnimalInstance)_stored.Board.Instances[id]).HasBeenIdentified());
+
+            float tickets = _stored.User.Currency.PremiumCoins;
+            TapUntil("_InvestigateButton", () => Dump<ScreenControllerStats>().Contains("_FieldTexts0: \"_ANIMAL_STAT_VERB_0\""));
+            AnimalInstance investigated = ((AnimalInstance)_stored.Board.Instances[id]);
+            Assert.True(investigated.HasBeenIdentified());
+            Assert.Equal(tickets - 5, _stored.User.Currency.PremiumCoins);
+            Assert.Contains("_ValuesText0: \"" + investigated.Stats[0].GetValueKey() + "\"", Dump<ScreenControllerStats>());
+
+            Assert.True(Host.TypeText("_NameTextField", "Stripes"));
+            RunUntil(() => ((AnimalInstance)_stored.Board.Instances[id]).Nick == "Stripes");
+            Assert.Contains("_NameTextField: \"Stripes\"", Dump<ScreenControllerStats>());
         }
     }
 }
