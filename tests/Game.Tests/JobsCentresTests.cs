@@ -42,18 +42,22 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// An animal granted by a cheat code, placed from the inventory into a new habitat of
-        /// its kind on the board; its stored instance.
+        /// An animal or a building granted by a cheat code, placed from the inventory (an animal
+        /// into a new habitat of its kind); its stored instance.
         /// </summary>
-        private AnimalInstance PlaceAnimal(string archetypeId)
+        private ArchetypeInstance Place(string archetypeId)
         {
             Cheat(archetypeId);
-            AnimalInstance animal = _stored.Board.ZooInventory.AnimalInstances.Values.Single(a => a.ArchetypeID == archetypeId);
+            ArchetypeInstance granted = _stored.Board.ZooInventory.Instances.Values.Single(i => i.ArchetypeID == archetypeId);
             TapUntil("_inventoryButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerInventory>());
+            if (granted is BuildingInstance)
+            {
+                TapUntil("_buildingsToggle", () => Dump<ScreenControllerInventory>().Contains("_" + archetypeId.ToUpperInvariant()));
+            }
             Host.Tap("ScreenViewInventory/Breed_AnimalSlot(Clone)/_controlInput");
             TapUntil("ScreenViewInventory/_placeButton", () => BoardBehaviour.Instance.ZooState == eZooStates.PlaceFromInventory);
-            TapUntil("_buttonEditAccept", () => _stored.Board.Instances.ContainsKey(animal.Id));
-            return animal;
+            TapUntil("_buttonEditAccept", () => _stored.Board.Instances.ContainsKey(granted.Id));
+            return granted;
         }
 
         /// <summary>
@@ -159,7 +163,7 @@ namespace Game.Tests
         {
             StartAndCloseRewards();
             Cheat("tickets 100");
-            System.Guid id = PlaceAnimal("Zebra").Id;
+            System.Guid id = Place("Zebra").Id;
 
             TapUntil("AdministrativeCenter", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerStats>());
             TapUntil("_SelectAnimalButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerSelectAnimal>());
@@ -176,6 +180,37 @@ namespace Game.Tests
             Assert.True(Host.TypeText("_NameTextField", "Stripes"));
             RunUntil(() => ((AnimalInstance)_stored.Board.Instances[id]).Nick == "Stripes");
             Assert.Contains("_NameTextField: \"Stripes\"", Dump<ScreenControllerStats>());
+        }
+
+        [Fact]
+        public void InvestigationCentreStartsSkipsAndUnlocks()
+        {
+            StartAndCloseRewards();
+            InvestigationCenterInstance center = (InvestigationCenterInstance)Place("InvestigationCenter");
+            TapUntil("InvestigationCenter", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerInvestigation>());
+            Assert.Contains("_investigationTitles0: \"_RESEARCHFOOD\"", Dump<ScreenControllerInvestigation>());
+
+            float coins = _stored.User.Currency.Coins;
+            TapUntil("_investigationButtons0", () => Dump<ScreenControllerInvestigation>().Contains("SlotButtonTexts0: \"_SKIP\""));
+            System.Guid research = center.InvestigationSlots[0].InvestigationInstanceId;
+            Assert.Equal("ResearchFood", _stored.Board.Instances[research].ArchetypeID);
+            Assert.Equal(coins - 100, _stored.User.Currency.Coins);
+
+            // Skipped for premium coins, the research is ready and claimed at once.
+            float tickets = _stored.User.Currency.PremiumCoins;
+            float food = _stored.User.Currency.Food;
+            TapUntil("SkipButtons0", () => Dump<ScreenControllerInvestigation>().Contains("ClaimButtonTexts0: \"_CLAIM\""));
+            Assert.True(_stored.User.Currency.PremiumCoins < tickets);
+            RunUntil(() => !_stored.Board.Instances.ContainsKey(research));
+            Assert.Contains("ResearchFood", _stored.Board.BoughtUpgrades);
+            Assert.Equal(food + 50, _stored.User.Currency.Food);
+
+            coins = _stored.User.Currency.Coins;
+            Assert.Contains("SlotLocked1", Dump<ScreenControllerInvestigation>());
+            TapUntil("UnlockSlotButtons1", () => Dump<ScreenControllerInvestigation>().Contains("SlotAvailable1"));
+            Assert.True(center.InvestigationSlots[1].bUnlocked);
+            Assert.Equal(coins - 1000, _stored.User.Currency.Coins);
+            Assert.DoesNotContain("SlotLocked1", Dump<ScreenControllerInvestigation>());
         }
     }
 }
