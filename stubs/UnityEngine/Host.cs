@@ -20,13 +20,11 @@ namespace UnityEngine
         /// <summary>Delivers pointer down, up and click to the first active live object named
         /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
         /// handles each event as Unity's input module does. A name "a/b" is an object b with an
-        /// ancestor a (for one of several same-named buttons). False when there is no such object.</summary>
+        /// ancestor a, and "name#N" the N-th such object (for one of several same-named buttons).
+        /// False when there is no such object.</summary>
         public static bool Tap(string name)
         {
-            string[] path = name.Split('/');
-            GameObject go = null;
-            foreach (GameObject g in Engine.LiveObjects())
-                if (g.name == path[path.Length - 1] && HasAncestors(g.transform, path)) { go = g; break; }
+            GameObject go = Find(name);
             if (go == null) return false;
 
             Vector3 p = go.transform.position;
@@ -47,16 +45,24 @@ namespace UnityEngine
         /// and leaving the field would. False when there is no such field.</summary>
         public static bool TypeText(string name, string text)
         {
+            GameObject go = Find(name);
+            UI.InputField field = go != null ? go.GetComponent<UI.InputField>() : null;
+            if (field == null) return false;
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
+            return true;
+        }
+
+        private static GameObject Find(string name)
+        {
+            int hash = name.LastIndexOf('#');
+            int nth = 1;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+            else nth = 1;
             string[] path = name.Split('/');
             foreach (GameObject g in Engine.LiveObjects())
-            {
-                UI.InputField field = g.name == path[path.Length - 1] && HasAncestors(g.transform, path) ? g.GetComponent<UI.InputField>() : null;
-                if (field == null) continue;
-                field.text = text;
-                field.onEndEdit.Invoke(field.text);
-                return true;
-            }
-            return false;
+                if (g.name == path[path.Length - 1] && HasAncestors(g.transform, path) && --nth == 0) return g;
+            return null;
         }
 
         private static bool HasAncestors(Transform t, string[] path)
