@@ -305,8 +305,9 @@ public partial class ZooServer
     }
 
     /// <summary>
-    /// Developer codes: an animal or building archetype id puts one in the inventory;
-    /// "coins|tickets|food|xp amount" gives that currency.
+    /// Developer codes: an animal or building archetype id puts one in the inventory (an animal's
+    /// id with a number, as "Lion 5", at that level); "coins|tickets|food|xp amount" gives that
+    /// currency.
     /// </summary>
     protected override int DoCommandCheatCode(string strUserGuid, string cheatCode, out ZooReward zooReward, out Currency reward, out ServerUserState userState)
     {
@@ -318,14 +319,19 @@ public partial class ZooServer
         {
             return Fail(user == null ? NetworkConstantsZoo.k_Result_InvalidGuid : NetworkConstantsZoo.k_Result_InvalidParameter);
         }
-        Archetype archetype = Arch(cheatCode);
         string[] parts = cheatCode.Split(' ');
-        float amount;
-        if (archetype is AnimalArchetype || (archetype is PlaceableArchetype && !(archetype is HabitatArchetype)))
+        Archetype archetype = Arch(parts[0]);
+        float amount = 0;
+        bool counted = parts.Length == 2 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount) && amount > 0;
+        if ((archetype is AnimalArchetype && (parts.Length == 1 || counted)) || (archetype is PlaceableArchetype && !(archetype is HabitatArchetype) && parts.Length == 1))
         {
             zooReward = Grant(user, archetype is AnimalArchetype ? new ZooReward { AnimalId = archetype.Id } : new ZooReward { BuildingId = archetype.Id });
+            if (counted)
+            {
+                zooReward.AnimalRewarded.Level = (int)amount;
+            }
         }
-        else if (parts.Length == 2 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount) && amount > 0)
+        else if (counted)
         {
             switch (parts[0].ToLowerInvariant())
             {
