@@ -43,11 +43,12 @@ namespace Game.Tests
 
         /// <summary>
         /// An animal or a building granted by a cheat code, placed from the inventory (an animal
-        /// into a new habitat of its kind); its stored instance.
+        /// into the habitat of its kind, a new one if there is none); its stored instance.
         /// </summary>
         private ArchetypeInstance Place(string archetypeId)
         {
             Cheat(archetypeId);
+            archetypeId = archetypeId.Split(' ')[0];
             ArchetypeInstance granted = _stored.Board.ZooInventory.Instances.Values.Single(i => i.ArchetypeID == archetypeId);
             TapUntil("_inventoryButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerInventory>());
             if (granted is BuildingInstance)
@@ -55,8 +56,12 @@ namespace Game.Tests
                 TapUntil("_buildingsToggle", () => Dump<ScreenControllerInventory>().Contains("_" + archetypeId.ToUpperInvariant()));
             }
             Host.Tap("ScreenViewInventory/Breed_AnimalSlot(Clone)/_controlInput");
-            TapUntil("ScreenViewInventory/_placeButton", () => BoardBehaviour.Instance.ZooState == eZooStates.PlaceFromInventory);
-            TapUntil("_buttonEditAccept", () => _stored.Board.Instances.ContainsKey(granted.Id));
+            // An animal whose habitat stands goes into it at once; anything else is placed first.
+            TapUntil("ScreenViewInventory/_placeButton", () => BoardBehaviour.Instance.ZooState == eZooStates.PlaceFromInventory || _stored.Board.Instances.ContainsKey(granted.Id));
+            if (BoardBehaviour.Instance.ZooState == eZooStates.PlaceFromInventory)
+            {
+                TapUntil("_buttonEditAccept", () => _stored.Board.Instances.ContainsKey(granted.Id));
+            }
             return granted;
         }
 
@@ -211,6 +216,54 @@ namespace Game.Tests
             Assert.True(center.InvestigationSlots[1].bUnlocked);
             Assert.Equal(coins - 1000, _stored.User.Currency.Coins);
             Assert.DoesNotContain("SlotLocked1", Dump<ScreenControllerInvestigation>());
+        }
+
+        [Fact]
+        public void NestSlotsSkipUnlockAndHatch()
+        {
+            StartAndCloseRewards();
+            Cheat("tickets 100");
+            Place("Lion 5");
+            Place("Lion 5");
+            BreedingCenterInstance center = (BreedingCenterInstance)Place("BreedingCenter");
+            TapUntil("BreedingCenter", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerBreedingCenter>());
+
+            // Two adult lions bred in the first nest.
+            Host.Tap("ScreenViewBreedingCenter/Breed_AnimalSlot(Clone)/_controlInput");
+            Host.Tap("ScreenViewBreedingCenter/Breed_AnimalSlot(Clone)/_controlInput#2");
+            TapUntil("_breedButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerBreedingPopup>());
+            TapUntil("ButtonWaitCompatibility", () => Nest(0).Contains("_nestButton"));
+            BreedInstance breed = (BreedInstance)_stored.Board.Instances[center.BreedSlots[0].BreedInstanceId];
+
+            // Skipped for premium coins, the nest's lion is ready.
+            float tickets = _stored.User.Currency.PremiumCoins;
+            TapUntil("_nestView0/_nestButton", () => breed.DateToCollect <= System.DateTime.UtcNow && _stored.User.Currency.PremiumCoins < tickets
+                                                      && BoardBehaviour.Instance.ZooBoard.BreedInstances[breed.Id].DateToCollect <= TimeSpanGame.Now());
+
+            // The finished nest shows its newborn, which goes into the lions' habitat.
+            int lions = _stored.Board.Instances.Values.Count(i => i.ArchetypeID == "Lion");
+            TapUntil("_nestView0/_nestButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerBreedingNewAnimal>());
+            Assert.Contains("_rarityText: \"_COMMON\"", Dump<ScreenControllerBreedingNewAnimal>());
+            TapUntil("ButtonClaim", () => center.BreedSlots[0].BreedInstanceId == System.Guid.Empty);
+            RunUntil(() => _stored.Board.Instances.Values.Count(i => i.ArchetypeID == "Lion") == lions + 1 && Still());
+            Assert.False(_stored.Board.Instances.ContainsKey(breed.Id));
+
+            float coins = _stored.User.Currency.Coins;
+            TapUntil("BreedingCenter", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerBreedingCenter>());
+            Assert.Contains("_availableObject", Nest(0));
+            Assert.Contains("_lockedObject", Nest(1));
+            TapUntil("_nestView1/_nestButton", () => Nest(1).Contains("_availableObject"));
+            Assert.True(center.BreedSlots[1].bUnlocked);
+            Assert.Equal(coins - 1000, _stored.User.Currency.Coins);
+        }
+
+        /// <summary>
+        /// One nest of the breeding centre as the dump shows it.
+        /// </summary>
+        private static string Nest(int slot)
+        {
+            GameObject nest = GameObject.Find("_nestView" + slot);
+            return nest != null ? Host.Dump(nest) : string.Empty;
         }
     }
 }
