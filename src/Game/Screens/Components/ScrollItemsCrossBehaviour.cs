@@ -139,6 +139,7 @@ namespace Game.Screens.Components
 
 				if(buyAnimalResult.IsOK)
 				{
+					AnimalAdn.SpendAdnPoints(_animalArchetype);
 				}
 				else
 				{
