@@ -77,11 +77,28 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The stored zoo's instances, read again if the server's thread changed them meanwhile.
+        /// </summary>
+        private List<ArchetypeInstance> StoredInstances()
+        {
+            while (true)
+            {
+                try
+                {
+                    return _stored.Board.Instances.Values.ToList();
+                }
+                catch (System.InvalidOperationException)
+                {
+                }
+            }
+        }
+
+        /// <summary>
         /// The server's one instance of a special building in the stored zoo.
         /// </summary>
         private T Stored<T>() where T : BuildingInstance
         {
-            return _stored.Board.Instances.Values.OfType<T>().Single();
+            return StoredInstances().OfType<T>().Single();
         }
 
         /// <summary>
@@ -107,28 +124,43 @@ namespace Game.Tests
             StartAndCloseRewards();
             Cheat("tickets 100");
 
-            Host.Tap("Headquarters");
             HeadquartersInstance headquarters = Stored<HeadquartersInstance>();
-            // The offers are shown, and answer taps, once the server has saved them.
-            RunUntil(() => headquarters.Offers.Count == HeadquartersInstance.k_maxOffers && ScreenManager.Instance.IsScreenVisible<ScreenControllerHeadquarters>()
-                           && !Dump<ScreenControllerHeadquarters>().Contains("nameText: \"\""));
+            OpenHeadquarters();
+            Assert.Equal(HeadquartersInstance.k_maxOffers, headquarters.Offers.Count);
 
-            // Fuel or DNA, paid in premium coins, is among any six offers of this content.
+            // The first offer bought: fuel or DNA at once; an animal or a decoration is placed on
+            // the board first, and the headquarters opened again.
             List<HeadquartersOffer> offers = headquarters.Offers;
-            int bought = offers.FindIndex(o => o.offerType == HeadquartersOffer.OfferType.Dna || o.offerType == HeadquartersOffer.OfferType.Fuel);
-            float tickets = _stored.User.Currency.PremiumCoins;
-            Assert.Contains("_items" + bought + "\n", Dump<ScreenControllerHeadquarters>());
-            Host.Tap("_items" + bought + "/_buyButton");
-            RunUntil(() => offers[bought].consumed && !Dump<ScreenControllerHeadquarters>().Contains("_items" + bought + "\n"));
-            Assert.True(_stored.User.Currency.PremiumCoins < tickets);
+            float spent = _stored.User.Currency.Coins + _stored.User.Currency.PremiumCoins;
+            Host.Tap("_items0/_buyButton");
+            RunUntil(() => offers[0].consumed && (BoardBehaviour.Instance.ZooState == eZooStates.PlaceFromInventory || !Dump<ScreenControllerHeadquarters>().Contains("_items0\n")));
+            if (BoardBehaviour.Instance.ZooState == eZooStates.PlaceFromInventory)
+            {
+                TapUntil("_buttonEditAccept", () => BoardBehaviour.Instance.ZooState == eZooStates.Normal);
+                OpenHeadquarters();
+            }
+            Assert.DoesNotContain("_items0\n", Dump<ScreenControllerHeadquarters>());
+            Assert.True(_stored.User.Currency.Coins + _stored.User.Currency.PremiumCoins < spent);
 
-            tickets = _stored.User.Currency.PremiumCoins;
+            float tickets = _stored.User.Currency.PremiumCoins;
             Host.Tap("_resetButton");
             RunUntil(() => Host.Tap("_payButton"));
-            RunUntil(() => headquarters.Offers != offers && Dump<ScreenControllerHeadquarters>().Contains("_items" + bought + "\n"));
+            RunUntil(() => headquarters.Offers != offers && Dump<ScreenControllerHeadquarters>().Contains("_items0\n"));
             Assert.Equal(HeadquartersInstance.k_maxOffers, headquarters.Offers.Count);
             Assert.DoesNotContain(headquarters.Offers, o => o.consumed);
             Assert.True(_stored.User.Currency.PremiumCoins < tickets);
+        }
+
+        /// <summary>
+        /// The headquarters tapped on the board; its offers are shown, and answer taps, once the
+        /// server holds them.
+        /// </summary>
+        private void OpenHeadquarters()
+        {
+            HeadquartersInstance headquarters = Stored<HeadquartersInstance>();
+            TapUntil("Headquarters", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerHeadquarters>());
+            RunUntil(() => headquarters.Offers.Count == HeadquartersInstance.k_maxOffers && !Dump<ScreenControllerHeadquarters>().Contains("nameText: \"\"")
+                           && BoardBehaviour.Instance.ZooBoard.Headquarters.Offers.Count == HeadquartersInstance.k_maxOffers);
         }
 
         [Fact]
@@ -206,7 +238,9 @@ namespace Game.Tests
             float food = _stored.User.Currency.Food;
             TapUntil("SkipButtons0", () => Dump<ScreenControllerInvestigation>().Contains("ClaimButtonTexts0: \"_CLAIM\""));
             Assert.True(_stored.User.Currency.PremiumCoins < tickets);
-            RunUntil(() => !_stored.Board.Instances.ContainsKey(research));
+            InvestigationCenterInstance shown = (InvestigationCenterInstance)BoardBehaviour.Instance.ZooBoard.Instances[center.Id];
+            RunUntil(() => shown.InvestigationSlots[0].InvestigationInstanceId == System.Guid.Empty);
+            Assert.False(_stored.Board.Instances.ContainsKey(research));
             Assert.Contains("ResearchFood", _stored.Board.BoughtUpgrades);
             Assert.Equal(food + 50, _stored.User.Currency.Food);
 
@@ -241,11 +275,12 @@ namespace Game.Tests
                                                       && BoardBehaviour.Instance.ZooBoard.BreedInstances[breed.Id].DateToCollect <= TimeSpanGame.Now());
 
             // The finished nest shows its newborn, which goes into the lions' habitat.
-            int lions = _stored.Board.Instances.Values.Count(i => i.ArchetypeID == "Lion");
+            int lions = StoredInstances().Count(i => i.ArchetypeID == "Lion");
             TapUntil("_nestView0/_nestButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerBreedingNewAnimal>());
             Assert.Contains("_rarityText: \"_COMMON\"", Dump<ScreenControllerBreedingNewAnimal>());
             TapUntil("ButtonClaim", () => center.BreedSlots[0].BreedInstanceId == System.Guid.Empty);
-            RunUntil(() => _stored.Board.Instances.Values.Count(i => i.ArchetypeID == "Lion") == lions + 1 && Still());
+            RunUntil(() => StoredInstances().Count(i => i.ArchetypeID == "Lion") == lions + 1 && Still()
+                           && BoardBehaviour.Instance.ZooBoard.BreedingCenter.BreedSlots[0].BreedInstanceId == System.Guid.Empty);
             Assert.False(_stored.Board.Instances.ContainsKey(breed.Id));
 
             float coins = _stored.User.Currency.Coins;
@@ -264,6 +299,55 @@ namespace Game.Tests
         {
             GameObject nest = GameObject.Find("_nestView" + slot);
             return nest != null ? Host.Dump(nest) : string.Empty;
+        }
+
+        [Fact]
+        public void DnaCentreBuysDnaAndSpendsItOnAHybrid()
+        {
+            StartAndCloseRewards();
+            Cheat("tickets 100");
+            Place("Liger");
+
+            // The DNA centre opens once its campaign mission has been seen, from the balloon of
+            // the scientist who gives it.
+            RunUntil(() => Balloon("Scientist") != null);
+            TapUntil(Balloon("Scientist"), () => ScreenManager.Instance.IsScreenVisible<ScreenControllerMissions>());
+            Assert.Contains("_missionTitle: \"Mission_Campaign_226\"", Dump<ScreenControllerMissions>());
+            TapUntil("ScreenViewMissions/_exitButton", () => !ScreenManager.Instance.IsScreenVisible<ScreenControllerMissions>());
+            TapUntil("GeneticReserve", () => Dump<ScreenControllerAdnCenter>().Contains("_fatherFreedText: \"0/1\""));
+
+            // The liger's parents' DNA, bought in the centre's popup.
+            TapUntil("_buyADNButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerAdnPopup>());
+            TapUntil("ControlInputBuyAdn1", () => Dump<ScreenControllerAdnCenter>().Contains("_fatherFreedText: \"1/1\""));
+            TapUntil("_buyADNButton", () => ScreenManager.Instance.IsScreenVisible<ScreenControllerAdnPopup>());
+            TapUntil("ControlInputBuyAdn2", () => Dump<ScreenControllerAdnCenter>().Contains("_motherFreedText: \"1/1\""));
+            Assert.Equal(1, _stored.Adn["Lion"].AdnPoints);
+            Assert.Equal(1, _stored.Adn["Tiger"].AdnPoints);
+
+            // The hybrid bought into the ligers' habitat spends its parents' DNA.
+            float tickets = _stored.User.Currency.PremiumCoins;
+            TapUntil("_buyCrossButton", () => _stored.Adn["Lion"].AdnPoints == 0 && _stored.Adn["Tiger"].AdnPoints == 0);
+            Assert.Equal(2, StoredInstances().Count(i => i.ArchetypeID == "Liger"));
+            Assert.Equal(tickets - 20, _stored.User.Currency.PremiumCoins);
+            Assert.Contains("Liger(Clone)", Dump<ScreenControllerBreedingNewAnimal>());
+        }
+
+        /// <summary>
+        /// The tap's name for the balloon over a staff member's head.
+        /// </summary>
+        private static string Balloon(string characterId)
+        {
+            int n = 0;
+            foreach (GameObject balloon in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == "BalloonChracter(Clone)"))
+            {
+                n++;
+                Framework.GUI.Controller.ControlInput input = balloon.transform.GetChild(1).GetComponent<Framework.GUI.Controller.ControlInput>();
+                if (input != null && input.Tag is Game.Board.People.Person person && person.Archetype.Id == characterId)
+                {
+                    return "BalloonChracter(Clone)/Child1#" + n;
+                }
+            }
+            return null;
         }
     }
 }
