@@ -56,7 +56,7 @@ namespace UnityEngine
         private static GameObject Find(string name)
         {
             int hash = name.LastIndexOf('#');
-            int nth = 1;
+            int nth;
             if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
             else nth = 1;
             string[] path = name.Split('/');
@@ -76,7 +76,8 @@ namespace UnityEngine
         }
 
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
-        /// per line, indented two spaces a level, with the text of a Text component after the name.</summary>
+        /// per line, indented two spaces a level, with the text of a Text component (or of an input
+        /// field) after the name.</summary>
         public static string Dump(GameObject root = null)
         {
             StringBuilder sb = new StringBuilder();
