@@ -20,10 +20,10 @@ namespace UnityEngine
         /// <summary>Delivers pointer down, up and click to the first (or <paramref name="nth"/>) active
         /// live object named <paramref name="name"/> (depth-first over the roots, as the dump lists
         /// them), bubbling to the first ancestor that handles each event as Unity's input module does,
-        /// at the object's point on the main camera's screen. A name "A/B" is a B under the first A.
-        /// An object that handles neither is tapped through, as by a physics raycaster: the tap lands
-        /// on the nearest box collider under that point that does. False when there is no such
-        /// object.</summary>
+        /// at the object's point on the main camera's screen. A name "a/b" is an object b with an
+        /// ancestor a, and "name#N" the N-th such object. An object that handles neither is tapped
+        /// through, as by a physics raycaster: the tap lands on the nearest box collider under that
+        /// point that does. False when there is no such object.</summary>
         public static bool Tap(string name, int nth = 1)
         {
             GameObject go = Find(name, nth);
@@ -52,22 +52,18 @@ namespace UnityEngine
         }
 
         /// <summary>Types <paramref name="text"/> into the input field of the first active live object
-        /// named <paramref name="name"/> and ends the edit, as the user's keyboard would: the field's
+        /// named <paramref name="name"/> (as for Tap) and ends the edit, as the user's keyboard would: the field's
         /// text is set, the object, selected while typing, gets OnUpdateSelected, and its onEndEdit
         /// fires. False when there is no such enabled field.</summary>
         public static bool TypeText(string name, string text)
         {
-            foreach (GameObject g in Engine.LiveObjects())
-            {
-                if (g.name != name) continue;
-                UI.InputField field = g.GetComponent<UI.InputField>();
-                if (field == null || !field.isActiveAndEnabled) return false;
-                field.text = text;
-                ExecuteEvents.Execute(g, new BaseEventData(EventSystem.current), ExecuteEvents.updateSelectedHandler);
-                field.onEndEdit.Invoke(field.text);
-                return true;
-            }
-            return false;
+            GameObject g = Find(name, 1);
+            UI.InputField field = g != null ? g.GetComponent<UI.InputField>() : null;
+            if (field == null || !field.isActiveAndEnabled) return false;
+            field.text = text;
+            ExecuteEvents.Execute(g, new BaseEventData(EventSystem.current), ExecuteEvents.updateSelectedHandler);
+            field.onEndEdit.Invoke(field.text);
+            return true;
         }
 
         /// <summary>Drags the slider of the first active live object named <paramref name="name"/> to
@@ -113,22 +109,26 @@ namespace UnityEngine
             return true;
         }
 
-        // The nth active live object named by a name or an "A/B" path (see Tap).
+        // The nth active live object named by a name, "a/b" or "name#N" (see Tap).
         private static GameObject Find(string name, int nth)
         {
-            GameObject go = null;
-            IEnumerable<GameObject> scope = Engine.LiveObjects();
-            string[] parts = name.Split('/');
-            for (int p = 0; p < parts.Length; p++)
+            int hash = name.LastIndexOf('#');
+            int counted;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out counted)) { name = name.Substring(0, hash); nth = counted; }
+            string[] path = name.Split('/');
+            foreach (GameObject g in Engine.LiveObjects())
+                if (g.name == path[path.Length - 1] && HasAncestors(g.transform, path) && --nth == 0) return g;
+            return null;
+        }
+
+        private static bool HasAncestors(Transform t, string[] path)
+        {
+            for (int i = path.Length - 2; i >= 0; i--)
             {
-                go = null;
-                int skip = p == parts.Length - 1 ? nth : 1;
-                foreach (GameObject g in scope)
-                    if (g.name == parts[p] && --skip == 0) { go = g; break; }
-                if (go == null) return null;
-                scope = Engine.Walk(go);
+                do t = t.parent; while (t != null && t.gameObject.name != path[i]);
+                if (t == null) return false;
             }
-            return go;
+            return true;
         }
 
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
@@ -202,6 +202,8 @@ namespace UnityEngine
             foreach (FieldInfo f in Serialized.Fields(owner.GetType()))
             {
                 if (f.DeclaringType.Assembly == Serialized.EngineAssembly && f.GetCustomAttribute<BlankFill>() == null) continue;
+                // The editor sets no field it hides: the scene holds it empty.
+                if (f.GetCustomAttribute<HideInInspector>() != null) continue;
                 object current = f.GetValue(owner);
                 Type t = f.FieldType;
                 Type element = t.IsArray ? t.GetElementType() : Serialized.IsList(t) ? t.GetGenericArguments()[0] : null;
@@ -236,6 +238,7 @@ namespace UnityEngine
                 if (current is Object o ? !Object.IsNull(o) : current != null) continue;
                 object value = null;
                 if (t == typeof(string)) value = "";
+                // An array of the engine's colours or vectors holds as many as one of objects.
                 else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), t.GetElementType().IsValueType && t.GetElementType().Assembly == Serialized.EngineAssembly ? BlankCollectionCount : 0);
                 else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
                 else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneComponents);
@@ -248,9 +251,12 @@ namespace UnityEngine
         // there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
-            if (t == typeof(GameObject) && sceneComponents != null)
+            if (sceneComponents != null && (t == typeof(GameObject) || t == typeof(Transform)))
+            {
+                // A scene object named after the field is the one the field holds.
                 foreach (Component linked in sceneComponents)
-                    if (linked != owner && linked.gameObject.name == name) return linked.gameObject;
+                    if (linked != owner && linked.gameObject.name == name) return t == typeof(GameObject) ? (Object)linked.gameObject : linked.transform;
+            }
             if (t == typeof(GameObject)) return NewChild(owner, name, true);
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))

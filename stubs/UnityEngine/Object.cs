@@ -16,6 +16,8 @@ namespace UnityEngine
         // Set on a prefab's blank placeholder, a blank object filled into a field, and their clones and
         // children: see Transform.GetChild/Find.
         internal bool m_Placeholder;
+        // Set on the root of a clone of a prefab's placeholder: see GameObject.GetComponentsInChildren.
+        internal bool m_PrefabInstance;
 
         public string name
         {
@@ -152,6 +154,7 @@ namespace UnityEngine
                 if (pair.Key is Component sc && !(sc is Transform))
                     CopyFields(sc, (Component)pair.Value, map);
             root.name = srcGo.name + "(Clone)";
+            root.m_PrefabInstance = srcGo.m_IsAsset && srcGo.m_Placeholder;
 
             Transform rt = root.transform;
             if (position.HasValue)
