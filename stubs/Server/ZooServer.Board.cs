@@ -552,7 +552,7 @@ public partial class ZooServer
             return Fail(user == null ? NetworkConstantsZoo.k_Result_InvalidGuid : NetworkConstantsZoo.k_Result_InvalidParameter);
         }
         ArchetypeInstance instance = Instance<ArchetypeInstance>(user, strInstanceGuid);
-        MissionInstance mission = skip == NetworkConstantsZoo.eSkipTimeParam.SkipMissionObjective ? Mission(user, strInstanceGuid) : null;
+        MissionInstance mission = skip == NetworkConstantsZoo.eSkipTimeParam.SkipMissionObjective ? MissionOfObjective(user, strInstanceGuid) : null;
         if (instance == null && mission == null)
         {
             return Fail(NetworkConstantsZoo.k_Result_DataNotPresent);
@@ -569,7 +569,7 @@ public partial class ZooServer
             case NetworkConstantsZoo.eSkipTimeParam.SkipCrossBreed: ((BreedInstance)instance).DateToCollect = now; break;
             case NetworkConstantsZoo.eSkipTimeParam.SkipCrop: ((CropInstance)instance).DateToCollect = now; break;
             case NetworkConstantsZoo.eSkipTimeParam.SkipInvestigationTime: ((InvestigationInstance)instance).DateToCollect = now; break;
-            case NetworkConstantsZoo.eSkipTimeParam.SkipMissionObjective: SkipObjective(mission); break;
+            case NetworkConstantsZoo.eSkipTimeParam.SkipMissionObjective: SkipObjective(mission, strInstanceGuid); break;
         }
         return Ok;
     }

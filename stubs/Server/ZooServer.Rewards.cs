@@ -119,9 +119,17 @@ public partial class ZooServer
         user.Board.Instances.Remove(id);
     }
 
-    private static void SkipObjective(MissionInstance mission)
+    /// <summary>
+    /// A skipped objective is named by its own id: the active mission that holds it.
+    /// </summary>
+    private static MissionInstance MissionOfObjective(ZooUser user, string strObjectiveGuid)
     {
-        Condition objective = mission.Objectives.Find(o => o.Skippable && !o.Skipped);
+        return user.Missions.ActiveMissions.Find(m => m.Objectives.Exists(o => o.Id.ToString() == strObjectiveGuid));
+    }
+
+    private static void SkipObjective(MissionInstance mission, string strObjectiveGuid)
+    {
+        Condition objective = mission.Objectives.Find(o => o.Id.ToString() == strObjectiveGuid && o.Skippable);
         if (objective != null)
         {
             objective.Skipped = true;
