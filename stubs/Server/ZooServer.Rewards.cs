@@ -66,6 +66,12 @@ public partial class ZooServer
         reward = isDeclineEvent ? new Currency() : MissionReward(user, archetype, iScore);
         Give(user, reward);
         RemoveMission(user, mission.Id);
+        // A claimed mission is accomplished, so it is not offered again; an event may come back.
+        if (!archetype.IsEvent)
+        {
+            user.Stats.SetSpecificStat(ZooStats.eStat.MissionAccomplished, archetype.Id, 1);
+            statsChanged.SetSpecificStat(ZooStats.eStat.MissionAccomplished, archetype.Id, 1);
+        }
         if (!archetype.IsDaily && !archetype.IsTemporal && !archetype.IsEvent)
         {
             List<string> completed;

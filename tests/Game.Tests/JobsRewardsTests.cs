@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using Framework.GUI;
+using Game.Docs.Shared;
+using Game.Docs.Shared.Archetypes.Missions;
+using Game.Screens;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Missions, rewards and the store, each from the first start as a user goes through it.
+    /// </summary>
+    public class JobsRewardsTests : GameTest
+    {
+        private ZooServer.ZooUser Stored
+        {
+            get { return Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString()); }
+        }
+
+        private static bool Visible<T>() where T : ScreenController, new()
+        {
+            return Loaded<T>() && ScreenManager.Instance.IsScreenVisible<T>();
+        }
+
+        /// <summary>
+        /// Shown, with its transition over, so its buttons take taps.
+        /// </summary>
+        private static bool Shown<T>() where T : ScreenController, new()
+        {
+            return Visible<T>() && !ScreenManager.Instance.IsInTransitionOrLoadingState();
+        }
+
+        /// <summary>
+        /// Taps the object named last in a path "a/b" (b below a), picking which of the objects
+        /// of that name it is in the dump's order, as a player reading the screen would.
+        /// </summary>
+        private static bool Tap(string path)
+        {
+            string[] names = path.Split('/');
+            List<string> chain = new List<string>();
+            int nth = 0;
+            foreach (string line in Host.Dump().Split('\n'))
+            {
+                string trimmed = line.TrimStart(' ');
+                int depth = (line.Length - trimmed.Length) / 2;
+                int text = trimmed.IndexOf(": \"", StringComparison.Ordinal);
+                string name = text < 0 ? trimmed : trimmed.Substring(0, text);
+                chain.RemoveRange(Math.Min(depth, chain.Count), chain.Count - Math.Min(depth, chain.Count));
+                if (name == names[names.Length - 1] && ++nth > 0 && (names.Length == 1 || chain.Contains(names[0])))
+                {
+                    return Host.Tap(name, nth);
+                }
+                chain.Add(name);
+            }
+            return false;
+        }
+
+        private static string Dump<T>() where T : ScreenController, new()
+        {
+            return Host.Dump(ScreenManager.Instance.GetScreen<T>().gameObject);
+        }
+
+        /// <summary>
+        /// The first start to the map, where the new user's login reward is shown first; its claim
+        /// (taken at login) closes it once the screen lets input through.
+        /// </summary>
+        private void StartPastDailyReward()
+        {
+            StartToMap();
+            RunUntil(() => Visible<ScreenControllerDailyRewards>());
+            RunUntil(() => { Host.Tap("_claimButton"); return !Visible<ScreenControllerDailyRewards>(); });
+        }
+
+        [Fact]
+        public void AMissionObjectiveIsSkippedAndTheMissionsRewardClaimed()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            float coins = stored.User.Coins;
+            float premium = stored.User.PremiumCoins;
+            MissionArchetype archetype = BoardBehaviour.Instance.MissionManager.ArchetypeDB.Missions["Mission_Campaign_002"];
+
+            // The keeper's balloon opens his mission.
+            RunUntil(() => Tap("BalloonChracter(Clone)/Child1") && Shown<ScreenControllerMissions>(), 900);
+            Assert.Contains("_missionTitle: \"Mission_Campaign_002\"", Dump<ScreenControllerMissions>());
+            Assert.Contains("ObjectiveSkipButtonTexts0: \"" + archetype.SkipCost + "\"", Dump<ScreenControllerMissions>());
+
+            Host.Tap("ObjectiveSkipButtons0");
+            RunUntil(() => Shown<ScreenControllerMissionsCompleted>());
+            Assert.Equal(premium - archetype.SkipCost, stored.User.PremiumCoins);
+            Assert.True(stored.Missions.ActiveMissions.Find(m => m.ArchetypeID == archetype.Id).Objectives[0].Skipped);
+            Assert.Contains("_missionRewardCoins: \"" + (int)archetype.MissionReward.Coins + "\"", Dump<ScreenControllerMissionsCompleted>());
+
+            Host.Tap("_claimButton");
+            RunUntil(() => !Visible<ScreenControllerMissionsCompleted>());
+            Assert.Equal(coins + archetype.MissionReward.Coins, stored.User.Coins);
+            Assert.Equal(archetype.MissionReward.Experience, stored.User.XP);
+            Assert.DoesNotContain(stored.Missions.ActiveMissions, m => m.ArchetypeID == archetype.Id);
+            Assert.Contains(archetype.Id, stored.Missions.CompletedMissions[archetype.MissionType]);
+            Assert.Null(BoardBehaviour.Instance.MissionManager.GetMissionInstanceByArchetype(archetype));
+            RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)stored.User.Coins).ToString("#,0") + "\""));
+            Assert.Contains("_premiumCoinText: \"" + (int)stored.User.PremiumCoins + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
+        }
+    }
+}
