@@ -83,7 +83,8 @@ namespace Game.Tests
             MissionArchetype archetype = BoardBehaviour.Instance.MissionManager.ArchetypeDB.Missions["Mission_Campaign_002"];
 
             // The keeper's balloon opens his mission.
-            RunUntil(() => Tap("BalloonChracter(Clone)/Child1") && Shown<ScreenControllerMissions>(), 900);
+            RunUntil(() => Visible<ScreenControllerMissions>() || (Tap("BalloonChracter(Clone)/Child1") && false), 900);
+            RunUntil(() => Shown<ScreenControllerMissions>());
             Assert.Contains("_missionTitle: \"Mission_Campaign_002\"", Dump<ScreenControllerMissions>());
             Assert.Contains("ObjectiveSkipButtonTexts0: \"" + archetype.SkipCost + "\"", Dump<ScreenControllerMissions>());
 
@@ -102,6 +103,39 @@ namespace Game.Tests
             Assert.Null(BoardBehaviour.Instance.MissionManager.GetMissionInstanceByArchetype(archetype));
             RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)stored.User.Coins).ToString("#,0") + "\""));
             Assert.Contains("_premiumCoinText: \"" + (int)stored.User.PremiumCoins + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
+        }
+
+        [Fact]
+        public void TheLoginRewardOfAnAnimalDayIsClaimedAsABox()
+        {
+            StartToMap();
+            ZooServer.ZooUser stored = Stored;
+            DailyRewards rewards = Framework.IO.DocumentService.DocumentService.Instance.GetDocument<DailyRewards>("DailyRewards");
+            RunUntil(() => Shown<ScreenControllerDailyRewards>());
+            // A new user's first login is the first day, its coins paid at login.
+            Assert.Contains("_todaySlot\n      _textMultiplier: \"x" + (int)rewards.Rewards[0].RewardCoins + "\"", Dump<ScreenControllerDailyRewards>());
+            Assert.Contains("_videoButton", Dump<ScreenControllerDailyRewards>());
+            Assert.Equal(1, stored.User.DailyRewardCounter);
+            RunUntil(() => { Host.Tap("_claimButton"); return !Visible<ScreenControllerDailyRewards>(); });
+
+            // The seventh day in a row gives a random animal.
+            stored.User.DailyRewardCounter = 6;
+            stored.User.LastLoginDate = DateTime.UtcNow.AddDays(-1);
+            Host.Reset();
+            Player.Program.Boot();
+            RunUntil(() => Shown<ScreenControllerDailyRewards>(), 900);
+            Assert.Contains("_todaySlot\n      _textMultiplier: \"???\"", Dump<ScreenControllerDailyRewards>());
+            Assert.DoesNotContain("_videoButton", Dump<ScreenControllerDailyRewards>());
+            Assert.Empty(stored.Board.ZooInventory.AnimalInstances);
+
+            RunUntil(() => { Host.Tap("_claimButton"); return !Visible<ScreenControllerDailyRewards>(); });
+            RunUntil(() => Shown<ScreenControllerZooReward>());
+            AnimalInstance animal = Assert.Single(stored.Board.ZooInventory.AnimalInstances.Values);
+            Assert.Contains(rewards.AnimalRandomList, a => a.AnimalArchetypeId == animal.ArchetypeID);
+            Assert.True(BoardBehaviour.Instance.ZooBoard.ZooInventory.AnimalInstances.ContainsKey(animal.Id));
+            // The box's roulette turns, then offers to place the animal.
+            RunUntil(() => Dump<ScreenControllerZooReward>().Contains("_placeButton"));
+            Assert.False(stored.DailyAnimalPending);
         }
     }
 }
