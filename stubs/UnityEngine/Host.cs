@@ -132,7 +132,7 @@ namespace UnityEngine
             Fill(component, 0, path, sceneComponents);
         }
 
-        private const int BlankCollectionCount = 4;
+        private const int BlankCollectionCount = 10;
 
         private static void Fill(Component owner, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
