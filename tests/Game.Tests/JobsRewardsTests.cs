@@ -137,5 +137,27 @@ namespace Game.Tests
             RunUntil(() => Dump<ScreenControllerZooReward>().Contains("_placeButton"));
             Assert.False(stored.DailyAnimalPending);
         }
+
+        [Fact]
+        public void AVideoRewardFindsNoVideoAndGrantsNothing()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            float coins = stored.User.Coins;
+            float premium = stored.User.PremiumCoins;
+
+            RunUntil(() => Host.Tap("_videoRewardsButton") && Shown<ScreenControllerVideoRewards>());
+            Assert.Contains("_videoRewardsText: \"_VIDEO_REWARDS_DESCRIPTION\"", Dump<ScreenControllerVideoRewards>());
+            Assert.Equal(0, BoardBehaviour.Instance.dailyAdsData.AdsWatched);
+
+            // The ad stand-in has no video: the screen closes on it and nothing is paid.
+            RunUntil(() => { Host.Tap("_joinButton"); return !Visible<ScreenControllerVideoRewards>(); });
+            RunUntil(() => !ScreenManager.Instance.IsInTransitionOrLoadingState());
+            Assert.Equal(0, BoardBehaviour.Instance.dailyAdsData.AdsWatched);
+            Assert.Null(BoardBehaviour.Instance.dailyAdsData.DateWatched);
+            Assert.Equal(coins, stored.User.Coins);
+            Assert.Equal(premium, stored.User.PremiumCoins);
+            Assert.Contains("_fremiumCoinText: \"" + ((int)coins).ToString("#,0") + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
+        }
     }
 }
