@@ -159,5 +159,42 @@ namespace Game.Tests
             Assert.Equal(premium, stored.User.PremiumCoins);
             Assert.Contains("_fremiumCoinText: \"" + ((int)coins).ToString("#,0") + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
         }
+
+        [Fact]
+        public void CurrencyPacksAreRefusedUnpaidAndTheFreePackHasNoVideo()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            float coins = stored.User.Coins;
+            float premium = stored.User.PremiumCoins;
+
+            // A pack of premium coins is bought through the billing stand-in, which answers
+            // unpaid: the store closes and nothing is granted.
+            RunUntil(() => Host.Tap("_premiumButton") && Shown<ScreenControllerIAP>());
+            Assert.Contains("_headerText: \"_IAP_HEADER_TICKETS\"", Dump<ScreenControllerIAP>());
+            Assert.Contains("_nameText: \"_IAP_TITLE_TICKETSPACK1\"", Dump<ScreenControllerIAP>());
+            string refused = null;
+            Action<string, int> onRefused = (message, code) => refused = message;
+            Prime31.GoogleIABManager.purchaseFailedEvent += onRefused;
+            Host.Tap("_buyButton");
+            RunUntil(() => !Visible<ScreenControllerIAP>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
+            Host.Frames(30);
+            Prime31.GoogleIABManager.purchaseFailedEvent -= onRefused;
+            Assert.Contains("tickets_pack_1", refused);
+            Assert.Equal(premium, stored.User.PremiumCoins);
+            Assert.Equal(premium, BoardBehaviour.Instance.User.PremiumCoins);
+
+            // The free pack of coins asks for a video, which the ad stand-in does not have.
+            RunUntil(() => Host.Tap("_fremiumButton") && Shown<ScreenControllerIAP>());
+            Assert.Contains("_headerText: \"_IAP_HEADER_COINS\"", Dump<ScreenControllerIAP>());
+            Assert.Contains("_nameText: \"_IAP_TITLE_FREECOINSPACK\"", Dump<ScreenControllerIAP>());
+            Tap("IAPPackage_Slot(Clone)/_buyButton");
+            RunUntil(() => !Visible<ScreenControllerIAP>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
+            Host.Frames(30);
+            Assert.NotNull(BoardBehaviour.Instance.dailyAdsData.DateFreeCoinsWatched);
+            Assert.Equal(coins, stored.User.Coins);
+            Assert.Equal(premium, stored.User.PremiumCoins);
+            Assert.Contains("_fremiumCoinText: \"" + ((int)coins).ToString("#,0") + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
+        }
     }
 }
