@@ -196,5 +196,40 @@ namespace Game.Tests
             Assert.Equal(premium, stored.User.PremiumCoins);
             Assert.Contains("_fremiumCoinText: \"" + ((int)coins).ToString("#,0") + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
         }
+
+        [Fact]
+        public void TheSpecialOfferShownAtMapLoadIsRefusedUnpaid()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            float premium = stored.User.PremiumCoins;
+            // The map asked for the running offer as it loaded.
+            RunUntil(() => BoardBehaviour.Instance.ZooBoard.OfferInstance != null);
+            OfferInstance offer = BoardBehaviour.Instance.ZooBoard.OfferInstance;
+            Assert.Equal(offer.ArchetypeID, stored.User.LastSpecialOffer);
+            Assert.True(stored.Board.Instances.ContainsKey(offer.Id));
+
+            RunUntil(() => Host.Dump(ScreenControllerMap.Controller.gameObject).Contains(offer.ArchetypeID + "(Clone)"));
+
+            RunUntil(() => Host.Tap("_specialOfferButton") && Shown<ScreenControllerSpecialOffer>());
+            // Two days left, or a moment less.
+            Assert.Matches("_timeText: \"(2d 0h|1d 23h)\"", Dump<ScreenControllerSpecialOffer>());
+            Assert.Contains("_amountText: \"x" + offer.Items[1].Amount + "\"", Dump<ScreenControllerSpecialOffer>());
+
+            // Buying goes to the billing stand-in, which answers unpaid: the offer stays.
+            string refused = null;
+            Action<string, int> onRefused = (message, code) => refused = message;
+            Prime31.GoogleIABManager.purchaseFailedEvent += onRefused;
+            Host.Tap("_buyButton");
+            RunUntil(() => !Visible<ScreenControllerSpecialOffer>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
+            Host.Frames(30);
+            Prime31.GoogleIABManager.purchaseFailedEvent -= onRefused;
+            Assert.Contains(Framework.IO.DocumentService.DocumentService.Instance.GetDocument<IAPDocument>("IAP").GetPackageByID(offer.ArchetypeID).AndroidId, refused);
+            Assert.Same(offer, BoardBehaviour.Instance.ZooBoard.OfferInstance);
+            Assert.True(stored.Board.Instances.ContainsKey(offer.Id));
+            Assert.Equal(premium, stored.User.PremiumCoins);
+            Assert.Empty(stored.Board.ZooInventory.AnimalInstances);
+            Assert.Contains(offer.ArchetypeID + "(Clone)", Host.Dump(ScreenControllerMap.Controller.gameObject));
+        }
     }
 }
