@@ -33,6 +33,15 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Taps the named object until the screen it opens is shown.
+        /// </summary>
+        private static void Open<T>(string path) where T : ScreenController, new()
+        {
+            RunUntil(() => Visible<T>() || (Tap(path) && false), 900);
+            RunUntil(() => Shown<T>());
+        }
+
+        /// <summary>
         /// Taps the object named last in a path "a/b" (b below a), picking which of the objects
         /// of that name it is in the dump's order, as a player reading the screen would.
         /// </summary>
@@ -80,12 +89,12 @@ namespace Game.Tests
             ZooServer.ZooUser stored = Stored;
             float coins = stored.User.Coins;
             float premium = stored.User.PremiumCoins;
-            MissionArchetype archetype = BoardBehaviour.Instance.MissionManager.ArchetypeDB.Missions["Mission_Campaign_002"];
 
             // The keeper's balloon opens his mission.
-            RunUntil(() => Visible<ScreenControllerMissions>() || (Tap("BalloonChracter(Clone)/Child1") && false), 900);
-            RunUntil(() => Shown<ScreenControllerMissions>());
-            Assert.Contains("_missionTitle: \"Mission_Campaign_002\"", Dump<ScreenControllerMissions>());
+            Open<ScreenControllerMissions>("BalloonChracter(Clone)/Child1");
+            MissionArchetype archetype = BoardBehaviour.Instance.MissionManager.GetActiveMission(ScreenControllerMissions.Controller.MissionInstanceID).Archetype as MissionArchetype;
+            Assert.Equal("Keeper", archetype.StartCharacterId);
+            Assert.Contains("_missionTitle: \"" + archetype.Name + "\"", Dump<ScreenControllerMissions>());
             Assert.Contains("ObjectiveSkipButtonTexts0: \"" + archetype.SkipCost + "\"", Dump<ScreenControllerMissions>());
 
             Host.Tap("ObjectiveSkipButtons0");
@@ -146,7 +155,7 @@ namespace Game.Tests
             float coins = stored.User.Coins;
             float premium = stored.User.PremiumCoins;
 
-            RunUntil(() => Host.Tap("_videoRewardsButton") && Shown<ScreenControllerVideoRewards>());
+            Open<ScreenControllerVideoRewards>("_videoRewardsButton");
             Assert.Contains("_videoRewardsText: \"_VIDEO_REWARDS_DESCRIPTION\"", Dump<ScreenControllerVideoRewards>());
             Assert.Equal(0, BoardBehaviour.Instance.dailyAdsData.AdsWatched);
 
@@ -170,7 +179,7 @@ namespace Game.Tests
 
             // A pack of premium coins is bought through the billing stand-in, which answers
             // unpaid: the store closes and nothing is granted.
-            RunUntil(() => Host.Tap("_premiumButton") && Shown<ScreenControllerIAP>());
+            Open<ScreenControllerIAP>("_premiumButton");
             Assert.Contains("_headerText: \"_IAP_HEADER_TICKETS\"", Dump<ScreenControllerIAP>());
             Assert.Contains("_nameText: \"_IAP_TITLE_TICKETSPACK1\"", Dump<ScreenControllerIAP>());
             string refused = null;
@@ -185,7 +194,7 @@ namespace Game.Tests
             Assert.Equal(premium, BoardBehaviour.Instance.User.PremiumCoins);
 
             // The free pack of coins asks for a video, which the ad stand-in does not have.
-            RunUntil(() => Host.Tap("_fremiumButton") && Shown<ScreenControllerIAP>());
+            Open<ScreenControllerIAP>("_fremiumButton");
             Assert.Contains("_headerText: \"_IAP_HEADER_COINS\"", Dump<ScreenControllerIAP>());
             Assert.Contains("_nameText: \"_IAP_TITLE_FREECOINSPACK\"", Dump<ScreenControllerIAP>());
             Tap("IAPPackage_Slot(Clone)/_buyButton");
@@ -211,7 +220,7 @@ namespace Game.Tests
 
             RunUntil(() => Host.Dump(ScreenControllerMap.Controller.gameObject).Contains(offer.ArchetypeID + "(Clone)"));
 
-            RunUntil(() => Host.Tap("_specialOfferButton") && Shown<ScreenControllerSpecialOffer>());
+            Open<ScreenControllerSpecialOffer>("_specialOfferButton");
             // Two days left, or a moment less.
             Assert.Matches("_timeText: \"(2d 0h|1d 23h)\"", Dump<ScreenControllerSpecialOffer>());
             Assert.Contains("_amountText: \"x" + offer.Items[1].Amount + "\"", Dump<ScreenControllerSpecialOffer>());
@@ -230,6 +239,52 @@ namespace Game.Tests
             Assert.Equal(premium, stored.User.PremiumCoins);
             Assert.Empty(stored.Board.ZooInventory.AnimalInstances);
             Assert.Contains(offer.ArchetypeID + "(Clone)", Host.Dump(ScreenControllerMap.Controller.gameObject));
+        }
+
+        [Fact]
+        public void TheMailOfficesPremiumBoxIsOpenedAndItsAnimalPlaced()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            // Until its mission has been seen, the office names the mission.
+            RunUntil(() => Host.Tap("MailOffice") && Host.Dump().Contains("_MISSION_UNLOCK_BUILDING"));
+            RunUntil(() => { Host.Tap("_button2"); return !Host.Dump().Contains("_MISSION_UNLOCK_BUILDING"); });
+
+            // The keeper's mission about the office is seen.
+            Open<ScreenControllerMissions>("BalloonChracter(Clone)/Child1");
+            Assert.Contains("_missionTitle: \"Mission_Campaign_217\"", Dump<ScreenControllerMissions>());
+            RunUntil(() => { Host.Tap("_exitButton"); return !Visible<ScreenControllerMissions>(); });
+            float coins = stored.User.Coins;
+            float premium = stored.User.PremiumCoins;
+            Open<ScreenControllerMailOffice>("MailOffice");
+            RunUntil(() => Dump<ScreenControllerMailOffice>().Contains("_premiumText: \"_FREE\""));
+            Assert.Contains("_freemiumText: \"_SHOW_VIDEO\"", Dump<ScreenControllerMailOffice>());
+
+            // The free box of the day asks for a video, which the ad stand-in does not have.
+            Host.Tap("_freemiumBuyButton");
+            RunUntil(() => !ScreenManager.Instance.IsInTransitionOrLoadingState());
+            Host.Frames(30);
+            Assert.Equal(DateTime.MinValue, stored.User.NextFreeFreemiumBoxDate);
+            Assert.Equal(coins, stored.User.Coins);
+            Assert.Contains("_freemiumText: \"_SHOW_VIDEO\"", Dump<ScreenControllerMailOffice>());
+
+            // The first premium box is free; its animal goes to the inventory, the next one waits a day.
+            Host.Tap("_premiumBuyButton");
+            RunUntil(() => Shown<ScreenControllerZooReward>());
+            AnimalInstance animal = Assert.Single(stored.Board.ZooInventory.AnimalInstances.Values);
+            Assert.Contains(Framework.IO.DocumentService.DocumentService.Instance.GetDocument<ZooMailOfficeDocument>("ZooMailOffice").PremiumRewardsList, r => r.AnimalId == animal.ArchetypeID);
+            Assert.Equal(premium, stored.User.PremiumCoins);
+            Assert.True(stored.User.NextFreePremiumBoxDate > DateTime.UtcNow.AddHours(23));
+            Assert.Matches("_premiumTimer: \"(1d 0h|23h 59m)\"", Dump<ScreenControllerMailOffice>());
+
+            // Once the roulette has turned, the animal goes from the inventory into a new habitat
+            // of its kind, which the player now places on the map.
+            RunUntil(() => Dump<ScreenControllerZooReward>().Contains("_placeButton"));
+            Host.Tap("_placeButton");
+            RunUntil(() => !Visible<ScreenControllerZooReward>() && !Visible<ScreenControllerMailOffice>());
+            Assert.Equal(eZooStates.PlaceFromInventory, BoardBehaviour.Instance.ZooState);
+            Assert.False(BoardBehaviour.Instance.ZooBoard.ZooInventory.AnimalInstances.ContainsKey(animal.Id));
+            Assert.Contains(BoardBehaviour.Instance.ZooBoard.Instances.Values, i => i is HabitatInstance && ((HabitatInstance)i).ListAnimalIds.Contains(animal.Id));
         }
     }
 }
