@@ -286,5 +286,47 @@ namespace Game.Tests
             Assert.False(BoardBehaviour.Instance.ZooBoard.ZooInventory.AnimalInstances.ContainsKey(animal.Id));
             Assert.Contains(BoardBehaviour.Instance.ZooBoard.Instances.Values, i => i is HabitatInstance && ((HabitatInstance)i).ListAnimalIds.Contains(animal.Id));
         }
+
+        [Fact]
+        public void ALevelUpIsSharedWithoutASignInAndTheGameRated()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            ZooDatabase zoo = Framework.IO.DocumentService.DocumentService.Instance.GetDocument<ZooDatabase>("ZooDB");
+            // A returning user a few points short of the next level.
+            stored.User.SetCurrency(stored.User.Currency + new Currency { Experience = zoo.GetExperiencePerLevel(2) - 5 });
+            Host.Reset();
+            Player.Program.Boot();
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+
+            // The keeper's mission about the office, claimed, takes the zoo past it and asks
+            // for a rating.
+            Open<ScreenControllerMissions>("BalloonChracter(Clone)/Child1");
+            Host.Tap("ObjectiveSkipButtons0");
+            RunUntil(() => Shown<ScreenControllerMissionsCompleted>());
+            Host.Tap("_claimButton");
+            RunUntil(() => Shown<ScreenControllerLevelUp>(), 900);
+            Assert.Equal(2, stored.User.Level);
+            Assert.Equal(2, BoardBehaviour.Instance.User.Level);
+            Assert.Contains("_titleText: \"_LEVEL 2\"", Dump<ScreenControllerLevelUp>());
+            Assert.Contains("_rewardText: \"" + ((int)zoo.GetRewardPerLevel(2).Coins).ToString("#,0") + "\"", Dump<ScreenControllerLevelUp>());
+            float premium = stored.User.PremiumCoins;
+
+            // Sharing asks for a Facebook sign-in, which the stand-in refuses: nothing is shared
+            // or paid, and the share's reward is still offered.
+            Host.Tap("_shareButton");
+            Host.Frames(30);
+            Assert.False(Framework.Social.FacebookProxy.Instance.IsLoggedIn);
+            Assert.Equal(premium, stored.User.PremiumCoins);
+            Assert.Contains("_shareRewardSprite", Dump<ScreenControllerLevelUp>());
+            RunUntil(() => { Tap("ScreenViewLevelUp/_claimButton"); return !Visible<ScreenControllerLevelUp>(); });
+
+            // Rating opens the store's page; the player's stats keep that the game was rated.
+            Assert.Contains("_text: \"_ASK_RATE\"", Host.Dump());
+            Assert.Equal(0, stored.Stats.GetGenericStat(ZooStats.eStat.RateUs));
+            Host.Tap("_button3");
+            RunUntil(() => stored.Stats.GetGenericStat(ZooStats.eStat.RateUs) == 1);
+            Assert.DoesNotContain("_ASK_RATE", Host.Dump());
+        }
     }
 }

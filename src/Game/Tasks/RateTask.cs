@@ -25,6 +25,7 @@ namespace Game.Tasks
             // A market: URL is handled only by an installed store app on Android.
             Application.OpenURL("market://details?id=com.BriteBex.ZooEvolution");
             Singleton<BoardBehaviour>.Instance.MissionManager.Rate();
+            _bIsFinished = true;
 	    }
 	
 	    public override void EndTask(bool bSave = true)
