@@ -59,13 +59,14 @@ public partial class ZooServer
         ZooUser user = Find(strUserGuid);
         MissionInstance mission = user == null ? null : Mission(user, missionInstanceGuid.ToString());
         MissionArchetype archetype = Arch(archetypeId) as MissionArchetype;
-        if (mission == null || archetype == null || mission.ArchetypeID != archetypeId)
+        // An achievement is instanced by the client; one not completed yet is paid once.
+        if (user == null || archetype == null || (mission == null ? !archetype.IsAchievement || Completed(user, archetype) : mission.ArchetypeID != archetypeId))
         {
             return Fail(user == null ? NetworkConstantsZoo.k_Result_InvalidGuid : NetworkConstantsZoo.k_Result_DataNotPresent);
         }
         reward = isDeclineEvent ? new Currency() : MissionReward(user, archetype, iScore);
         Give(user, reward);
-        RemoveMission(user, mission.Id);
+        RemoveMission(user, missionInstanceGuid);
         // A claimed mission is accomplished, so it is not offered again; an event may come back.
         if (!archetype.IsEvent)
         {
@@ -106,6 +107,12 @@ public partial class ZooServer
             Coins = score >= archetype.GetScore2StarsByLevel(level) ? archetype.Get2StarCoinsPrize(level) : 0,
             Food = score >= archetype.GetScore3StarsByLevel(level) ? archetype.Get3StarCoinsPrize(level) : 0
         };
+    }
+
+    private static bool Completed(ZooUser user, MissionArchetype archetype)
+    {
+        List<string> completed;
+        return user.Missions.CompletedMissions.TryGetValue(archetype.MissionType, out completed) && completed.Contains(archetype.Id);
     }
 
     private static MissionInstance Mission(ZooUser user, string strGuid)
