@@ -114,11 +114,13 @@ namespace Game {
 		}
 
 		private void StartEvent( MissionInstance currentEvent ) {
-			// A resumed event (EventOnCourse true) keeps its stored score, and only a fresh one
-			// resets it to zero. The flag is cleared afterwards.
+			// A resumed event (EventOnCourse true) keeps its stored score and end date; a fresh one
+			// resets the score to zero and is open to join for its duration. The flag is cleared
+			// afterwards.
 			if ( BoardBehaviour.Instance.MissionManager.EventOnCourse == false ) {
 				PlayerPrefs.SetInt( GameConstants.EventScoreStr, 0 );
 				PlayerPrefs.Save();
+				currentEvent.DateToEnd = TimeSpanGame.Now().AddSeconds( (currentEvent.Archetype as MissionArchetype).EventDuration );
 			}
 
 			MissionArchetype arch = currentEvent.Archetype as MissionArchetype;

@@ -328,5 +328,50 @@ namespace Game.Tests
             RunUntil(() => stored.Stats.GetGenericStat(ZooStats.eStat.RateUs) == 1);
             Assert.DoesNotContain("_ASK_RATE", Host.Dump());
         }
+
+        [Fact]
+        public void TheZooEventIsPlayedItsRewardClaimedAndTheAchievementItCompletes()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            MissionArchetype eventArchetype = BoardBehaviour.Instance.MissionManager.ArchetypeDB.Missions["Event_Maintenance_001"];
+            MissionArchetype achievement = BoardBehaviour.Instance.MissionManager.ArchetypeDB.Missions["Mission_Achievement_002"];
+            Currency before = stored.User.Currency + new Currency();
+
+            // The event the zoo was given at its start is opened from the map's HUD and joined.
+            RunUntil(() => stored.Missions.ActiveMissions.Exists(m => m.ArchetypeID == eventArchetype.Id));
+            Open<ScreenControllerEvent>("_buttonEvent");
+            Assert.Contains("_eventTitle: \"" + eventArchetype.Name + "\"", Dump<ScreenControllerEvent>());
+            Assert.Contains("_eventCoins: \"" + (int)eventArchetype.MissionReward.Coins + "\"", Dump<ScreenControllerEvent>());
+            RunUntil(() => { Host.Tap("_joinButton"); return !Visible<ScreenControllerEvent>(); });
+
+            // Litter turns up on the paths; each tap on it scores, until the third star ends it.
+            RunUntil(() => Visible<ScreenControllerEventCompleted>() || (Host.Tap("Ev_Maintenance(Clone)") && false), 900);
+            RunUntil(() => Shown<ScreenControllerEventCompleted>());
+            Assert.Contains("_eventText: \"" + eventArchetype.MissionAccomplishedText + "\"", Dump<ScreenControllerEventCompleted>());
+            Assert.Contains("_starsOn2", Dump<ScreenControllerEventCompleted>());
+            Host.Tap("_claimButton");
+            RunUntil(() => !Visible<ScreenControllerEventCompleted>());
+            Assert.Equal(before.Experience + eventArchetype.MissionReward.Experience, stored.User.XP);
+            Assert.Equal(before.Coins + eventArchetype.MissionReward.Coins, stored.User.Coins);
+            Assert.Equal(before.Food + eventArchetype.MissionReward.Food, stored.User.Food);
+            Assert.DoesNotContain(stored.Missions.ActiveMissions, m => m.ArchetypeID == eventArchetype.Id);
+            Assert.Null(BoardBehaviour.Instance.User.ZooEventStateInfo.CurrentEvent);
+
+            // Its first event completes an achievement, claimed on the achievements screen.
+            Open<ScreenControllerAchievements>("_achievementsButton");
+            Assert.Contains("_achievementTitle: \"" + achievement.Name.ToUpperInvariant().Insert(0, "_") + "\"", Dump<ScreenControllerAchievements>());
+            Tap("ScrollRect/_claimButton");
+            RunUntil(() => Completed(stored, achievement));
+            Assert.Equal(before.PremiumCoins + achievement.MissionReward.PremiumCoins, stored.User.PremiumCoins);
+            RunUntil(() => !Dump<ScreenControllerAchievements>().Contains("_claimButton"));
+            Assert.Null(BoardBehaviour.Instance.MissionManager.GetMissionInstanceByArchetype(achievement));
+        }
+
+        private static bool Completed(ZooServer.ZooUser stored, MissionArchetype archetype)
+        {
+            List<string> completed;
+            return stored.Missions.CompletedMissions.TryGetValue(archetype.MissionType, out completed) && completed.Contains(archetype.Id);
+        }
     }
 }
