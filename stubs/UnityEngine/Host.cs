@@ -196,6 +196,9 @@ namespace UnityEngine
                 if (t.IsAbstract || depth + 1 > 4 || path.Contains(t)) return null;
                 GameObject child = NewChild(owner, name, false);
                 Component c = child.AddComponent(t);
+                // A button or toggle comes with the Image it tints, as the editor makes them.
+                UI.Selectable selectable = c as UI.Selectable;
+                if (selectable != null) selectable.targetGraphic = child.AddComponent<UI.Image>();
                 path.Add(t);
                 foreach (Component added in child.GetComponents<Component>())
                     if (!(added is Transform)) Fill(added, depth + 1, path, null);
