@@ -1312,6 +1312,7 @@ namespace Game.Screens
 				{
 					Singleton<BoardBehaviour>.Instance.ZooBoard.OfferInstance = result._OfferInstance;
 					SetupOfferButton(result._OfferInstance);
+					EnableHUD(HudMapItems.SpecialOffer);
 				}
 			}
 		}
