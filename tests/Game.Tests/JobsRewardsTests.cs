@@ -82,6 +82,18 @@ namespace Game.Tests
             RunUntil(() => { Host.Tap("_claimButton"); return !Visible<ScreenControllerDailyRewards>(); });
         }
 
+        /// <summary>
+        /// The player quits; meanwhile the server's stored user changes as days of play would
+        /// change it; the player starts again, as the same user, to the map.
+        /// </summary>
+        private void ComeBack(ZooServer.ZooUser stored, Action<ZooServer.ZooUser> meanwhile)
+        {
+            Host.Reset();
+            meanwhile(stored);
+            Player.Program.Boot();
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+        }
+
         [Fact]
         public void AMissionObjectiveIsSkippedAndTheMissionsRewardClaimed()
         {
@@ -128,11 +140,8 @@ namespace Game.Tests
             RunUntil(() => { Host.Tap("_claimButton"); return !Visible<ScreenControllerDailyRewards>(); });
 
             // The seventh day in a row gives a random animal.
-            stored.User.DailyRewardCounter = 6;
-            stored.User.LastLoginDate = DateTime.UtcNow.AddDays(-1);
-            Host.Reset();
-            Player.Program.Boot();
-            RunUntil(() => Shown<ScreenControllerDailyRewards>(), 900);
+            ComeBack(stored, user => { user.User.DailyRewardCounter = 6; user.User.LastLoginDate = DateTime.UtcNow.AddDays(-1); });
+            RunUntil(() => Shown<ScreenControllerDailyRewards>());
             Assert.Contains("_todaySlot\n      _textMultiplier: \"???\"", Dump<ScreenControllerDailyRewards>());
             Assert.DoesNotContain("_videoButton", Dump<ScreenControllerDailyRewards>());
             Assert.Empty(stored.Board.ZooInventory.AnimalInstances);
@@ -294,10 +303,7 @@ namespace Game.Tests
             ZooServer.ZooUser stored = Stored;
             ZooDatabase zoo = Framework.IO.DocumentService.DocumentService.Instance.GetDocument<ZooDatabase>("ZooDB");
             // A returning user a few points short of the next level.
-            stored.User.SetCurrency(stored.User.Currency + new Currency { Experience = zoo.GetExperiencePerLevel(2) - 5 });
-            Host.Reset();
-            Player.Program.Boot();
-            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+            ComeBack(stored, user => user.User.SetCurrency(user.User.Currency + new Currency { Experience = zoo.GetExperiencePerLevel(2) - 5 }));
 
             // The keeper's mission about the office, claimed, takes the zoo past it and asks
             // for a rating.
@@ -372,6 +378,53 @@ namespace Game.Tests
         {
             List<string> completed;
             return stored.Missions.CompletedMissions.TryGetValue(archetype.MissionType, out completed) && completed.Contains(archetype.Id);
+        }
+
+        [Fact]
+        public void TheLeaderboardsAreShownAndTheirRewardsClaimed()
+        {
+            StartPastDailyReward();
+            ZooServer.ZooUser stored = Stored;
+            ZooDatabase zoo = Framework.IO.DocumentService.DocumentService.Instance.GetDocument<ZooDatabase>("ZooDB");
+            // A returning player at the boards' level, whose period the server has since closed.
+            ComeBack(stored, user =>
+            {
+                user.User.SetCurrency(user.User.Currency + new Currency { Experience = zoo.GetExperiencePerLevel(5) + 1 });
+                user.User.Level = 5;
+                bool decodingError;
+                Assert.Contains("\"Result\": \"0\"", Server.Server.Process("{\"Command\": \"FinishLeaderboard\", \"Guid\": \"\", \"PersistentID\": 0}", out decodingError));
+            });
+            Assert.True(stored.User.LeaderboardRewardsPending);
+            RunUntil(() => Host.Dump(ScreenControllerMap.Controller.gameObject).Contains("_exclamationMarkProfile"));
+
+            // The profile opens the boards on the experience board among all players.
+            Open<ScreenControllerProfile>("_profileButton");
+            Open<ScreenControllerLeaderboard>("_leaderboardButton");
+            RunUntil(() => Dump<ScreenControllerLeaderboard>().Contains("Social_Slot(Clone)"));
+            Assert.Contains("_nameText: \"" + stored.User.UserName + "\"", Dump<ScreenControllerLeaderboard>());
+            Assert.Contains("_rankingText: \"1\"", Dump<ScreenControllerLeaderboard>());
+            Assert.Matches("_leaderboardTimer: \"\\d+d \\d+h\"", Dump<ScreenControllerLeaderboard>());
+
+            // Friends come from Facebook, which is not signed in: there is nobody to ask about.
+            Host.Tap("_friendsToggle");
+            RunUntil(() => !Dump<ScreenControllerLeaderboard>().Contains("Social_Slot(Clone)"));
+            Assert.DoesNotContain("_leaderboardTimerGameObject", Dump<ScreenControllerLeaderboard>());
+
+            // The closed period's rewards, one per board, for first place on each.
+            Currency before = stored.User.Currency + new Currency();
+            Currency rewards = new Currency();
+            foreach (string board in new[] { DocumentTypes.k_Doc_ExpLeaderboardRewards, DocumentTypes.k_Doc_CoinsGeneratedLeaderboardRewards, DocumentTypes.k_Doc_AnimalsReleasedLeaderboardRewards })
+            {
+                rewards = rewards + Framework.IO.DocumentService.DocumentService.Instance.GetDocument<LeaderboardRewards>(board).GetRewardInfo(1).GetCurrency();
+            }
+            Host.Tap("_claimRewardsButtonControlInput");
+            RunUntil(() => Shown<ScreenControllerLeaderboardRewardsPopUp>());
+            Assert.Contains("ExpRewardPosition: \"1º\"", Dump<ScreenControllerLeaderboardRewardsPopUp>());
+            Assert.False(stored.User.LeaderboardRewardsPending);
+            Assert.Equal(before.Coins + rewards.Coins, stored.User.Coins);
+            Assert.Equal(before.PremiumCoins + rewards.PremiumCoins, stored.User.PremiumCoins);
+            RunUntil(() => { Host.Tap("ButtonClaim"); return !Visible<ScreenControllerLeaderboardRewardsPopUp>(); });
+            RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)stored.User.Coins).ToString("#,0") + "\""));
         }
     }
 }
