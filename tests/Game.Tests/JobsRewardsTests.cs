@@ -364,12 +364,14 @@ namespace Game.Tests
             Assert.DoesNotContain(stored.Missions.ActiveMissions, m => m.ArchetypeID == eventArchetype.Id);
             Assert.Null(BoardBehaviour.Instance.User.ZooEventStateInfo.CurrentEvent);
 
-            // Its first event completes an achievement, claimed on the achievements screen.
+            // Its first event completes an achievement, claimed on the achievements screen; its
+            // experience takes the zoo to the next level, which pays too.
             Open<ScreenControllerAchievements>("_achievementsButton");
             Assert.Contains("_achievementTitle: \"" + achievement.Name.ToUpperInvariant().Insert(0, "_") + "\"", Dump<ScreenControllerAchievements>());
             Tap("ScrollRect/_claimButton");
             RunUntil(() => Completed(stored, achievement));
-            Assert.Equal(before.PremiumCoins + achievement.MissionReward.PremiumCoins, stored.User.PremiumCoins);
+            Assert.Equal(2, stored.User.Level);
+            Assert.Equal(before.PremiumCoins + achievement.MissionReward.PremiumCoins + BoardBehaviour.Instance.ZooDatabase.GetRewardPerLevel(2).PremiumCoins, stored.User.PremiumCoins);
             RunUntil(() => !Dump<ScreenControllerAchievements>().Contains("_claimButton"));
             Assert.Null(BoardBehaviour.Instance.MissionManager.GetMissionInstanceByArchetype(achievement));
         }
