@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
@@ -27,7 +28,10 @@ public class ServerHost
         public Dictionary<string, Environment> Environments { get; set; }
     }
 
+    private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(100);
+
     private readonly object _lock = new object();
+    private long _lastActivity;
     private HttpListener _listener;
     private ZooServer _server;
     private ZooContent _content;
@@ -81,6 +85,10 @@ public class ServerHost
     {
         if (_listener != null)
         {
+            // A client that is going away may still have a message on its way, and closing under
+            // it would answer it empty: the listener closes once nothing has come for a moment.
+            Interlocked.Exchange(ref _lastActivity, DateTime.UtcNow.Ticks);
+            SpinWait.SpinUntil(() => DateTime.UtcNow.Ticks - Interlocked.Read(ref _lastActivity) > Quiet.Ticks, TimeSpan.FromSeconds(1));
             _listener.Close();
             _listener = null;
         }
@@ -106,7 +114,9 @@ public class ServerHost
                 // Stop closes the listener under a pending wait.
                 return;
             }
+            Interlocked.Exchange(ref _lastActivity, DateTime.UtcNow.Ticks);
             Answer(context);
+            Interlocked.Exchange(ref _lastActivity, DateTime.UtcNow.Ticks);
         }
     }
 
