@@ -59,13 +59,20 @@ public partial class ZooServer
         ZooUser user = Find(strUserGuid);
         MissionInstance mission = user == null ? null : Mission(user, missionInstanceGuid.ToString());
         MissionArchetype archetype = Arch(archetypeId) as MissionArchetype;
-        if (mission == null || archetype == null || mission.ArchetypeID != archetypeId)
+        // An achievement is instanced by the client; one not completed yet is paid once.
+        if (user == null || archetype == null || (mission == null ? !archetype.IsAchievement || Completed(user, archetype) : mission.ArchetypeID != archetypeId))
         {
             return Fail(user == null ? NetworkConstantsZoo.k_Result_InvalidGuid : NetworkConstantsZoo.k_Result_DataNotPresent);
         }
         reward = isDeclineEvent ? new Currency() : MissionReward(user, archetype, iScore);
         Give(user, reward);
-        RemoveMission(user, mission.Id);
+        RemoveMission(user, missionInstanceGuid);
+        // A claimed mission is accomplished, so it is not offered again; an event may come back.
+        if (!archetype.IsEvent)
+        {
+            user.Stats.SetSpecificStat(ZooStats.eStat.MissionAccomplished, archetype.Id, 1);
+            statsChanged.SetSpecificStat(ZooStats.eStat.MissionAccomplished, archetype.Id, 1);
+        }
         if (!archetype.IsDaily && !archetype.IsTemporal && !archetype.IsEvent)
         {
             List<string> completed;
@@ -102,6 +109,12 @@ public partial class ZooServer
         };
     }
 
+    private static bool Completed(ZooUser user, MissionArchetype archetype)
+    {
+        List<string> completed;
+        return user.Missions.CompletedMissions.TryGetValue(archetype.MissionType, out completed) && completed.Contains(archetype.Id);
+    }
+
     private static MissionInstance Mission(ZooUser user, string strGuid)
     {
         Guid id;
@@ -119,9 +132,17 @@ public partial class ZooServer
         user.Board.Instances.Remove(id);
     }
 
-    private static void SkipObjective(MissionInstance mission)
+    /// <summary>
+    /// A skipped objective is named by its own id: the active mission that holds it.
+    /// </summary>
+    private static MissionInstance MissionOfObjective(ZooUser user, string strObjectiveGuid)
     {
-        Condition objective = mission.Objectives.Find(o => o.Skippable && !o.Skipped);
+        return user.Missions.ActiveMissions.Find(m => m.Objectives.Exists(o => o.Id.ToString() == strObjectiveGuid));
+    }
+
+    private static void SkipObjective(MissionInstance mission, string strObjectiveGuid)
+    {
+        Condition objective = mission.Objectives.Find(o => o.Id.ToString() == strObjectiveGuid && o.Skippable);
         if (objective != null)
         {
             objective.Skipped = true;

@@ -40,7 +40,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UndecodableMessageIsAnsweredWithAnErrorOrThrows()
+        public void UndecodableMessageIsAnsweredWithAnErrorNullOrThrown()
         {
             ZooServer server = new ZooServer(ZooContent.Load(), 1);
             bool decodingError;
@@ -51,7 +51,8 @@ namespace Game.Tests
             Assert.True(decodingError);
             Assert.Equal(-1, (int)CommandProcessor.DecodeJSON(answer, true, out raw, out binary)["Result"]);
             Assert.Null(CommandProcessor.DecodeJSON("[1, 2]", false, out raw, out binary));
-            Assert.ThrowsAny<JsonException>(() => CommandProcessor.DecodeJSON("{ not json", true, out raw, out binary));
+            Assert.Null(CommandProcessor.DecodeJSON("{ not json", true, out raw, out binary));
+            Assert.ThrowsAny<JsonException>(() => CommandProcessor.DecodeJSON("{ not json", false, out raw, out binary));
         }
     }
 }

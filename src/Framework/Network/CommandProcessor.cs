@@ -55,13 +55,14 @@ namespace Framework.Network
         }
 
         /// <summary>
-        /// Decodes a message in either format. Malformed text throws when throwOnError is set, and
-        /// gives null otherwise; text that is JSON but not an object gives null.
+        /// Decodes a message in either format. Malformed text gives null when nullOnError is set (the
+        /// send thread then counts the answer as not received) and throws otherwise; text that is
+        /// JSON but not an object gives null.
         /// </summary>
-        public static JObject DecodeJSON(string text, bool throwOnError, out int rawSize, out int binarySize)
+        public static JObject DecodeJSON(string text, bool nullOnError, out int rawSize, out int binarySize)
         {
             MessageFormat format;
-            return Decode(text, throwOnError, out rawSize, out binarySize, out format);
+            return Decode(text, nullOnError, out rawSize, out binarySize, out format);
         }
 
         public string Process(string json, out bool decodingError)
@@ -69,7 +70,7 @@ namespace Framework.Network
             int rawSize;
             int binarySize;
             MessageFormat format;
-            JObject request = Decode(json, false, out rawSize, out binarySize, out format);
+            JObject request = Decode(json, true, out rawSize, out binarySize, out format);
             decodingError = request == null;
 
             string response;
@@ -124,7 +125,7 @@ namespace Framework.Network
             return response.ToString();
         }
 
-        private static JObject Decode(string text, bool throwOnError, out int rawSize, out int binarySize, out MessageFormat format)
+        private static JObject Decode(string text, bool nullOnError, out int rawSize, out int binarySize, out MessageFormat format)
         {
             rawSize = 0;
             binarySize = text == null ? 0 : Encoding.UTF8.GetByteCount(text);
@@ -150,7 +151,7 @@ namespace Framework.Network
             }
             catch (Exception)
             {
-                if (throwOnError)
+                if (!nullOnError)
                 {
                     throw;
                 }
