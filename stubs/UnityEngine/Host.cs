@@ -115,7 +115,8 @@ namespace UnityEngine
                 return;
             }
             sb.Append(' ', depth * 2).Append(go.name);
-            UI.Text text = go.GetComponent<UI.Text>();
+            // Only a Text the object holds: the dump does not make a placeholder grow one.
+            UI.Text text = go.GetComponents<UI.Text>().Length > 0 ? go.GetComponents<UI.Text>()[0] : null;
             if (text != null) sb.Append(": \"").Append(text.text).Append('"');
             sb.Append('\n');
             foreach (Transform child in go.transform.m_Children.ToArray()) DumpObject(child.gameObject, depth + 1, sb);
@@ -204,12 +205,10 @@ namespace UnityEngine
         // there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
-            // A GameObject field stands for an object whose content only the editor knows: like a
-            // prefab's placeholder it holds what its code asks for.
             if (t == typeof(GameObject) && sceneComponents != null)
                 foreach (Component linked in sceneComponents)
                     if (linked != owner && linked.gameObject.name == name) return linked.gameObject;
-            if (t == typeof(GameObject)) { GameObject go = NewChild(owner, name, true); go.m_Placeholder = true; return go; }
+            if (t == typeof(GameObject)) return NewChild(owner, name, true);
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
             {
@@ -252,7 +251,9 @@ namespace UnityEngine
                     group.transform.Reparent(parent, false);
                     parent = group.transform;
                 }
-                GameObject go = new GameObject(name, true) { m_Placeholder = owner.gameObject.m_Placeholder };
+                // A blank object stands for one whose content only the editor knows: like a
+                // prefab's placeholder it holds the children and components its code asks for.
+                GameObject go = new GameObject(name, true) { m_Placeholder = true };
                 go.m_ActiveSelf = active;
                 go.transform.Reparent(parent, false);
                 if (active) Engine.Activate(go);
