@@ -496,8 +496,10 @@ public partial class ZooServer
         foreach (Guid id in ids)
         {
             BuildingInstance building = Instance<BuildingInstance>(user, id.ToString());
-            if ((building is HabitatInstance || building is ShopInstance) && Collect(user, building, null, response.Collected, new List<Guid>()) == Ok)
+            Currency collected = new Currency();
+            if ((building is HabitatInstance || building is ShopInstance) && Collect(user, building, null, collected, new List<Guid>()) == Ok)
             {
+                response.Collected = response.Collected + collected;
                 if (building is HabitatInstance)
                 {
                     response.HabitatsModified.Add((HabitatInstance)building);
