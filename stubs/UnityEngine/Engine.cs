@@ -188,6 +188,7 @@ namespace UnityEngine
             Coroutines.Run(true);
             ProcessDestroyQueue();
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
+            Input.s_Pressed = false;
         }
 
         private static void RunStarts()

@@ -66,7 +66,10 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(Type componentType)
+        public Component AddComponent(Type componentType) { return AddComponent(componentType, null); }
+
+        // fill runs on the new component before it wakes, as a prefab's fields are read before.
+        private Component AddComponent(Type componentType, Action<Component> fill)
         {
             if (componentType.IsAbstract || !typeof(Component).IsAssignableFrom(componentType))
                 throw new ArgumentException("Cannot add component of type " + componentType);
@@ -75,6 +78,7 @@ namespace UnityEngine
                 if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
+            if (fill != null) fill(c);
             if (activeInHierarchy) Engine.ActivateComponent(c);
             return c;
         }
@@ -98,9 +102,7 @@ namespace UnityEngine
         private Component Placeholder(Type type)
         {
             if (!m_Placeholder || m_Destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
-            Component c = AddComponent(type);
-            Host.FillBlankFields(c);
-            return c;
+            return AddComponent(type, c => Host.FillBlankFields(c));
         }
 
         public T[] GetComponents<T>()
@@ -122,14 +124,17 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
-            Collect(this, includeInactive, list);
+            GetComponentsInChildren(includeInactive, list);
             return list.ToArray();
         }
 
+        // A placeholder whose parts hold none of what its code looks for (and sees) carries one
+        // itself, as the prefab's art would (an animal's skinned mesh, say).
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
         {
             result.Clear();
             Collect(this, includeInactive, result);
+            if (result.Count == 0 && (includeInactive || activeInHierarchy) && Placeholder(typeof(T)) is T grown) result.Add(grown);
         }
 
         private static void Collect<T>(GameObject go, bool includeInactive, List<T> list)

@@ -95,6 +95,18 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Holds the left mouse button down for the next frame over the object named
+        /// <paramref name="name"/> (as in Tap), at the point where the main camera shows it. False
+        /// when there is no such object or camera.</summary>
+        public static bool Press(string name)
+        {
+            GameObject go = Find(name);
+            if (go == null || Camera.main == null) return false;
+            Input.s_MousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+            Input.s_Pressed = true;
+            return true;
+        }
+
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
         /// per line, indented two spaces a level, with the text of a Text component after the name;
         /// a prefab's blank groups are left out, their content shown at their level.</summary>
@@ -241,11 +253,11 @@ namespace UnityEngine
             if (asset) Engine.CreatingAssets++;
             try
             {
-                // A prefab's blank parts are part of the prefab: they grow what their code asks for.
-                // Each sits two blank groups down, as a prefab's parts sit in panels, so code that
-                // shows or hides a part's parent or grandparent leaves the prefab's root alone.
+                // A blank part of a scene or prefab sits two blank groups down, as its parts sit in
+                // panels, so code that shows or hides a part's parent or grandparent leaves the
+                // view or the prefab's root alone.
                 Transform parent = owner.transform;
-                for (int i = 0; owner.gameObject.m_Placeholder && i < 2; i++)
+                for (int i = 0; i < 2; i++)
                 {
                     GameObject group = new GameObject("GameObject", true) { m_Placeholder = true, m_BlankGroup = true };
                     group.transform.Reparent(parent, false);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Time, Random, Application, PlayerPrefs (a JSON file under
-// persistentDataPath), Debug (standard error), SystemInfo, Screen, Input (no input) and the enums
+// persistentDataPath), Debug (standard error), SystemInfo, Screen, Input (only a press the host holds) and the enums
 // that go with them.
 using System;
 using System.Collections.Generic;
@@ -224,8 +224,12 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; }
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool GetMouseButton(int button) { return false; }
+        // A press the host holds for one frame (Host.Press): the left button down at a point.
+        internal static bool s_Pressed;
+        internal static Vector3 s_MousePosition;
+
+        public static Vector3 mousePosition { get { return s_MousePosition; } }
+        public static bool GetMouseButton(int button) { return button == 0 && s_Pressed; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
         public static float GetAxis(string axisName) { return 0f; }

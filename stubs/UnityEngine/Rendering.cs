@@ -56,7 +56,8 @@ namespace UnityEngine
         private Material m_SharedMaterial;
         [SerializeField] private int m_SortingOrder;
 
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        // Its mesh or sprite is blank: a unit box at its position.
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
         public Material material
         {
             get { if (m_Material == null) m_Material = new Material(sharedMaterial); return m_Material; }
