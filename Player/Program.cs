@@ -25,7 +25,8 @@ namespace Player
     /// <summary>
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-    /// reads typed commands from standard input: tap NAME, frames N, screen, quit.
+    /// reads typed commands from standard input: tap NAME, press NAME (the mouse button held over it
+    /// for a frame), frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -92,7 +93,7 @@ namespace Player
                 typeof(AppStatsManager), typeof(AppStatsGameAnalytics), typeof(ZooPushNotificationsProxy), typeof(IAPProxy),
                 typeof(FacebookProxy), typeof(GooglePlayProxy), typeof(AchievementProxy), typeof(LeaderboardProxy),
                 typeof(NoConnectionHandler), typeof(MissionWatcher), typeof(ZooEventWatcher), typeof(FreeVideoWatcher),
-                typeof(GeneticReserveWatcher), typeof(BonusInfoManager), typeof(StartUp),
+                typeof(GeneticReserveWatcher), typeof(BonusInfoManager), typeof(UnityEngine.EventSystems.EventSystem), typeof(StartUp),
             };
             List<Component> components = new List<Component>();
             foreach (System.Type type in boot)
@@ -142,13 +143,23 @@ namespace Player
                         Console.WriteLine("no active object named " + parts[1]);
                     }
                     break;
+                case "press":
+                    if (parts.Length < 2)
+                    {
+                        Console.WriteLine("usage: press NAME");
+                    }
+                    else if (!Host.Press(parts[1]))
+                    {
+                        Console.WriteLine("no active object named " + parts[1]);
+                    }
+                    break;
                 case "screen":
                     GameObject screens = GameObject.Find("Screens");
                     Console.Write(screens != null ? Host.Dump(screens) : string.Empty);
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME, press NAME, frames N, screen, quit");
                     break;
             }
             return true;
