@@ -17,15 +17,15 @@ namespace UnityEngine
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(1f / 30f); }
 
-        /// <summary>Delivers pointer down, up and click to the first active live object named
-        /// <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
+        /// <summary>Delivers pointer down, up and click to the first (or <paramref name="nth"/>) active
+        /// live object named <paramref name="name"/> (depth-first over the roots), bubbling to the first ancestor that
         /// handles each event as Unity's input module does. A name "A/B" is the first B under the
         /// first A. An object that handles neither is tapped through, as by a physics raycaster: the
         /// tap lands at its point on the screen on the nearest box collider under it that does.
         /// False when there is no such object.</summary>
-        public static bool Tap(string name)
+        public static bool Tap(string name, int nth = 1)
         {
-            GameObject go = Find(name);
+            GameObject go = Find(name, nth);
             if (go == null) return false;
 
             Vector3 p = go.transform.position;
@@ -79,16 +79,18 @@ namespace UnityEngine
             return true;
         }
 
-        // The first active live object named by a name or an "A/B" path (see Tap).
-        private static GameObject Find(string name)
+        // The first (or nth) active live object named by a name or an "A/B" path (see Tap).
+        private static GameObject Find(string name, int nth = 1)
         {
             GameObject go = null;
             IEnumerable<GameObject> scope = Engine.LiveObjects();
-            foreach (string part in name.Split('/'))
+            string[] parts = name.Split('/');
+            for (int i = 0; i < parts.Length; i++)
             {
                 go = null;
+                int skip = i == parts.Length - 1 ? nth - 1 : 0;
                 foreach (GameObject g in scope)
-                    if (g.name == part) { go = g; break; }
+                    if (g.name == parts[i] && skip-- == 0) { go = g; break; }
                 if (go == null) return null;
                 scope = Engine.Walk(go);
             }
@@ -164,7 +166,7 @@ namespace UnityEngine
             Fill(component, 0, path, sceneComponents);
         }
 
-        private const int BlankCollectionCount = 4;
+        private const int BlankCollectionCount = 6;
 
         private static void Fill(Component owner, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
@@ -205,7 +207,9 @@ namespace UnityEngine
                 if (current is Object o ? !Object.IsNull(o) : current != null) continue;
                 object value = null;
                 if (t == typeof(string)) value = "";
-                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                // An array of the engine's values (a prefab's colours, say) holds as many as a
+                // blank collection, at their defaults.
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), t.GetElementType().IsValueType && t.GetElementType().Assembly == Serialized.EngineAssembly ? BlankCollectionCount : 0);
                 else if (Serialized.IsList(t)) value = Activator.CreateInstance(t);
                 else if (typeof(Object).IsAssignableFrom(t)) value = Blank(owner, t, f.Name, depth, path, sceneComponents);
                 if (value != null) f.SetValue(owner, value);

@@ -24,7 +24,7 @@ namespace UnityEngine.SceneManagement
             { "Scr_AlreadyBuildingPopUp", "Game.Screens.ScreenViewAlreadyBuildingPopUp" },
             { "Scr_Autocollect", "ScreenViewAutocollect" },
             { "Scr_BiomaSelect", "Game.Screens.ScreenViewSelectBioma" },
-            { "Scr_BreedingCenter", "Game.Screens.ScreenViewBreedingCenter" },
+            { "Scr_BreedingCenter_new", "Game.Screens.ScreenViewBreedingCenter" },
             { "Scr_CharacterTip", "Game.Screens.ScreenViewCharacterTip" },
             { "Scr_CheatPopUp", "Game.Screens.ScreenViewCheatPopUp" },
             { "Scr_Cheats", "Game.Screens.ScreenViewCheats" },
