@@ -25,8 +25,8 @@ namespace Player
     /// <summary>
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-    /// reads typed commands from standard input: tap NAME, press NAME (the mouse button held over it
-    /// for a frame), frames N, screen, quit.
+    /// reads typed commands from standard input: tap NAME [N] (the N-th of that name), press NAME
+    /// (the mouse button held over it for a frame), frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -134,13 +134,22 @@ namespace Player
                     }
                     break;
                 case "tap":
-                    if (parts.Length < 2)
+                    // tap NAME N taps the N-th object of that name in the dump's order.
+                    int nth = 1, counted;
+                    string name = parts.Length < 2 ? null : parts[1];
+                    int space = name == null ? -1 : name.LastIndexOf(' ');
+                    if (space > 0 && int.TryParse(name.Substring(space + 1), out counted))
                     {
-                        Console.WriteLine("usage: tap NAME");
+                        name = name.Substring(0, space);
+                        nth = counted;
                     }
-                    else if (!Host.Tap(parts[1]))
+                    if (name == null || nth < 1)
                     {
-                        Console.WriteLine("no active object named " + parts[1]);
+                        Console.WriteLine("usage: tap NAME [N]");
+                    }
+                    else if (!Host.Tap(name, nth))
+                    {
+                        Console.WriteLine("no active object named " + name);
                     }
                     break;
                 case "press":
@@ -159,7 +168,7 @@ namespace Player
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME, press NAME, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME [N], press NAME, frames N, screen, quit");
                     break;
             }
             return true;
