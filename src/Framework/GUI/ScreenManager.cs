@@ -484,6 +484,17 @@ namespace Framework.GUI
         /// </summary>
         public bool CloseScreen(int channel, ScreenTransition transitionOverride = null, float transitionDurationOverride = 0.0f)
         {
+            // A show on this channel still waiting for its screen's load is what the close undoes
+            // (a loading screen shown and hidden again before it has loaded).
+            foreach (ScreenEntry screenEntry in _screens.Values)
+            {
+                if (screenEntry.HasPendingShowScreen && screenEntry.PendingShowScreenParameters.Channel == channel)
+                {
+                    screenEntry.HasPendingShowScreen = false;
+                    return true;
+                }
+            }
+
             if (_channels.ContainsKey(channel))
             { 
                 if (_channels[channel].IsBusy)
