@@ -365,7 +365,8 @@ public partial class ZooServer
     /// <summary>
     /// Empties a producing building: habitats and shops pay coins (habitats also their share of
     /// experience), the wonder premium coins, the hothouse and the investigation centre the food of
-    /// their finished crops and investigations (or the one in the given slot).
+    /// their finished crops (or the one in the given slot) and investigations, which the zoo then
+    /// owns as upgrades.
     /// </summary>
     private int Collect(ZooUser user, BuildingInstance building, string strSlotGuid, Currency reward, List<Guid> claimedItems)
     {
@@ -375,7 +376,8 @@ public partial class ZooServer
         }
         if (building is HothouseInstance || building is InvestigationCenterInstance)
         {
-            reward.Food = Harvest(user, building, strSlotGuid, claimedItems);
+            // The investigation centre sends the gate's id in the slot's place.
+            reward.Food = Harvest(user, building, building is HothouseInstance ? strSlotGuid : null, claimedItems);
             return Ok;
         }
         if (!(building is HabitatInstance || building is ShopInstance || building is WonderInstance))
@@ -429,6 +431,7 @@ public partial class ZooServer
             else
             {
                 center.InvestigationSlots[i].InvestigationInstanceId = Guid.Empty;
+                user.Board.AddBoughtUpgrade(item.ArchetypeID);
             }
         }
         return food;
