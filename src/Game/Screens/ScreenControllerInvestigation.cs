@@ -286,7 +286,7 @@ namespace Game.Screens
 			}
 			_investigationCenterInstance = _collectorBehaviour.BuildingInstance as InvestigationCenterInstance;
 
-			int groupIndex = _view.SlotButtons.IndexOf(controlInput as Framework.GUI.Controller.ControlInput);
+			int groupIndex = _view.InvestigationButtons.IndexOf(controlInput as Framework.GUI.Controller.ControlInput);
 
             ArchetypeDatabase archetypeDb = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
 
