@@ -208,7 +208,7 @@ namespace Game.Tests
             // A research started, its time skipped, and claimed.
             TapUntil("InvestigationCenter", Visible<ScreenControllerInvestigation>);
             Assert.Contains("_investigationTitles0: \"_RESEARCHFOOD\"", Dump<ScreenControllerInvestigation>());
-            TapUntil("SlotButtons0", () => Stored<InvestigationCenterInstance>().InvestigationSlots[0].InvestigationInstanceId != Guid.Empty);
+            TapUntil("_investigationButtons0", () => Stored<InvestigationCenterInstance>().InvestigationSlots[0].InvestigationInstanceId != Guid.Empty);
             before = Now();
             TapUntil("SkipButtons0", () => Gain(before).Food > 0);
             Assert.Equal(50f, Gain(before).Food);
