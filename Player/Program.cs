@@ -25,8 +25,8 @@ namespace Player
     /// <summary>
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
-    /// reads typed commands from standard input: tap NAME [N] (the N-th of that name), press NAME
-    /// (the mouse button held over it for a frame), frames N, screen, quit.
+    /// reads typed commands from standard input: tap NAME [N] (the N-th of that name), type NAME TEXT,
+    /// press NAME (the mouse button held over it for a frame), frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -152,6 +152,17 @@ namespace Player
                         Console.WriteLine("no active object named " + name);
                     }
                     break;
+                case "type":
+                    string[] typed = parts.Length < 2 ? new string[0] : parts[1].Split(new[] { ' ' }, 2);
+                    if (typed.Length < 2)
+                    {
+                        Console.WriteLine("usage: type NAME TEXT");
+                    }
+                    else if (!Host.TypeText(typed[0], typed[1]))
+                    {
+                        Console.WriteLine("no active input field named " + typed[0]);
+                    }
+                    break;
                 case "press":
                     if (parts.Length < 2)
                     {
@@ -168,7 +179,7 @@ namespace Player
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME [N], press NAME, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME [N], type NAME TEXT, press NAME, frames N, screen, quit");
                     break;
             }
             return true;

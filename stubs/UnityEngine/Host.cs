@@ -97,6 +97,19 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Types <paramref name="text"/> into the input field of the object named
+        /// <paramref name="name"/> (as in Tap) and ends the edit, as a player typing and leaving the
+        /// field would (as jobsC's and jobsE's). False when there is no such field.</summary>
+        public static bool TypeText(string name, string text)
+        {
+            GameObject go = Find(name);
+            UI.InputField[] fields = go == null ? new UI.InputField[0] : go.GetComponents<UI.InputField>();
+            if (fields.Length == 0) return false;
+            fields[0].text = text;
+            fields[0].onEndEdit.Invoke(fields[0].text);
+            return true;
+        }
+
         /// <summary>Holds the left mouse button down for the next frame over the object named
         /// <paramref name="name"/> (as in Tap), at the point where the main camera shows it. False
         /// when there is no such object or camera.</summary>
