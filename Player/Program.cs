@@ -26,7 +26,8 @@ namespace Player
     /// The start. Unity would load the first scene and call its components; this puts up the boot
     /// objects that scene holds, runs the engine stand-in's frame loop at 30 frames a second, and
     /// reads typed commands from standard input: tap NAME [N], drag NAME TARGET, type NAME TEXT,
-    /// slide NAME VALUE, pause, resume, cheats, removeusers, frames N, screen, quit.
+    /// slide NAME VALUE, press NAME (the mouse button held over it for a frame), pause, resume,
+    /// cheats, removeusers, frames N, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -93,7 +94,7 @@ namespace Player
                 typeof(AppStatsManager), typeof(AppStatsGameAnalytics), typeof(ZooPushNotificationsProxy), typeof(IAPProxy),
                 typeof(FacebookProxy), typeof(GooglePlayProxy), typeof(AchievementProxy), typeof(LeaderboardProxy),
                 typeof(NoConnectionHandler), typeof(MissionWatcher), typeof(ZooEventWatcher), typeof(FreeVideoWatcher),
-                typeof(GeneticReserveWatcher), typeof(BonusInfoManager), typeof(StartUp),
+                typeof(GeneticReserveWatcher), typeof(BonusInfoManager), typeof(UnityEngine.EventSystems.EventSystem), typeof(StartUp),
             };
             List<Component> components = new List<Component>();
             foreach (System.Type type in boot)
@@ -173,6 +174,16 @@ namespace Player
                         Console.WriteLine("no active input field named " + typed[0]);
                     }
                     break;
+                case "press":
+                    if (parts.Length < 2)
+                    {
+                        Console.WriteLine("usage: press NAME");
+                    }
+                    else if (!Host.Press(parts[1]))
+                    {
+                        Console.WriteLine("no active object named " + parts[1]);
+                    }
+                    break;
                 case "slide":
                     string[] slid = parts.Length < 2 ? new string[0] : parts[1].Split(new[] { ' ' }, 2);
                     float value;
@@ -215,7 +226,7 @@ namespace Player
                     Console.WriteLine(".");
                     break;
                 default:
-                    Console.WriteLine("commands: tap NAME [N], drag NAME TARGET, type NAME TEXT, slide NAME VALUE, pause, resume, cheats, removeusers, frames N, screen, quit");
+                    Console.WriteLine("commands: tap NAME [N], drag NAME TARGET, type NAME TEXT, slide NAME VALUE, press NAME, pause, resume, cheats, removeusers, frames N, screen, quit");
                     break;
             }
             return true;

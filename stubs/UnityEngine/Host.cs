@@ -131,6 +131,18 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Holds the left mouse button down for the next frame over the object named
+        /// <paramref name="name"/> (as in Tap), at the point where the main camera shows it. False
+        /// when there is no such object or camera.</summary>
+        public static bool Press(string name)
+        {
+            GameObject go = Find(name, 1);
+            if (go == null || Camera.main == null) return false;
+            Input.s_MousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+            Input.s_Pressed = true;
+            return true;
+        }
+
         /// <summary>The active objects under <paramref name="root"/> (every live root when null), one
         /// per line, indented two spaces a level, with the text of a Text component (or else of an input
         /// field, or a slider's value) after the name; a prefab's blank groups are left out, their

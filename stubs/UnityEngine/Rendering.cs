@@ -19,8 +19,10 @@ namespace UnityEngine
         {
             get
             {
+                // A camera made blank for a prefab's field (one its code sets in Awake) is not
+                // the scene's.
                 foreach (Component c in Engine.LiveComponents())
-                    if (c is Camera cam && cam.enabled) return cam;
+                    if (c is Camera cam && cam.enabled && !(cam.transform.parent != null && cam.transform.parent.gameObject.m_BlankGroup)) return cam;
                 return null;
             }
         }
@@ -56,7 +58,8 @@ namespace UnityEngine
         private Material m_SharedMaterial;
         [SerializeField] private int m_SortingOrder;
 
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        // Its mesh or sprite is blank: a unit box at its position.
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
         public Material material
         {
             get { if (m_Material == null) m_Material = new Material(sharedMaterial); return m_Material; }
