@@ -52,6 +52,14 @@ public class ServerHost
     }
 
     /// <summary>
+    /// Held while a command is worked on the dispatcher's store.
+    /// </summary>
+    public object Sync
+    {
+        get { return _lock; }
+    }
+
+    /// <summary>
     /// Runs read on the dispatcher and its store while no command is being worked on them.
     /// </summary>
     public T Read<T>(Func<ZooServer, T> read)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,12 @@ namespace Game.Tests
     public abstract class EngineTest : IDisposable
     {
         protected readonly string DataPath;
+
+        /// <summary>
+        /// In a test against the server stand-in, its lock: the test holds it between frames, so
+        /// what it reads of the server's store is never half-way through a command.
+        /// </summary>
+        protected static object BetweenFrames;
 
         protected EngineTest()
         {
@@ -44,8 +51,27 @@ namespace Game.Tests
             for (int frame = 0; !condition(); frame++)
             {
                 Assert.True(frame < maxFrames, "condition not met after " + maxFrames + " frames");
+                Frames(1);
+            }
+        }
+
+        /// <summary>
+        /// Runs frames; the server stand-in works on the commands they send meanwhile.
+        /// </summary>
+        protected static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                if (BetweenFrames != null && Monitor.IsEntered(BetweenFrames))
+                {
+                    Monitor.Exit(BetweenFrames);
+                }
                 Host.Frame();
-                System.Threading.Thread.Sleep(1);
+                Thread.Sleep(1);
+                if (BetweenFrames != null)
+                {
+                    Monitor.Enter(BetweenFrames);
+                }
             }
         }
     }

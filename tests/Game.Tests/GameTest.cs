@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -29,6 +30,7 @@ namespace Game.Tests
             string settings = Path.Combine(AppContext.BaseDirectory, "ApplicationVersion.json");
             File.WriteAllText(settings, Regex.Replace(File.ReadAllText(settings), @"127\.0\.0\.1:\d+", "127.0.0.1:" + port));
             Server.Start();
+            BetweenFrames = Server.Sync;
         }
 
         /// <summary>
@@ -40,6 +42,11 @@ namespace Game.Tests
         {
             Thread network = NetworkScheduler.Instance == null ? null
                 : (Thread)typeof(NetworkScheduler).GetField("_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NetworkScheduler.Instance);
+            if (Monitor.IsEntered(BetweenFrames))
+            {
+                Monitor.Exit(BetweenFrames);
+            }
+            BetweenFrames = null;
             base.Dispose();
             network?.Join(10000);
             Server.Stop();
@@ -63,6 +70,24 @@ namespace Game.Tests
             RunUntil(() => Host.Tap("_buttonJungle"));
             RunUntil(() => Host.Tap("_buttonConfirmation"));
             RunUntil(() => Loaded<ScreenControllerMap>() && Loaded<ScreenControllerHUD>() && BoardBehaviour.Instance.ZooBoard != null, 900);
+        }
+
+        /// <summary>
+        /// The tap's name for the balloon over a staff member's head.
+        /// </summary>
+        protected static string Balloon(string characterId)
+        {
+            int n = 0;
+            foreach (GameObject balloon in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == "BalloonChracter(Clone)"))
+            {
+                n++;
+                Framework.GUI.Controller.ControlInput input = balloon.transform.GetChild(1).GetComponent<Framework.GUI.Controller.ControlInput>();
+                if (input != null && input.Tag is Game.Board.People.Person person && person.Archetype.Id == characterId)
+                {
+                    return "BalloonChracter(Clone)/Child1#" + n;
+                }
+            }
+            return null;
         }
     }
 }

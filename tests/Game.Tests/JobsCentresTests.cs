@@ -331,23 +331,5 @@ namespace Game.Tests
             Assert.Equal(tickets - 20, _stored.User.Currency.PremiumCoins);
             Assert.Contains("Liger(Clone)", Dump<ScreenControllerBreedingNewAnimal>());
         }
-
-        /// <summary>
-        /// The tap's name for the balloon over a staff member's head.
-        /// </summary>
-        private static string Balloon(string characterId)
-        {
-            int n = 0;
-            foreach (GameObject balloon in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == "BalloonChracter(Clone)"))
-            {
-                n++;
-                Framework.GUI.Controller.ControlInput input = balloon.transform.GetChild(1).GetComponent<Framework.GUI.Controller.ControlInput>();
-                if (input != null && input.Tag is Game.Board.People.Person person && person.Archetype.Id == characterId)
-                {
-                    return "BalloonChracter(Clone)/Child1#" + n;
-                }
-            }
-            return null;
-        }
     }
 }

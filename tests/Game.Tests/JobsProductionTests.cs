@@ -233,7 +233,7 @@ namespace Game.Tests
 
             // The free tier waits on a video; the ad stand-in has none, so nothing is bought.
             TapUntil("_packageButtons0", () => true);
-            Host.Frames(30);
+            Frames(30);
             Assert.Equal(DateTime.MinValue, _stored.Board.AutoCollect.AutoCollectStopDate);
             Assert.DoesNotContain("_rootCollecting", Dump<ScreenControllerAutocollect>());
 

@@ -43,10 +43,15 @@ namespace Game.Tests
 
         /// <summary>
         /// Taps the object named last in a path "a/b" (b below a), picking which of the objects
-        /// of that name it is in the dump's order, as a player reading the screen would.
+        /// of that name it is in the dump's order, as a player reading the screen would; a path
+        /// that says which ("name#N") is the host's.
         /// </summary>
         private static bool Tap(string path)
         {
+            if (path.Contains("#"))
+            {
+                return Host.Tap(path);
+            }
             string[] names = path.Split('/');
             List<string> chain = new List<string>();
             int nth = 0;
@@ -103,7 +108,8 @@ namespace Game.Tests
             float premium = stored.User.PremiumCoins;
 
             // The keeper's balloon opens his mission.
-            Open<ScreenControllerMissions>("BalloonChracter(Clone)/Child1");
+            RunUntil(() => Balloon("Keeper") != null);
+            Open<ScreenControllerMissions>(Balloon("Keeper"));
             MissionArchetype archetype = BoardBehaviour.Instance.MissionManager.GetActiveMission(ScreenControllerMissions.Controller.MissionInstanceID).Archetype as MissionArchetype;
             Assert.Equal("Keeper", archetype.StartCharacterId);
             Assert.Contains("_missionTitle: \"" + archetype.Name + "\"", Dump<ScreenControllerMissions>());
@@ -196,7 +202,7 @@ namespace Game.Tests
             Prime31.GoogleIABManager.purchaseFailedEvent += onRefused;
             Host.Tap("_buyButton");
             RunUntil(() => !Visible<ScreenControllerIAP>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
-            Host.Frames(30);
+            Frames(30);
             Prime31.GoogleIABManager.purchaseFailedEvent -= onRefused;
             Assert.Contains("tickets_pack_1", refused);
             Assert.Equal(premium, stored.User.PremiumCoins);
@@ -208,7 +214,7 @@ namespace Game.Tests
             Assert.Contains("_nameText: \"_IAP_TITLE_FREECOINSPACK\"", Dump<ScreenControllerIAP>());
             Tap("IAPPackage_Slot(Clone)/_buyButton");
             RunUntil(() => !Visible<ScreenControllerIAP>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
-            Host.Frames(30);
+            Frames(30);
             Assert.NotNull(BoardBehaviour.Instance.dailyAdsData.DateFreeCoinsWatched);
             Assert.Equal(coins, stored.User.Coins);
             Assert.Equal(premium, stored.User.PremiumCoins);
@@ -240,7 +246,7 @@ namespace Game.Tests
             Prime31.GoogleIABManager.purchaseFailedEvent += onRefused;
             Host.Tap("_buyButton");
             RunUntil(() => !Visible<ScreenControllerSpecialOffer>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
-            Host.Frames(30);
+            Frames(30);
             Prime31.GoogleIABManager.purchaseFailedEvent -= onRefused;
             Assert.Contains(Framework.IO.DocumentService.DocumentService.Instance.GetDocument<IAPDocument>("IAP").GetPackageByID(offer.ArchetypeID).AndroidId, refused);
             Assert.Same(offer, BoardBehaviour.Instance.ZooBoard.OfferInstance);
@@ -260,7 +266,8 @@ namespace Game.Tests
             RunUntil(() => { Host.Tap("_button2"); return !Host.Dump().Contains("_MISSION_UNLOCK_BUILDING"); });
 
             // The keeper's mission about the office is seen.
-            Open<ScreenControllerMissions>("BalloonChracter(Clone)/Child1");
+            RunUntil(() => Balloon("Keeper") != null);
+            Open<ScreenControllerMissions>(Balloon("Keeper"));
             Assert.Contains("_missionTitle: \"Mission_Campaign_217\"", Dump<ScreenControllerMissions>());
             RunUntil(() => { Host.Tap("_exitButton"); return !Visible<ScreenControllerMissions>(); });
             float coins = stored.User.Coins;
@@ -272,7 +279,7 @@ namespace Game.Tests
             // The free box of the day asks for a video, which the ad stand-in does not have.
             Host.Tap("_freemiumBuyButton");
             RunUntil(() => !ScreenManager.Instance.IsInTransitionOrLoadingState());
-            Host.Frames(30);
+            Frames(30);
             Assert.Equal(DateTime.MinValue, stored.User.NextFreeFreemiumBoxDate);
             Assert.Equal(coins, stored.User.Coins);
             Assert.Contains("_freemiumText: \"_SHOW_VIDEO\"", Dump<ScreenControllerMailOffice>());
@@ -307,7 +314,8 @@ namespace Game.Tests
 
             // The keeper's mission about the office, claimed, takes the zoo past it and asks
             // for a rating.
-            Open<ScreenControllerMissions>("BalloonChracter(Clone)/Child1");
+            RunUntil(() => Balloon("Keeper") != null);
+            Open<ScreenControllerMissions>(Balloon("Keeper"));
             Host.Tap("ObjectiveSkipButtons0");
             RunUntil(() => Shown<ScreenControllerMissionsCompleted>());
             Host.Tap("_claimButton");
@@ -321,7 +329,7 @@ namespace Game.Tests
             // Sharing asks for a Facebook sign-in, which the stand-in refuses: nothing is shared
             // or paid, and the share's reward is still offered.
             Host.Tap("_shareButton");
-            Host.Frames(30);
+            Frames(30);
             Assert.False(Framework.Social.FacebookProxy.Instance.IsLoggedIn);
             Assert.Equal(premium, stored.User.PremiumCoins);
             Assert.Contains("_shareRewardSprite", Dump<ScreenControllerLevelUp>());

@@ -85,7 +85,7 @@ namespace Game.Tests
             // The sign-in stand-in answers not signed in: the account stays unlinked and no
             // restore is offered.
             Host.Tap("_facebookLinkButton");
-            Host.Frames(30);
+            Frames(30);
             Assert.Contains("_facebookLinkButtonText: \"_LINKACCOUNT\"", Host.Dump(ScreenControllerProfile.Controller.gameObject));
             Assert.Equal(string.Empty, me.User.FacebookID);
             Assert.Null(ScreenControllerRestoreAccount.Controller);
