@@ -431,7 +431,11 @@ public partial class ZooServer
             else
             {
                 center.InvestigationSlots[i].InvestigationInstanceId = Guid.Empty;
-                user.Board.AddBoughtUpgrade(item.ArchetypeID);
+                // ZooBoard.AddBoughtUpgrade also tells the client's mission manager.
+                if (!user.Board.BoughtUpgrades.Contains(item.ArchetypeID))
+                {
+                    user.Board.BoughtUpgrades.Add(item.ArchetypeID);
+                }
             }
         }
         return food;

@@ -99,10 +99,18 @@ namespace UnityEngine
 
         // A prefab's placeholder carries whatever component its code asks it for, blank as the
         // prefab's art would be; any other object has only what was added to it. A blank group
-        // between a part and its owner belongs to the owner: it answers with its owner's.
+        // between a part and its owner belongs to the owner: it answers with its owner's (a list
+        // item's button looks its item up above it), unless the owner is a blank part itself,
+        // whose groups a search down from its view would count twice.
         private Component Placeholder(Type type)
         {
-            if (m_BlankGroup && transform.parent != null) return transform.parent.gameObject.GetComponent(type);
+            if (m_BlankGroup)
+            {
+                GameObject owner = this;
+                while (owner.m_BlankGroup && owner.transform.parent != null) owner = owner.transform.parent.gameObject;
+                Transform above = owner.transform.parent;
+                return above != null && above.gameObject.m_BlankGroup ? null : owner.GetComponent(type);
+            }
             if (!m_Placeholder || m_Destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
             return AddComponent(type, c => Host.FillBlankFields(c));
         }
