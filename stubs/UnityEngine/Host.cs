@@ -209,6 +209,14 @@ namespace UnityEngine
 
         private const int BlankCollectionCount = 10;
 
+        // Blank collections whose scene holds another number of items than BlankCollectionCount,
+        // by "view type.field": the stats screen's rows, one for each of an animal's four stats.
+        private static readonly Dictionary<string, int> BlankCollectionCounts = new Dictionary<string, int>
+        {
+            { "Game.Screens.ScreenViewStats._FieldTexts", 4 },
+            { "Game.Screens.ScreenViewStats._ValuesText", 4 },
+        };
+
         private static void Fill(Component owner, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
             foreach (FieldInfo f in Serialized.Fields(owner.GetType()))
@@ -232,7 +240,9 @@ namespace UnityEngine
                         if (sceneComponents != null)
                             foreach (Component linked in sceneComponents)
                                 if (linked != owner && element.IsInstanceOfType(linked)) content.Add(linked);
-                        for (int i = 0; content.Count == i && i < BlankCollectionCount; i++)
+                        int count;
+                        if (!BlankCollectionCounts.TryGetValue(owner.GetType().FullName + "." + f.Name, out count)) count = BlankCollectionCount;
+                        for (int i = 0; content.Count == i && i < count; i++)
                         {
                             Object blank = Blank(owner, element, f.Name + i, depth, path, sceneComponents);
                             if (blank != null) content.Add(blank);
