@@ -44,12 +44,18 @@ public partial class ZooServer
         {
             animal.Level++;
         }
+        userState = Levelled(user, animal, out fAnimalFood, out nAnimalLevel);
+        return Ok;
+    }
+
+    // The animal's food and level, and the user's state with its habitat counted again.
+    private ServerUserState Levelled(ZooUser user, AnimalInstance animal, out float fAnimalFood, out int nAnimalLevel)
+    {
         HabitatInstance habitat = HabitatOf(user, animal.Id);
         Refresh(user, habitat);
         fAnimalFood = animal.Food;
         nAnimalLevel = animal.Level;
-        userState = State(user, habitat);
-        return Ok;
+        return State(user, habitat);
     }
 
     protected override int DoCommandMaxLevelAnimal(string strUserGuid, string strHabitatInstanceGuid, string strArchetypeInstanceGuid, string strArchetypeID, out float fAnimalFood, out int nAnimalLevel, out ServerUserState userState, out ZooStats statsChanged)
@@ -80,11 +86,7 @@ public partial class ZooServer
         }
         animal.Level = next;
         animal.Food = Math.Max(animal.Food, archetype.FeedNeedToLevel(next - 1));
-        HabitatInstance habitat = HabitatOf(user, animal.Id);
-        Refresh(user, habitat);
-        fAnimalFood = animal.Food;
-        nAnimalLevel = animal.Level;
-        userState = State(user, habitat);
+        userState = Levelled(user, animal, out fAnimalFood, out nAnimalLevel);
         return Ok;
     }
 
