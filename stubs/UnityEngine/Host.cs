@@ -279,6 +279,8 @@ namespace UnityEngine
                 foreach (Component linked in sceneComponents)
                     if (linked != owner && linked.gameObject.name == name) return t == typeof(GameObject) ? (Object)linked.gameObject : linked.transform;
             }
+            // A field that holds a prefab holds a blank one outside the scene, as the editor has it.
+            if (t == typeof(GameObject) && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return BlankAssets.Make(t, name);
             if (t == typeof(GameObject)) return NewChild(owner, name, true);
             if (typeof(Transform).IsAssignableFrom(t)) return NewChild(owner, name, true).transform;
             if (typeof(Component).IsAssignableFrom(t))
@@ -291,9 +293,12 @@ namespace UnityEngine
                 if (t.IsAbstract || depth + 1 > 4 || path.Contains(t)) return null;
                 GameObject child = NewChild(owner, name, false);
                 Component c = child.AddComponent(t);
-                // A button or toggle comes with the Image it tints, as the editor makes them.
+                // A button or toggle comes with the Image it tints, a toggle with the one it shows
+                // when on, as the editor makes them.
                 UI.Selectable selectable = c as UI.Selectable;
                 if (selectable != null) selectable.targetGraphic = child.AddComponent<UI.Image>();
+                UI.Toggle toggle = c as UI.Toggle;
+                if (toggle != null) toggle.graphic = NewChild(c, "Checkmark", true).AddComponent<UI.Image>();
                 path.Add(t);
                 foreach (Component added in child.GetComponents<Component>())
                     if (!(added is Transform)) Fill(added, depth + 1, path, null);

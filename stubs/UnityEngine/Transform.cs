@@ -135,6 +135,8 @@ namespace UnityEngine
             try
             {
                 GameObject child = new GameObject(childName, true) { m_Placeholder = true };
+                // Each stands a unit above the one before it, as the editor's parts stand apart.
+                child.transform.m_LocalPosition = new Vector3(0f, m_Children.Count, 0f);
                 child.transform.Reparent(this, false);
                 if (childName.StartsWith("Sprite")) child.GetComponent<SpriteRenderer>();
                 else if (childName.StartsWith("Image")) child.GetComponent<UI.Image>();

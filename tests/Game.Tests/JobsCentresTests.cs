@@ -214,6 +214,16 @@ namespace Game.Tests
             Assert.Equal(tickets - 5, _stored.User.Currency.PremiumCoins);
             Assert.Contains("_ValuesText0: \"" + investigated.Stats[0].GetValueKey() + "\"", Dump<ScreenControllerStats>());
 
+            // A locked stat is kept through the next investigation, at the one-lock price.
+            AnimalStat kept = investigated.Stats[0];
+            float oneLock = BoardBehaviour.Instance.ZooDatabase.GetGlobalParam(GameConstants.StrCostIdentify1Lock);
+            TapUntil("_LockToggles0", () => Dump<ScreenControllerStats>().Contains("_CostText: \"" + oneLock + "\""));
+            tickets = _stored.User.Currency.PremiumCoins;
+            TapUntil("_InvestigateButton", () => _stored.User.Currency.PremiumCoins == tickets - oneLock);
+            investigated = ((AnimalInstance)_stored.Board.Instances[id]);
+            Assert.Equal(kept.GetValueKey(), investigated.Stats[0].GetValueKey());
+            Assert.Equal(kept.Rarity, investigated.Stats[0].Rarity);
+
             Assert.True(Host.TypeText("_NameTextField", "Stripes"));
             RunUntil(() => ((AnimalInstance)_stored.Board.Instances[id]).Nick == "Stripes");
             Assert.Contains("_NameTextField: \"Stripes\"", Dump<ScreenControllerStats>());

@@ -273,21 +273,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FeedsAnAnimalByThrowingFoodAtIt()
+        public void FeedsEachAnimalByThrowingFoodAtIt()
         {
             Start();
             Buy("Monkey");
+            Buy("Monkey");
+            // A third born meanwhile.
+            Away(() =>
+            {
+                AnimalInstance born = new AnimalInstance { Id = Guid.NewGuid(), ArchetypeID = "Monkey", Level = 1 };
+                _stored.Board.Instances[born.Id] = born;
+                Stored<HabitatInstance>().AddAnimalInstance(born);
+            });
             OpenHabitat();
             Assert.Contains("_feedCost: \"_COST: 2\"", Dump<ScreenControllerHabitat>());
 
-            // A press on the animal's selection disk throws it food.
-            Wait(() => Dump<ScreenControllerHabitat>().Contains("AnimalSel0(Clone)"));
-            Currency before = Now();
-            Assert.True(Host.Press("AnimalSel0(Clone)"));
-            Wait(() => Stored<AnimalInstance>().Food > 0);
-            Assert.Equal(2f, Stored<AnimalInstance>().Food);
-            Assert.Equal(-2f, Gain(before).Food);
-            Assert.Equal(2f, BoardBehaviour.Instance.ZooBoard.AnimalInstances.Values.Single().Food);
+            // A press on an animal's selection disk throws that animal food.
+            for (int slot = 0; slot < 3; slot++)
+            {
+                string disk = "AnimalSel" + slot + "(Clone)";
+                Wait(() => Dump<ScreenControllerHabitat>().Contains(disk));
+                Currency before = Now();
+                int fed = slot + 1;
+                Assert.True(Host.Press(disk));
+                Wait(() => _stored.Board.Instances.Values.OfType<AnimalInstance>().Count(a => a.Food > 0) == fed);
+                Assert.Equal(-2f, Gain(before).Food);
+            }
+            Assert.All(BoardBehaviour.Instance.ZooBoard.AnimalInstances.Values, a => Assert.Equal(2f, a.Food));
         }
 
         [Fact]

@@ -254,6 +254,12 @@ namespace Game.Tests
             Assert.Equal(premium, stored.User.PremiumCoins);
             Assert.Empty(stored.Board.ZooInventory.AnimalInstances);
             Assert.Contains(offer.ArchetypeID + "(Clone)", Host.Dump(ScreenControllerMap.Controller.gameObject));
+
+            // Opened again, it shows the offer's items anew, and closes.
+            Open<ScreenControllerSpecialOffer>("_specialOfferButton");
+            Assert.Contains("_amountText: \"x" + offer.Items[1].Amount + "\"", Dump<ScreenControllerSpecialOffer>());
+            Host.Tap("_closeButton");
+            RunUntil(() => !Visible<ScreenControllerSpecialOffer>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
         }
 
         [Fact]
