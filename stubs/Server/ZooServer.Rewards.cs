@@ -548,7 +548,7 @@ public partial class ZooServer
             case HeadquartersOffer.OfferType.Animal: buyResponse.instanceCreated = Grant(user, new ZooReward { AnimalId = offer.ID }).AnimalRewarded; break;
             case HeadquartersOffer.OfferType.Decoration: buyResponse.instanceCreated = Grant(user, new ZooReward { BuildingId = offer.ID }).BuildingRewarded; break;
             case HeadquartersOffer.OfferType.Dna: Adn(user, offer.ID).AdnPoints += offer.quantity; break;
-            case HeadquartersOffer.OfferType.Fuel: if (team != null) { team.Fuel += offer.quantity; } break;
+            case HeadquartersOffer.OfferType.Fuel: if (team != null) { team.Fuel = Math.Min(team.Fuel + offer.quantity, RescueTeamInstance.k_maxFuel); } break;
         }
         buyResponse.finalFuel = team == null ? 0 : team.Fuel;
         buyResponse.finalDna = offer.offerType == HeadquartersOffer.OfferType.Dna ? (int)Adn(user, offer.ID).AdnPoints : 0;
@@ -603,10 +603,12 @@ public partial class ZooServer
         {
             return Fail(user == null ? NetworkConstantsZoo.k_Result_InvalidGuid : NetworkConstantsZoo.k_Result_DataNotPresent);
         }
-        // Each board of the finished period pays the reward of the player's position.
+        // Each board of the finished period pays the reward of the player's position, answered
+        // with that position as its day (the place the rewards popup shows).
         foreach (KeyValuePair<LeaderboardRewards.LeaderboardType, int> position in user.LeaderboardPositions)
         {
-            DailyRewardInfo reward = _content.LeaderboardRewards[position.Key].GetRewardInfo(position.Value);
+            DailyRewardInfo reward = Clone(_content.LeaderboardRewards[position.Key].GetRewardInfo(position.Value));
+            reward.Day = position.Value;
             zooReward.Add(reward);
             totalCurrencyReward = totalCurrencyReward + reward.GetCurrency();
         }

@@ -239,7 +239,7 @@ namespace UnityEngine
                         List<Object> content = new List<Object>();
                         if (sceneComponents != null)
                             foreach (Component linked in sceneComponents)
-                                if (linked != owner && element.IsInstanceOfType(linked)) content.Add(linked);
+                                if (linked != owner && !(linked is Transform) && element.IsInstanceOfType(linked)) content.Add(linked);
                         int count;
                         if (!BlankCollectionCounts.TryGetValue(owner.GetType().FullName + "." + f.Name, out count)) count = BlankCollectionCount;
                         for (int i = 0; content.Count == i && i < count; i++)
@@ -273,11 +273,20 @@ namespace UnityEngine
         // there is one, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
-            if (sceneComponents != null && (t == typeof(GameObject) || t == typeof(Transform)))
+            if (sceneComponents != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
             {
-                // A scene object named after the field is the one the field holds.
+                // A scene object named after the field is the one the field holds, with the
+                // field's component on it.
                 foreach (Component linked in sceneComponents)
-                    if (linked != owner && linked.gameObject.name == name) return t == typeof(GameObject) ? (Object)linked.gameObject : linked.transform;
+                {
+                    if (linked == owner || linked.gameObject.name != name) continue;
+                    if (t == typeof(GameObject)) return linked.gameObject;
+                    Component held = linked.gameObject.GetComponent(t);
+                    if (held != null || t.IsAbstract) return held;
+                    held = linked.gameObject.AddComponent(t);
+                    Fill(held, depth + 1, path, null);
+                    return held;
+                }
             }
             // A field that holds a prefab holds a blank one outside the scene, as the editor has it.
             if (t == typeof(GameObject) && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return BlankAssets.Make(t, name);

@@ -15,7 +15,9 @@ namespace UnityEngine.SceneManagement
         // loaded assemblies). From each ScreenController's SceneName and the view it uses; the
         // nine marked * have no controller in src/ and take the name of their view. A scene with
         // more objects lists them separated by ';', the components of one object by '+'; an object
-        // written "_field:Types" is the one the scene's GameObject fields of that name hold.
+        // written "_field:Types" is the one the scene's fields of that name hold (the field's
+        // component on it), "A/B:" one with no component under the object A, and "B=NAME" one
+        // that the fields find as B and that goes by NAME once linked.
         private static readonly Dictionary<string, string> s_Scenes = new Dictionary<string, string>
         {
             { "Scr_Achievements", "Game.Screens.ScreenViewAchievements;UnityEngine.UI.ScrollRect+ScrollAchievementsController" },
@@ -48,7 +50,8 @@ namespace UnityEngine.SceneManagement
             { "Scr_MailOffice", "Game.Screens.ScreenViewMailOffice" },
             { "Scr_MailOfficeReward", "Game.Screens.ScreenViewZooReward" },
             { "Scr_Map", "BoardBehaviour+RegionInputBehaviour;ZooCameraBehaviour+UnityEngine.Camera;Game.Screens.ScreenViewMap;UnlockRegionButton;_groupEditionMode:EditionModeBehaviour;_groupBuyMode:BuyModeBehaviour;_groupPlaceFromInventoryMode:PlaceFromInventoryModeBehaviour" },
-            { "Scr_MapHUD", "Game.Screens.ScreenViewMapHUD" },
+            // The daily panel of the content's daily, holding its button, exclamation and cursor.
+            { "Scr_MapHUD", "Game.Screens.ScreenViewMapHUD;_dailyMissionButtonPanels0=Mission_Daily_001:;_dailyMissionButtonPanels0/_dailyMissionButtons0:;_dailyMissionButtonPanels0/_dailyMissionPanelExclamations0:;_dailyMissionButtonPanels0/_dailyMissionPanelSelected0:" },
             { "Scr_Missions", "Game.Screens.ScreenViewMissions" },
             { "Scr_MissionsCompleted", "Game.Screens.ScreenViewMissionsCompleted" },
             { "Scr_NoResources", "Game.Screens.ScreenViewNoResources" },
@@ -114,10 +117,22 @@ namespace UnityEngine.SceneManagement
             if (!s_Scenes.TryGetValue(sceneName, out entry)) return;
             List<GameObject> objects = new List<GameObject>();
             List<Component> components = new List<Component>();
+            Dictionary<GameObject, string> renamed = new Dictionary<GameObject, string>();
             foreach (string objectEntry in entry.Split(';'))
             {
                 GameObject go = null;
                 string[] named = objectEntry.Split(':');
+                string[] path = named[0].Split('=')[0].Split('/');
+                if (named.Length > 1 && named[1].Length == 0)
+                {
+                    go = new GameObject(path[path.Length - 1]);
+                    go.SetActive(false);
+                    go.transform.SetParent(path.Length > 1 ? objects.Find(o => o.name == path[0]).transform : root.transform, false);
+                    objects.Add(go);
+                    components.Add(go.transform);
+                    if (named[0].Contains("=")) renamed[go] = named[0].Split('=')[1];
+                    continue;
+                }
                 foreach (string typeName in named[named.Length - 1].Split('+'))
                 {
                     Type type = FindType(typeName);
@@ -137,6 +152,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in objects)
                 foreach (Component c in go.GetComponents<Component>())
                     if (!(c is Transform)) Host.FillBlankFields(c, components);
+            foreach (KeyValuePair<GameObject, string> r in renamed) r.Key.name = r.Value;
             foreach (GameObject go in objects) go.SetActive(true);
         }
 

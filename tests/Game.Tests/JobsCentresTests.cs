@@ -149,6 +149,17 @@ namespace Game.Tests
             Assert.Equal(HeadquartersInstance.k_maxOffers, headquarters.Offers.Count);
             Assert.DoesNotContain(headquarters.Offers, o => o.consumed);
             Assert.True(_stored.User.Currency.PremiumCoins < tickets);
+
+            // Back later to offers of fuel, the tank full: a fuel offer bought leaves it full.
+            Host.Reset();
+            headquarters.Offers = Enumerable.Range(1, HeadquartersInstance.k_maxOffers).Select(q => new HeadquartersOffer { offerType = HeadquartersOffer.OfferType.Fuel, ID = "FUEL", quantity = q }).ToList();
+            Player.Program.Boot();
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null && Still(), 900);
+            OpenHeadquarters();
+            Host.Tap("_items0/_buyButton");
+            RunUntil(() => headquarters.Offers[0].consumed && Still());
+            Assert.Equal(RescueTeamInstance.k_maxFuel, Stored<RescueTeamInstance>().Fuel);
+            Assert.Equal(RescueTeamInstance.k_maxFuel, BoardBehaviour.Instance.ZooBoard.RescueTeam.Fuel);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Framework.GUI;
 using Game.Docs.Shared;
 using Game.Docs.Shared.Archetypes.Missions;
@@ -130,6 +131,26 @@ namespace Game.Tests
             Assert.Null(BoardBehaviour.Instance.MissionManager.GetMissionInstanceByArchetype(archetype));
             RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)stored.User.Coins).ToString("#,0") + "\""));
             Assert.Contains("_premiumCoinText: \"" + (int)stored.User.PremiumCoins + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
+
+            // From level 3 the day's daily mission is on the map's daily panel, skipped and
+            // claimed the same way.
+            ZooDatabase zoo = Framework.IO.DocumentService.DocumentService.Instance.GetDocument<ZooDatabase>("ZooDB");
+            ComeBack(stored, user =>
+            {
+                user.User.SetCurrency(user.User.Currency + new Currency { Experience = zoo.GetExperiencePerLevel(3) + 1 });
+                user.User.Level = 3;
+            });
+            RunUntil(() => Host.Dump().Contains("_dailyMissionButtons0") || (Host.Tap("_dailyMissionButton") && false));
+            Open<ScreenControllerMissions>("_dailyMissionButtons0");
+            archetype = BoardBehaviour.Instance.MissionManager.GetActiveMission(ScreenControllerMissions.Controller.MissionInstanceID).Archetype as MissionArchetype;
+            Assert.True(archetype.IsDaily);
+            Currency before = stored.User.Currency + new Currency();
+            Host.Tap("ObjectiveSkipButtons0");
+            RunUntil(() => Shown<ScreenControllerMissionsCompleted>());
+            Host.Tap("_claimButton");
+            RunUntil(() => !Visible<ScreenControllerMissionsCompleted>());
+            Assert.Equal(before.PremiumCoins - archetype.SkipCost, stored.User.PremiumCoins);
+            Assert.Equal(before.Food + archetype.MissionReward.Food, stored.User.Food);
         }
 
         [Fact]
@@ -219,6 +240,20 @@ namespace Game.Tests
             Assert.Equal(coins, stored.User.Coins);
             Assert.Equal(premium, stored.User.PremiumCoins);
             Assert.Contains("_fremiumCoinText: \"" + ((int)coins).ToString("#,0") + "\"", Host.Dump(ScreenControllerHUD.Controller.gameObject));
+
+            // The next pack of coins is paid with the player's tickets; with none left, the game
+            // says there are not enough.
+            IAPDocument.Package pack = Framework.IO.DocumentService.DocumentService.Instance.GetDocument<IAPDocument>("IAP").GetPackageByID("CoinsPack1");
+            for (int bought = 1; bought <= 2; bought++)
+            {
+                Open<ScreenControllerIAP>("_fremiumButton");
+                Host.Tap("IAPPackage_Slot(Clone)/_buyButton", 2);
+                RunUntil(() => !Visible<ScreenControllerIAP>() && !ScreenManager.Instance.IsInTransitionOrLoadingState());
+                Frames(30);
+                Assert.Equal(coins + pack.Reward, stored.User.Coins);
+                Assert.Equal(premium - pack.TicketCost, stored.User.PremiumCoins);
+            }
+            Assert.True(Visible<ScreenControllerNoResources>());
         }
 
         [Fact]
@@ -402,12 +437,17 @@ namespace Game.Tests
             StartPastDailyReward();
             ZooServer.ZooUser stored = Stored;
             ZooDatabase zoo = Framework.IO.DocumentService.DocumentService.Instance.GetDocument<ZooDatabase>("ZooDB");
-            // A returning player at the boards' level, whose period the server has since closed.
+            // A returning player at the boards' level, second to a rival on experience, whose
+            // period the server has since closed.
             ComeBack(stored, user =>
             {
                 user.User.SetCurrency(user.User.Currency + new Currency { Experience = zoo.GetExperiencePerLevel(5) + 1 });
                 user.User.Level = 5;
                 bool decodingError;
+                string rivalGuid = Regex.Match(Server.Server.Process("{\"Command\": \"RequestNewGuid\", \"Guid\": \"\", \"PersistentID\": 0, \"UserName\": \"Rival\", \"BiomaType\": 2}", out decodingError), "[0-9a-f]{8}(-[0-9a-f]{4}){3}-[0-9a-f]{12}").Value;
+                ZooServer.ZooUser rival = Server.Server.Find(rivalGuid);
+                rival.User.SetCurrency(rival.User.Currency + new Currency { Experience = zoo.GetExperiencePerLevel(6) + 1 });
+                rival.User.Level = 6;
                 Assert.Contains("\"Result\": \"0\"", Server.Server.Process("{\"Command\": \"FinishLeaderboard\", \"Guid\": \"\", \"PersistentID\": 0}", out decodingError));
             });
             Assert.True(stored.User.LeaderboardRewardsPending);
@@ -418,7 +458,7 @@ namespace Game.Tests
             Open<ScreenControllerLeaderboard>("_leaderboardButton");
             RunUntil(() => Dump<ScreenControllerLeaderboard>().Contains("Social_Slot(Clone)"));
             Assert.Contains("_nameText: \"" + stored.User.UserName + "\"", Dump<ScreenControllerLeaderboard>());
-            Assert.Contains("_rankingText: \"1\"", Dump<ScreenControllerLeaderboard>());
+            Assert.Contains("_rankingText: \"2\"", Dump<ScreenControllerLeaderboard>());
             Assert.Matches("_leaderboardTimer: \"\\d+d \\d+h\"", Dump<ScreenControllerLeaderboard>());
 
             // Friends come from Facebook, which is not signed in: there is nobody to ask about.
@@ -426,16 +466,18 @@ namespace Game.Tests
             RunUntil(() => !Dump<ScreenControllerLeaderboard>().Contains("Social_Slot(Clone)"));
             Assert.DoesNotContain("_leaderboardTimerGameObject", Dump<ScreenControllerLeaderboard>());
 
-            // The closed period's rewards, one per board, for first place on each.
+            // The closed period's rewards, one per board, for the player's place on each.
             Currency before = stored.User.Currency + new Currency();
             Currency rewards = new Currency();
-            foreach (string board in new[] { DocumentTypes.k_Doc_ExpLeaderboardRewards, DocumentTypes.k_Doc_CoinsGeneratedLeaderboardRewards, DocumentTypes.k_Doc_AnimalsReleasedLeaderboardRewards })
+            string[] boards = { DocumentTypes.k_Doc_ExpLeaderboardRewards, DocumentTypes.k_Doc_CoinsGeneratedLeaderboardRewards, DocumentTypes.k_Doc_AnimalsReleasedLeaderboardRewards };
+            LeaderboardRewards.LeaderboardType[] types = { LeaderboardRewards.LeaderboardType.Exp, LeaderboardRewards.LeaderboardType.CoinsEarned, LeaderboardRewards.LeaderboardType.AnimalsReleased };
+            for (int i = 0; i < boards.Length; i++)
             {
-                rewards = rewards + Framework.IO.DocumentService.DocumentService.Instance.GetDocument<LeaderboardRewards>(board).GetRewardInfo(1).GetCurrency();
+                rewards = rewards + Framework.IO.DocumentService.DocumentService.Instance.GetDocument<LeaderboardRewards>(boards[i]).GetRewardInfo(stored.LeaderboardPositions[types[i]]).GetCurrency();
             }
             Host.Tap("_claimRewardsButtonControlInput");
             RunUntil(() => Shown<ScreenControllerLeaderboardRewardsPopUp>());
-            Assert.Contains("ExpRewardPosition: \"1º\"", Dump<ScreenControllerLeaderboardRewardsPopUp>());
+            Assert.Contains("ExpRewardPosition: \"2º\"", Dump<ScreenControllerLeaderboardRewardsPopUp>());
             Assert.False(stored.User.LeaderboardRewardsPending);
             Assert.Equal(before.Coins + rewards.Coins, stored.User.Coins);
             Assert.Equal(before.PremiumCoins + rewards.PremiumCoins, stored.User.PremiumCoins);
