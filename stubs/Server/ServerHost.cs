@@ -88,8 +88,9 @@ public class ServerHost
     {
         Settings settings = ReadSettings();
         Environment testing = settings.Environments["Testing"];
-        _content = ZooContent.Load();
-        _server = new ZooServer(_content, testing.ServerVersion);
+        // Started again after a stop, it keeps its players, as a server that was out of reach.
+        _content = _content ?? ZooContent.Load();
+        _server = _server ?? new ZooServer(_content, testing.ServerVersion);
         _manifestName = settings.ManifestName;
         // The storage keeps its folder from the settings, on this listener.
         _storagePath = new Uri(testing.StorageURL).AbsolutePath + StorageFolder;

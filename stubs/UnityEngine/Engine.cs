@@ -136,10 +136,13 @@ namespace UnityEngine
             else obj.m_Destroyed = true;
         }
 
+        // The transform stays alive through its object's and children's OnDestroy, as the engine
+        // has it, so a child handed elsewhere there (a pooled part) leaves this tree.
         private static void DestroyTree(GameObject go)
         {
-            foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c);
+            foreach (Component c in go.m_Components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
             foreach (Transform child in go.transform.m_Children.ToArray()) DestroyTree(child.gameObject);
+            go.transform.m_Destroyed = true;
             go.m_Destroyed = true;
         }
 

@@ -54,6 +54,11 @@ namespace Game.Tests
             bool decodingError;
             Assert.Contains("\"Result\": \"0\"", Server.Server.Process(buy.ToString(), out decodingError));
             Server.Server.Find(friend.ToString()).Board.Instances.Values.OfType<HabitatInstance>().Single().LastCoinsAccumDate = DateTime.UtcNow.AddHours(-2);
+            // And a second zoo to visit.
+            JObject register = CommandBuilder.BuildCommandRequestNewGuid("Second", "", "", "", "", "", "en", Game.Docs.Shared.Archetypes.BiomaType.Jungle);
+            register["Guid"] = string.Empty;
+            register["PersistentID"] = 0;
+            Guid second = Guid.Parse((string)JObject.Parse(Server.Server.Process(register.ToString(), out decodingError))["Guid"]);
 
             StartAnotherPlayer();
             ZooServer.ZooUser me = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
@@ -73,6 +78,17 @@ namespace Game.Tests
             Assert.Contains(friend, me.User.VisitInformation.UsersVisited);
             Assert.False(BoardBehaviour.Instance.IsVisitMode);
             Assert.Contains("_visitButtonOff", Host.Dump(ScreenControllerSocial.Controller.gameObject));
+
+            // The second zoo, visited in the same session, has its buildings as the first had.
+            RunUntil(() => !ScreenManager.Instance.IsInTransitionOrLoadingState());
+            Host.Tap("_visitButton");
+            RunUntil(() => BoardBehaviour.Instance.IsVisitMode && me.Visiting == second && !ScreenManager.Instance.IsInTransitionOrLoadingState());
+            RunUntil(() => Host.Dump(ScreenControllerMap.Controller.gameObject).Contains("\n  RescueTeam\n"));
+            Frames(30);
+            foreach (string building in new[] { "Gate", "RescueTeam", "Headquarters", "AdministrativeCenter" })
+            {
+                Assert.Matches("\n  " + building + "\n    \\S+\\(Clone\\)\n", Host.Dump(ScreenControllerMap.Controller.gameObject));
+            }
         }
 
         [Fact]
@@ -274,16 +290,25 @@ namespace Game.Tests
             RunUntil(() => me.User.Coins >= coins + habitat.CapCoins);
             RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)me.User.Coins).ToString("#,0") + "\""));
 
-            // The server goes away: the next request gives up and the game offers to retry. The server
-            // is back with an empty store, so the retried start begins a new player.
+            // The server goes away: the next request gives up and the game offers to retry, and
+            // keeps offering it while the server is down. Once it is back, the retry starts the
+            // game again from the splash, as the same player.
             Framework.Network.NetworkScheduler.Instance.TimeoutSeconds = 0.2f;
             Server.Stop();
             Host.Pause(true);
             Host.Pause(false);
             RunUntil(() => Visible<ScreenControllerPopupGeneric>() && Host.Dump(GameObject.Find("Screens")).Contains("_text: \"_ERROR_SERVER_DOWN\""), 5000);
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Frames(1);
+                Assert.Contains("_text: \"_ERROR_SERVER_DOWN\"", Host.Dump(GameObject.Find("Screens")));
+            }
             Server.Start();
-            Host.Tap("_button2");
-            RunUntil(() => Visible<ScreenControllerSelectBioma>(), 900);
+            Assert.True(Host.Tap("_button2"));
+            RunUntil(() => Visible<ScreenControllerSplash>(), 900);
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null && Visible<ScreenControllerMap>(), 900);
+            Assert.Equal(me.User.UserGuid, Game.UserPrefs.Registry.UserGuid);
+            Assert.Same(me, Server.Server.Find(me.User.UserGuid.ToString()));
         }
     }
 }
