@@ -27,13 +27,8 @@ public abstract class CollectorBehaviour : PlaceableBehaviour
     {
         get
         {
-            if (BuildingInstance is HabitatInstance)
-                return (BuildingInstance as HabitatInstance).CalculateCoinsCap();
-            if (BuildingInstance is ShopInstance)
-                return (BuildingInstance as ShopInstance).CalculateCoinsCap();
-            if (BuildingInstance is WonderInstance)
-                return (BuildingInstance as WonderInstance).CalculateCoinsCap();
-            return 0f;
+            HabitatInstance habitatInstance = BuildingInstance as HabitatInstance;
+            return habitatInstance != null ? habitatInstance.CalculateCoinsCap() : 0f;
         }
     }
 

@@ -318,11 +318,6 @@ namespace UnityEngine
             s_All.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name));
         }
 
-        internal static bool Has(MonoBehaviour owner, string name)
-        {
-            return s_All.Exists(e => ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name));
-        }
-
         internal static void Run()
         {
             foreach (Entry e in s_All.ToArray())

@@ -277,10 +277,6 @@ namespace UnityEngine
 
 
         public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time); }
-        public void CancelInvoke() { Invokes.Cancel(this, null); }
-        public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
-        public bool IsInvoking() { return Invokes.Has(this, null); }
-        public bool IsInvoking(string methodName) { return Invokes.Has(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

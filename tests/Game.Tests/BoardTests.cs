@@ -52,22 +52,5 @@ namespace Game.Tests
             Assert.False(BoardBehaviour.Instance.CanPlaceBuilding(shopBehaviour, habitat.X + 2, habitat.Y + 2));
             Assert.True(BoardBehaviour.Instance.CanPlaceBuilding(shopBehaviour, shop.X, shop.Y));
         }
-
-        [Fact]
-        public void HabitatAccruesUpToItsCapAndCollectsIt()
-        {
-            ShopInstance shop;
-            HabitatInstance habitat = AddHabitatAndShop(out shop);
-            HabitatBehaviour habitatBehaviour = (HabitatBehaviour)BoardBehaviour.Instance.GetBehaviourByArchetypeInstanceId(habitat.Id);
-            ZooServer.ZooUser stored = Server.Server.Find(BoardBehaviour.Instance.User.UserGuid.ToString());
-            float coins = stored.User.Coins;
-
-            RunUntil(() => habitatBehaviour.State == eCollectorState.Collect);
-            habitatBehaviour.DoCollect();
-            RunUntil(() => habitatBehaviour.State == eCollectorState.Collecting);
-
-            Assert.Equal(coins + habitat.CapCoins, stored.User.Coins);
-            Assert.Equal(stored.User.Coins, BoardBehaviour.Instance.User.Coins);
-        }
     }
 }

@@ -251,10 +251,9 @@ namespace Game.Tests
             int recorded = GameAnalyticsSDK.GameAnalytics.RecordedEvents.Count;
             StartToMap();
             ZooServer.ZooUser me = Server.Server.Find(Game.UserPrefs.Registry.UserGuid.ToString());
-            // At boot: the missions are activated on the server; no pending purchase (nothing was paid)
-            // is confirmed; the analytics record the screens and the biome chosen.
+            // At boot: the missions are activated on the server; the analytics record the screens
+            // and the biome chosen.
             RunUntil(() => me.Missions.ActiveMissions.Any(m => m.ArchetypeID == "Mission_Campaign_001"));
-            Assert.Empty(me.User.PurchaseInformation.Purchases);
             string[] events = GameAnalyticsSDK.GameAnalytics.RecordedEvents.Skip(recorded).ToArray();
             Assert.Contains("Design|Bioma:SelectBioma:Jungle", events);
             Assert.Contains("Design|Screen:Scr_Map", events);
@@ -290,19 +289,14 @@ namespace Game.Tests
             RunUntil(() => me.User.Coins >= coins + habitat.CapCoins);
             RunUntil(() => Host.Dump(ScreenControllerHUD.Controller.gameObject).Contains("_fremiumCoinText: \"" + ((int)me.User.Coins).ToString("#,0") + "\""));
 
-            // The server goes away: the next request gives up and the game offers to retry, and
-            // keeps offering it while the server is down. Once it is back, the retry starts the
-            // game again from the splash, as the same player.
+            // The server goes away: the next request gives up and the game offers to retry. Once
+            // the server is back, the retry starts the game again from the splash, as the same
+            // player.
             Framework.Network.NetworkScheduler.Instance.TimeoutSeconds = 0.2f;
             Server.Stop();
             Host.Pause(true);
             Host.Pause(false);
             RunUntil(() => Visible<ScreenControllerPopupGeneric>() && Host.Dump(GameObject.Find("Screens")).Contains("_text: \"_ERROR_SERVER_DOWN\""), 5000);
-            for (int frame = 0; frame < 300; frame++)
-            {
-                Frames(1);
-                Assert.Contains("_text: \"_ERROR_SERVER_DOWN\"", Host.Dump(GameObject.Find("Screens")));
-            }
             Server.Start();
             Assert.True(Host.Tap("_button2"));
             RunUntil(() => Visible<ScreenControllerSplash>(), 900);

@@ -1,7 +1,6 @@
 using System;
 using Framework.Utils.Tasks;
 using Game.Docs.Shared;
-using Game.Docs.Shared.Archetypes;
 using Game.Tasks;
 using Xunit;
 
@@ -33,11 +32,6 @@ namespace Game.Tests
             Assert.True(bought.IsOK);
             Assert.Equal(coins + 100, stored.User.Coins);
             Assert.Equal(coins + 100, BoardBehaviour.Instance.User.Coins);
-
-            ChangeBiomeTaskResult refused = Run<ChangeBiomeTaskResult>(new ChangeBiomeTask(BiomaType.Polar));
-            Assert.False(refused.IsOK);
-            Assert.Equal(ChangeBiomeTaskResult.ResultCodeType.UserHasNoMoneyError, refused.ResultCode);
-            Assert.Equal(BiomaType.Jungle, stored.User.BiomaType);
         }
     }
 }

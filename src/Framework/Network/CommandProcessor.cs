@@ -1,29 +1,23 @@
 using System;
 using System.Text;
-using Framework.Algorithms.Compression;
 using Newtonsoft.Json.Linq;
 
 namespace Framework.Network
 {
     /// <summary>
-    /// How a message travels: Uncompressed is the JSON object itself; GZip wraps the gzipped,
-    /// base64 text of the object in an envelope { "GZip": "..." }.
+    /// How a message travels: Uncompressed is the JSON object itself.
     /// </summary>
     public enum MessageFormat
     {
-        Uncompressed,
-        GZip
+        Uncompressed
     }
 
     /// <summary>
     /// The dispatcher side of the protocol, and the message encoding both sides share. Process
-    /// decodes a request in either format, hands it to ProcessCommand and answers in the format
-    /// the request came in.
+    /// decodes a request, hands it to ProcessCommand and answers it.
     /// </summary>
     public abstract class CommandProcessor
     {
-        private const string GZipEnvelopeKey = "GZip";
-
         private string _lastStatusMessage = string.Empty;
 
         /// <summary>
@@ -45,32 +39,40 @@ namespace Framework.Network
             }
 
             rawSize = Encoding.UTF8.GetByteCount(json);
-            if (format == MessageFormat.GZip)
-            {
-                message = new JObject();
-                message.Add(GZipEnvelopeKey, GZip.Zip(json));
-            }
             binarySize = Encoding.UTF8.GetByteCount(message.ToString());
             return message;
         }
 
         /// <summary>
-        /// Decodes a message in either format. Malformed text gives null when nullOnError is set (the
-        /// send thread then counts the answer as not received) and throws otherwise; text that is
-        /// JSON but not an object gives null.
+        /// Decodes a message. Malformed text gives null when nullOnError is set (the send thread
+        /// then counts the answer as not received) and throws otherwise; text that is JSON but not
+        /// an object gives null.
         /// </summary>
         public static JObject DecodeJSON(string text, bool nullOnError, out int rawSize, out int binarySize)
         {
-            MessageFormat format;
-            return Decode(text, nullOnError, out rawSize, out binarySize, out format);
+            rawSize = 0;
+            binarySize = text == null ? 0 : Encoding.UTF8.GetByteCount(text);
+            try
+            {
+                JObject message = JToken.Parse(text) as JObject;
+                rawSize = message == null ? 0 : binarySize;
+                return message;
+            }
+            catch (Exception)
+            {
+                if (!nullOnError)
+                {
+                    throw;
+                }
+                return null;
+            }
         }
 
         public string Process(string json, out bool decodingError)
         {
             int rawSize;
             int binarySize;
-            MessageFormat format;
-            JObject request = Decode(json, true, out rawSize, out binarySize, out format);
+            JObject request = DecodeJSON(json, true, out rawSize, out binarySize);
             decodingError = request == null;
 
             string response;
@@ -94,7 +96,7 @@ namespace Framework.Network
                 }
             }
 
-            JObject encoded = EncodeJSON(response, format, out rawSize, out binarySize);
+            JObject encoded = EncodeJSON(response, MessageFormat.Uncompressed, out rawSize, out binarySize);
             return encoded.ToString();
         }
 
@@ -123,40 +125,6 @@ namespace Framework.Network
             response.Add("Result", "-1");
             response.Add("Status", _lastStatusMessage);
             return response.ToString();
-        }
-
-        private static JObject Decode(string text, bool nullOnError, out int rawSize, out int binarySize, out MessageFormat format)
-        {
-            rawSize = 0;
-            binarySize = text == null ? 0 : Encoding.UTF8.GetByteCount(text);
-            format = MessageFormat.Uncompressed;
-            try
-            {
-                JObject message = JToken.Parse(text) as JObject;
-                if (message == null)
-                {
-                    return null;
-                }
-
-                string json = text;
-                JToken zipped = message[GZipEnvelopeKey];
-                if (message.Count == 1 && zipped != null && zipped.Type == JTokenType.String)
-                {
-                    format = MessageFormat.GZip;
-                    json = GZip.Unzip((string)zipped);
-                    message = JToken.Parse(json) as JObject;
-                }
-                rawSize = Encoding.UTF8.GetByteCount(json);
-                return message;
-            }
-            catch (Exception)
-            {
-                if (!nullOnError)
-                {
-                    throw;
-                }
-                return null;
-            }
         }
     }
 }

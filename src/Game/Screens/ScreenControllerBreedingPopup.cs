@@ -30,8 +30,6 @@ namespace Game.Screens
 		public override bool AudioOverrides { get { return false; } }
 		public override string WorldCameraName { get { return string.Empty; } }
 
-		public static ScreenControllerBreedingPopup Controller { get { return Singleton<ScreenManager>.Instance.GetScreen<ScreenControllerBreedingPopup>(); } }
-
 		public CrossBreeAnimalTaskResult TaskResult
 		{
 			set { _taskResult = value; }

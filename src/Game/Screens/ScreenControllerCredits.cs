@@ -28,8 +28,6 @@ namespace Game.Screens
         public override string WorldCameraName { get { return string.Empty; } }
         #endregion
 
-        public static ScreenControllerCredits Controller { get { return Singleton<ScreenManager>.Instance.GetScreen<ScreenControllerCredits>(); } }
-
         // --------------------------
         #region Setup Screen
         public override void OnScreenLoaded()

@@ -34,8 +34,6 @@ namespace Game.Screens
         public override bool AudioOverrides { get { return false; } }
         public override string WorldCameraName { get { return string.Empty; } }
 
-        public static ScreenControllerEvent Controller { get { return Singleton<ScreenManager>.Instance.GetScreen<ScreenControllerEvent>(); } }
-
         #endregion
 
         #region ScreenController Methods

@@ -48,11 +48,6 @@ namespace Game.Screens
 			get { return string.Empty; }
 		}
 
-		public static ScreenControllerHothouse Controller
-		{
-			get { return Singleton<ScreenManager>.Instance.GetScreen<ScreenControllerHothouse>(); }
-		}
-
 		private ScreenViewHothouse _view;
 		private CollectorBehaviour _collectorBehaviour;
 

@@ -16,8 +16,6 @@ public static class LocalNotifications
 
 	private static readonly Dictionary<int, Notification> _scheduled = new Dictionary<int, Notification>();
 
-	public static bool Registered { get; private set; }
-
 	public static IEnumerable<Notification> Scheduled
 	{
 		get { return _scheduled.Values; }
@@ -25,7 +23,6 @@ public static class LocalNotifications
 
 	public static void Register()
 	{
-		Registered = true;
 	}
 
 	public static void Schedule(int id, string title, string text, DateTime date)
