@@ -153,7 +153,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 Coroutines.StopAll(mb);
-                Invokes.Cancel(mb, null);
+                Invokes.Cancel(mb);
                 if (mb.m_Awoken) Messages.Send(mb, "OnDestroy");
             }
             c.m_Destroyed = true;
@@ -313,9 +313,9 @@ namespace UnityEngine
             s_All.Add(new Entry { Owner = owner, Name = name, Time = UnityEngine.Time.time + Math.Max(0f, delay) });
         }
 
-        internal static void Cancel(MonoBehaviour owner, string name)
+        internal static void Cancel(MonoBehaviour owner)
         {
-            s_All.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name));
+            s_All.RemoveAll(e => ReferenceEquals(e.Owner, owner));
         }
 
         internal static void Run()

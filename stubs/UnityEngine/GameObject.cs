@@ -308,8 +308,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Has(MonoBehaviour b, string name) { return Find(b.GetType(), name, 0) != null; }
-
         // Calls a parameterless message; exceptions are logged and swallowed, as Unity does.
         internal static void Send(MonoBehaviour b, string name)
         {

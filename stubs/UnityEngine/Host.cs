@@ -268,9 +268,9 @@ namespace UnityEngine
             }
         }
 
-        // A blank engine object of type t for a field of owner: one of the scene's own listed
-        // components of that type (for a GameObject, the scene's object named after the field) when
-        // there is one, else a new child or asset named after the field.
+        // A blank engine object of type t for a field of owner: the scene's object named after the
+        // field (or its component of that type), else one of the scene's own listed components of
+        // that type, else a new child or asset named after the field.
         private static Object Blank(Component owner, Type t, string name, int depth, HashSet<Type> path, IList<Component> sceneComponents)
         {
             if (sceneComponents != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
