@@ -72,7 +72,7 @@ public class AnimalBehaviour : MonoBehaviour
         // A slot counts as empty only if both the array entry and the slot transform are empty; a
         // model placed under the slot by other means is reused through the else branch rather than
         // duplicated.
-        if (_animals[indexPosition] == null && parent.childCount < 1)
+        if (parent.childCount < 1)
         {
             GameObject newAnimal = InstantiateAnimal( isAdult, parent );
             _animals[indexPosition] = newAnimal;
@@ -89,6 +89,7 @@ public class AnimalBehaviour : MonoBehaviour
             {
                 if( !isAdult )
                 {    
+                    animal.transform.SetParent(null, false);
                     Destroy(animal);
                     animal = InstantiateAnimal( isAdult, parent );
                 }
@@ -97,6 +98,7 @@ public class AnimalBehaviour : MonoBehaviour
             {
                 if( isAdult )
                 {    
+                    animal.transform.SetParent(null, false);
                     Destroy(animal);
                     animal = InstantiateAnimal( isAdult, parent );
                     // Only a baby replaced by an adult is fed the slot's stored pose; an adult
@@ -147,6 +149,7 @@ public class AnimalBehaviour : MonoBehaviour
         // recorded stays.
         if (_animals[indexPosition] != null && parent.childCount >= 1)
         {
+            _animals[indexPosition].transform.SetParent(null, false);
             Destroy(_animals[indexPosition]);
             _animals[indexPosition] = null;
         }
