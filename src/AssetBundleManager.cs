@@ -244,7 +244,8 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
         if(_assetsBundlesRef.TryGetValue(assetBundleName, out abRef))
         {
             // With allObjects true, Unity also destroys objects already loaded from this bundle.
-            abRef.AssetBundle.Unload(allObjects);
+            if (abRef.AssetBundle != null)
+                abRef.AssetBundle.Unload(allObjects);
             abRef.AssetBundle = null;
         }
     }
@@ -254,7 +255,8 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
         AssetBundleRef abRef;
         if (_assetsBundlesRef.TryGetValue(assetBundleName, out abRef))
         {
-            abRef.AssetBundle.Unload(unloadAllObjects);
+            if (abRef.AssetBundle != null)
+                abRef.AssetBundle.Unload(unloadAllObjects);
             abRef.AssetBundle = null;
             _assetsBundlesRef.Remove(assetBundleName);
         }
