@@ -28,12 +28,20 @@ public class AutoRelease : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Restarts the timer each time the object is enabled.
+	/// </summary>
+	private void OnEnable ()
+	{
+		Vo = Time.time;
+	}
+
+	/// <summary>
 	/// Lates the update.
 	/// </summary>
 	private void LateUpdate ()
 	{
-		// Releases back to the pool about four seconds after Start; Start runs once per component,
-		// so later reuse does not reset this timer.
+		// Releases back to the pool about four seconds after the object is enabled; each reuse
+		// from the pool restarts this timer.
 		if (Time.time > Vo + 4f && _EnabledAutorelease) {
 			GameObjectManager.Instance.Release (this.gameObject);
 			return;
