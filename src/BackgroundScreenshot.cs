@@ -18,6 +18,11 @@ public static class BackgroundScreenshot
 		// The active texture is saved and restored afterwards so rendering elsewhere is not
 		// redirected. The camera target is cleared so the camera draws to the screen again.
 		var previousTexture = RenderTexture.active;
+		if (_texture != null)
+		{
+			_texture.Release();
+			Object.Destroy(_texture);
+		}
 		var tex = _texture = new RenderTexture(Screen.width, Screen.height, 0);
 		camera.targetTexture = tex;
 		RenderTexture.active = tex;
