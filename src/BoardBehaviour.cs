@@ -444,7 +444,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
                     if (task != null && task.Response.Collected != null)
                     {
                         Singleton<BoardBehaviour>.Instance.MissionManager.CoinsReclaimedFromAnimal(animalArch, task.Response.Collected.Coins);
-                        Singleton<BoardBehaviour>.Instance.MissionManager.CoinsReclaimedFromBuilding(habitatBhv.BuildingInstance.ArchetypeID, task.Response.Collected.Coins);
+                        Singleton<BoardBehaviour>.Instance.MissionManager.CoinsReclaimedFromBuilding(ZooBoard.HabitatInstances[habitat.Id].ArchetypeID, task.Response.Collected.Coins);
                     }
                 }
             }
