@@ -37,7 +37,8 @@ public class DecorationBehaviour : PlaceableBehaviour
 
         // The edition state may already be active when the decoration is created, so the show mode
         // is set here, not only on the push event.
-        if (Singleton<BoardBehaviour>.Instance.ZooState == eZooStates.BuildingEdition)
+        eZooStates currentState = Singleton<BoardBehaviour>.Instance.ZooState;
+        if (currentState == eZooStates.BuildingEdition || currentState == eZooStates.Buy || currentState == eZooStates.PlaceFromInventory)
         {
             _bBonusShowMode = true;
         }
