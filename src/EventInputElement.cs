@@ -90,8 +90,11 @@ public class EventInputElement : MonoBehaviour
 			eventElement.gameObject.transform.localEulerAngles = Vector3.zero;
 			break;
 		case MissionArchetype.eEventType.Ev_Security:
-			// No element is created here, so eventElement is still null at this call.
+			eventElement = ObjectFactory.CreateVisualEventElement (_evType);
 			_controlInput = eventElement.GetComponent<ControlInput> ();
+			eventElement.gameObject.transform.parent = transform;
+			eventElement.gameObject.transform.localPosition = Vector3.zero;
+			eventElement.gameObject.transform.localEulerAngles = Vector3.zero;
 			break;
 		}
 		return eventElement;
