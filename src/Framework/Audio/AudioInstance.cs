@@ -10,6 +10,7 @@ namespace Framework.Audio
 	{
 		private GameObject _parent = null;
 		private bool _playWhenReady = false;
+		private float _playDelay = 0.0f;
 		private AudioSource _audioSource = null;
 		private AudioClipAsync _audioClip = null;
 		private AudioChannel _channel;	// may be null (it has been created always with it)
@@ -88,6 +89,7 @@ namespace Framework.Audio
 			else
 			{
 				_playWhenReady = true;
+				_playDelay = 0.0f;
 			}
 		}
 
@@ -98,6 +100,7 @@ namespace Framework.Audio
 		public void Play(float delay)
 		{
 			_playWhenReady = true;
+			_playDelay = delay;
 			
 			if( IsReady == true )
 			{
@@ -414,12 +417,13 @@ namespace Framework.Audio
 			}
 			else
 			{
+				_audioClip.OnLoaded -= AudioClip_OnLoaded;
 				_audioClip.OnLoaded += AudioClip_OnLoaded;
 			}
 
 			if( _playWhenReady == true )
 			{
-				Play();
+				Play( _playDelay );
 			}
 		}		
 		
