@@ -11,6 +11,7 @@ namespace Framework.Containers
 	class DynamicPool<T> : IDynamicPool where T : new()
 	{
 		private List<object> _pool = null;
+		private List<object> _arrays = new List<object>();
 		private int _allocCount = 0;
 		private Type _factoryType = null;
 
@@ -35,6 +36,7 @@ namespace Framework.Containers
 				_pool.Clear();
 				_pool = null;
 			}
+			_arrays.Clear();
 			_allocCount = 0;
 			_factoryType = null;
 		}
@@ -75,22 +77,21 @@ namespace Framework.Containers
 		}
 
 		/// <summary>
-		/// Arrays are tracked in the same list as free objects, so GetObject may return an array
-		/// entry and fail the cast.
+		/// Arrays are tracked in their own list, apart from the free objects.
 		/// </summary>
 		internal T[] GetArray( int count )
 		{
 			T[] array = new T[count];
-			_pool.Add( array );
+			_arrays.Add( array );
 			_allocCount++;
 			return array;
 		}
 
 		public void ReleaseArray( object obj )
 		{
-			if( _pool.Contains( obj ) == true )
+			if( _arrays.Contains( obj ) == true )
 			{
-				_pool.Remove( obj );
+				_arrays.Remove( obj );
 				_allocCount--;
 			}
 		}
