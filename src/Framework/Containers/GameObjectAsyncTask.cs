@@ -72,6 +72,10 @@ namespace Framework.Containers
 			{
 				context.Callback( newGameObject, _cancelled, context.Param );
 			}
+			else if( _cancelled == true )
+			{
+				GameObject.Destroy( newGameObject );
+			}
 			if( _cancelled == false )
 			{
 				_result = newGameObject;
