@@ -42,7 +42,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return (T)BlankAssets.Make(typeof(T), path); }
 
         // The folder's content is unknown headless: nothing is found.
-        public static Object[] LoadAll(string path) { return new Object[0]; }
+        public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {

@@ -199,8 +199,8 @@ namespace Framework.Containers
 			
 			bool prefabBypass = (_prefabsBypass.ContainsKey(path) && (_prefabsBypass[path] == true));
 			GameObject go = null;
-			// forceNoPooling also takes this direct path, so PreCache instances are created here
-			// and are never added to a pool.
+			// forceNoPooling also takes this direct path, so such instances are created here and
+			// are never added to a pool.
 			if (prefabBypass || _bypassActive || forceNoPooling)
 			{
 				UnityEngine.Object asset = AssetBundleManager.Instance.LoadAsset<GameObject>(bundle, path);
@@ -315,7 +315,7 @@ namespace Framework.Containers
 			else
 			{
 				List<string> paths = new List<string>();
-				UnityEngine.Object[] gos = Resources.LoadAll(folder);
+				UnityEngine.Object[] gos = Resources.LoadAll(folder, typeof(GameObject));
 				foreach (GameObject obj in gos)
 				{
 					GameObject go = GameObject.Instantiate(obj) as GameObject;
@@ -479,14 +479,14 @@ namespace Framework.Containers
 		}
 
 		/// <summary>
-		/// Creates count instances and releases them all. Each Release call destroys its instance
-		/// because forceNoPooling skips tracking.
+		/// Creates count instances and releases them all. Each Release call returns its instance
+		/// to the pool for later reuse.
 		/// </summary>
 		private void PreCache(GameObject sceneRoot, string bundle, string path, int count)
 		{
 			List<GameObject> instances = new List<GameObject>();
 			for (int i = 0; i < count; i++)
-				instances.Add(Instantiate(sceneRoot, bundle, path, true));
+				instances.Add(Instantiate(sceneRoot, bundle, path));
 
 			for (int i = 0; i < instances.Count; i++)
 				Release(instances[i]);
