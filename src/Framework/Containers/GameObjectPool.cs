@@ -88,6 +88,7 @@ namespace Framework.Containers
 			if (retval == null)
 				return null;
 
+			retval.SetActive(true);
 			retval.SendMessage(OnInstantiateMethod, null, SendMessageOptions.DontRequireReceiver);
 			
 			return retval;
@@ -103,6 +104,10 @@ namespace Framework.Containers
 
 				AssetBundleAsync task = AssetBundleManager.Instance.LoadAssetAsync<GameObject>(_bundle, _type, context);
 				task.OnDone += OnAsyncOnDone;
+			}
+			else
+			{
+				async(RequestPrefab(), param);
 			}
 		}
 
@@ -140,9 +145,10 @@ namespace Framework.Containers
 		{
 			for (int i = _elements.Count, j = 0; j < i; ++j)
 			{
-				if (!_indexTable.Contains(j))
+				if (!_indexTable.Contains(j) && !_indexTableNull.Contains(j))
 				{
 					_elements[j].SendMessage(OnReleaseMethod, null, SendMessageOptions.DontRequireReceiver);
+					_elements[j].SetActive(false);
 					_indexTable.Add(j);
 				}
 			}
