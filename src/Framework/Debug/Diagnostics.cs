@@ -50,6 +50,7 @@ namespace Framework.Debug
                 StackFrame frame = stackTrace.GetFrame(1);
                 
                 string text = "Filename: " + frame.GetFileName() + ":" + frame.GetFileLineNumber() + "\nMethod: " + frame.GetMethod();
+                UnityEngine.Debug.LogError(message + "\n" + text);
                 // Pauses the editor at the failing assertion; in a player build with WANT_ASSERTS
                 // it has no effect.
                 UnityEngine.Debug.Break();
