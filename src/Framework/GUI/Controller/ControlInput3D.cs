@@ -149,8 +149,8 @@ namespace Framework.GUI.Controller
         private void Update()
         {
 
-            // A fresh state each frame drops IsDragging and IsTapAndHold set by callbacks; the
-            // tap-and-hold flag set by OnPointerDown is lost when this copy replaces _inputState.
+            // A fresh state each frame drops IsDragging set by callbacks; the tap-and-hold flag
+            // set by OnPointerDown is carried into this copy while input stays down.
             InputState stateCopy = new InputState();
 
             stateCopy.IsTouchDown = Input.GetMouseButton(0) || Input.touchCount > 0;
@@ -179,9 +179,9 @@ namespace Framework.GUI.Controller
                 // null PointerEventData.
                 OnPointerDown(null);
             }
-            // On release neither the mouse button nor a touch is held, so no position is read,
-            // TouchPosition stays at its default and inBox is normally false.
-            if (!stateCopy.IsTouchDown && _inputState.IsTouchDown && inBox)
+            // On release neither the mouse button nor a touch is held, so no position is read
+            // and the last held position is tested instead.
+            if (!stateCopy.IsTouchDown && _inputState.IsTouchDown && Intersection(_inputState.TouchPosition))
             {
                 OnPointerUp(null);
             }
@@ -190,6 +190,7 @@ namespace Framework.GUI.Controller
 
             }
 
+            stateCopy.IsTapAndHold = _inputState.IsTapAndHold && stateCopy.IsTouchDown;
             _inputState = stateCopy;
             CheckTapAndHoldEvent();
         }
