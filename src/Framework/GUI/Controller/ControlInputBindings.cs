@@ -21,13 +21,13 @@ namespace Framework.GUI.Controller
         [SerializeField]
         private float _percentScreenToMove = 0.1f;
 
-        private List<IControlInputConstrains> _constrains;
+        private List<IControlInputConstrains> _constrains = new List<IControlInputConstrains>();
         private bool _isMove;
         private Vector2 _startPosition;
         private Vector2 _distance;
 
         /// <summary>
-        /// The list is created in Start, so adding a constraint before Start runs throws.
+        /// The list is created with the object, so constraints can be added before Start runs.
         /// </summary>
         public void AddConstrain(IControlInputConstrains c)
         {
@@ -46,8 +46,8 @@ namespace Framework.GUI.Controller
 
         private void Start()
         {
-            // Created in Start rather than Awake, so no constraint can register before this runs.
-            _constrains = new List<IControlInputConstrains>();
+            // Kept if already created, so constraints registered before this runs are preserved.
+            _constrains = _constrains ?? new List<IControlInputConstrains>();
 
             ScreenManager.Instance.OnScreenTransitionBegin += OnInstanceOnScreenTransitionBegin;
 
@@ -65,25 +65,28 @@ namespace Framework.GUI.Controller
         #region ControlInput Callbacks
         private void OnGlobalControlInputDownCallback(IControlInput controlInput, PointerEventData eventData)
         {
-            // The end index is read once, so a constraint added or removed during the loop can be
-            // skipped or go out of range.
-            for (int index = 0, indexEnd = _constrains.Count; index < indexEnd; index++)
+            // A snapshot is iterated, so a constraint added or removed during the loop cannot
+            // go out of range.
+            IControlInputConstrains[] constrains = _constrains.ToArray();
+            for (int index = 0, indexEnd = constrains.Length; index < indexEnd; index++)
             {
-                _constrains[index].OnGlobalControlInputDown(controlInput, eventData);
+                constrains[index].OnGlobalControlInputDown(controlInput, eventData);
             }
         }
         private void OnGlobalControlInputUpCallback(IControlInput controlInput, PointerEventData eventData)
         {
-            for (int index = 0, indexEnd = _constrains.Count; index < indexEnd; index++)
+            IControlInputConstrains[] constrains = _constrains.ToArray();
+            for (int index = 0, indexEnd = constrains.Length; index < indexEnd; index++)
             {
-                _constrains[index].OnGlobalControlInputUp(controlInput, eventData);
+                constrains[index].OnGlobalControlInputUp(controlInput, eventData);
             }
         }
         private void OnGlobalControlInputClickCallback(IControlInput controlInput, PointerEventData eventData)
         {
-            for (int index = 0, indexEnd = _constrains.Count; index < indexEnd; index++)
+            IControlInputConstrains[] constrains = _constrains.ToArray();
+            for (int index = 0, indexEnd = constrains.Length; index < indexEnd; index++)
             {
-                _constrains[index].OnGlobalControlInputClick(controlInput, eventData);
+                constrains[index].OnGlobalControlInputClick(controlInput, eventData);
             }
         }
         #endregion
