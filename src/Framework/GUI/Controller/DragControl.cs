@@ -182,6 +182,7 @@ namespace Framework.GUI.Controller
                     // The copy also carries DragControl and ControlInput, but only this instance
                     // tracks and destroys it.
                     _copiedObject = Instantiate(gameObject, transform.position, transform.rotation) as GameObject;
+                    _copiedObject.GetComponent<DragControl>().SetBlockRaycast(false);
                     if (_parentOnDrag != null)
                     {
                         _copiedObject.transform.SetParent(_parentOnDrag, false);
