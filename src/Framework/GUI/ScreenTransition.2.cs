@@ -20,13 +20,14 @@ namespace Framework.GUI {
 		}
 
 		public override void BeginTransition() {
+			_canvasGroups.Clear();
 			foreach (Canvas c in _screenController.View.GetCanvasList()) {
 				CanvasGroup canvasGroup = c.gameObject.GetComponent<CanvasGroup>();
 				if (canvasGroup == null ) {
 					canvasGroup = c.gameObject.AddComponent<CanvasGroup>();
 				}
-				// The groups collected are never cleared. Calling BeginTransition again on the
-				// same instance adds more groups for the same canvases.
+				// The groups are collected afresh on each call, so only the current screen's
+				// canvases are faded.
 				_canvasGroups.Add(canvasGroup);
 			}
 		 
@@ -78,6 +79,7 @@ namespace Framework.GUI {
 		}
 
 		public override void BeginTransition() {
+			_canvasGroups.Clear();
 			foreach (Canvas c in _screenController.View.GetCanvasList()) {
 				CanvasGroup canvasGroup = c.gameObject.GetComponent<CanvasGroup>();
 				if (canvasGroup == null ) {
