@@ -51,6 +51,7 @@ namespace Framework.GUI {
 			public IControlInput Control;
 			public bool Active;
 			public Toggle ToggleControl; // If this Control Input is a toggle button
+			public int ArrowIndex; // Index of the condition, and of its arrow, that unlocked this control
 		}
 		List<ControlInputStatus> _blockAndInterest = new List<ControlInputStatus>();
 		
@@ -116,7 +117,7 @@ namespace Framework.GUI {
 			for (int i=0;i<RegisterComponents.Count;i++){
 				ControlInput control = RegisterComponents[i];
 				if (control != null){
-					_controlInputs.Add(control);
+					if (!_controlInputs.Contains(control)) _controlInputs.Add(control);
 					
 					// The ContainsKey check keeps a second registration from replacing the saved
 					// state with the disabled one.
@@ -175,8 +176,7 @@ namespace Framework.GUI {
 		/// </summary>
 		public void SetBlockInputAndInterestpoints(string[] inputs, GameObject[] arrows, Camera camera) {
 			if (_blockedAndInterest == false) {
-				// With arrows null this check passes, but arrows.Length below and
-				// _blockedArrows[i] in ApplyBlockInputs still need the array.
+				// With arrows null this check passes and the lock runs without arrows.
 				if (arrows != null && inputs.Length != arrows.Length) {
 					return;
 				}
@@ -191,7 +191,7 @@ namespace Framework.GUI {
 				// Paint with readable what we want to be the focus of attention.
 				_blockAndInterest.Clear();
 				_blockedArrows = arrows;
-				_visibleArrows = new bool[arrows.Length];
+				_visibleArrows = new bool[inputs.Length];
 				ApplyBlockInputs(null);		
 				UpdateBlockingArrows();
 		
@@ -368,16 +368,18 @@ namespace Framework.GUI {
 		#region BlockedAndInteret arrow section
 
 		/// <summary>
-		/// Arrow i goes with the i-th unlocked control in registration order. Any arrow past the
-		/// number of unlocked controls is hidden.
+		/// Arrow i goes with the control unlocked by condition i. Any arrow with no unlocked
+		/// control is hidden.
 		/// </summary>
 		private void UpdateBlockingArrows() {
 			if (_blockedArrows != null) {
-				int i=0;
-				for(;i < _blockAndInterest.Count ; i++) {
+				bool[] usedArrows = new bool[_blockedArrows.Length];
+				for(int k = 0; k < _blockAndInterest.Count ; k++) {
+					int i = _blockAndInterest[k].ArrowIndex;
+					usedArrows[i] = true;
 					if (_blockedArrows[i] != null) {
 						
-						ControlInputStatus controlInput = _blockAndInterest[i];
+						ControlInputStatus controlInput = _blockAndInterest[k];
 						if (object.ReferenceEquals(controlInput.Control, null) == false && controlInput.Control.ToString() != "null") {
 							RectTransform rectControl = controlInput.Control.GameObject.transform as RectTransform;
 							if (rectControl != null) {
@@ -412,8 +414,8 @@ namespace Framework.GUI {
 				
 				// Hide any unused arrow.
 				
-				for( ;i < _blockedArrows.Length ; i++) {
-					if (_blockedArrows[i] != null) _blockedArrows[i].SetActive(false);
+				for(int i = 0; i < _blockedArrows.Length ; i++) {
+					if (!usedArrows[i] && _blockedArrows[i] != null) _blockedArrows[i].SetActive(false);
 				}
 			}
 		}
@@ -477,7 +479,7 @@ namespace Framework.GUI {
 									angle=180;
 									_visibleArrows[i] = false;
 								}
-								_blockedArrows[i].gameObject.transform.rotation = Quaternion.Euler(0, 0, angle);
+								if (_blockedArrows != null) _blockedArrows[i].gameObject.transform.rotation = Quaternion.Euler(0, 0, angle);
 								
 								// A control is recorded only once, so its first saved Enabled
 								// state is the one kept and OnBlockObject is called once for it.
@@ -495,6 +497,7 @@ namespace Framework.GUI {
 									branch.Control = control;
 									branch.Active = control.Enabled;
 									branch.ToggleControl = toggle;
+									branch.ArrowIndex = i;
 									_blockAndInterest.Add(branch);
 								}
 								
