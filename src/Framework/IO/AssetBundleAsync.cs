@@ -63,7 +63,7 @@ namespace Framework.IO
 			}
 			if( _arrayFinal != null )
 			{
-				return _arrayFinal as T[];
+				return _arrayFinal.OfType<T> ().ToArray();
 			}
 			if( _request != null )
 			{
