@@ -108,7 +108,7 @@ namespace Framework.IO
                 string directory = Path.GetDirectoryName(outPath);
                 Directory.CreateDirectory(directory);
 
-                FileStream stream = File.OpenWrite(outPath);
+                FileStream stream = File.Create(outPath);
                 if (stream != null)
                 {
                     byte[] data = GetFile(index);
@@ -165,7 +165,7 @@ namespace Framework.IO
 
                 // check header
                 int header = _streamReader.ReadInt32();
-                if (header != HeaderMagic)
+                if (header == HeaderMagic)
                 {
                     int count = _streamReader.ReadInt32();
                     _files = new List<FilePackEntry>(count);
@@ -193,7 +193,12 @@ namespace Framework.IO
             }
             catch (Exception e)
             {
-
+                if (_streamReader != null)
+                    _streamReader.Close();
+                else if (_stream != null)
+                    _stream.Close();
+                _streamReader = null;
+                _stream = null;
             }
 
             return false;
