@@ -65,7 +65,7 @@ namespace Framework.IO
             if (fullPathNorm.StartsWith(rootPathNorm))
             {
                 // + 1 to remove the '/'
-                string res = fullPath.Substring(rootPathNorm.Length + 1).NormalizePathBars();
+                string res = fullPath.Substring(Math.Min(rootPathNorm.Length + 1, fullPath.Length)).NormalizePathBars();
                 return res;
             }
 
