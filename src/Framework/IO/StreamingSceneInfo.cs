@@ -19,6 +19,7 @@ namespace Framework.IO
     private int             _refCount;
     private AsyncOperation  _state;
     private int             _handle;
+    private int             _pendingLoads;
 
     public event            StreamingTypes.OnLoad OnLoadEvent;
     public event            StreamingTypes.OnUnload OnUnloadEvent;
@@ -61,20 +62,24 @@ namespace Framework.IO
     }
 
     /// <summary>
-    /// Starts a load only while the count is zero and returns true. Otherwise it calls back at once
-    /// with the existing objects and returns false.
+    /// Starts a load only while the count is zero and no load is pending, and returns true. While a
+    /// load is pending the callback waits for it and false is returned. Otherwise it calls back at
+    /// once with the existing objects and returns false.
     /// </summary>
     public bool LoadAsync(StreamingTypes.OnLoad callback)
     {
       if (_refCount == 0)
       {
-        State = SceneManager.LoadSceneAsync(Name, LoadSceneMode.Additive);
+        if (_pendingLoads++ == 0)
+        {
+          State = SceneManager.LoadSceneAsync(Name, LoadSceneMode.Additive);
+        }
 
         if (callback != null)
         {
           OnLoadEvent += callback;
         }
-        return true;
+        return _pendingLoads == 1;
       }
       else if (callback != null)
       {
@@ -99,7 +104,7 @@ namespace Framework.IO
 
         if (_refCount == 0)
         {
-          if (callback != null)
+          if (OnUnloadEvent != null)
           {
             OnUnloadEvent(Name, _handle);
             // Remove all events
@@ -126,7 +131,8 @@ namespace Framework.IO
       {
         _sceneRoots = RegisterObjects();
       }
-      _refCount++;
+      _refCount += Math.Max(1, _pendingLoads);
+      _pendingLoads = 0;
 
       if (OnLoadEvent != null)
       {
