@@ -303,6 +303,19 @@ namespace Game.Tests
             RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null && Visible<ScreenControllerMap>(), 900);
             Assert.Equal(me.User.UserGuid, Game.UserPrefs.Registry.UserGuid);
             Assert.Same(me, Server.Server.Find(me.User.UserGuid.ToString()));
+
+            // A retry drops the request the server is still working on: its answer is not taken,
+            // and the requests after it go on.
+            Framework.Network.NetworkScheduler scheduler = Framework.Network.NetworkScheduler.Instance;
+            scheduler.TimeoutSeconds = 10f;
+            Frames(30);
+            bool dropped = false, next = false;
+            scheduler.ScheduleMessage(CommandBuilder.BuildCommandGetServerTime(), message => dropped = true);
+            System.Threading.Thread.Sleep(500);
+            scheduler.DropAllMessagesAndRunAgain();
+            scheduler.ScheduleMessage(CommandBuilder.BuildCommandGetServerTime(), message => next = true);
+            RunUntil(() => next);
+            Assert.False(dropped);
         }
     }
 }

@@ -376,115 +376,107 @@ namespace Framework.Network
                 
                 if (State == SchedulerState.Running)
                 {
-                    if (_messageWaitingForAnswer != null)
+                    NetworkMessage messageWaiting;
+                    lock (_lockObject)
                     {
-                        long elapsedTicks = System.DateTime.Now.Ticks - _messageWaitingForAnswer.LastSentTicks;
+                        messageWaiting = _messageWaitingForAnswer;
+                    }
+                    if (messageWaiting != null)
+                    {
+                        long elapsedTicks = System.DateTime.Now.Ticks - messageWaiting.LastSentTicks;
                         System.TimeSpan elapsedSpan = new System.TimeSpan(elapsedTicks);
 
                         // Only reached when an earlier send returned false and left the message
                         // pending. It waits TimeoutSeconds since the last send before retrying.
-                        if ((float)elapsedSpan.TotalSeconds > _messageWaitingForAnswer.TimeoutSeconds)
+                        if ((float)elapsedSpan.TotalSeconds > messageWaiting.TimeoutSeconds)
                         {
                             // MaxRetries of -1 means retry without limit. For example, with
                             // MaxRetries 3 the scheduler stops once RetryCounter reaches 3.
-                            bool bToManyRetries = _messageWaitingForAnswer.RetryCounter >= MaxRetries && MaxRetries != -1;
-                            bool bFirstTimeout = _messageWaitingForAnswer.State == NetworkMessage.MessageState.Timeout && _messageWaitingForAnswer.RetryCounter == 0;
+                            bool bToManyRetries = messageWaiting.RetryCounter >= MaxRetries && MaxRetries != -1;
+                            bool bFirstTimeout = messageWaiting.State == NetworkMessage.MessageState.Timeout && messageWaiting.RetryCounter == 0;
 
                             if (bToManyRetries && !bFirstTimeout)
                             {
-                                _messageWaitingForAnswer.NotifyTimeout();
+                                messageWaiting.NotifyTimeout();
 
                                 lock (_lockObject)
                                 {
                                     // Entering the Timeout state halts all sending until Retry or
                                     // DropAllMessagesAndRunAgain is called.
-                                    _state = SchedulerState.Timeout;
-                                    _listMessageResuls.Add(_messageWaitingForAnswer);
+                                    if (_messageWaitingForAnswer == messageWaiting)
+                                    {
+                                        _state = SchedulerState.Timeout;
+                                        _listMessageResuls.Add(messageWaiting);
+                                    }
                                 }
                             }
                             else
                             {
-                                _messageWaitingForAnswer.NotifyResending();
+                                NetworkMessage messageResending = messageWaiting;
+                                messageResending.NotifyResending();
                                 JObject jsonReceived = null;
 
-                                if (InternalSendMessage(_messageWaitingForAnswer, out jsonReceived) == true)
+                                if (InternalSendMessage(messageResending, out jsonReceived) == true)
                                 {
-                                    _messageWaitingForAnswer.NotifyResponse(jsonReceived);
-                                    lock (_lockObject)
-                                    {
-                                        _listMessageResuls.Add(_messageWaitingForAnswer);
-                                    }
-                                    LogMessage(_messageWaitingForAnswer, "RECEIVED    ", false);
-                                    _messageWaitingForAnswer = null;
+                                    messageResending.NotifyResponse(jsonReceived);
+                                    AddResult(messageResending);
+                                    LogMessage(messageResending, "RECEIVED    ", false);
                                 }
                             }
                         }
                     }
                     else
                     {
+                        NetworkMessage messageSending = null;
                         lock (_lockObject)
                         {
                             if (_queueMessages.Count > 0)
                             {
                                 _messageWaitingForAnswer = _queueMessages.Dequeue();
+                                messageSending = _messageWaitingForAnswer;
                             }
                         }
 
-                        if (_messageWaitingForAnswer != null)
+                        if (messageSending != null)
                         {
-                            _messageWaitingForAnswer.NotifySending();
+                            messageSending.NotifySending();
 
                             JObject jsonReceived = null;
-                            if (InternalSendMessage(_messageWaitingForAnswer, out jsonReceived) == true)
+                            if (InternalSendMessage(messageSending, out jsonReceived) == true)
                             {
-                                _messageWaitingForAnswer.NotifyResponse(jsonReceived);
-                                lock (_lockObject)
-                                {
-                                    _listMessageResuls.Add(_messageWaitingForAnswer);
-                                }
-                                LogMessage(_messageWaitingForAnswer, "RECEIVED    ", false);
-                                _messageWaitingForAnswer = null;
+                                messageSending.NotifyResponse(jsonReceived);
+                                AddResult(messageSending);
+                                LogMessage(messageSending, "RECEIVED    ", false);
                             }
                             else
                             {
                                 // Retry limit reached on a message that did not end in Error. The
                                 // message gets a synthetic response with Result -4 so its handler
                                 // still runs.
-                                bool bToManyRetries = _messageWaitingForAnswer.RetryCounter >= MaxRetries && MaxRetries != -1;
-                                if (!bToManyRetries)
+                                bool bToManyRetries = messageSending.RetryCounter >= MaxRetries && MaxRetries != -1;
+                                // A message dropped while it was being sent is not sent again.
+                                if (!bToManyRetries && _messageWaitingForAnswer == messageSending)
                                 {
-                                    _messageWaitingForAnswer.NotifyResending();
-                                    if (InternalSendMessage(_messageWaitingForAnswer, out jsonReceived) == true)
+                                    messageSending.NotifyResending();
+                                    if (InternalSendMessage(messageSending, out jsonReceived) == true)
                                     {
-                                        _messageWaitingForAnswer.NotifyResponse(jsonReceived);
-                                        lock (_lockObject)
-                                        {
-                                            _listMessageResuls.Add(_messageWaitingForAnswer);
-                                        }
-                                        LogMessage(_messageWaitingForAnswer, "RECEIVED    ", false);
-                                        _messageWaitingForAnswer = null;
+                                        messageSending.NotifyResponse(jsonReceived);
+                                        AddResult(messageSending);
+                                        LogMessage(messageSending, "RECEIVED    ", false);
                                     }
                                 }
-                                else if (_messageWaitingForAnswer.State != NetworkMessage.MessageState.Error)
+                                else if (messageSending.State != NetworkMessage.MessageState.Error)
                                 {
                                     jsonReceived = new JObject();
                                     jsonReceived.Add("Result", -4);
-                                    _messageWaitingForAnswer.NotifyResponse(jsonReceived);
+                                    messageSending.NotifyResponse(jsonReceived);
 
-                                    lock (_lockObject)
-                                    {
-                                        _listMessageResuls.Add(_messageWaitingForAnswer);
-                                    }
-                                    LogMessage(_messageWaitingForAnswer, "RECEIVED    ", false);
-                                    _messageWaitingForAnswer = null;
+                                    AddResult(messageSending);
+                                    LogMessage(messageSending, "RECEIVED    ", false);
                                 }
                                 else
                                 {
-                                    lock (_lockObject)
-                                    {
-                                        _listMessageResuls.Add(_messageWaitingForAnswer);
-                                    }
-                                    _messageWaitingForAnswer = null;
+                                    AddResult(messageSending);
                                 }
                             }
                         }
@@ -508,12 +500,36 @@ namespace Framework.Network
                 Thread.Sleep(0);
             }
         }
+        /// <summary>
+        /// Hands a finished message to Update, unless DropAllMessagesAndRunAgain dropped it while
+        /// it was being sent.
+        /// </summary>
+        private void AddResult(NetworkMessage message)
+        {
+            lock (_lockObject)
+            {
+                if (_messageWaitingForAnswer == message)
+                {
+                    _listMessageResuls.Add(message);
+                    _messageWaitingForAnswer = null;
+                }
+            }
+        }
         private bool InternalSendMessage(NetworkMessage msg, out JObject jObjectResponse)
         {            
             jObjectResponse = null;
 
             MessageFormat format = Format;
-            HttpWebRequest httpWebRequest = HttpWebRequest.Create(ServerURL) as HttpWebRequest;
+            HttpWebRequest httpWebRequest = null;
+            try
+            {
+                httpWebRequest = HttpWebRequest.Create(ServerURL) as HttpWebRequest;
+            }
+            catch (Exception ex)
+            {
+                msg.NotifyError(ex.Message);
+                return false;
+            }
             
             // Both the connect timeout and the read/write timeout use the per-message value. For
             // example, 10 s becomes 10000 ms.
@@ -567,6 +583,11 @@ namespace Framework.Network
                 msg.NotifyError(ex.Message);
                 return false;
             }
+            catch (Exception ex)
+            {
+                msg.NotifyError(ex.Message);
+                return false;
+            }
 
             LogMessage(msg, "SENT    ", true);
             
@@ -574,8 +595,8 @@ namespace Framework.Network
             {
                 string responseText = null;
                 
-                // Only WebException is caught. Other exceptions from the response or decoding
-                // escape and end the send thread.
+                // Exceptions from the response or decoding are recorded as errors on the
+                // message and the send thread keeps running.
                 using (var httpStream = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
                     using (var txtStream = new StreamReader(httpStream.GetResponseStream()))
@@ -597,6 +618,15 @@ namespace Framework.Network
                 
             }
             catch (WebException ex)
+            {
+                if (ex.Response != null)
+                {
+                    ex.Response.Close();
+                }
+                msg.NotifyError(ex.Message);
+                return false;
+            }
+            catch (Exception ex)
             {
                 msg.NotifyError(ex.Message);
                 return false;
