@@ -260,7 +260,9 @@ namespace Framework.Social
 			GPGAchievementMetadata achievementMetadata = GetAchievementMetadata(achievementId);
 			if(achievementMetadata != null)
 			{
-				return (progress - achievementMetadata.completedSteps);
+				int increment = progress - achievementMetadata.completedSteps;
+				achievementMetadata.completedSteps = Mathf.Max(achievementMetadata.completedSteps, progress);
+				return increment;
 			}
 
 			return 0;
