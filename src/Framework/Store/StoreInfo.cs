@@ -73,7 +73,7 @@ namespace Framework.Store
 					}
 					
 					Texture2D texture = downloadObject.WWWObject.texture;
-					if(texture != null)
+					if(texture != null && _json == null && _assetBundle == null)
 					{
 						_texture2D = texture;
 					}
@@ -196,6 +196,7 @@ namespace Framework.Store
 					_status = StorageStatus.Fail;
 					return false;
 				}
+				_status = StorageStatus.Success;
 			}
 			
 			return true;
@@ -216,9 +217,13 @@ namespace Framework.Store
 
 				// The 4x4 size is a placeholder. LoadImage resizes the texture to the image data.
 				_texture2D = new Texture2D(4, 4);
-				_texture2D.LoadImage(bytes);
-				
-				return true;
+				if(_texture2D.LoadImage(bytes))
+				{
+					_status = StorageStatus.Success;
+					return true;
+				}
+				_texture2D = null;
+				_status = StorageStatus.Fail;
 			}
 			catch(Exception)
 			{
