@@ -144,7 +144,7 @@ namespace Framework.Utils {
             Type elementType = list.GetType().GetElementType();
             // string has no parameterless constructor, so it gets string.Empty instead of
             // Activator.CreateInstance.
-            if (elementType == typeof(string)) {
+            if (elementType == typeof(string) || (elementType == null && list.GetType().GetGenericArguments().FirstOrDefault() == typeof(string))) {
                 list.Add(string.Empty);
             } else if (elementType == null || elementType.GetConstructor(Type.EmptyTypes) != null) {
                 if (list.GetType().GetGenericArguments()[0] != null) {
