@@ -62,8 +62,8 @@ namespace Framework.Utils.Tasks {
                     if (OnDownloadFinish != null)
                     {
                         OnDownloadFinish.Invoke(true);
-                        _bIsFinished = true;
                     }
+                    _bIsFinished = true;
                 }
             }
 
@@ -141,6 +141,8 @@ namespace Framework.Utils.Tasks {
                 yield return www;
 
                 if (!string.IsNullOrEmpty(www.error)) {
+                    _errorBundles = www.error;
+                    _downloadingManifest = false;
                     yield break;
                 }
                 // Load and retrieve the contents of the Manifest object from the bundle
