@@ -27,8 +27,8 @@ namespace Game.Board
         public event OnEndDragDelegate OnEndDrag;
 
         /// <summary>
-        /// Holds the inputs whose events are subscribed. Clear and End empty the list but leave the
-        /// subscriptions in place.
+        /// Holds the inputs whose events are subscribed. Clear and End unsubscribe every input and
+        /// empty the list.
         /// </summary>
         private List<ControlInput> _inputs;
 
@@ -47,11 +47,19 @@ namespace Game.Board
 
         public void End()
         {
+            foreach (ControlInput controlInput in _inputs)
+            {
+                Unsubscribe(controlInput);
+            }
             _inputs.Clear();
         }
 
         public void Clear()
         {
+            foreach (ControlInput controlInput in _inputs)
+            {
+                Unsubscribe(controlInput);
+            }
             _inputs.Clear();
         }
 
@@ -75,8 +83,8 @@ namespace Game.Board
         }
 
         /// <summary>
-        /// Only the click handler is unsubscribed, so down and drag events from a removed building
-        /// still reach the listeners.
+        /// All handlers of the removed building are unsubscribed, so its events no longer reach
+        /// the listeners.
         /// </summary>
         public void RemoveItem(PlaceableBehaviour building)
         {
@@ -84,9 +92,18 @@ namespace Game.Board
 
             if (controlInput != null)
             {
-                controlInput.OnInputClickEvent -= OnClickBuilding;
+                Unsubscribe(controlInput);
                 _inputs.Remove(controlInput);
             }
+        }
+
+        private void Unsubscribe(ControlInput controlInput)
+        {
+            controlInput.OnInputDownEvent -= OnDownBuilding;
+            controlInput.OnInputClickEvent -= OnClickBuilding;
+            controlInput.OnBeginDragEvent -= OnBeginDragBuilding;
+            controlInput.OnDragEvent -= OnDragBuilding;
+            controlInput.OnEndDragEvent -= OnEndDragBuilding;
         }
 
         /// <summary>
