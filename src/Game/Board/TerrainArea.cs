@@ -279,7 +279,12 @@ namespace Game.Board
 
         public TerrainTile GetTile(Vector2 screenPoint)
         {
-            Vector3 worldPosition = GetRaycastHit(screenPoint).point;
+            RaycastHit hit = GetRaycastHit(screenPoint);
+            if (null == hit.collider)
+            {
+                return null;
+            }
+            Vector3 worldPosition = hit.point;
             return GetTile(worldPosition);
         }
 
@@ -441,7 +446,7 @@ namespace Game.Board
                 TerrainTile t = _freeTiles[i];
                 if (t.IsCleared)
                 {
-                    if (!manualRoads || t.ManualRoad || !autoRoads || t.AutomaticRoad)
+                    if ((manualRoads && t.ManualRoad) || (autoRoads && t.AutomaticRoad) || (!manualRoads && !autoRoads))
                     {
                         tiles.Add(t);
                     }
