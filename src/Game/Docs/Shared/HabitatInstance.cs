@@ -565,10 +565,13 @@ namespace Game.Docs.Shared
                         RemoveDecorationImprovement(instance);
                         instance.RemoveHabitatImproved(this);
                     }
-                    else if (bCovers && !instance.HabitatsImproved.Contains(Id))
+                    else if (bCovers)
                     {
                         AddDecorationImprovement(instance);
-                        instance.AddHabitatImproved(this);
+                        if (!instance.HabitatsImproved.Contains(Id))
+                        {
+                            instance.AddHabitatImproved(this);
+                        }
                     }
                 }
             }
