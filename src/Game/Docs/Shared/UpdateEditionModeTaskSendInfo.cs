@@ -103,7 +103,7 @@ namespace Game.Docs.Shared
                 // Decoration entries also carry the archetype id, unlike the other position
                 // entries, which pass an empty string.
                 _decorationsFromInventory.Add(new MapItemPosition(instance.Id.ToString(), instance.X, instance.Y, instance.ArchetypeID));
-                _elementsToInventoryCopy.Add(instance);
+                _elementsFromInventoryCopy.Add(instance);
             }
 
 
