@@ -768,6 +768,10 @@ namespace Game.Docs.Shared
 			{
 				CropInstances.Remove(archetypeInstance.Id);
 			}
+			else if( archetypeInstance is InvestigationInstance && InvestigationInstances.ContainsKey(archetypeInstance.Id)==true )
+			{
+				InvestigationInstances.Remove(archetypeInstance.Id);
+			}
 			else if( archetypeInstance is BreedInstance && BreedInstances.ContainsKey(archetypeInstance.Id)==true )
 			{
 				BreedInstances.Remove(archetypeInstance.Id);
