@@ -184,7 +184,8 @@ namespace Game
                 if (scrCtrl != null)
                 {
                     // Se mira si tiene su View y si el toqueteo es de un botón de la pantalla
-                    if (scrCtrl.View != null && 
+                    if (BoardBehaviour.Instance != null &&
+                        scrCtrl.View != null && 
                         scrCtrl.View.IsBlockedAndInteresting)
                     {
                         // Reported only when the screen's view flags itself as blocked and
