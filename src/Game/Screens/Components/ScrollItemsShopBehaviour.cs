@@ -144,6 +144,7 @@ namespace Game.Screens.Components
 		{
 			_currentItemType = itemShopType;
 			_currentFilters.Clear();
+			_LastFilteredUsed = null;
 
 			IComparer<Archetype> comparer = GetItemsComparer(itemShopType, bioma);
 			this.CreateShopItemsScroll(comparer);
@@ -152,6 +153,7 @@ namespace Game.Screens.Components
 		public void SetItemsShopScrollByFilter(List<int> filters, BiomaType bioma)
 		{
 			_currentFilters = filters;
+			_LastFilteredUsed = null;
 			IComparer<Archetype> comparer = GetItemsComparer(this._currentItemType, bioma);
 			this.CreateShopItemsScroll(comparer);
 		}
@@ -165,6 +167,7 @@ namespace Game.Screens.Components
 		{
 			_currentItemType = itemShopType;
 			_currentFilters = filters;
+			_LastFilteredUsed = null;
 			IComparer<Archetype> comparer = GetItemsComparer(itemShopType, bioma);
 			this.CreateShopItemsScroll(comparer);
 		}
@@ -209,12 +212,17 @@ namespace Game.Screens.Components
 				Start();
 			}
 
+			ItemShopType previousType = _currentItemType;
+			_currentItemType = ItemShopType.Animals;
 			IComparer<Archetype> comparer = GetItemsComparer(ItemShopType.Animals, bioma);
 			this.CreateShopItemsScroll(comparer);
+			_currentItemType = ItemShopType.Decorations;
 			comparer = GetItemsComparer(ItemShopType.Decorations, bioma);
 			this.CreateShopItemsScroll(comparer);
+			_currentItemType = ItemShopType.Buildings;
 			comparer = GetItemsComparer(ItemShopType.Buildings, bioma);
 			this.CreateShopItemsScroll(comparer);
+			_currentItemType = previousType;
 		}
 
 		private IComparer<Archetype> GetItemsComparer(ItemShopType type, BiomaType bioma)
