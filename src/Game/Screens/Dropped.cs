@@ -76,7 +76,7 @@ namespace Game.Screens
         public override void OnFocus(bool bEnable)
         {
             base.OnFocus(bEnable);
-            if (base.enabled)
+            if (bEnable)
             {
                 // The localisation manager's instance is tested before use, so subscribing is
                 // skipped when that manager is not available.
