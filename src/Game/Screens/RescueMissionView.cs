@@ -86,6 +86,7 @@ namespace Game.Screens
         {
             SetupRescueMission(missionId,titleKey,reward,fuelCost,timeCost,icon,database,true);
             claim.SetActive(isCompleted);
+            missionComplete.SetActive(!isCompleted);
             if(!isCompleted)
             {
                 SetTimerActive(timeRemaining, timeCost);
