@@ -392,11 +392,10 @@ namespace Game.Screens
                 ZooBoard zooBoard = Singleton<DocumentService>.Instance.GetDocument<ZooBoard>("ZooBoard");
                 _selectedAnimal = itemArchetypeView.AnimalInstance;
 
-                // The source habitat is the first one whose animal archetype matches the selected
-                // animal; the habitat is matched by archetype, not by the animal's own id.
+                // The source habitat is the one whose animal list holds the selected animal's id.
                 foreach (HabitatInstance habitat in zooBoard.HabitatInstances.Values)
                 {
-                    if (habitat.GetAnimalArchetype().Id == _selectedAnimal.ArchetypeID)
+                    if (habitat.ListAnimalIds.Contains(_selectedAnimal.Id))
                     {
                         _fromHabitatInstance = habitat;
                         break;
