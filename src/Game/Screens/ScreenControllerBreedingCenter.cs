@@ -397,6 +397,12 @@ namespace Game.Screens
             // dimmed against the first pick; it does nothing when there is no first pick.
             this.SetUpCompatibleAnimals();
             
+            // The breed button needs both picks, so it is hidden as soon as either one is gone.
+            if (this._animalInstanceSelected == null || this._animalInstanceToBreed == null)
+            {
+                this._view.BreedButton.gameObject.SetActive(false);
+            }
+
             // With no animal picked, the preview shows the habitat of the current tab instead.
             if (this._animalInstanceSelected == null && this._animalInstanceToBreed == null)
             {
