@@ -119,11 +119,13 @@ namespace Game.Screens
         }
 
 		/// <summary>
-		/// On failure nothing is sent, and the loading screen shown before the push is not hidden
+		/// On failure nothing is sent, and the loading screen shown before the push is hidden
 		/// here.
 		/// </summary>
 		void OnPushAllToInventory(TaskResult result)
 		{
+			if (!result.IsOK)
+				ScreenControllerServerLoading.Hide();
 			if (result.IsOK )
 			{
 				// Launch code task
