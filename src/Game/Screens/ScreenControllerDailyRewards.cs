@@ -73,6 +73,7 @@ namespace Game.Screens
 		private int _day;
 		private DailyRewards _rewards;
 		private GameObject _todayInScroll;
+		private List<GameObject> _cells = new List<GameObject>();
 		private bool _bClosed;
 		/// <summary>
 		/// Starts locked; unlockInput clears it two seconds after focus, so early Claim or Exit
@@ -102,6 +103,15 @@ namespace Game.Screens
 				// one-based, so day 5 is cell 4.
 				int nCells = 30;
 				_todayInScroll = null;
+				foreach (GameObject cell in _cells)
+				{
+					if (cell != null)
+					{
+						cell.transform.SetParent(null, false);
+						GameObject.Destroy(cell);
+					}
+				}
+				_cells.Clear();
 				for (int i = 0; i < nCells; i++)
 				{
 					// Only the thirtieth cell is flagged as the last day, whatever the real month
@@ -112,6 +122,7 @@ namespace Game.Screens
 					GameObject obj = null;
 					obj = GameObjectManager.Instance.Instantiate(this.gameObject, "main", "Assets/Game/Prefabs/Main/Slot_RewardGeneric.prefab");
 					obj.transform.SetParent(_view.Grid.transform, false);
+					_cells.Add(obj);
 
 					SetupCard(obj, i, isLastDayOfMonth);
 
