@@ -112,6 +112,9 @@ namespace Game.Screens
 
                 _view.ShareButton.OnInputClickEvent -= OnShareButtonClickCallback;
                 _view.ShareButton.OnInputClickEvent += OnShareButtonClickCallback;
+
+                _view.OkButton.OnInputClickEvent -= OnOkButtonClickCallback;
+                _view.OkButton.OnInputClickEvent += OnOkButtonClickCallback;
             }
             else
             {
@@ -260,6 +263,9 @@ namespace Game.Screens
                     if (_currentEvent.CurrentScore >= missionArchetype.GetScore1StarByLevel(user.Level))
                     {
                         _view.EventText.text = Singleton<LocalizeManager>.Instance.GetText(missionArchetype.MissionAccomplishedText);
+                        _view.OkButton.gameObject.SetActive(false);
+                        _view.ShareButton.gameObject.SetActive(true);
+                        _view.ClaimButton.gameObject.SetActive(true);
                         Singleton<AudioManager>.Instance.CreateAudioAndPlay("main", "Assets/Game/Audio/UI/Animal_Cross.wav", AudioChannels.SOUNDFX, false, null);
                     }
                     else
