@@ -410,7 +410,7 @@ namespace Game.Screens
                                 OnDragFoodFXEndedOnAnimal(foodPosition, habitatInstance,
                                     habitatBehaviour,
                                     this._animalBehaviour,
-                                    _animalBehaviour.GetAnimal(iPlayerIndex),
+                                    _animalBehaviour.GetAnimal(iSlotChoice),
                                     habitatInstanceAnimals[iSlotChoice], foodCost, animalInstance.Level != previousAnimalLevel);
                             }
                             bIsValid = true;
