@@ -150,6 +150,16 @@ namespace Game.Tests
             Assert.DoesNotContain(headquarters.Offers, o => o.consumed);
             Assert.True(_stored.User.Currency.PremiumCoins < tickets);
 
+            // A reset asked for and put off; the offers' time then runs out with the screen open,
+            // and the refresh that follows is free.
+            tickets = _stored.User.Currency.PremiumCoins;
+            offers = headquarters.Offers;
+            Host.Tap("_resetButton");
+            RunUntil(() => Host.Tap("ScreenViewPopupGeneric/_button1"));
+            BoardBehaviour.Instance.ZooBoard.Headquarters.LastOfferRefresh = System.DateTime.UtcNow.AddHours(-8);
+            RunUntil(() => headquarters.Offers != offers && Dump<ScreenControllerHeadquarters>().Contains("_items0\n"));
+            Assert.Equal(tickets, _stored.User.Currency.PremiumCoins);
+
             // Back later to offers of fuel, the tank full: a fuel offer bought leaves it full.
             Host.Reset();
             headquarters.Offers = Enumerable.Range(1, HeadquartersInstance.k_maxOffers).Select(q => new HeadquartersOffer { offerType = HeadquartersOffer.OfferType.Fuel, ID = "FUEL", quantity = q }).ToList();

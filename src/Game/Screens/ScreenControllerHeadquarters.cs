@@ -128,10 +128,12 @@ namespace Game.Screens
 				{
 					_updateClock = false;
 					_view.ClockText.text = string.Empty;
-					// An automatic refresh goes through ResetOffers with whatever _resetCost
-					// holds: zero until the reset button has been pressed, or the last quoted
-					// price after that.
+					// An automatic refresh is free; the quoted cost is kept for a pay popup that
+					// may still be open.
+					int quotedCost = _resetCost;
+					_resetCost = 0;
 					ResetOffers();
+					_resetCost = quotedCost;
 				}
 				else
 				{
@@ -152,7 +154,7 @@ namespace Game.Screens
 			UpdateHeadquartersTask task = new UpdateHeadquartersTask(_headquatersInstance.Id.ToString());
 			
 			// The clock only starts once the server answers OK. On failure the loading overlay is
-			// never hidden here.
+			// hidden here.
 			task.OnTaskEnded += delegate(Framework.Utils.Tasks.TaskResult result) 
 			{
 				if (result.IsOK) 
@@ -171,6 +173,10 @@ namespace Game.Screens
 					{
 						ScreenControllerServerLoading.Hide();
 					}
+				}
+				else
+				{
+					ScreenControllerServerLoading.Hide();
 				}
 			};
 			
