@@ -269,7 +269,7 @@ namespace Game.Screens
                 {
                     ControlInput button = _view.GetButtonForDailyId(missionArchetype.Id);
 
-                    if (button != null)
+                    if (button != null && !_dailyButtons.ContainsKey(button))
                     {
                         _dailyMissionsAvailable = true;
                         _dailyButtons.Add(button, missionArchetype.Id);
@@ -328,6 +328,7 @@ namespace Game.Screens
 
                     if (Singleton<BoardBehaviour>.Instance.MissionManager.ActiveMissionsByResponsible.TryGetValue(character, out characterMissions))
                     {
+                        characterMissions = new List<MissionInstance>(characterMissions);
                         // Iterates backwards so that RemoveAt does not shift and skip the next
                         // element. Event, tutorial and achievement missions never count toward
                         // showing a character's panel.
