@@ -66,6 +66,8 @@ namespace Game.Screens
         {
             ScreenControllerNoResources controller = Singleton<ScreenManager>.Instance.LoadOrGetScreen<ScreenControllerNoResources>();
             controller._type = resourceType;
+            if (controller._view != null)
+                controller.RefreshView();
             Singleton<ScreenManager>.Instance.ShowScreen(controller, new ScreenManager.ShowParameters(ScreenChannels.POPUPMESSAGES,0f,
                                                                                                        0f,
                                                                                                        false, 
@@ -92,8 +94,13 @@ namespace Game.Screens
 
             _view = View as ScreenViewNoResources;
 
-            // Runs only on scene load. With Persistence Default the screen may stay loaded, and a
-            // second Show with a different type would then keep the earlier icon and text.
+            RefreshView();
+        }
+
+        // Sets the icon and text for _type. Runs on scene load and from Show, since with
+        // Persistence Default the screen may stay loaded between calls.
+        private void RefreshView()
+        {
             switch (_type)
             {
                 case ResourceType.Food:
