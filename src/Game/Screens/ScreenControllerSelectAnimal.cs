@@ -151,13 +151,14 @@ namespace Game.Screens
 
             List<AnimalInstance> sortedAnimalInstances = new List<AnimalInstance>();
 
-            // A level-0 placeholder starts each pass; an animal replaces it only by having a
+            // The first remaining animal starts each pass; another replaces it only by having a
             // strictly higher level, so among equal levels the first found wins.
             AnimalInstance currentMaxlevel = new AnimalInstance();
             currentMaxlevel.Level = 0;
 
             while (sortDescendingAnimalInstances.Count != 0)
             {
+                currentMaxlevel = sortDescendingAnimalInstances[0];
                 foreach (AnimalInstance ai2 in sortDescendingAnimalInstances)
                 {
                     if (ai2.Level > currentMaxlevel.Level)
@@ -166,9 +167,8 @@ namespace Game.Screens
                     }
                 }
                 sortedAnimalInstances.Add(currentMaxlevel);
-                // If every remaining animal had level 0 or less, the placeholder is added instead
-                // and removing it does nothing, so this loop only ends when all levels are above
-                // 0.
+                // The chosen animal is always in the list, so each pass removes one and the loop
+                // ends.
                 sortDescendingAnimalInstances.Remove(currentMaxlevel);
                 currentMaxlevel = new AnimalInstance();
                 currentMaxlevel.Level = 0;
