@@ -67,12 +67,12 @@ namespace Game.Screens
             base.OnFocus(bEnable);
 
             // Input
-            if (bEnable && _serverResponse.AllowAccess)
+            if (bEnable)
             {
                 _view.Button.OnInputClickEvent -= OnButtonClickCallback;
                 _view.Button.OnInputClickEvent += OnButtonClickCallback;
             }
-            else if (_serverResponse.AllowAccess)
+            else
             {
                 _view.Button.OnInputClickEvent -= OnButtonClickCallback;
             }
