@@ -264,6 +264,9 @@ namespace Game.Screens
             {
                 BoardBehaviour.Instance.ApplyNewServerUserState(taskResult.NewServerUserState);
             }
+            else if (taskResult == null)
+            {
+            }
             else if (taskResult.ResultCode == (int)P31RestKit.Util.BillingErrorCode.ERROR_RESULT || taskResult.ResultCode == (int)P31RestKit.Util.BillingErrorCode.NOT_SUPPORTED_RESULT || taskResult.ResultCode == (int)P31RestKit.Util.BillingErrorCode.SERVICE_ERROR_RESULT || taskResult.ResultCode == (int)P31RestKit.Util.BillingErrorCode.INITIALIZATION_ERROR_RESULT)
             {
             }

@@ -189,8 +189,8 @@ namespace Game.Screens
         {
             ScreenControllerServerLoading.Hide();
 
-            // A result of another type is null here. The success branch is skipped, and the later
-            // ResultCode checks would then read a null.
+            // A result of another type is null here. The success branch and the later ResultCode
+            // checks are all skipped.
             var buyIAPTaskResult = result as BuyIAPTaskResult;
 
             if (buyIAPTaskResult != null && buyIAPTaskResult.IsOK) {
@@ -211,6 +211,8 @@ namespace Game.Screens
                         BoardBehaviour.Instance.MissionManager.AnimalAdded(animal.ArchetypeID, false, false);
                     }
                 }
+            } else if (buyIAPTaskResult == null) {
+                return;
             } else if (buyIAPTaskResult.ResultCode == 23 ||
                        buyIAPTaskResult.ResultCode == 24 ||
                        buyIAPTaskResult.ResultCode == 25) {
