@@ -416,6 +416,10 @@ namespace Game.Screens
 			{
 				_view.NameTextField.text = _selectedAnimal.Nick;
 			}
+			else
+			{
+				_view.NameTextField.text = string.Empty;
+			}
 
 			LocalizeManager localizeManager = Singleton<LocalizeManager>.Instance;
 
