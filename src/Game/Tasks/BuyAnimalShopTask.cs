@@ -124,8 +124,8 @@ namespace Game.Tasks
                 if (index >= 0 && index < max_instances)
                 {
                     Singleton<BoardBehaviour>.Instance.ZooBoard.AddInstance(taskResult.AnimalInstance);
-                    Singleton<BoardBehaviour>.Instance.AddAnimal(taskResult.AnimalInstance, _archetype, _placeableBehaviour, index, true);
-                    Singleton<BoardBehaviour>.Instance.ZooBoard.HabitatInstances[_habitatInstance.Id].AddAnimalInstance(taskResult.AnimalInstance);
+                    Singleton<BoardBehaviour>.Instance.AddAnimal(taskResult.AnimalInstance, _archetype, placeableBehaviour, index, true);
+                    Singleton<BoardBehaviour>.Instance.ZooBoard.HabitatInstances[(placeableBehaviour.BuildingInstance as HabitatInstance).Id].AddAnimalInstance(taskResult.AnimalInstance);
                 }
                 else
                 {
@@ -285,8 +285,9 @@ namespace Game.Tasks
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        Debug.LogException(e);
                     }
                 }
                 else
