@@ -78,8 +78,8 @@ namespace Game.Tasks
                     {
                         string strAnimalInstance						= message.JSONResponse["AnimalInstance"].Value<string>();
                         AnimalInstance resultAnimalInstance				= JsonConvert.DeserializeObject<AnimalInstance>(strAnimalInstance, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-                        // A null animal is not treated as failure, because the flag is set to true
-                        // further down regardless.
+                        // A null animal is treated as failure; the flag set further down keeps
+                        // that outcome.
                         if (resultAnimalInstance == null)
                             bDeserializeResult							= false;
 
@@ -87,7 +87,7 @@ namespace Game.Tasks
                         ServerUserState resultsServerUserState			= CommandBuilder.Deserialize<ServerUserState>(strServerUserState);
 
                         // Reached only if both deserializations returned without throwing.
-                        bDeserializeResult								= true;
+                        bDeserializeResult								= resultAnimalInstance != null;
                         _result											= new InvestigateAnimalTaskResult() { IsOK                = bDeserializeResult, 
                                                                                                               NewServerUserState    = resultsServerUserState,
                                                                                                               AnimalInstance        = resultAnimalInstance,
