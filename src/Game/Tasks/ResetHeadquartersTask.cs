@@ -48,8 +48,9 @@ namespace Game.Tasks
 		
 		void OnUpdateHeadquarters ( NetworkMessage message )
 		{
-			// Unlike the other handlers, this one skips base.OnMessageResponse, so ResultCode
-			// depends on whatever _result held before.
+			// Like the other handlers, this one calls base.OnMessageResponse so that ResultCode
+			// reflects this response.
+			base.OnMessageResponse( message );
 			this._bIsFinished = true;
 			
 			if (message.State == NetworkMessage.MessageState.HasResponse)
