@@ -153,7 +153,10 @@ public class HabitatInputBehaviour : MonoBehaviour
         // Breeding Center Config
         HabitatInstance habitatInstance = habitatBehaviour.BuildingInstance as HabitatInstance;
         // Yield is refreshed so the shown accrual uses current bonuses.
-        habitatInstance.CalculateYieldPerSec();
+        if (habitatInstance != null)
+        {
+            habitatInstance.CalculateYieldPerSec();
+        }
         int adultAnimalAge = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(AdultLevelParamKey);
         // Breeding needs an operative breeding center and at least two adult animals, not just two
         // animal ids.
@@ -196,6 +199,7 @@ public class HabitatInputBehaviour : MonoBehaviour
         Singleton<BoardBehaviour>.Instance.CameraBehaviour.ZoomOverTime(true, num);
         ScreenControllerHabitat screenControllerHabitat = Singleton<ScreenManager>.Instance.LoadOrGetScreen<ScreenControllerHabitat>();
         screenControllerHabitat.SetAnimals(_placeableBehaviour, _placeableBehaviour.BuildingInstance as HabitatInstance);
+        screenControllerHabitat.OnFeedAnimalFinished -= OnFeedAnimalFinishedCallback;
         screenControllerHabitat.OnFeedAnimalFinished += OnFeedAnimalFinishedCallback;
         Singleton<ScreenManager>.Instance.ShowScreen(screenControllerHabitat, new ScreenManager.ShowParameters(ScreenChannels.HABITATOVERLAY));
         Hidden();
