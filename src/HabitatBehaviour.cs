@@ -432,6 +432,7 @@ public class HabitatBehaviour : CollectorBehaviour
 			{
 				// On failure the accrual fields are left untouched, so the same amount is
 				// recomputed and can be collected again.
+				_collectiblesBehaviour.Clear();
 				SetState(eCollectorState.Collecting);
 			}
 		}

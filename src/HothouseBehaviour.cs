@@ -160,6 +160,7 @@ public class HothouseBehaviour : CollectorBehaviour
             // The local food estimate only seeds the collectible; the callback overwrites its
             // value with the server reward.
             float value = hothouse.GetFoodToCollect(true, out items);
+            _collectiblesBehaviour.Clear();
             AddCollectibleBehaviour(ObjectFactory.CreateCollectible((int)value, eCurrencyType.food));
 
             ReclaimMapItemTask task = new ReclaimMapItemTask(Guid.Empty, BuildingInstance, Guid.Empty);

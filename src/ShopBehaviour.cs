@@ -148,6 +148,7 @@ public class ShopBehaviour : CollectorBehaviour
             else
             {
                 Log.Warning("OnReclaimMapItemTaskEnded() not IsOK: " + reclaimResult.ResultCode);
+                _collectiblesBehaviour.Clear();
             }
         }
         else
