@@ -86,6 +86,7 @@ public class ItemInventoryView : MonoBehaviour
 	private GameObject _animalprefabRef;
 	private SkinnedMeshRenderer[] _skinedmeshs;
 	private bool _State = true;
+	private bool _lockWasActive;
 
 	public ControlInput BuyButton
 	{
@@ -261,6 +262,7 @@ public class ItemInventoryView : MonoBehaviour
 				}
 			} 
 			// SetupView sets _State back to true, which completes the flip to the front.
+			_lockGameObject.SetActive(_lockWasActive);
 			SetupView (_instance);
 		} else 
 		{ 
@@ -280,6 +282,7 @@ public class ItemInventoryView : MonoBehaviour
 			_infoImage.enabled = false;
 			_itemImage.gameObject.SetActive(false);
 			_buyButton.gameObject.SetActive (false);
+			_lockWasActive = _lockGameObject.activeSelf;
 			_lockGameObject.SetActive(false);
 			_nameText.gameObject.SetActive(false);
 			_infopanel.SetActive (true);
