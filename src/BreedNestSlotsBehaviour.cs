@@ -83,7 +83,8 @@ public class BreedNestSlotsBehaviour : MonoBehaviour
         {
             if (_currentItemNest.BreedSlot.BreedInstanceId != Guid.Empty)
             {
-                BreedInstance breedInstance = Singleton<BoardBehaviour>.Instance.ZooBoard.BreedInstances[_currentItemNest.BreedSlot.BreedInstanceId]; 
+                BreedInstance breedInstance = null;
+                Singleton<BoardBehaviour>.Instance.ZooBoard.BreedInstances.TryGetValue(_currentItemNest.BreedSlot.BreedInstanceId, out breedInstance);
                 if (breedInstance != null)
                 {
                     // Zero or less means the breed is finished and the animal can be taken.
@@ -156,7 +157,8 @@ public class BreedNestSlotsBehaviour : MonoBehaviour
             // that field may point to another nest by now.
             Guid guidInstace = new Guid(skipBoostResult.StrInstanceGuid);
             //Compruebo el nido antes de dejar la row por si acaso
-            BreedInstance breedInstance = Singleton<BoardBehaviour>.Instance.ZooBoard.BreedInstances[guidInstace];
+            BreedInstance breedInstance = null;
+            Singleton<BoardBehaviour>.Instance.ZooBoard.BreedInstances.TryGetValue(guidInstace, out breedInstance);
             if (breedInstance != null)
             {
                 // Setting the collect date to now makes the next click on this nest take the

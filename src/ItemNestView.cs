@@ -103,7 +103,8 @@ public class ItemNestView : MonoBehaviour
 				ShowAvailable(false);
 				ShowProgress(true);
 
-				BreedInstance breedInstance = Singleton<BoardBehaviour>.Instance.ZooBoard.BreedInstances[_breedSlot.BreedInstanceId];
+				BreedInstance breedInstance = null;
+				Singleton<BoardBehaviour>.Instance.ZooBoard.BreedInstances.TryGetValue(_breedSlot.BreedInstanceId, out breedInstance);
 				if (breedInstance != null)
 				{
 					AnimalInstance animalInstance1, animalInstance2;
