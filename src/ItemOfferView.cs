@@ -32,8 +32,9 @@ public class ItemOfferView : MonoBehaviour
 	{
 		ArchetypeDatabase archetypeDatabase = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
 
-		// _archetype is set only when an id is present, so an earlier animal persists when this
-		// view is reused for a currency item.
+		// _archetype is set only when an id is present and cleared otherwise, so a reused view
+		// shows the currency item.
+		_archetype = null;
 		if (item.ArchetypeId != null)
 		{
 			_archetype = archetypeDatabase.GetAnimalArchetype(item.ArchetypeId);
