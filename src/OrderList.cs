@@ -78,11 +78,14 @@ public static class OrdererUtils
         BuildingArchetype BuildingX = x as BuildingArchetype;
         BuildingArchetype BuildingY = y as BuildingArchetype;
 
-        // When either side is not a BuildingArchetype, x is reported as first. This holds even
-        // when both sides are non-buildings, whichever order they are passed in.
+        // Non-building archetypes go before buildings, and compare as equal among themselves.
         if (BuildingX == null || BuildingY == null)
         {
-            return -1;
+            if (BuildingX == null && BuildingY == null)
+            {
+                return 0;
+            }
+            return BuildingX == null ? -1 : 1;
         }
 
         // Getting placeable types
