@@ -266,6 +266,7 @@ public class ScreenControllerPopupGeneric : ScreenController
         _onButton3Click = onButton2Click;
         _onCloseClick = onCloseClick;
 
+        _usePayButton = false;
         _characterType = characterType;
     }
 
