@@ -134,10 +134,10 @@ public class ScreenViewPopupGeneric : ScreenView
 
         _text.text = text;
         
-        // _textButton1 is not re-enabled here, so if a previous Configure1Button hid it, the label
-        // stays hidden.
+        // _textButton1 is re-enabled here, since a previous Configure1Button may have hidden the label.
         _button1.gameObject.SetActive(true);
         _textButton1.text = textButton1;
+        _textButton1.gameObject.SetActive(true);
 
         _button2.gameObject.SetActive(false);
 
@@ -153,6 +153,7 @@ public class ScreenViewPopupGeneric : ScreenView
             _payButton.gameObject.SetActive(false);
             _button3.gameObject.SetActive(true);
             _textButton3.text = textButton2;
+            _textButton3.gameObject.SetActive(true);
         }
     }
 
