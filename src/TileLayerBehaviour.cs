@@ -179,11 +179,11 @@ public class TileLayerBehaviour : MonoBehaviour
 		transform.localPosition = Vector3.zero;
 
 		// Generating chuncks
-		for (var j = 0; j < Height; j+= 12)
+		for (var j = 0; j < Height; j+= ChunkSize)
 		{
-			// The loops step 12 tiles at a time, so a chunk lines up with GetChunkIdx only when
-			// ChunkSize is 12. The row-by-row order matches the index that GetChunkIdx returns.
-			for (var i = 0; i < Width; i+= 12)
+			// The loops step ChunkSize tiles at a time, so each chunk lines up with GetChunkIdx.
+			// The row-by-row order matches the index that GetChunkIdx returns.
+			for (var i = 0; i < Width; i+= ChunkSize)
 			{
 				_GenerateChunk(i, j);	
 			}			
