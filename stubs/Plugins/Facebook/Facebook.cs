@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 Facebook plugin: Facebook.instance and the Graph requests that
-// src/Framework/Social/FacebookProxy.cs and FacebookProxy.2.cs make (getMe, getFriends,
+// src/Framework/Social/FacebookFriendData.cs and FacebookProxy.cs make (getMe, getFriends,
 // graphRequest). No session is open on this device, so each request calls its completion
 // handler at once with an error message and a null result.
 using System;

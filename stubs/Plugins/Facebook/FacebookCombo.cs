@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 Facebook plugin: the FacebookCombo calls that
-// src/Framework/Social/FacebookProxy.2.cs makes. There is no Facebook account on this device,
+// src/Framework/Social/FacebookProxy.cs makes. There is no Facebook account on this device,
 // so no session ever opens: isSessionValid() is false and a login raises
 // FacebookManager.loginFailedEvent with a P31Error; a share dialog raises shareDialogFailedEvent.
 // Events are raised synchronously, on the caller's (Unity's main) thread.

@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 Facebook plugin: the FacebookManager events that
-// src/Framework/Social/FacebookProxy.2.cs registers in Awake. FacebookCombo raises loginFailedEvent
+// src/Framework/Social/FacebookProxy.cs registers in Awake. FacebookCombo raises loginFailedEvent
 // and shareDialogFailedEvent; the other events are declared so the proxy can subscribe, and
 // never fire (no session opens on this device).
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 Facebook plugin: FacebookMeResult and FacebookFriendsResult, the
-// results that src/Framework/Social/FacebookProxy.2.cs reads from getMe and getFriends. The
+// results that src/Framework/Social/FacebookProxy.cs reads from getMe and getFriends. The
 // stand-in's requests always fail, so none is ever made; the fields are the ones the proxy reads.
 using System.Collections.Generic;
 

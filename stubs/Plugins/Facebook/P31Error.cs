@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 plugins' P31Error: the error that the FacebookManager failure events
-// carry. src/Framework/Social/FacebookProxy.2.cs only calls ToString(), which gives the message.
+// carry. src/Framework/Social/FacebookProxy.cs only calls ToString(), which gives the message.
 namespace Prime31
 {
 	public class P31Error
