@@ -26,7 +26,7 @@ public class AnimIdle : MonoBehaviour
 	private bool eating = false;
 	public bool fly = false;
 
-	private int _int;
+	private int _randomRoll;
 	private float broodMult;
 	private int FlyCicles;
 	private bool isFlying;
@@ -100,14 +100,14 @@ public class AnimIdle : MonoBehaviour
 	
     private void LateUpdate () 
     {
-    	_int = Random.Range (0, 1000);
+    	_randomRoll = Random.Range (0, 1000);
 
         if (_skin != _lastSkin)
         {
             SetAnimalSkin(_skin, _shiny);
         }
 
-        GetComponent<Animator> ().SetInteger ("Int", _int);
+        GetComponent<Animator> ().SetInteger ("Int", _randomRoll);
 
         AnimatorStateInfo info = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
         if (_setShop && !info.IsName("Shop"))
@@ -131,7 +131,7 @@ public class AnimIdle : MonoBehaviour
 		if (fly) {
 			FlyCicles = Random.Range (0, 10000);
 
-			if (_int > 500 && !isFlying) {
+			if (_randomRoll > 500 && !isFlying) {
 				GetComponent<Animator> ().SetTrigger ("Fly");
 				isFlying = true;
 			}

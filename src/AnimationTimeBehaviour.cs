@@ -6,7 +6,7 @@ using UnityEngine;
 public class AnimationTimeBehaviour : MonoBehaviour {
 
 	private Animation _Anim;
-	private float _Vo;
+	private float _lastPlayTime;
 
 	/// <summary>
 	/// The time pause.
@@ -20,7 +20,7 @@ public class AnimationTimeBehaviour : MonoBehaviour {
 	private void Start () {
 		_Anim = GetComponent<Animation>();
 		// Restart reference; the clip is replayed every _TimePause seconds from here.
-		_Vo = Time.time;
+		_lastPlayTime = Time.time;
 		_Anim.Play ();
 	}
 	
@@ -31,8 +31,8 @@ public class AnimationTimeBehaviour : MonoBehaviour {
 
 		// Replays even if the previous play is still running, so a clip longer than _TimePause is
 		// cut short.
-		if (Time.time >= (_Vo + _TimePause)) {
-			_Vo = Time.time;
+		if (Time.time >= (_lastPlayTime + _TimePause)) {
+			_lastPlayTime = Time.time;
 			_Anim.Play ();
 		}
 	}

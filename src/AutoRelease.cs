@@ -10,9 +10,9 @@ public class AutoRelease : MonoBehaviour
 	private Animation _anim;
 
 	/// <summary>
-	/// The V.
+	/// The time the object was last enabled.
 	/// </summary>
-	private float Vo;
+	private float _enableTime;
 
 	/// <summary>
 	/// The enabled autorelease.
@@ -24,7 +24,7 @@ public class AutoRelease : MonoBehaviour
 	/// </summary>
 	private void Start ()
 	{
-		Vo = Time.time;
+		_enableTime = Time.time;
 	}
 
 	/// <summary>
@@ -32,7 +32,7 @@ public class AutoRelease : MonoBehaviour
 	/// </summary>
 	private void OnEnable ()
 	{
-		Vo = Time.time;
+		_enableTime = Time.time;
 	}
 
 	/// <summary>
@@ -42,7 +42,7 @@ public class AutoRelease : MonoBehaviour
 	{
 		// Releases back to the pool about four seconds after the object is enabled; each reuse
 		// from the pool restarts this timer.
-		if (Time.time > Vo + 4f && _EnabledAutorelease) {
+		if (Time.time > _enableTime + 4f && _EnabledAutorelease) {
 			GameObjectManager.Instance.Release (this.gameObject);
 			return;
 		}

@@ -1028,14 +1028,14 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
         ApplyRoadsValidate(affectedRoads);
 
         //Buildings from inventory
-        List<ArchetypeInstance> _animalsAndDecorationsToInventory = new List<ArchetypeInstance>();        
+        List<ArchetypeInstance> movedBuildings = new List<ArchetypeInstance>();        
         foreach (BuildingChanges change in _buildingChanges)
         {
             // Entries not flagged for the inventory are the moved buildings; they go in the first
             // list sent to the server.
             if (change.ToInventory == false)
             {
-                _animalsAndDecorationsToInventory.Add(change.Building.BuildingInstance);
+                movedBuildings.Add(change.Building.BuildingInstance);
             }
         }
 
@@ -1076,7 +1076,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
         }
 
         UpdateEditionModeTaskSendInfo sendInfo = new UpdateEditionModeTaskSendInfo(
-                _animalsAndDecorationsToInventory, 
+                movedBuildings, 
                 affectedRoads, 
                 _elementsToInventory, 
                 _elementsFromInventory, 
@@ -1967,8 +1967,8 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
                 building.TileX = tileX;
                 building.TileY = tileY;
 
-                bool canPlaceBuilding1 = this.CanPlaceBuilding(building, tileX, tileY);
-                if (canPlaceBuilding1)
+                bool canPlaceAtNewTile = this.CanPlaceBuilding(building, tileX, tileY);
+                if (canPlaceAtNewTile)
                 {
                     _terrain.AddBuilding(building);
                 }
@@ -1980,7 +1980,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
                 {
                     // Listeners get true for any building other than the one being bought.
                     bool movedFromInventory = _buyingBuilding == null || _buyingBuilding.BuildingInstance.Id != building.BuildingInstance.Id;
-                    OnMoveInstance(building, movedFromInventory, canPlaceBuilding1);
+                    OnMoveInstance(building, movedFromInventory, canPlaceAtNewTile);
                 }
             }
         }
@@ -2894,10 +2894,10 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
         {
 			if (User.Level != newServerUserState.UserLevel)
             {
-				int oldLevel = newServerUserState.UserLevel;
+				int newLevel = newServerUserState.UserLevel;
 
 				User.Currency.Experience = newServerUserState.UserCurrency.Experience;
-				User.Level = oldLevel;
+				User.Level = newLevel;
 
                 MissionManager.ZooLevelUp();
 			}
@@ -3123,14 +3123,14 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
 	// -----------------------------------------------
 	public float GetTicketCostFotPendingTime(float fPendingTime)
 	{
-		float fNYM = this.ZooDatabase.GlobalParams["Ym=MinTicketCost"];
-		float fNYH = this.ZooDatabase.GlobalParams["YM=MaxTicketCost"];
-		float fNXM = this.ZooDatabase.GlobalParams["xM=MaxTimeTicketCost"];
+		float fMinTicketCost = this.ZooDatabase.GlobalParams["Ym=MinTicketCost"];
+		float fMaxTicketCost = this.ZooDatabase.GlobalParams["YM=MaxTicketCost"];
+		float fMaxTimeTicketCost = this.ZooDatabase.GlobalParams["xM=MaxTimeTicketCost"];
 
-		float fNX = this.ZooDatabase.GlobalParams["xH=ModifiedCurveTicketCostX"];
-		float fNY = this.ZooDatabase.GlobalParams["yH=ModifiedCurveTicketCostY"];
+		float fCurveX = this.ZooDatabase.GlobalParams["xH=ModifiedCurveTicketCostX"];
+		float fCurveY = this.ZooDatabase.GlobalParams["yH=ModifiedCurveTicketCostY"];
 
-		return ZooDatabase.GetTicketCostFotPendingTime(fPendingTime, fNYM, fNYH, fNXM, fNX, fNY);
+		return ZooDatabase.GetTicketCostFotPendingTime(fPendingTime, fMinTicketCost, fMaxTicketCost, fMaxTimeTicketCost, fCurveX, fCurveY);
 	}
 
 	// -----------------------------------------------

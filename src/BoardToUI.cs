@@ -21,10 +21,10 @@ public class BoardToUI : MonoBehaviour
     float _lastOrthographicSize;
 
     /// <summary>
-    /// A per-frame value despite the k_ prefix. It is the screen aspect divided by 16:9, so 1.0 on
-    /// a 1920x1080 screen and about 1.33 on 2560x1080.
+    /// A per-frame value: the screen aspect divided by 16:9, so 1.0 on a 1920x1080 screen and
+    /// about 1.33 on 2560x1080.
     /// </summary>
-    float k_offsetAspectRatio;
+    float _offsetAspectRatio;
 
     void Start()
     {        
@@ -41,7 +41,7 @@ public class BoardToUI : MonoBehaviour
         // Does nothing until Setup has given a target and Start has found the board camera.
         if (_objectInBoard != null && _camera != null)
         {
-            k_offsetAspectRatio = (float)Screen.width / Screen.height / (k_ReferenceResolutionWidth / k_ReferenceResolutionHeight);
+            _offsetAspectRatio = (float)Screen.width / Screen.height / (k_ReferenceResolutionWidth / k_ReferenceResolutionHeight);
             _lastCameraPosition = _camera.transform.position;
             _lastOrthographicSize = _camera.orthographicSize;
 
@@ -66,7 +66,7 @@ public class BoardToUI : MonoBehaviour
         Vector3 screenPosition = RectTransformUtility.WorldToScreenPoint(_camera, _objectInBoard.transform.position + _offsetPosition);
 
         // applying resolution factor to screen position
-        screenPosition.x = k_ReferenceResolutionWidth * screenPosition.x / Screen.width * k_offsetAspectRatio;
+        screenPosition.x = k_ReferenceResolutionWidth * screenPosition.x / Screen.width * _offsetAspectRatio;
         // Maps pixels into 1920x1080 reference units. For example, y = 540 on a 720-pixel-high
         // screen gives 810.
         screenPosition.y = k_ReferenceResolutionHeight * screenPosition.y / Screen.height;

@@ -19,7 +19,7 @@ public class Move3DToUI : MonoBehaviour
 
 	private float _lastOrthographicSize;
 
-	private float k_offsetAspectRatio;
+	private float _offsetAspectRatio;
 
 	private ScreenControllerHUD _controllerHUD;
 
@@ -43,7 +43,7 @@ public class Move3DToUI : MonoBehaviour
 	{		
 		if (_objectInBoard != null && _camera != null) {
 			// Ratio of the current aspect to 16:9; a 4:3 screen gives about 0.75.
-			k_offsetAspectRatio = Screen.width / (float)Screen.height / 1.7777778f;
+			_offsetAspectRatio = Screen.width / (float)Screen.height / 1.7777778f;
 			_lastCameraPosition = _camera.transform.position;
 			_lastOrthographicSize = _camera.orthographicSize;
 			UpdatePosition ();
@@ -60,7 +60,7 @@ public class Move3DToUI : MonoBehaviour
 		// Screen pixels mapped to the 1920x1080 reference canvas, e.g. x 960 on a 1280-wide 16:9
 		// screen becomes 1440.
 		Vector3 screenPosition = (Vector3)RectTransformUtility.WorldToScreenPoint (_camera, _objectInBoard.transform.position);
-		screenPosition.x = k_ReferenceResolutionWidth * screenPosition.x / Screen.width * k_offsetAspectRatio;
+		screenPosition.x = k_ReferenceResolutionWidth * screenPosition.x / Screen.width * _offsetAspectRatio;
 		screenPosition.y = k_ReferenceResolutionHeight * screenPosition.y / Screen.height;
 		transform.localPosition = screenPosition;
 	}

@@ -35,7 +35,7 @@ namespace Game.Tests
 
             Assert.False(string.IsNullOrEmpty(error));
             Assert.True(string.IsNullOrEmpty(user));
-            Assert.False(googlePlay.IsLoggingIn);
+            Assert.False(googlePlay.IsSignedIn);
         }
     }
 }

@@ -90,7 +90,7 @@ namespace Framework.Audio
 		private void Update()
 		{
 			// Update music entries
-			AudioEntry pausedAudioEntry = null;
+			AudioEntry overridingAudioEntry = null;
 			int pausedAudioEntries = 0;
 			int playingAudioEntries = 0;
 			foreach( KeyValuePair<string, AudioEntry> pair in _musics )
@@ -105,7 +105,7 @@ namespace Framework.Audio
 					}
 					if(pair.Value.IsPlaying == true && pair.Value.Controller.AudioOverrides == true)
 					{
-						pausedAudioEntry = pair.Value;
+						overridingAudioEntry = pair.Value;
 					}
 
 					// When two screens share the music, or did last frame, transitions would fight
@@ -134,16 +134,16 @@ namespace Framework.Audio
 			}
 
 			// update music states
-			if( pausedAudioEntry != null )
+			if( overridingAudioEntry != null )
 			{
 				foreach( KeyValuePair<string, AudioEntry> pair in _musics )
 				{
-					if( pair.Value != pausedAudioEntry && pair.Value.IsPaused == false )
+					if( pair.Value != overridingAudioEntry && pair.Value.IsPaused == false )
 					{
 						pair.Value.Audio.Pause();
 						pair.Value.IsPaused = true;
 					}
-					if( pair.Value == pausedAudioEntry && pair.Value.IsPaused )
+					if( pair.Value == overridingAudioEntry && pair.Value.IsPaused )
 					{
 						pair.Value.Audio.Play();
 						pair.Value.IsPaused = false;
@@ -155,7 +155,7 @@ namespace Framework.Audio
 			{
 				foreach( KeyValuePair<string, AudioEntry> pair in _musics )
 				{
-					if( pair.Value != pausedAudioEntry && pair.Value.IsPaused && pair.Value.ReferenceCount > 0 )
+					if( pair.Value != overridingAudioEntry && pair.Value.IsPaused && pair.Value.ReferenceCount > 0 )
 					{
 						pair.Value.Audio.Play();
 						pair.Value.IsPaused = false;

@@ -24,7 +24,7 @@ namespace Framework.Containers
 		private static readonly string OnInstantiateMethod = "OnPoolInstantiate";
 		private static readonly string OnReleaseMethod = "OnPoolRelease";
 
-		private string _type;
+		private string _prefabPath;
 		private string _bundle;
 		private List<GameObject> _elements;
 		private List<int> _indexTable;
@@ -38,10 +38,10 @@ namespace Framework.Containers
 		/// <summary>
 		/// Must be called before any request. The constructor leaves all lists null.
 		/// </summary>
-		public void Init(string bundle, string type)
+		public void Init(string bundle, string prefabPath)
 		{
 			_instances = 0;
-			_type = type;
+			_prefabPath = prefabPath;
 			_bundle = bundle;
 			_elements = new List<GameObject>(16);
 			_indexTable = new List<int>();
@@ -63,7 +63,7 @@ namespace Framework.Containers
 			// reused slot. With forceNoPooling this always happens.
 			if(_indexTable.Count == 0 || forceNoPooling)
 			{
-				UnityEngine.Object asset = AssetBundleManager.Instance.LoadAsset<GameObject>(_bundle, _type);
+				UnityEngine.Object asset = AssetBundleManager.Instance.LoadAsset<GameObject>(_bundle, _prefabPath);
 				if (asset == null || (asset is GameObject) == false) return null;
 				retval = GameObject.Instantiate(asset) as GameObject;
 
@@ -102,7 +102,7 @@ namespace Framework.Containers
 				context.Param = param;
 				context.AsyncCallback = async;
 
-				AssetBundleAsync task = AssetBundleManager.Instance.LoadAssetAsync<GameObject>(_bundle, _type, context);
+				AssetBundleAsync task = AssetBundleManager.Instance.LoadAssetAsync<GameObject>(_bundle, _prefabPath, context);
 				task.OnDone += OnAsyncOnDone;
 			}
 			else
@@ -115,7 +115,7 @@ namespace Framework.Containers
 		{
 			// Names are file name plus a running counter. For example, path "Fx/Spark" with
 			// counter 3 gives "Spark_03".
-			element.name = string.Format("{0}_{1:00}", Path.GetFileName(_type), _instances++);
+			element.name = string.Format("{0}_{1:00}", Path.GetFileName(_prefabPath), _instances++);
 			_elements.Add(element);
 			element.SetActive(true);
 			element.SendMessage(OnInstantiateMethod, null, SendMessageOptions.DontRequireReceiver);

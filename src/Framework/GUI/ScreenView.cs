@@ -144,9 +144,9 @@ namespace Framework.GUI {
 				if (control != null){
 					_controlInputs.Remove(control);
 					
-					bool bWasPaused = false;
-					if (_blockedAndInterest && _controlInputsState.TryGetValue(control, out bWasPaused)) {
-						control.Enabled = bWasPaused;
+					bool bWasEnabled = false;
+					if (_blockedAndInterest && _controlInputsState.TryGetValue(control, out bWasEnabled)) {
+						control.Enabled = bWasEnabled;
 						_controlInputsState.Remove(control);
 					}
 				}
@@ -493,12 +493,12 @@ namespace Framework.GUI {
 								
 								Toggle toggle = controlObj.GetComponent<Toggle>();
 								if (isRegistered == false){
-									ControlInputStatus branch;
-									branch.Control = control;
-									branch.Active = control.Enabled;
-									branch.ToggleControl = toggle;
-									branch.ArrowIndex = i;
-									_blockAndInterest.Add(branch);
+									ControlInputStatus status;
+									status.Control = control;
+									status.Active = control.Enabled;
+									status.ToggleControl = toggle;
+									status.ArrowIndex = i;
+									_blockAndInterest.Add(status);
 								}
 								
 								control.Enabled = true;

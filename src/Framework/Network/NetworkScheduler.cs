@@ -206,10 +206,10 @@ namespace Framework.Network
         /// </summary>
         public void ScheduleMessage(string strJSONData, MessageResponseHandler onResponse, float fTimeoutSecondsOverride = -1.0f)
         {
-            JObject jsonResponse = JObject.Parse(strJSONData) as JObject;
-            if (jsonResponse != null)
+            JObject jsonData = JObject.Parse(strJSONData);
+            if (jsonData != null)
             {
-                ScheduleMessage(jsonResponse, onResponse, fTimeoutSecondsOverride);
+                ScheduleMessage(jsonData, onResponse, fTimeoutSecondsOverride);
             }
         }
         /// <summary>

@@ -19,7 +19,7 @@ namespace Framework.Social
 		#endregion // Variables.
 		#region Functions.
 		#region Getters and setters.
-		public 	bool	IsLoggingIn			{ get	{ return _isAuthenticate; } }
+		public 	bool	IsSignedIn			{ get	{ return _isAuthenticate; } }
 		#endregion // Getters and setters.
 		#region Callbacks
 		/// <summary>

@@ -39,10 +39,9 @@ namespace Framework.Social
 		public OnLogoutFinishDelegate OnLogoutFinishEvent;
 
 		/// <summary>
-		/// Despite the name this reports whether the plugin is signed in, not whether a sign-in is
-		/// in progress.
+		/// Whether the plugin is signed in, not whether a sign-in is in progress.
 		/// </summary>
-		public bool IsLoggingIn
+		public bool IsSignedIn
 		{
 			get
 			{

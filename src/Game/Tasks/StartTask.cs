@@ -857,7 +857,7 @@ namespace Game.Tasks
                 {
                     // Skips a second sign-in while one is already in progress. Platforms other
                     // than Android and iPhone do nothing.
-                    if (!GooglePlayProxy.Instance.IsLoggingIn)
+                    if (!GooglePlayProxy.Instance.IsSignedIn)
                     {
                         GooglePlayProxy.Instance.Login();
                     }
@@ -871,7 +871,7 @@ namespace Game.Tasks
             {
                 if (GameCenterProxy.Instance != null)
                 {
-                    if (!GameCenterProxy.Instance.IsLoggingIn)
+                    if (!GameCenterProxy.Instance.IsSignedIn)
                     {
                         GameCenterProxy.Instance.Authenticate();
                     }

@@ -88,41 +88,41 @@ namespace Framework.GUI.FX
 			}
 		}
 		
-		private float To;
+		private float _startTime;
 		
-		private Image sRenderer;
+		private Image _image;
 
 		private void Start(){
 		
-			this.sRenderer = this.gameObject.GetComponent<Image>();
+			this._image = this.gameObject.GetComponent<Image>();
 		
 			// Starting alpha at zero is what makes the fade-in visible.
 			if (this.DoIn == true)
-				this.sRenderer.color = new Vector4(this.sRenderer.color.r,this.sRenderer.color.g,this.sRenderer.color.b,0);
+				this._image.color = new Vector4(this._image.color.r,this._image.color.g,this._image.color.b,0);
 		
-			this.To = Time.time;
+			this._startTime = Time.time;
 		}
 	
 		private void Update(){
 			
 			// Fade-in runs only while the active window is open, and fade-out only after it
 			// closes.
-			if((Time.time < this.To+this.TimeActive)&&(this.DoIn == true)){
+			if((Time.time < this._startTime+this.TimeActive)&&(this.DoIn == true)){
 				FadeIn();
 			}
-			else if(Time.time > this.To+this.TimeActive && this.DoOut == true){
+			else if(Time.time > this._startTime+this.TimeActive && this.DoOut == true){
 				FadeOut();
 			}
 		}
 
 		private void FadeOut(){
 			
-			if(this.sRenderer.color.a != this.FadeOUT)
-				this.sRenderer.color = Color.Lerp(this.sRenderer.color,new Vector4(this.sRenderer.color.r,this.sRenderer.color.g,this.sRenderer.color.b,this.FadeOUT),Time.deltaTime*this.SpeedOut);
+			if(this._image.color.a != this.FadeOUT)
+				this._image.color = Color.Lerp(this._image.color,new Vector4(this._image.color.r,this._image.color.g,this._image.color.b,this.FadeOUT),Time.deltaTime*this.SpeedOut);
 		}
 		
 		private void FadeIn(){
-			this.sRenderer.color = Color.Lerp(this.sRenderer.color,new Vector4(this.sRenderer.color.r,this.sRenderer.color.g,this.sRenderer.color.b,this.FadeIN),Time.deltaTime*this.SpeedIn);
+			this._image.color = Color.Lerp(this._image.color,new Vector4(this._image.color.r,this._image.color.g,this._image.color.b,this.FadeIN),Time.deltaTime*this.SpeedIn);
 		}
 	}
 	}

@@ -62,9 +62,9 @@ namespace Framework.IO.DocumentService
             KnownTypesBinder knownTypes = new KnownTypesBinder();
             // The document is sent as indented JSON, using the same serializer settings as
             // loading.
-            string strHeroes = JsonConvert.SerializeObject(objToStore, Formatting.Indented, CommandProcessorZoo.GetSerializationSettings(knownTypes));
+            string strDocument = JsonConvert.SerializeObject(objToStore, Formatting.Indented, CommandProcessorZoo.GetSerializationSettings(knownTypes));
 
-            NetworkScheduler.Instance.ScheduleMessage(Game.Network.CommandBuilder.BuildCommandSaveDocument(_strKey, strHeroes),
+            NetworkScheduler.Instance.ScheduleMessage(Game.Network.CommandBuilder.BuildCommandSaveDocument(_strKey, strDocument),
                 new Framework.Network.NetworkScheduler.MessageResponseHandler(OnSaveDocumentResponse), -1.0f);
         }
 
@@ -75,9 +75,9 @@ namespace Framework.IO.DocumentService
                 // The managed object is reset before parsing. If Result is 0 but DocumentData is
                 // empty or null, listeners receive a fresh default document.
                 _objManaged = Activator.CreateInstance(_objType);
-                Document objHeroDocument = _objManaged as Document;
+                Document defaultDocument = _objManaged as Document;
                 JToken jToken = message.JSONResponse["Result"];
-                if (objHeroDocument != null && jToken.Value<int>() == 0)
+                if (defaultDocument != null && jToken.Value<int>() == 0)
                 {
                     string strDocument = message.JSONResponse["DocumentData"].Value<string>();
                     KnownTypesBinder knownTypes = new KnownTypesBinder();

@@ -36,11 +36,11 @@ namespace Framework.Utils.Tasks {
 
         string[] _bundles;
 
-        public DownloadAssetBundleTask(string rootURL,string manifestURL) {
+        public DownloadAssetBundleTask(string rootURL,string manifestName) {
 
             _timeToEnd = 0.0f;
             _rootURL = rootURL;
-            _manifestName = manifestURL;
+            _manifestName = manifestName;
 
         }
 

@@ -51,12 +51,12 @@ namespace Framework.Utils.Tasks {
 			// Runs backwards so RemoveAt does not shift tasks not yet visited. A task that
 			// finishes during UpdateTask is ended on the following frame.
 			for(int i = _runningTasks.Count - 1; i >= 0; i--) {
-				ITask removeTask = _runningTasks[i];
-				if(removeTask.IsFinished()) {
+				ITask task = _runningTasks[i];
+				if(task.IsFinished()) {
 					_runningTasks.RemoveAt(i);
-					removeTask.EndTask(true);
+					task.EndTask(true);
 				} else {
-					removeTask.UpdateTask(fElapsed);
+					task.UpdateTask(fElapsed);
 				}
 			}
 		}
