@@ -299,7 +299,7 @@ public class AnimalBehaviour : MonoBehaviour
     {
         parent.gameObject.SetActive( true );
         // Without a child prefab every animal uses the adult prefab whatever its age.
-        GameObject animal = UnityEngine.Object.Instantiate( _childPrefab != null ? (isAdult ? _adultPrefab : _childPrefab) : _adultPrefab ) as GameObject;
+        GameObject animal = UnityEngine.Object.Instantiate( _childPrefab != null ? (isAdult ? _adultPrefab : _childPrefab) : _adultPrefab );
         animal.transform.SetParent( parent, false );
         animal.transform.localPosition = Vector3.zero;
         animal.transform.localEulerAngles = Vector3.zero;

@@ -2907,7 +2907,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
 
             gameUser.SetCurrency(newServerUserState.UserCurrency);
 
-            if ((LeaderboardProxy)Singleton<LeaderboardProxy>.Instance != null)
+            if (Singleton<LeaderboardProxy>.Instance != null)
             {
                 Singleton<LeaderboardProxy>.Instance.ReportLeaderboardScore(
                     "TopExperience", (long)gameUser.Currency.Experience);

@@ -66,7 +66,7 @@ namespace Framework.Containers
 		private void OnAsyncByPassGameObjectOnDone( AssetBundleAsync obj, object param )
 		{
 			// Instantiate and report to the caller when the prefab is ready
-			GameObject newGameObject = (GameObject.Instantiate( obj.GetAsset<GameObject>() ) as GameObject);
+			GameObject newGameObject = GameObject.Instantiate( obj.GetAsset<GameObject>() );
 			GameObjectAsyncTask.AsyncContext context = (GameObjectAsyncTask.AsyncContext)param;
 			if( context.Callback != null )
 			{

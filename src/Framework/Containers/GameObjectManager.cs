@@ -318,7 +318,7 @@ namespace Framework.Containers
 				UnityEngine.Object[] gos = Resources.LoadAll(folder, typeof(GameObject));
 				foreach (GameObject obj in gos)
 				{
-					GameObject go = GameObject.Instantiate(obj) as GameObject;
+					GameObject go = GameObject.Instantiate(obj);
 					// Paths are folder plus asset name, so folder must end with a separator to
 					// match the keys used elsewhere. For example, "Enemies/" + "Orc" gives
 					// "Enemies/Orc".

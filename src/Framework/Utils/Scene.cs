@@ -100,7 +100,7 @@ namespace Framework.Utils {
                 }
             }
 
-            return (T)null;
+            return null;
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace Framework.Utils {
             while (items.Count < itemCounter) {
                 // Clones child 0 after it was activated above, so new items start active. Example:
                 // 1 child and itemCounter 4 adds 3 clones.
-                GameObject item = UnityEngine.Object.Instantiate(items[0]) as GameObject;
+                GameObject item = UnityEngine.Object.Instantiate(items[0]);
                 // worldPositionStays false keeps the template's local layout under the grid
                 // instead of its world position.
                 item.transform.SetParent(gridObj.transform, false);
