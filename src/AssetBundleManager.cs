@@ -304,8 +304,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
         if (ab != null)
         {
             // Returns the named asset together with its sub-assets.
-            T[] ret = ab.LoadAssetWithSubAssets<T>(assetName);
-            return ret;
+            return ab.LoadAssetWithSubAssets<T>(assetName);
         }
         return null;
     }

@@ -1177,8 +1177,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
                 }
             }
 
-            ArchetypeInstance buildingInstance = bhv.BuildingInstance;
-            _zooBoard.AddInstance(buildingInstance);
+            _zooBoard.AddInstance(bhv.BuildingInstance);
         }
 
         // Everything sent to the inventory in this session comes back out and is rebuilt on its
@@ -3297,8 +3296,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
             {
                 if (bhv.BuildingInstance.Id == instance.Id)
                 {
-                    BuildingInputBehaviour buildingInput = bhv.gameObject.GetComponent<BuildingInputBehaviour>();
-                    return buildingInput;
+                    return bhv.gameObject.GetComponent<BuildingInputBehaviour>();
                 }
             }
         }

@@ -64,8 +64,7 @@ namespace Framework.IO
         {
             if (IsOk())
             {
-                byte[] ret = ReadFile(index);
-                return ret;
+                return ReadFile(index);
             }
             else
                 return null;
@@ -83,8 +82,7 @@ namespace Framework.IO
                 {
                     if (file.File.CompareTo(path) == 0)
                     {
-                        byte[] ret = ReadFile(i);
-                        return ret;
+                        return ReadFile(i);
                     }
 
                     i++;

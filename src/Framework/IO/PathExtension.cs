@@ -34,8 +34,7 @@ namespace Framework.IO
         /// </summary>
         public static string NormalizePathName(this string path)
         {
-            string res = LowerPath(path).NormalizePathBars();
-            return res;
+            return LowerPath(path).NormalizePathBars();
         }
 
         public static string NormalizePathDirectory(this string path)
@@ -95,9 +94,7 @@ namespace Framework.IO
 
         static string LowerPath(string path)
         {
-            string res = path.ToLower();
-           
-            return res;
+            return path.ToLower();
         }
 
         // delete a directory and all subdirectories and files

@@ -22,8 +22,7 @@ namespace Framework.Algorithms.Compression
 					CopyTo(msi, gs);
 				}
 
-				string s = Convert.ToBase64String(mso.ToArray());
-				return s;
+				return Convert.ToBase64String(mso.ToArray());
 			}
 		}
 
