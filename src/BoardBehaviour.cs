@@ -649,7 +649,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
             bool bHaveCap = HaveAnimalCapUpgrade(parentBehaviour);
             // A habitat holds 4 animals with the cap upgrade and 3 without. A slot outside that
             // range blocks placement with a popup and returns null.
-            int MaxAnimalsInHabitat = bHaveCap ? 4 : 3;
+            int MaxAnimalsInHabitat = bHaveCap ? Game.GameConstants.MaxAnimalsPerHabitat : 3;
             
             if (parentBehaviour != null)
             {
@@ -1571,8 +1571,8 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
             }
 
             _tileManager = this.gameObject.AddComponent<LayerManager>();
-            // The chunk size of 12 must match the divisor in GetChunkIdx.
-            _tileManager.Init(12, Width, Height, RoadTilesTexture);
+            // The chunk size must match the divisor in GetChunkIdx.
+            _tileManager.Init(Game.GameConstants.k_TerrainChunkSize, Width, Height, RoadTilesTexture);
             _tileManager.AddLayer("Grid", _layerMaterial, LayerManager.RenderingLayer.Grid);
             _tileManager.AddLayer("Roads", _layerMaterial, LayerManager.RenderingLayer.Grid);
             // Assigning the property to itself pushes the saved road type into the new layer
@@ -2055,7 +2055,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
 
         if (hasPosition == false)
         {
-            //fix for the issue : can not buy new map items #265032.
+            // No free tile was found: the item is placed at tile (5, 5).
             tileX = 5;
             tileY = 5;
         }
@@ -2086,7 +2086,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
 	public int GetChunkIdx(int tileX, int tileY)
 	{
 		// Example: tile (25, 13) with 4 chunks per row gives 25 / 12 + 4 * (13 / 12) = 2 + 4 = 6.
-		return tileX / 12 + (_terrain.ChunksPerRow) * (tileY / 12);
+		return tileX / Game.GameConstants.k_TerrainChunkSize + (_terrain.ChunksPerRow) * (tileY / Game.GameConstants.k_TerrainChunkSize);
 	}
 
 	public bool IsChunkUnlocked(int chunkIdx)
@@ -2179,7 +2179,7 @@ public class BoardBehaviour : Singleton<BoardBehaviour>
 
         // Only slots 0 to 3 are accepted. Outside that range the parent is returned and no animal
         // is added.
-        if (animalPosition < 0 || animalPosition >= 4)
+        if (animalPosition < 0 || animalPosition >= Game.GameConstants.MaxAnimalsPerHabitat)
         {
             return placeableBehaviourParent;
         }

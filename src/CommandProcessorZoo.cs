@@ -57,7 +57,7 @@ public abstract class CommandProcessorZoo : CommandProcessor
 			 strDeviceID != "a66f8eb4941d534259eeea21e447f354ed14d446" &&
 			 strDeviceID != "6f04c382828d260f136fa820cd929de5a1d7060b"))
 		{
-			iCommandResult = -5;
+			iCommandResult = (int)Framework.Network.Terminals.ECommandResult.ServerDown;
 			jsonResponse.Add("Result", iCommandResult.ToString());
 			jsonResponse.Add("ErrorMessage", "Server maintenance");
 		}
