@@ -95,10 +95,10 @@ namespace Game.Tasks
             // With no breeding center, an empty id is sent in its place.
             string breedId = (Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter != null) ? (Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter.Id.ToString()) : (Guid.Empty.ToString());
 
-            // The archetype counts as a mammoth when it appears among the animal document's
+            // The archetype counts as a hybrid when it appears among the animal document's
             // children.
-            bool isMammoth = Singleton<BoardBehaviour>.Instance.AnimalDoc.ChildrenData.ContainsKey(_archetype.Id);
-            Singleton<NetworkScheduler>.Instance.ScheduleMessage(CommandBuilder.BuildCommandBuyAnimalShop(_archetype.Id, (_habitatInstance != null) ? (_habitatInstance.Id) : Guid.Empty, _strFromCrossBreedId, _strFromGeneticCenterId, breedId, genId, isMammoth), new NetworkScheduler.MessageResponseHandler(this.OnRequestBuyAnimalShopResponse));
+            bool isHybrid = Singleton<BoardBehaviour>.Instance.AnimalDoc.ChildrenData.ContainsKey(_archetype.Id);
+            Singleton<NetworkScheduler>.Instance.ScheduleMessage(CommandBuilder.BuildCommandBuyAnimalShop(_archetype.Id, (_habitatInstance != null) ? (_habitatInstance.Id) : Guid.Empty, _strFromCrossBreedId, _strFromGeneticCenterId, breedId, genId, isHybrid), new NetworkScheduler.MessageResponseHandler(this.OnRequestBuyAnimalShopResponse));
         }
 
         public override void UpdateTask(float fElapsed)

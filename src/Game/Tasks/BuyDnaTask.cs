@@ -38,13 +38,13 @@ namespace Game.Tasks
 			this._bIsFinished = true;
 			if (message.State == NetworkMessage.MessageState.HasResponse && this._result.ResultCode == 0)
 			{
-				string json = message.JSONResponse["ServerUserState"].Value<string>();
-				string json2 = message.JSONResponse["ZooStats"].Value<string>();
+				string serverUserStateJson = message.JSONResponse["ServerUserState"].Value<string>();
+				string zooStatsJson = message.JSONResponse["ZooStats"].Value<string>();
 				// The server returns the new DNA total for the archetype, not the amount bought,
 				// so it is assigned, never added.
-				float num = message.JSONResponse["AdnPoints"].Value<float>();
-				Game.Docs.Shared.ServerUserState serverUserState = JsonConvert.DeserializeObject<Game.Docs.Shared.ServerUserState>(json, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-				Game.Docs.Shared.ZooStats zooStats = JsonConvert.DeserializeObject<Game.Docs.Shared.ZooStats>(json2, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+				float adnPoints = message.JSONResponse["AdnPoints"].Value<float>();
+				Game.Docs.Shared.ServerUserState serverUserState = JsonConvert.DeserializeObject<Game.Docs.Shared.ServerUserState>(serverUserStateJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+				Game.Docs.Shared.ZooStats zooStats = JsonConvert.DeserializeObject<Game.Docs.Shared.ZooStats>(zooStatsJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
 				BuyDnaResult buyDnaResult = this._result as BuyDnaResult;
 				buyDnaResult.IsOK = true;
 				buyDnaResult.userState = serverUserState;
@@ -53,12 +53,12 @@ namespace Game.Tasks
 				// an animal still lands on the board.
 				if (Singleton<BoardBehaviour>.Instance.ZooBoard.AdnInfo.ContainsKey(this._archetypeID))
 				{
-					Singleton<BoardBehaviour>.Instance.ZooBoard.AdnInfo[this._archetypeID].AdnPoints = num;
+					Singleton<BoardBehaviour>.Instance.ZooBoard.AdnInfo[this._archetypeID].AdnPoints = adnPoints;
 				}
 				else
 				{
 					Game.Docs.Shared.Archetypes.AnimalAdn animalAdn = new Game.Docs.Shared.Archetypes.AnimalAdn();
-					animalAdn.AdnPoints = num;
+					animalAdn.AdnPoints = adnPoints;
 					animalAdn.ArchetypeID = this._archetypeID;
 					Singleton<BoardBehaviour>.Instance.ZooBoard.AdnInfo[this._archetypeID] = animalAdn;
 				}

@@ -44,12 +44,12 @@ namespace Game.Tasks
 			this._bIsFinished = true;
 			if (message.State == NetworkMessage.MessageState.HasResponse && this._result.ResultCode == 0)
 			{
-				string json = message.JSONResponse["ServerUserState"].Value<string>();
-				string json2 = message.JSONResponse["ZooStats"].Value<string>();
-				string json3 = message.JSONResponse["Offer"].Value<string>();
-				Game.Docs.Shared.ServerUserState serverUserState = JsonConvert.DeserializeObject<Game.Docs.Shared.ServerUserState>(json, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-				Game.Docs.Shared.ZooStats zooStats = JsonConvert.DeserializeObject<Game.Docs.Shared.ZooStats>(json2, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-				Game.Docs.Shared.HeadquartersBuyOfferResponse headquartersBuyOfferResponse = JsonConvert.DeserializeObject<Game.Docs.Shared.HeadquartersBuyOfferResponse>(json3, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+				string serverUserStateJson = message.JSONResponse["ServerUserState"].Value<string>();
+				string zooStatsJson = message.JSONResponse["ZooStats"].Value<string>();
+				string offerJson = message.JSONResponse["Offer"].Value<string>();
+				Game.Docs.Shared.ServerUserState serverUserState = JsonConvert.DeserializeObject<Game.Docs.Shared.ServerUserState>(serverUserStateJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+				Game.Docs.Shared.ZooStats zooStats = JsonConvert.DeserializeObject<Game.Docs.Shared.ZooStats>(zooStatsJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+				Game.Docs.Shared.HeadquartersBuyOfferResponse headquartersBuyOfferResponse = JsonConvert.DeserializeObject<Game.Docs.Shared.HeadquartersBuyOfferResponse>(offerJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
 				BuyHOfferResult buyHOfferResult = this._result as BuyHOfferResult;
 				buyHOfferResult.IsOK = true;
 				buyHOfferResult.response = headquartersBuyOfferResponse;

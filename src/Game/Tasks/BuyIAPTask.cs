@@ -91,15 +91,15 @@ namespace Game.Tasks
 				else
 				{
 					global::UnityEngine.Debug.Log("Purchase item already owned but i don't have the references");
-					this._result.ResultCode = 28;
+					this._result.ResultCode = NetworkConstantsZoo.k_Result_IAPFailed;
 				}
 				break;
 			default:
-				this._result.ResultCode = 28;
+				this._result.ResultCode = NetworkConstantsZoo.k_Result_IAPFailed;
 				break;
 			}
-			// Code 28 marks a failed store step; the task ends here without contacting the server.
-			if (this._result.ResultCode == 28)
+			// k_Result_IAPFailed marks a failed store step; the task ends here without contacting the server.
+			if (this._result.ResultCode == NetworkConstantsZoo.k_Result_IAPFailed)
 			{
 				this._result.IsOK = false;
 				this._bIsFinished = true;
@@ -135,20 +135,20 @@ namespace Game.Tasks
 					bool isOK = false;
 					try
 					{
-						string json = message.JSONResponse["BuyIAPResponse"].Value<string>();
-						Game.Docs.Shared.BuyIAPResponse buyIAPResponse = CommandBuilder.Deserialize<Game.Docs.Shared.BuyIAPResponse>(json, null);
+						string buyIAPResponseJson = message.JSONResponse["BuyIAPResponse"].Value<string>();
+						Game.Docs.Shared.BuyIAPResponse buyIAPResponse = CommandBuilder.Deserialize<Game.Docs.Shared.BuyIAPResponse>(buyIAPResponseJson, null);
 						isOK = true;
-						string json2 = message.JSONResponse["AnimalInstance"].Value<string>();
+						string animalInstancesJson = message.JSONResponse["AnimalInstance"].Value<string>();
 						// Rewarded animals are optional; a null list skips the inventory step.
-						List<Game.Docs.Shared.AnimalInstance> list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Game.Docs.Shared.AnimalInstance>>(json2, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-						if (list != null)
+						List<Game.Docs.Shared.AnimalInstance> rewardedAnimals = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Game.Docs.Shared.AnimalInstance>>(animalInstancesJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+						if (rewardedAnimals != null)
 						{
-							this.StoreAnimalsInInventory(list);
+							this.StoreAnimalsInInventory(rewardedAnimals);
 						}
 						this._result = new BuyIAPTaskResult
 						{
 							NewServerUserState = buyIAPResponse.NewServerUserState,
-							NewAnimalsRewarded = list,
+							NewAnimalsRewarded = rewardedAnimals,
 							IsOK = isOK
 						};
 						if (this._pendingConfirmPurchaseInfo != null)
@@ -167,19 +167,19 @@ namespace Game.Tasks
 				{
 					try
 					{
-						string json3 = message.JSONResponse["BuyIAPResponse"].Value<string>();
-						Game.Docs.Shared.BuyIAPResponse buyIAPResponse2 = CommandBuilder.Deserialize<Game.Docs.Shared.BuyIAPResponse>(json3, null);
+						string buyIAPResponseJson = message.JSONResponse["BuyIAPResponse"].Value<string>();
+						Game.Docs.Shared.BuyIAPResponse buyIAPResponse = CommandBuilder.Deserialize<Game.Docs.Shared.BuyIAPResponse>(buyIAPResponseJson, null);
 						if (this._pendingConfirmPurchaseInfo != null)
 						{
 							Singleton<IAPProxy>.Instance.LaunchConfirmPurchase(this._pendingConfirmPurchaseInfo);
 						}
-						string json4 = message.JSONResponse["AnimalInstance"].Value<string>();
-						List<Game.Docs.Shared.AnimalInstance> list2 = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Game.Docs.Shared.AnimalInstance>>(json4, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-						if (list2 != null)
+						string animalInstancesJson = message.JSONResponse["AnimalInstance"].Value<string>();
+						List<Game.Docs.Shared.AnimalInstance> rewardedAnimals = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Game.Docs.Shared.AnimalInstance>>(animalInstancesJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+						if (rewardedAnimals != null)
 						{
-							this.StoreAnimalsInInventory(list2);
+							this.StoreAnimalsInInventory(rewardedAnimals);
 						}
-						this.UpdateBoardInformation(buyIAPResponse2.NewServerUserState, buyIAPResponse2.PurchaseInformation);
+						this.UpdateBoardInformation(buyIAPResponse.NewServerUserState, buyIAPResponse.PurchaseInformation);
 					}
 					catch (Exception)
 					{

@@ -55,13 +55,13 @@ namespace Game.Tasks
 				{
 					Game.Docs.Shared.ServerUserState userState = JsonConvert.DeserializeObject<Game.Docs.Shared.ServerUserState>(message.JSONResponse["ServerUserState"].Value<string>(), CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
 					DateTime dateToCollect = message.JSONResponse["DateToCollect"].Value<DateTime>();
-					string json = message.JSONResponse["ArchetypeInstance"].Value<string>();
-					Game.Docs.Shared.InvestigationInstance theInvestigationInstance = JsonConvert.DeserializeObject<Game.Docs.Shared.InvestigationInstance>(json, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-					string json2 = message.JSONResponse["ZooStats"].Value<string>();
+					string investigationJson = message.JSONResponse["ArchetypeInstance"].Value<string>();
+					Game.Docs.Shared.InvestigationInstance theInvestigationInstance = JsonConvert.DeserializeObject<Game.Docs.Shared.InvestigationInstance>(investigationJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+					string zooStatsJson = message.JSONResponse["ZooStats"].Value<string>();
 					// Stats are applied as soon as result 0 arrives, even if the date check below
 					// leaves the result not OK.
-					Game.Docs.Shared.ZooStats thingToAdd = CommandBuilder.Deserialize<Game.Docs.Shared.ZooStats>(json2, null);
-					Singleton<BoardBehaviour>.Instance.ZooBoard.ZooStats.AddDifferential(thingToAdd);
+					Game.Docs.Shared.ZooStats zooStats = CommandBuilder.Deserialize<Game.Docs.Shared.ZooStats>(zooStatsJson, null);
+					Singleton<BoardBehaviour>.Instance.ZooBoard.ZooStats.AddDifferential(zooStats);
 					Singleton<BoardBehaviour>.Instance.ClearStatChanges();
 					Singleton<BoardBehaviour>.Instance.MissionManager.UpdateMissions(false);
 					this._result = new BuyInvestigationTaskResult

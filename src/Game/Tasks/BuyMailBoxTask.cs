@@ -50,24 +50,24 @@ namespace Game.Tasks
 			{
 				// 0 is success; 4 and 5 mean not enough coins or premium coins, and open the
 				// matching no-resources screen.
-				int num = message.JSONResponse["Result"].Value<int>();
-				if (num == 0)
+				int result = message.JSONResponse["Result"].Value<int>();
+				if (result == 0)
 				{
-					string json = message.JSONResponse["MailBoxReward"].Value<string>();
-					Game.Docs.Shared.ZooReward reward = (Game.Docs.Shared.ZooReward)JsonConvert.DeserializeObject(json, typeof(Game.Docs.Shared.ZooReward), CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+					string rewardJson = message.JSONResponse["MailBoxReward"].Value<string>();
+					Game.Docs.Shared.ZooReward reward = (Game.Docs.Shared.ZooReward)JsonConvert.DeserializeObject(rewardJson, typeof(Game.Docs.Shared.ZooReward), CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
 					// The date arrives as a JSON string and is deserialized with the game's
 					// settings rather than read as a token.
-					string json2 = message.JSONResponse["DateToCollect"].Value<string>();
-					DateTime newTimer = (DateTime)JsonConvert.DeserializeObject(json2, typeof(DateTime), CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-					string json3 = message.JSONResponse["Cost"].Value<string>();
-					Game.Docs.Shared.Currency cost = CommandBuilder.Deserialize<Game.Docs.Shared.Currency>(json3, null);
-					string json4 = message.JSONResponse["ServerUserState"].Value<string>();
-					Game.Docs.Shared.ServerUserState newServerUserState = CommandBuilder.Deserialize<Game.Docs.Shared.ServerUserState>(json4, null);
-					string json5 = message.JSONResponse["ZooStats"].Value<string>();
-					Game.Docs.Shared.ZooStats thingToAdd = JsonConvert.DeserializeObject<Game.Docs.Shared.ZooStats>(json5, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+					string dateToCollectJson = message.JSONResponse["DateToCollect"].Value<string>();
+					DateTime newTimer = (DateTime)JsonConvert.DeserializeObject(dateToCollectJson, typeof(DateTime), CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
+					string costJson = message.JSONResponse["Cost"].Value<string>();
+					Game.Docs.Shared.Currency cost = CommandBuilder.Deserialize<Game.Docs.Shared.Currency>(costJson, null);
+					string serverUserStateJson = message.JSONResponse["ServerUserState"].Value<string>();
+					Game.Docs.Shared.ServerUserState newServerUserState = CommandBuilder.Deserialize<Game.Docs.Shared.ServerUserState>(serverUserStateJson, null);
+					string zooStatsJson = message.JSONResponse["ZooStats"].Value<string>();
+					Game.Docs.Shared.ZooStats zooStats = JsonConvert.DeserializeObject<Game.Docs.Shared.ZooStats>(zooStatsJson, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
 					// Stats are applied here, but the returned user state is only stored in the
 					// result for the caller to apply.
-					Singleton<BoardBehaviour>.Instance.ZooBoard.ZooStats.AddDifferential(thingToAdd);
+					Singleton<BoardBehaviour>.Instance.ZooBoard.ZooStats.AddDifferential(zooStats);
 					Singleton<BoardBehaviour>.Instance.ClearStatChanges();
 					this._result = new BuyMailBoxTaskResult
 					{
@@ -84,12 +84,12 @@ namespace Game.Tasks
 					return;
 				}
 				// On 4 or 5 the result is left as the task's default and the task still ends.
-				if (num == 4)
+				if (result == NetworkConstantsZoo.k_Result_NotEnoughCoins)
 				{
 					ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.Coins);
 					return;
 				}
-				if (num == 5)
+				if (result == NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins)
 				{
 					ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
 				}

@@ -26,7 +26,7 @@ namespace Game.Tasks
         private List<int> _roads;
 
         /// <summary>
-        /// The genetic-center id is not taken here; it is read from the board when the task begins.
+        /// The cross-breed center id is not taken here; it is read from the board when the task begins.
         /// </summary>
         public BuyMapItemShopTask(Archetype archetype, int tileX, int tileY, List<int> roads, string strFromCrossBreedId)
         {
@@ -40,20 +40,20 @@ namespace Game.Tasks
         public override void BeginTask()
         {
             // When the board has no breeding center, the empty Guid string is sent in its place.
-            string sGeneticCenterId;
+            string sCrossBreedCenterId;
             if (Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter != null)
             {
-                sGeneticCenterId = Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter.Id.ToString();
+                sCrossBreedCenterId = Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter.Id.ToString();
             }
             else
             {
-                sGeneticCenterId = Guid.Empty.ToString();
+                sCrossBreedCenterId = Guid.Empty.ToString();
             }
 
-            // The item counts as an animal only when its archetype id is a key in the animal
+            // The item counts as a hybrid only when its archetype id is a key in the animal
             // document's children.
-            bool bIsAnimal = Singleton<BoardBehaviour>.Instance.AnimalDoc.ChildrenData.ContainsKey(_archetype.Id);
-            Singleton<NetworkScheduler>.Instance.ScheduleMessage(CommandBuilder.BuildCommandBuyMapItemShop(_archetype.Id, _tileX, _tileY, _strFromCrossBreedId, sGeneticCenterId, _roads, bIsAnimal), OnRequestBuyMapItemShopResponse);
+            bool bIsHybrid = Singleton<BoardBehaviour>.Instance.AnimalDoc.ChildrenData.ContainsKey(_archetype.Id);
+            Singleton<NetworkScheduler>.Instance.ScheduleMessage(CommandBuilder.BuildCommandBuyMapItemShop(_archetype.Id, _tileX, _tileY, _strFromCrossBreedId, sCrossBreedCenterId, _roads, bIsHybrid), OnRequestBuyMapItemShopResponse);
         }
 
         public override void UpdateTask(float fElapsed)

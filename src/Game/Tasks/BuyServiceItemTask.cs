@@ -95,8 +95,8 @@ namespace Game.Tasks
                     // user state is applied elsewhere. For example, 500 coins before and 350 after
                     // gives 150.
                     Currency oldCurrency = Singleton<BoardBehaviour>.Instance.User.Currency;
-                    Currency newCurrency = oldCurrency - newServerUserState.UserCurrency;
-                    GameAppStatsProxy.AddSinkActionResource(GameAppStatsProxy.Action.BuyService, _archetypeId, newCurrency);
+                    Currency spentCurrency = oldCurrency - newServerUserState.UserCurrency;
+                    GameAppStatsProxy.AddSinkActionResource(GameAppStatsProxy.Action.BuyService, _archetypeId, spentCurrency);
                 }
                 else
                 {

@@ -46,8 +46,6 @@ namespace Game.Tasks
         {
             // Only a zero result code sets _result; on other paths it may be null, and
             // _result.IsOK would throw.
-            CancelAnimalDonationTaskResult ftResult = this._result as CancelAnimalDonationTaskResult;
-
             if (_result.IsOK)
             {
             }

@@ -44,8 +44,6 @@ namespace Game.Tasks
 
         public override void EndTask(bool bSave = true)
         {
-            CheatCodeTaskResult ftResult = this._result as CheatCodeTaskResult;
-
             ZooDatabase zooDatabase = Singleton<DocumentService>.Instance.GetDocument<ZooDatabase>("ZooDB");
 
             // Raises at most one level per call, and only when XP is strictly above the next

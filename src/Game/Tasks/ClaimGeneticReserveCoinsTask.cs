@@ -46,8 +46,6 @@ namespace Game.Tasks
 
         public override void EndTask(bool bSave = true)
         {
-            ClaimGeneticReserveCoinsTaskResult _pendingClaim = this._result as ClaimGeneticReserveCoinsTaskResult;
-
             if (_result.IsOK)
             {
             }
@@ -71,7 +69,7 @@ namespace Game.Tasks
 
                     // Statistics
                     var sZooStats = message.JSONResponse["ZooStats"].Value<string>();
-                    ZooStats statsDiff = (ZooStats)CommandBuilder.Deserialize<ZooStats>(sZooStats);
+                    ZooStats statsDiff = CommandBuilder.Deserialize<ZooStats>(sZooStats);
                     Singleton<BoardBehaviour>.Instance.ZooBoard.ZooStats.AddDifferential(statsDiff);
                  
                     Singleton<BoardBehaviour>.Instance.ClearStatChanges();
@@ -111,8 +109,8 @@ namespace Game.Tasks
                     // The gain is new minus old currency, read before the state change below. For
                     // example, 350 coins before and 500 after gives 150.
                     Currency oldCurrency = Singleton<BoardBehaviour>.Instance.User.Currency;
-                    Currency newCurrency = newServerUserState.UserCurrency - oldCurrency;
-                    GameAppStatsProxy.AddSourceActionResource(GameAppStatsProxy.Action.ClaimGenetic, _animalInstance, newCurrency);
+                    Currency gainedCurrency = newServerUserState.UserCurrency - oldCurrency;
+                    GameAppStatsProxy.AddSourceActionResource(GameAppStatsProxy.Action.ClaimGenetic, _animalInstance, gainedCurrency);
                 }
                 else
                 {

@@ -68,25 +68,24 @@ namespace Game.Tasks
                 // 0 means success.
                 if (_result.ResultCode == 0)
                 {
-                    JToken currencyJson;
+                    JToken jsonToken;
                     Currency finalCurrency = null;
                     AnimalInstance animalReward = null;
                     ZooBoard zooBoard = Singleton<BoardBehaviour>.Instance.ZooBoard;
 
                     // Currency and AnimalInstance are optional in the response; when one is
                     // missing, the user's currency or inventory is left as it is.
-                    if (message.JSONResponse.TryGetValue("Currency", out currencyJson))
+                    if (message.JSONResponse.TryGetValue("Currency", out jsonToken))
                     {
-                        string currencyStr = currencyJson.Value<string>();
+                        string currencyStr = jsonToken.Value<string>();
                         finalCurrency = JsonConvert.DeserializeObject<Currency>(currencyStr, 
                                                                                 CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
                         Singleton<BoardBehaviour>.Instance.User.Currency = finalCurrency;
                     }
 
-                    // The currencyJson variable is reused here to hold the animal token.
-                    if (message.JSONResponse.TryGetValue("AnimalInstance", out currencyJson))
+                    if (message.JSONResponse.TryGetValue("AnimalInstance", out jsonToken))
                     {
-                        string animalRewardStr = currencyJson.Value<string>();
+                        string animalRewardStr = jsonToken.Value<string>();
                         animalReward = JsonConvert.DeserializeObject<AnimalInstance>(animalRewardStr, 
                                                                                CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
                         // The rewarded animal goes into the inventory rather than onto the board.

@@ -42,7 +42,6 @@ namespace Game.Tasks
 
         public override void EndTask(bool bSave = true)
         {
-            DonateAnimalTaskResult result = this._result as DonateAnimalTaskResult;
             // This reads _result directly, so _result must be set before EndTask runs.
             if (_result.IsOK)
             {

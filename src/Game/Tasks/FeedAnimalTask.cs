@@ -49,7 +49,6 @@ namespace Game.Tasks
         }
         public override void EndTask(bool bSave = true)
         {
-            FeedAnimalTaskResult result = this._result as FeedAnimalTaskResult;
             // Unlike the other tasks, this always passes true and ignores bSave.
             base.EndTask(true);
         }
@@ -65,7 +64,7 @@ namespace Game.Tasks
                 {
                     // The user's currency is captured before the new server state replaces
                     // anything, so the amount spent can be worked out below.
-                    Currency costRes = Singleton<BoardBehaviour>.Instance.User.Currency;
+                    Currency currencyBefore = Singleton<BoardBehaviour>.Instance.User.Currency;
                     //Get the new server user state
                     string sServerUserState = Extensions.Value<string>(message.JSONResponse["ServerUserState"]);
 
@@ -86,7 +85,7 @@ namespace Game.Tasks
 
                     // Spent equals the old currency minus the server's new currency. For example,
                     // 500 food before and 470 after gives 30 spent.
-                    Currency spentInFood = costRes - newState.UserCurrency;
+                    Currency spentInFood = currencyBefore - newState.UserCurrency;
                     _result = new FeedAnimalTaskResult() { ResultCode = result, NewUserState = newState, NotEnoughFood = false, IsOK = true, Animal = _animalInstance, AnimalFoodResult = animalFoodResult, AnimalLevelResult = animalLevelResult };
                     GameAppStatsProxy.AddSinkActionResource(GameAppStatsProxy.Action.FeedAnimal, _animalInstance, spentInFood);
 

@@ -56,8 +56,6 @@ namespace Game.Tasks
         /// </summary>
         public override void EndTask(bool bSave = true)
         {
-            MaxLevelAnimalTaskResult    r = _result as MaxLevelAnimalTaskResult;
-
             base.EndTask(true);
         }
 

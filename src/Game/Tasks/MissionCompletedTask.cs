@@ -62,8 +62,6 @@ namespace Game.Tasks
         /// </summary>
         public override void EndTask(bool bSave = true)
         {
-            MissionCompletedTaskResult r = _result as MissionCompletedTaskResult;
-
             ZooDatabase DB = Singleton<DocumentService>.Instance.GetDocument<ZooDatabase>("ZooDB");
             if (Singleton<BoardBehaviour>.Instance.User.XP > DB.GetExperiencePerLevel(Singleton<BoardBehaviour>.Instance.User.Level + 1))
             {

@@ -52,8 +52,6 @@ namespace Game.Tasks
         /// </summary>
         public override void EndTask(bool bSave = true)
         {	
-            ReclaimMapItemTaskResult r = _result as ReclaimMapItemTaskResult; 
-
             ZooDatabase DB = Singleton<DocumentService>.Instance.GetDocument<ZooDatabase>("ZooDB");
             if (Singleton<BoardBehaviour>.Instance.User.XP > DB.GetExperiencePerLevel(Singleton<BoardBehaviour>.Instance.User.Level + 1))
             {

@@ -47,7 +47,6 @@ namespace Game.Tasks
 
     public override void EndTask( bool bSave = true )
     {
-      RequestGeneticReserveAnimalsTaskResult reserveAnimalsTaskResult = this._result as RequestGeneticReserveAnimalsTaskResult;
       if (this._result.IsOK)
       {
       }
@@ -74,16 +73,16 @@ namespace Game.Tasks
           string animalsJson = message.JSONResponse["ListAnimals"].Value<string>();
           string pricesJson = message.JSONResponse["ListPrices"].Value<string>();
           string expirationJson = message.JSONResponse["ExpirationDate"].Value<string>();
-          int num = message.JSONResponse["RefreshCounter"].Value<int>();
+          int refreshCounter = message.JSONResponse["RefreshCounter"].Value<int>();
           // Each field of the reply is itself a JSON string, so it is read as a string and then
           // deserialized a second time.
-          string json = message.JSONResponse["ZooStats"].Value<string>();
+          string zooStatsJson = message.JSONResponse["ZooStats"].Value<string>();
 
           var currency = JsonConvert.DeserializeObject<Currency>(currencyJson, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
           var animals = JsonConvert.DeserializeObject<List<AnimalInstance>>(animalsJson, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
           var prices = JsonConvert.DeserializeObject<List<Currency>>(pricesJson, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
           var expirationDate = JsonConvert.DeserializeObject<DateTime>(expirationJson, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
-          var zooStats = JsonConvert.DeserializeObject<ZooStats>(json, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
+          var zooStats = JsonConvert.DeserializeObject<ZooStats>(zooStatsJson, CommandProcessorZoo.GetSerializationSettings(new Framework.IO.DocumentService.KnownTypesBinder()));
 
           // The stats are applied as a differential first, then pending stat changes are cleared
           // and missions are rechecked, so the UI does not show the cost twice.
@@ -98,14 +97,14 @@ namespace Game.Tasks
                             AnimalPrices = prices,
                             ProcedureCost = currency,
                             ExpirationDate = expirationDate,
-                            RefreshCounter = num,
+                            RefreshCounter = refreshCounter,
                             NotEnoughCoins = false,
                             NotEnoughPremiumCoins = false
                           };
           // Records the procedure cost as a resource sink, and only when the refresh succeeds.
           GameAppStatsProxy.AddSinkActionResource(GameAppStatsProxy.Action.RequestGenetic, "Refresh", currency);
         }
-        else if (message.JSONResponse["Result"].Value<int>() == 4)
+        else if (message.JSONResponse["Result"].Value<int>() == NetworkConstantsZoo.k_Result_NotEnoughCoins)
         {
           this._result = new RequestGeneticReserveAnimalsTaskResult()
                           {
@@ -114,7 +113,7 @@ namespace Game.Tasks
                             NotEnoughCoins = true
                           };
         }
-        else if (message.JSONResponse["Result"].Value<int>() == 5)
+        else if (message.JSONResponse["Result"].Value<int>() == NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins)
         {
           this._result = new RequestGeneticReserveAnimalsTaskResult()
                           {

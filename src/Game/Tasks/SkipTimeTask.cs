@@ -68,7 +68,7 @@ namespace Game.Tasks
                     // Any parse or apply failure is swallowed, which leaves _result as the base
                     // handler set it, with IsOK never set true.
                     try {
-                        string  result = message.JSONResponse[ "ArchetypeInstance" ].Value< string >() ;
+                        string  strInstanceGuid = message.JSONResponse[ "ArchetypeInstance" ].Value< string >() ;
                         string  strParam = message.JSONResponse[ "SkipTimeCostParam" ].Value< string >() ;
                         int     skipCost = message.JSONResponse[ "SkipTimeCostSpent" ].Value< int >() ;
                         DateTime skipDate = CommandBuilder.Deserialize<DateTime>(message.JSONResponse["SkipTimeDate"].Value<string>());
@@ -87,7 +87,7 @@ namespace Game.Tasks
             _result = new SkipTimeTaskResult()
                         {
                             IsOK = bOK,
-                            StrInstanceGuid = result,
+                            StrInstanceGuid = strInstanceGuid,
                             StrSkipTimeParam = strParam,
                             SkipTimeCost = skipCost,
                             Now = skipDate,

@@ -31,9 +31,9 @@ namespace Game.Tasks
 		public override void BeginTask()
 		{
 			var rescueTeamID = Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Id.ToString();
-            var task = CommandBuilder.BuildCommandStartRescueMission(_missionArchetypeID, rescueTeamID);
+            var command = CommandBuilder.BuildCommandStartRescueMission(_missionArchetypeID, rescueTeamID);
 			// Passes a timeout of 600000, well above the -1 the other tasks use.
-			Singleton<NetworkScheduler>.Instance.ScheduleMessage( task, OnRequestUpdate, 600000 );
+			Singleton<NetworkScheduler>.Instance.ScheduleMessage( command, OnRequestUpdate, 600000 );
 		}
 
 		public override void UpdateTask( float fElapsed )

@@ -213,7 +213,7 @@ namespace Game.Tasks
                         _state = eState.AssetBundle;
                     }
                 }
-                else if (result == -5)
+                else if (result == (int)Framework.Network.Terminals.ECommandResult.ServerDown)
                 {
                     // The flow stops here. CheckResponse lets -5 through, so the error popup does
                     // not cover this one.
@@ -302,7 +302,7 @@ namespace Game.Tasks
             {
                 int result = message.JSONResponse["Result"].Value<int>();
 
-                if (result != 0 && result != -5)
+                if (result != 0 && result != (int)Framework.Network.Terminals.ECommandResult.ServerDown)
                 {
                     showError = true;
                 }
@@ -428,12 +428,11 @@ namespace Game.Tasks
                 www.assetBundle.Unload(false);
             }
 
-            foreach (var version in _manifest.GetAllAssetBundles())
+            foreach (var assetName in _manifest.GetAllAssetBundles())
             {
-                string assetName = version;
                 // The manifest hash is what lets the manager tell a cached bundle from a changed
                 // one.
-                AssetBundleManager.Instance.AddAssetBundle(assetName, (root + assetName), _manifest.GetAssetBundleHash(version), false);
+                AssetBundleManager.Instance.AddAssetBundle(assetName, (root + assetName), _manifest.GetAssetBundleHash(assetName), false);
             }
 
             // The prompt appears only when something still has to be downloaded and the device is
@@ -542,64 +541,64 @@ namespace Game.Tasks
                 {
                     try
                     {
-                        string DocArchetypeInfo = message.JSONResponse["LoginResult"].ToString();
+                        string loginResultJson = message.JSONResponse["LoginResult"].ToString();
 
                         // Uses the game's serialization settings and known-types binder, so
                         // polymorphic document types in LoginResult are resolved to the game's
                         // classes. Any exception in this block ends in the error popup.
-                        LoginResult LoginResult =
+                        LoginResult loginResult =
                         (LoginResult)Newtonsoft.Json.JsonConvert.DeserializeObject(
-                        DocArchetypeInfo,
+                        loginResultJson,
                         typeof(LoginResult),
                         CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
 
                         // Every document must be registered before the Check methods and
                         // GetDocument calls below, because they read them back from
                         // DocumentService by these names.
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager = new SchedulerDocumentServiceManager("ArchetypeDB", typeof(ArchetypeDatabase), LoginResult.DocArchetypes, true);
-                        DocumentService.Instance.AddDocument("ArchetypeDB", schedulerDocumentServiceManager, schedulerDocumentServiceManager.ObjectManaged);
+                        SchedulerDocumentServiceManager archetypeDbManager = new SchedulerDocumentServiceManager("ArchetypeDB", typeof(ArchetypeDatabase), loginResult.DocArchetypes, true);
+                        DocumentService.Instance.AddDocument("ArchetypeDB", archetypeDbManager, archetypeDbManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager1 = new SchedulerDocumentServiceManager("ZooDB", typeof(ZooDatabase), LoginResult.DocZooDB, true);
-                        DocumentService.Instance.AddDocument("ZooDB", schedulerDocumentServiceManager1, schedulerDocumentServiceManager1.ObjectManaged);
+                        SchedulerDocumentServiceManager zooDbManager = new SchedulerDocumentServiceManager("ZooDB", typeof(ZooDatabase), loginResult.DocZooDB, true);
+                        DocumentService.Instance.AddDocument("ZooDB", zooDbManager, zooDbManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager2 = new SchedulerDocumentServiceManager("GameUser", typeof(GameUser), LoginResult.DocGameUser, false);
-                        DocumentService.Instance.AddDocument("GameUser", schedulerDocumentServiceManager2, schedulerDocumentServiceManager2.ObjectManaged);
+                        SchedulerDocumentServiceManager gameUserManager = new SchedulerDocumentServiceManager("GameUser", typeof(GameUser), loginResult.DocGameUser, false);
+                        DocumentService.Instance.AddDocument("GameUser", gameUserManager, gameUserManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager3 = new SchedulerDocumentServiceManager("ZooBoard", typeof(ZooBoard), LoginResult.DocZooBoard, false);
-                        DocumentService.Instance.AddDocument("ZooBoard", schedulerDocumentServiceManager3, schedulerDocumentServiceManager3.ObjectManaged);
+                        SchedulerDocumentServiceManager zooBoardManager = new SchedulerDocumentServiceManager("ZooBoard", typeof(ZooBoard), loginResult.DocZooBoard, false);
+                        DocumentService.Instance.AddDocument("ZooBoard", zooBoardManager, zooBoardManager.ObjectManaged);
 
-						SchedulerDocumentServiceManager schedulerDocumentServiceManager4 = new SchedulerDocumentServiceManager("MissionManager", typeof(MissionManager), LoginResult.DocMissionManager, false);
-						DocumentService.Instance.AddDocument("MissionManager", schedulerDocumentServiceManager4, schedulerDocumentServiceManager4.ObjectManaged);
+						SchedulerDocumentServiceManager missionManagerDocManager = new SchedulerDocumentServiceManager("MissionManager", typeof(MissionManager), loginResult.DocMissionManager, false);
+						DocumentService.Instance.AddDocument("MissionManager", missionManagerDocManager, missionManagerDocManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager5 = new SchedulerDocumentServiceManager("ZooStats", typeof(ZooStats), LoginResult.DocZooStats, false);
-                        DocumentService.Instance.AddDocument("ZooStats", schedulerDocumentServiceManager5, schedulerDocumentServiceManager5.ObjectManaged);
+                        SchedulerDocumentServiceManager zooStatsManager = new SchedulerDocumentServiceManager("ZooStats", typeof(ZooStats), loginResult.DocZooStats, false);
+                        DocumentService.Instance.AddDocument("ZooStats", zooStatsManager, zooStatsManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager6 = new SchedulerDocumentServiceManager("DailyRewards", typeof(DailyRewards), LoginResult.DocDailyRewards, true);
-                        DocumentService.Instance.AddDocument("DailyRewards", schedulerDocumentServiceManager6, schedulerDocumentServiceManager6.ObjectManaged);
+                        SchedulerDocumentServiceManager dailyRewardsManager = new SchedulerDocumentServiceManager("DailyRewards", typeof(DailyRewards), loginResult.DocDailyRewards, true);
+                        DocumentService.Instance.AddDocument("DailyRewards", dailyRewardsManager, dailyRewardsManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager8 = new SchedulerDocumentServiceManager("AnimalsReleasedLeaderboardRewards", typeof(LeaderboardRewards), LoginResult.DocAnimalsReleasedLeaderboardRewards, true);
-                        DocumentService.Instance.AddDocument("AnimalsReleasedLeaderboardRewards", schedulerDocumentServiceManager8, schedulerDocumentServiceManager8.ObjectManaged);
+                        SchedulerDocumentServiceManager animalsReleasedRewardsManager = new SchedulerDocumentServiceManager("AnimalsReleasedLeaderboardRewards", typeof(LeaderboardRewards), loginResult.DocAnimalsReleasedLeaderboardRewards, true);
+                        DocumentService.Instance.AddDocument("AnimalsReleasedLeaderboardRewards", animalsReleasedRewardsManager, animalsReleasedRewardsManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager9 = new SchedulerDocumentServiceManager("ExpLeaderboardRewards", typeof(LeaderboardRewards), LoginResult.DocExpLeaderboardRewards, true);
-                        DocumentService.Instance.AddDocument("ExpLeaderboardRewards", schedulerDocumentServiceManager9, schedulerDocumentServiceManager9.ObjectManaged);
+                        SchedulerDocumentServiceManager expRewardsManager = new SchedulerDocumentServiceManager("ExpLeaderboardRewards", typeof(LeaderboardRewards), loginResult.DocExpLeaderboardRewards, true);
+                        DocumentService.Instance.AddDocument("ExpLeaderboardRewards", expRewardsManager, expRewardsManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager10 = new SchedulerDocumentServiceManager("CoinsGeneratedLeaderboardRewards", typeof(LeaderboardRewards), LoginResult.DocCoinsGeneratedLeaderboardRewards, true);
-                        DocumentService.Instance.AddDocument("CoinsGeneratedLeaderboardRewards", schedulerDocumentServiceManager10, schedulerDocumentServiceManager10.ObjectManaged);
+                        SchedulerDocumentServiceManager coinsGeneratedRewardsManager = new SchedulerDocumentServiceManager("CoinsGeneratedLeaderboardRewards", typeof(LeaderboardRewards), loginResult.DocCoinsGeneratedLeaderboardRewards, true);
+                        DocumentService.Instance.AddDocument("CoinsGeneratedLeaderboardRewards", coinsGeneratedRewardsManager, coinsGeneratedRewardsManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager11 = new SchedulerDocumentServiceManager("PlayerOptions", typeof(PlayerOptions), LoginResult.DocPlayerOptions, false);
-                        DocumentService.Instance.AddDocument("PlayerOptions", schedulerDocumentServiceManager11, schedulerDocumentServiceManager11.ObjectManaged);
+                        SchedulerDocumentServiceManager playerOptionsManager = new SchedulerDocumentServiceManager("PlayerOptions", typeof(PlayerOptions), loginResult.DocPlayerOptions, false);
+                        DocumentService.Instance.AddDocument("PlayerOptions", playerOptionsManager, playerOptionsManager.ObjectManaged);
 						
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager12 = new SchedulerDocumentServiceManager("Leaderboards", typeof(LeaderboardDocument), LoginResult.DocLeaderboards, true);
-                        DocumentService.Instance.AddDocument("Leaderboards", schedulerDocumentServiceManager12, schedulerDocumentServiceManager12.ObjectManaged);
+                        SchedulerDocumentServiceManager leaderboardsManager = new SchedulerDocumentServiceManager("Leaderboards", typeof(LeaderboardDocument), loginResult.DocLeaderboards, true);
+                        DocumentService.Instance.AddDocument("Leaderboards", leaderboardsManager, leaderboardsManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager13 = new SchedulerDocumentServiceManager("IAP", typeof(IAPDocument), LoginResult.DocIAP, true);
-                        DocumentService.Instance.AddDocument("IAP", schedulerDocumentServiceManager13, schedulerDocumentServiceManager13.ObjectManaged);
+                        SchedulerDocumentServiceManager iapManager = new SchedulerDocumentServiceManager("IAP", typeof(IAPDocument), loginResult.DocIAP, true);
+                        DocumentService.Instance.AddDocument("IAP", iapManager, iapManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager16 = new SchedulerDocumentServiceManager("Animal", typeof(AnimalDocument), LoginResult.DocAnimal, true);
-                        DocumentService.Instance.AddDocument("Animal", schedulerDocumentServiceManager16, schedulerDocumentServiceManager16.ObjectManaged);
+                        SchedulerDocumentServiceManager animalDocManager = new SchedulerDocumentServiceManager("Animal", typeof(AnimalDocument), loginResult.DocAnimal, true);
+                        DocumentService.Instance.AddDocument("Animal", animalDocManager, animalDocManager.ObjectManaged);
 
-                        SchedulerDocumentServiceManager schedulerDocumentServiceManager17 = new SchedulerDocumentServiceManager("ZooMailOffice", typeof(ZooMailOfficeDocument), LoginResult.DocZooMailOffice, true);
-                        DocumentService.Instance.AddDocument("ZooMailOffice", schedulerDocumentServiceManager17, schedulerDocumentServiceManager17.ObjectManaged);
+                        SchedulerDocumentServiceManager zooMailOfficeManager = new SchedulerDocumentServiceManager("ZooMailOffice", typeof(ZooMailOfficeDocument), loginResult.DocZooMailOffice, true);
+                        DocumentService.Instance.AddDocument("ZooMailOffice", zooMailOfficeManager, zooMailOfficeManager.ObjectManaged);
 
                         // Pushes server data into audio, localization, purchases, achievements and
                         // leaderboards. Each of these reads a document registered just above.
@@ -611,7 +610,7 @@ namespace Game.Tasks
 
                         ZooBoard zooBoard = DocumentService.Instance.GetDocument<ZooBoard>("ZooBoard");
 						
-                        zooBoard.ResetRoads = LoginResult.ResetRoads;
+                        zooBoard.ResetRoads = loginResult.ResetRoads;
 
                         // Animal ADN information
                         GetAllAnimalAdnTask adnTask = new GetAllAnimalAdnTask();
@@ -622,36 +621,36 @@ namespace Game.Tasks
                         {
                             if (adnResult is GetAllAnimalAdnTaskResult)
                             {
-                                GetAllAnimalAdnTaskResult result2 = adnResult as GetAllAnimalAdnTaskResult;
-                                if (result2.IsOK == true)
+                                GetAllAnimalAdnTaskResult adnTaskResult = adnResult as GetAllAnimalAdnTaskResult;
+                                if (adnTaskResult.IsOK == true)
                                 {
-                                    zooBoard.AdnInfo = result2._allAnimalAdnResponse.AdnInformation;
+                                    zooBoard.AdnInfo = adnTaskResult._allAnimalAdnResponse.AdnInformation;
                                 }
                             }
                         };
                         TaskManager.Instance.AddTask(adnTask);
 
-                        TimeSpanGame.Setup(LoginResult.DateTimeServer);
+                        TimeSpanGame.Setup(loginResult.DateTimeServer);
 				
                         GameUser gameUser = DocumentService.Instance.GetDocument<GameUser>("GameUser");
 						
-                        gameUser.LeaderboardRewardsPending = System.Convert.ToBoolean(LoginResult.LeaderboardRewardsPending);
+                        gameUser.LeaderboardRewardsPending = System.Convert.ToBoolean(loginResult.LeaderboardRewardsPending);
                       
                         // A guest created in this run always gets its daily missions reset,
                         // whatever the server flag says.
-                        gameUser.DailyMissionResetPending = _requestUser || System.Convert.ToBoolean(LoginResult.ResetDailyMissions);
+                        gameUser.DailyMissionResetPending = _requestUser || System.Convert.ToBoolean(loginResult.ResetDailyMissions);
 
 
                         // The server gives maintenance times as hours since the Unix epoch in UTC.
                         // They are converted to the device's local time. For example, a value of 1
                         // is 01:00 UTC, which shows as hour 3 on a UTC+2 device.
                         System.DateTime theMaintenanceStartTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
-                        theMaintenanceStartTime = theMaintenanceStartTime.AddHours(LoginResult.MaintenanceStart).ToLocalTime();
+                        theMaintenanceStartTime = theMaintenanceStartTime.AddHours(loginResult.MaintenanceStart).ToLocalTime();
 
                         System.DateTime theMaintenanceEndTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
-                        theMaintenanceEndTime = theMaintenanceEndTime.AddHours(LoginResult.MaintenanceEnd).ToLocalTime();
+                        theMaintenanceEndTime = theMaintenanceEndTime.AddHours(loginResult.MaintenanceEnd).ToLocalTime();
 
-                        UnityEngine.PlayerPrefs.SetInt("MaintenanceIcon", Convert.ToInt32(LoginResult.MaintenanceIcon));
+                        UnityEngine.PlayerPrefs.SetInt("MaintenanceIcon", Convert.ToInt32(loginResult.MaintenanceIcon));
                         // Stored as the 0–23 hour, a space and the AM/PM designator.
                         // InvariantCulture keeps the designator as "AM" or "PM" on any device
                         // language, so 14:00 local is stored as "14 PM".
@@ -661,23 +660,23 @@ namespace Game.Tasks
                         // The info popup goes only to players above level 1 and takes precedence.
                         // When it shows, the daily reward is not scheduled here. A
                         // DailyRewardDayRewarded of -1 means there is no reward to show.
-                        if (LoginResult.ShowInfoPopup && gameUser.Level > 1)
+                        if (loginResult.ShowInfoPopup && gameUser.Level > 1)
                         {
-                            ScreenControllerServerPopupInfo.Show(LoginResult);
+                            ScreenControllerServerPopupInfo.Show(loginResult);
                         }
-                        else if (LoginResult.DailyRewardDayRewarded != -1)
+                        else if (loginResult.DailyRewardDayRewarded != -1)
                         {
                             // Showing the rewards is deferred until the map screen has loaded.
                             ScreenControllerMap.OnScreenControllerMapLoaded =
                                () =>
                                {
                                    // Mostramos la pantalla de recompensas
-                                   ScreenControllerDailyRewards.Show(LoginResult.DailyRewardDayRewarded, LoginResult.DailyRewardMonthRewarded);
+                                   ScreenControllerDailyRewards.Show(loginResult.DailyRewardDayRewarded, loginResult.DailyRewardMonthRewarded);
                                    // Removing before adding keeps a single subscription even if
                                    // this runs more than once.
                                    ScreenControllerDailyRewards.Controller.OnCloseWindow -= OnDailyRewardsClosed;
                                    ScreenControllerDailyRewards.Controller.OnCloseWindow += OnDailyRewardsClosed;
-                                   GameAppStatsProxy.AddDailyReward(LoginResult);
+                                   GameAppStatsProxy.AddDailyReward(loginResult);
                                    // Clears itself, so the rewards screen opens on the first map
                                    // load only.
                                    ScreenControllerMap.OnScreenControllerMapLoaded = null;
@@ -692,7 +691,7 @@ namespace Game.Tasks
                         ShowErrorCode();
                     }
                 }
-                else if (result == 1)
+                else if (result == NetworkConstantsZoo.k_Result_InvalidGuid)
                 {
                     AppStatsManager.Instance.NewEventError(AppStatsErrorSeverity.Debug, "User not found. User id stored on player prefs is " + UserPrefs.Registry.UserGuid +  ". Server is " + ApplicationVersion.Instance.ReleaseMode);
 

@@ -121,7 +121,7 @@ namespace Game.Tasks
 					{
 					}
 				}
-				else if(message.JSONResponse["Result"].Value<int>() == 5)
+				else if(message.JSONResponse["Result"].Value<int>() == NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins)
 				{
 					Currency cost = new Currency();
 					// Code 5 sets PremiumCoins to -1 and code 4 sets Coins to -1, so callers can
@@ -138,7 +138,7 @@ namespace Game.Tasks
 						ResultCode = iResult
 					};
 				}
-				else if(message.JSONResponse["Result"].Value<int>() == 4)
+				else if(message.JSONResponse["Result"].Value<int>() == NetworkConstantsZoo.k_Result_NotEnoughCoins)
 				{
 					Currency cost = new Currency();
 					cost.Coins = -1;

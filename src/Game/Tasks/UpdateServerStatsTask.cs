@@ -36,8 +36,6 @@ namespace Game.Tasks
 
 		public override void EndTask(bool bSave = true)
 		{
-			UpdateServerStatsTaskResult result = this._result as UpdateServerStatsTaskResult;
-
 			// Always passes false, so ending this task never triggers the map save in ZooTask.
 			base.EndTask(false);
 		}
