@@ -180,7 +180,7 @@ namespace Game.Screens
                 return;
             }
 
-            Singleton<ScreenManager>.Instance.CloseScreen((int)ScreenChannels.MENUS, null, 0f);
+            Singleton<ScreenManager>.Instance.CloseScreen(ScreenChannels.MENUS, null, 0f);
         }
 
         private void OnHybridTabClickCallback(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
@@ -228,7 +228,7 @@ namespace Game.Screens
            Debug.Log("Popup");
            ScreenControllerPopupGeneric popup = ScreenControllerPopupGeneric.GetGlobal();
            popup.ConfigureNotification(Singleton<LocalizeManager>.Instance.GetText("_DNA_CENTER_INFORMATION"), "_ACCEPT", ScreenViewPopupGeneric.CharacterType.Scientist);
-           popup.ShowWithoutTransition((int)ScreenChannels.POPUPMESSAGES);    
+           popup.ShowWithoutTransition(ScreenChannels.POPUPMESSAGES);    
 
         }
 
@@ -550,11 +550,11 @@ namespace Game.Screens
 
             // Four animals share one slot row, so rows = ceil(count / 4); for example, 9 animals
             // give 3 rows and 0 animals give 0 rows, which shows the empty text.
-            int numizq = Mathf.CeilToInt(animalsOver.Count / 4f);
+            int rowCount = Mathf.CeilToInt(animalsOver.Count / 4f);
 
-		    _view.NoAnimalText.SetActive(numizq == 0);
+		    _view.NoAnimalText.SetActive(rowCount == 0);
 
-            Framework.Utils.Scene.ResizeGridItems(_view.BreedScroll.content.gameObject, numizq, "main", "Assets/Game/Prefabs/Main/Breed_AnimalsSlots.prefab", gameObject, true);
+            Framework.Utils.Scene.ResizeGridItems(_view.BreedScroll.content.gameObject, rowCount, "main", "Assets/Game/Prefabs/Main/Breed_AnimalsSlots.prefab", gameObject, true);
 
             List<AnimalInstance> lInstance = new List<AnimalInstance>();
             int count = 0;

@@ -192,11 +192,11 @@ namespace Game.Screens
 					ScreenControllerAdnCenter.Controller.ReloadHybrids();
 				}
 				else {
-                    // Result code 4 opens the no-resources popup for coins and code 5 opens it for
+                    // NotEnoughCoins opens the no-resources popup for coins and NotEnoughPremiumCoins opens it for
                     // premium coins. Any other failure closes the overlay and shows nothing.
-                    if (result.ResultCode == 4) {
+                    if (result.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughCoins) {
 							ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.Coins);
-                    } else if (result.ResultCode == 5) {
+                    } else if (result.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins) {
 							ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
                     }
                 }
@@ -224,9 +224,9 @@ namespace Game.Screens
 					ScreenControllerAdnCenter.Controller.ReloadHybrids();
 				}
 				else {
-                    if (result.ResultCode == 4) {
+                    if (result.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughCoins) {
 							ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.Coins);
-                    } else if (result.ResultCode == 5) {
+                    } else if (result.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins) {
 							ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
                     }
                 }

@@ -304,7 +304,7 @@ namespace Game.Screens
 				SetupScreen();
 				Singleton<BoardBehaviour>.Instance.AutoCollect();
 			}
-			else if (taskResult.ResultCode == 5) 
+			else if (taskResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins) 
 			{ 
 					ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
 			}

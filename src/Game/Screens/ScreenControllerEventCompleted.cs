@@ -368,7 +368,7 @@ namespace Game.Screens
             }
 
             print("1 star: " + missionArchetype.GetScore1StarByLevel(user.Level) + "2 star: " + missionArchetype.GetScore2StarsByLevel(user.Level) + "3 stars" + missionArchetype.GetScore3StarsByLevel(user.Level));
-            print("precent: " + completePercent + "percent with bonus: " + completePercentWithBonus + "scale factor: " + (float)missionArchetype.ScoreScaleFactor + "current score" + (float)_currentEvent.CurrentScore);
+            print("precent: " + completePercent + "percent with bonus: " + completePercentWithBonus + "scale factor: " + missionArchetype.ScoreScaleFactor + "current score" + (float)_currentEvent.CurrentScore);
             _view.ProgressBar.fillAmount = completePercent;
             _view.ProgressBarBonus.fillAmount = completePercentWithBonus;
         }

@@ -1352,7 +1352,7 @@ namespace Game.Screens
 			{
 				// AnimalsAvailableGR holds a serialized list of ID strings. The Guid constructor
 				// throws FormatException on any malformed entry.
-				List<string> listUnboughtAnimalIdsString = (List<string>)CommandBuilder.Deserialize<List<string>>(message.JSONResponse["AnimalsAvailableGR"].Value<string>(), null);
+				List<string> listUnboughtAnimalIdsString = CommandBuilder.Deserialize<List<string>>(message.JSONResponse["AnimalsAvailableGR"].Value<string>(), null);
 				List<Guid> listUnboughtAnimalIds = new List<Guid>();
 				foreach (string animalIdString in listUnboughtAnimalIdsString)
 				{
@@ -1390,7 +1390,7 @@ namespace Game.Screens
 			}
 			
 			GameUser user = Singleton<DocumentService>.Instance.GetDocument<GameUser>("GameUser");
-			ZooDatabase userDatabase = Singleton<BoardBehaviour>.Instance.ZooDatabase;
+			ZooDatabase zooDatabase = Singleton<BoardBehaviour>.Instance.ZooDatabase;
 			
 			// The refresh is free, through a rewarded video, when no refresh has been counted yet
 			// or the expiration date has passed.
@@ -1425,9 +1425,9 @@ namespace Game.Screens
 			
 			// Cost/currencies
 			
-			int firstRefreshCost = (int)userDatabase.GetGlobalParam("RefreshCost1");
-			int secondRefreshCost = (int)userDatabase.GetGlobalParam("RefreshCost2");
-			int thirdRefreshCost = (int)userDatabase.GetGlobalParam("RefreshCost3");
+			int firstRefreshCost = (int)zooDatabase.GetGlobalParam("RefreshCost1");
+			int secondRefreshCost = (int)zooDatabase.GetGlobalParam("RefreshCost2");
+			int thirdRefreshCost = (int)zooDatabase.GetGlobalParam("RefreshCost3");
 			
 			// The refresh price depends on the counter. A counter of 1 costs RefreshCost1 coins
 			// and 2 costs RefreshCost2 coins. Any other non-zero counter costs RefreshCost3, shown
@@ -1525,7 +1525,7 @@ namespace Game.Screens
 				// The yield per second is scaled to an hourly figure and truncated. For example,
 				// 0.5 per second shows 1800.
 				int hourlyProductionCoins = (int)(animalInstance.CalculateYieldPerSec() * 3600);
-				_view.DonatePanelAnimalBackCoinsPerHour.text = string.Format(Singleton<LocalizeManager>.Instance.GetText("_GENETICRESERVE_DONATEYIELDPERHOUR"), StringEx.GetCurrencyFormat((int)hourlyProductionCoins));
+				_view.DonatePanelAnimalBackCoinsPerHour.text = string.Format(Singleton<LocalizeManager>.Instance.GetText("_GENETICRESERVE_DONATEYIELDPERHOUR"), StringEx.GetCurrencyFormat(hourlyProductionCoins));
 			}
 		}
 		
@@ -1661,7 +1661,7 @@ namespace Game.Screens
 						_view.DonateSlots[i].Transferring.SetActive(!IsSlotExpired(i) && pendingClaim == null);
 						
 						// Set data
-						int coins = (int)Singleton<BoardBehaviour>.Instance.ZooBoard.GeneticReserve.DonateSlots[i].Coins;
+						int coins = Singleton<BoardBehaviour>.Instance.ZooBoard.GeneticReserve.DonateSlots[i].Coins;
 						int hourlyProductionCoins = (int)(animal.CalculateYieldPerSec() * 3600);
 						
 						_view.DonateSlots[i].FrontImageAnimal.overrideSprite = ResourceManager.GetAnimalSprite(animalArchetype as AnimalArchetype);
@@ -1670,7 +1670,7 @@ namespace Game.Screens
 						_view.DonateSlots[i].FrontTextAnimalPrice.text = StringEx.GetCurrencyFormat(coins);
 						_view.DonateSlots[i].BackTextAnimalDescription.text = GetAnimalDescriptionLocalized(animalInstance);
 						_view.DonateSlots[i].BackTextAnimalName.text = _view.DonateSlots[i].FrontTextAnimalName.text;
-						_view.DonateSlots[i].BackTextAnimalHabitat.text = GetHabitatNameLocalized(habitatArchetype as HabitatArchetype);
+						_view.DonateSlots[i].BackTextAnimalHabitat.text = GetHabitatNameLocalized(habitatArchetype);
 						for (int j = 0; j < _view.DonateSlots[i].BackHabitatsIMGs.Length; j++)
 						{
 							if (_view.DonateSlots[i].BackHabitatsIMGs[j].name.Contains(habitatArchetype.HabitatType.ToString()))
@@ -1683,7 +1683,7 @@ namespace Game.Screens
 							}
 						}
 						_view.DonateSlots[i].BackTextAnimalHabitatSize.text = string.Format(Singleton<LocalizeManager>.Instance.GetText("_GENETICRESERVE_HABITATSIZE"), habitatArchetype.Width, habitatArchetype.Height);
-						_view.DonateSlots[i].BackTextAnimalProductionCoins.text = string.Format(Singleton<LocalizeManager>.Instance.GetText("_GENETICRESERVE_DONATEYIELDPERHOUR"), StringEx.GetCurrencyFormat((int)hourlyProductionCoins));
+						_view.DonateSlots[i].BackTextAnimalProductionCoins.text = string.Format(Singleton<LocalizeManager>.Instance.GetText("_GENETICRESERVE_DONATEYIELDPERHOUR"), StringEx.GetCurrencyFormat(hourlyProductionCoins));
 							
 						// Update slot times
 						UpdateSlotTimes();

@@ -70,8 +70,7 @@ namespace Game.Screens
 		{
 			get 
 			{ 
-				ScreenControllerHeadquarters screen = Singleton<ScreenManager>.Instance.GetScreen<ScreenControllerHeadquarters>(); 
-				return screen; 
+				return Singleton<ScreenManager>.Instance.GetScreen<ScreenControllerHeadquarters>(); 
 			}
 		}
 		

@@ -240,11 +240,11 @@ namespace Game.Screens
 				Hothouse.CropSlots[unlockSlotTaskResult.SlotNumber].bUnlocked = true;
 				SetUpSlots();
 			}
-			else if (unlockSlotTaskResult.ResultCode == 4)
+			else if (unlockSlotTaskResult.ResultCode == (int)Game.Network.NetworkConstantsZoo.eResultTypes.NotSufficientCoins)
 			{
 				ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.Coins);
 			}
-			else if (unlockSlotTaskResult.ResultCode == 5)
+			else if (unlockSlotTaskResult.ResultCode == (int)Game.Network.NetworkConstantsZoo.eResultTypes.NotSufficientPremiumCoins)
 			{
 				ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
 			}

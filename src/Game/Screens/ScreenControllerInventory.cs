@@ -485,34 +485,34 @@ namespace Game.Screens
 
             // Four items fit in a row, so the number of rows is rounded up; for example, 9 items
             // need 3 rows. Zero items give zero rows and show the empty text.
-            int container = Mathf.CeilToInt(ais.Count / (float)4);
-            _view.NoItemsText.SetActive(container == 0);
+            int rowCount = Mathf.CeilToInt(ais.Count / (float)4);
+            _view.NoItemsText.SetActive(rowCount == 0);
             Framework.Utils.Scene.ResizeGridItems(_view.ScrollItemsInventory.content.gameObject,
-                container,
+                rowCount,
                 "main",
                 "Assets/Game/Prefabs/Main/Breed_AnimalsSlots.prefab",
                 gameObject,
                 true);
 
-            List<ArchetypeInstance> ai2 = new List<ArchetypeInstance>();
+            List<ArchetypeInstance> rowItems = new List<ArchetypeInstance>();
 
             int count = 0;
-            int count2 = 0;
+            int rowIndex = 0;
             foreach (ArchetypeInstance ai in ais)
             {
-                ai2.Add(ai);
+                rowItems.Add(ai);
                 count++;
 
                 // A row is filled every fourth item, and the last row takes the remainder. The
                 // buffer is cleared after each Setup call and reused for the next row.
                 if (count % 4 == 0 || count == ais.Count)
                 {
-                    var instance = _view.ScrollItemsInventory.content.GetChild(count2).GetComponent<BreedAnimalsSlotsBehaviour>();
+                    var instance = _view.ScrollItemsInventory.content.GetChild(rowIndex).GetComponent<BreedAnimalsSlotsBehaviour>();
 
-                    instance.Setup(gameObject, ai2, OnAnimalButtonClickCallback, OnAnimalButtonBeginDragCallback);
+                    instance.Setup(gameObject, rowItems, OnAnimalButtonClickCallback, OnAnimalButtonBeginDragCallback);
 
-                    ai2.Clear();
-                    count2++;
+                    rowItems.Clear();
+                    rowIndex++;
                 }
             }
         }

@@ -442,11 +442,11 @@ namespace Game.Screens
 			}
 			else
 			{
-				if (unlockSlotTaskResult.ResultCode == 4)
+				if (unlockSlotTaskResult.ResultCode == (int)Game.Network.NetworkConstantsZoo.eResultTypes.NotSufficientCoins)
 				{
 					ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.Coins);
 				}
-				else if (unlockSlotTaskResult.ResultCode == 5)
+				else if (unlockSlotTaskResult.ResultCode == (int)Game.Network.NetworkConstantsZoo.eResultTypes.NotSufficientPremiumCoins)
 				{
 					ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
 				}

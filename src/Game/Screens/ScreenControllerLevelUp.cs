@@ -112,20 +112,20 @@ namespace Game.Screens
             // separate messages channel without a transition.
             ScreenManager.Instance.CloseScreen(ScreenChannels.POPUPLEVELUP);
 
-            int testes = (int)BoardBehaviour.Instance.ZooBoard.ZooStats.GetGenericStat(ZooStats.eStat.RateUs);
+            int rateUsStat = BoardBehaviour.Instance.ZooBoard.ZooStats.GetGenericStat(ZooStats.eStat.RateUs);
 
             // The rating prompt appears only while the RateUs stat is zero and the level is above
             // 12 and a multiple of 4, so 16, 20, 24 and so on qualify, but 12 does not.
-            if (testes == 0 && _currentLevel > 12 && (_currentLevel % 4 == 0)){
+            if (rateUsStat == 0 && _currentLevel > 12 && (_currentLevel % 4 == 0)){
                     ScreenControllerPopupGeneric controller = ScreenControllerPopupGeneric.GetGlobal();
                     controller.ConfigureRateButtons(ScreenViewPopupGeneric.CharacterType.Guide);
                     controller.ShowWithoutTransition(ScreenChannels.POPUPMESSAGES);
             }
         }
 
-        private void ConfirmFacebookPostDelegate(bool b, string st, object o)
+        private void ConfirmFacebookPostDelegate(bool success, string error, object tag)
         {
-            if (b) {
+            if (success) {
 
                 // The enabled reward sprite marks the share bonus as unclaimed. It is disabled
                 // right after the purchase task is queued, so a later confirmed share in this view

@@ -197,11 +197,11 @@ namespace Game.Screens
 				// allowed.
 				if (mail.FreemiumCost <= user.Coins)
 				{
-					int mult = mail.FreemiumCost;
+					int cost = mail.FreemiumCost;
 					_lastType = eMailBoxType.Freemium;
-					_lastCost = mult;
+					_lastCost = cost;
 
-					BuyMailBoxTask buyMailTask = new BuyMailBoxTask(eMailBoxType.Freemium, mult, false);
+					BuyMailBoxTask buyMailTask = new BuyMailBoxTask(eMailBoxType.Freemium, cost, false);
 					buyMailTask.OnTaskEnded += OnBuyMailBoxOnTaskEnded;
 					TaskManager.Instance.AddTask(buyMailTask);
 
@@ -245,14 +245,14 @@ namespace Game.Screens
 			// A free premium box ignores the balance, and its cost is forced to 0.
 			if (mail.PremiumCost <= user.PremiumCoins || bPremiumFree)
 			{
-				int mult = mail.PremiumCost;
+				int cost = mail.PremiumCost;
 				if (bPremiumFree)
-					mult = 0;
+					cost = 0;
 
 				_lastType = eMailBoxType.Premium;
-				_lastCost = mult;
+				_lastCost = cost;
 
-				BuyMailBoxTask buyMailTask = new BuyMailBoxTask(eMailBoxType.Premium, mult, false);
+				BuyMailBoxTask buyMailTask = new BuyMailBoxTask(eMailBoxType.Premium, cost, false);
 				buyMailTask.OnTaskEnded += OnBuyMailBoxOnTaskEnded;
 				TaskManager.Instance.AddTask(buyMailTask);
 

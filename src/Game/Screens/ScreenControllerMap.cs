@@ -112,7 +112,7 @@ namespace Game.Screens
         {
             get
             {
-                return (ScreenControllerMap) ScreenManager.Instance.GetScreen<ScreenControllerMap>();
+                return ScreenManager.Instance.GetScreen<ScreenControllerMap>();
             }
         }
         /// <summary>
@@ -833,8 +833,7 @@ namespace Game.Screens
 			{
 				if (person.IsWalking)
 				{
-					float animalSpeed = (float)person.Speed;
-					personVisualData.CharacterAnim.Speed = animalSpeed;
+					personVisualData.CharacterAnim.Speed = person.Speed;
 
 				}
 			}
@@ -1199,8 +1198,8 @@ namespace Game.Screens
 			{
 				return;
 			}
-			ScreenControllerAutocollect screenControllerSpecialShop = ScreenManager.Instance.LoadOrGetScreen<ScreenControllerAutocollect>();
-			ScreenManager.Instance.ShowScreen(screenControllerSpecialShop, new ScreenManager.ShowParameters(ScreenChannels.MENUS));
+			ScreenControllerAutocollect screenControllerAutocollect = ScreenManager.Instance.LoadOrGetScreen<ScreenControllerAutocollect>();
+			ScreenManager.Instance.ShowScreen(screenControllerAutocollect, new ScreenManager.ShowParameters(ScreenChannels.MENUS));
 			ScreenManager.Instance.CloseScreen(ScreenChannels.MAPHUD);
 		}
 

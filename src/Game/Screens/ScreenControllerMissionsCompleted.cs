@@ -133,7 +133,7 @@ namespace Game.Screens
             base.OnScreenActivate();
 
             // Refresh user lvl
-            _currentLevel = (int)Singleton<DocumentService>.Instance.GetDocument<GameUser>("GameUser").Level;
+            _currentLevel = Singleton<DocumentService>.Instance.GetDocument<GameUser>("GameUser").Level;
 
             SetupScreen();
         }
@@ -217,7 +217,7 @@ namespace Game.Screens
 				// Only missions waiting for their reward are looked up here; a null result would
 				// throw on the next line.
 				MissionInstance instance = Singleton<BoardBehaviour>.Instance.MissionManager.GetPendingRewardMission(_missionInstanceID);
-				MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[instance.ArchetypeID] as MissionArchetype;
+				MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[instance.ArchetypeID];
 
 				Currency c = new Currency();
 				// Only coins are doubled; food, premium coins and XP in the reward are left out.
@@ -308,7 +308,7 @@ namespace Game.Screens
             MissionInstance missionInstance = Singleton<BoardBehaviour>.Instance.MissionManager.GetActiveMission(_missionInstanceID);
             // missionInstance is null when the mission is no longer active, and this indexer would
             // then throw.
-            MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID] as MissionArchetype;
+            MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID];
 
             // Parse timer guid
             Guid objectiveId = Guid.Empty;
@@ -377,7 +377,7 @@ namespace Game.Screens
 
         void ShowActiveMission(MissionInstance missionInstance)
         {
-            MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID] as MissionArchetype;
+            MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID];
 
             ShowBasicInfo(missionInstance, missionArchetype);
             HideCharacter();
@@ -406,7 +406,7 @@ namespace Game.Screens
 
         void ShowPendingRewardMissionMission(MissionInstance missionInstance)
         {
-            MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID] as MissionArchetype;
+            MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID];
 
             ShowBasicInfo(missionInstance, missionArchetype);
             ShowCharacter((missionInstance.Archetype as MissionArchetype).FinalCharacterId);
@@ -545,7 +545,7 @@ namespace Game.Screens
                     else
                     {
                         // This value is never used.
-                        MissionArchetype missionArchetype = (Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID] as MissionArchetype);
+                        MissionArchetype missionArchetype = Singleton<BoardBehaviour>.Instance.MissionManager.ArchetypeDB.Missions[missionInstance.ArchetypeID];
                         _view.ObjectiveTicks[index].SetActive(false);
                     }
 

@@ -161,7 +161,6 @@ namespace Game.Screens
             // Reset so that passing the same archetype to Show after a close opens the popup
             // again.
             _achievementArchetype = null;
-            _achievementArchetype = null;
         }
 
         #endregion

@@ -24,7 +24,7 @@ namespace Game.Screens
         /// <summary>
         /// Defaults to Food, the enum's 0 value, until Show sets the type.
         /// </summary>
-        private ResourceType _type = 0;
+        private ResourceType _type = ResourceType.Food;
         #endregion
 
         #region ScreenController implementation

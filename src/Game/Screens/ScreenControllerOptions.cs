@@ -185,9 +185,9 @@ namespace Game.Screens
         }
         private void OnHelpButtonClickCallback(Framework.GUI.Controller.IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
         {
-            string text = Framework.Utils.Patterns.Singleton<Framework.Localize.LocalizeManager>.Instance.GetText("_HELP");
-            string text2 = Framework.Utils.Patterns.Singleton<Framework.Localize.LocalizeManager>.Instance.GetText("_NEED_HELP");
-            Utils.SendEmail("support@studio.example", text, text2);
+            string subject = Framework.Utils.Patterns.Singleton<Framework.Localize.LocalizeManager>.Instance.GetText("_HELP");
+            string body = Framework.Utils.Patterns.Singleton<Framework.Localize.LocalizeManager>.Instance.GetText("_NEED_HELP");
+            Utils.SendEmail("support@studio.example", subject, body);
         }
 
         private void OnPrivacyPolicyButtonClickCallback(Framework.GUI.Controller.IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)

@@ -99,7 +99,7 @@ namespace Game.Screens
             }
 
             // update premium currency value
-            int curTickets = (int)Mathf.RoundToInt(Singleton<BoardBehaviour>.Instance.User.PremiumCoins);
+            int curTickets = Mathf.RoundToInt(Singleton<BoardBehaviour>.Instance.User.PremiumCoins);
             
             // The text is rewritten only when the rounded ticket count changes, so the currency
             // string is not rebuilt every frame. _lastTickets starts at 0, so a balance of exactly
@@ -173,9 +173,9 @@ namespace Game.Screens
 
         private void OnFuelButtonClickCallback(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
         {
-            // 6 is the fuel capacity used throughout this screen; the purchase popup only opens
+            // k_maxFuel is the fuel capacity used throughout this screen; the purchase popup only opens
             // when the tank is not full.
-            if(Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel < 6)
+            if(Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel < RescueTeamInstance.k_maxFuel)
                 ShowFuelPopup();
         }
 
@@ -185,10 +185,10 @@ namespace Game.Screens
             {
                 ScreenControllerPopupGeneric popUpScr = ScreenControllerPopupGeneric.GetGlobal();
 
-                // The cost is 5 tickets per missing unit of fuel. For example, with 2 fuel left, 4
+                // The cost is k_ticketsPerBarrel (5) tickets per missing unit of fuel. For example, with 2 fuel left, 4
                 // units are missing and the refill costs 20 tickets.
-                int emptyProfile = 6 - Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel;
-                int ticketsCost = emptyProfile * 5;
+                int missingFuel = RescueTeamInstance.k_maxFuel - Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel;
+                int ticketsCost = missingFuel * RescueTeamInstance.k_ticketsPerBarrel;
                 popUpScr.ConfigurePaymentPop("_RESCUETEAM_FUEL_BUY",
                                                 "_WAIT",
                                                 ticketsCost.ToString(),
@@ -236,7 +236,7 @@ namespace Game.Screens
 
             if (_view != null)
             {
-                _view.FuelValueText.text = response.fuel + "/" + 6;
+                _view.FuelValueText.text = response.fuel + "/" + RescueTeamInstance.k_maxFuel;
             }
         }
 
@@ -294,19 +294,19 @@ namespace Game.Screens
 
                 if (fuel >= archDB.RescueMissions[missionID].FuelCost)
                 {
-                    ScreenControllerRescueTeamPopUp rescueCenter = Singleton<ScreenManager>
+                    ScreenControllerRescueTeamPopUp rescueTeamPopUp = Singleton<ScreenManager>
                                                                     .Instance.LoadOrGetScreen<ScreenControllerRescueTeamPopUp>(false);
 
-                    rescueCenter.SetMissionInfo(archDB.RescueMissions[missionID]);
+                    rescueTeamPopUp.SetMissionInfo(archDB.RescueMissions[missionID]);
 
                     // The accept action runs StartMission later, so the guard on _rescueMission in
                     // StartMission is checked again at that time.
-                    rescueCenter.SetAcceptDelegate(() => 
+                    rescueTeamPopUp.SetAcceptDelegate(() => 
                     {
                         StartMission(missionID);
                     });
 
-                    Singleton<ScreenManager>.Instance.ShowScreen(rescueCenter,
+                    Singleton<ScreenManager>.Instance.ShowScreen(rescueTeamPopUp,
                                                                  new ScreenManager.ShowParameters(ScreenChannels.POPUPMESSAGES,
                                                                                                   0.0f,
                                                                                                   0.0f,
@@ -419,14 +419,14 @@ namespace Game.Screens
         /// </summary>
         private void BuyFuel()
         {
-            int emptyProfile = 6 - Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel;
-            int ticketsCost = emptyProfile * 5;
+            int missingFuel = RescueTeamInstance.k_maxFuel - Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel;
+            int ticketsCost = missingFuel * RescueTeamInstance.k_ticketsPerBarrel;
 
             if (ticketsCost > Singleton<BoardBehaviour>.Instance.User.PremiumCoins)
             {
                 ScreenControllerIAP.Show(Game.Docs.Shared.eCurrencyType.premiumCoins);
             }
-            else if (Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel < 6)
+            else if (Singleton<BoardBehaviour>.Instance.ZooBoard.RescueTeam.Fuel < RescueTeamInstance.k_maxFuel)
             {
                 ScreenControllerServerLoading.Show();
 
@@ -438,7 +438,7 @@ namespace Game.Screens
                     {
                         // When the purchase succeeds, the label is set to a full tank without
                         // reading the value back from the server.
-                        _view.FuelValueText.text = 6 + "/" + 6;
+                        _view.FuelValueText.text = RescueTeamInstance.k_maxFuel + "/" + RescueTeamInstance.k_maxFuel;
                     }
                 };
                 Singleton<TaskManager>.Instance.AddTask(buyFuelTask);
@@ -462,7 +462,7 @@ namespace Game.Screens
                 {
                     StartRescueMissionResponse response = result as StartRescueMissionResponse;
 
-                    _view.FuelValueText.text = response.fuel + "/" + 6;
+                    _view.FuelValueText.text = response.fuel + "/" + RescueTeamInstance.k_maxFuel;
 
                     // The board's current mission is read after the server reply, not built from
                     // the local id.

@@ -158,9 +158,9 @@ namespace Game.Screens
 			{
 				SetSocialInfoTaskResult setSocialInfoTaskResult = result as SetSocialInfoTaskResult;
 
-                // Only a zero result code copies the social ID onto the local GameUser document;
+                // Only a Success (0) result code copies the social ID onto the local GameUser document;
                 // on any other result the popup still closes below.
-                if (setSocialInfoTaskResult.ResultCode == 0)
+                if (setSocialInfoTaskResult.ResultCode == (int)SocialSetInfoResponse.Result.Success)
 				{
 					GameUser localUser = Singleton<DocumentService>.Instance.GetDocument<GameUser>("GameUser");
 					localUser.FacebookID = Singleton<Framework.Social.FacebookProxy>.Instance.UserInfo.Id;

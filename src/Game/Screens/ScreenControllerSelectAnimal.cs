@@ -137,7 +137,7 @@ namespace Game.Screens
 
         void SetUpAllAnimals()
         {
-            List<AnimalInstance> sortDescendingAnimalInstances = new List<AnimalInstance>();
+            List<AnimalInstance> unsortedAnimalInstances = new List<AnimalInstance>();
             foreach (HabitatInstance hi in Singleton<BoardBehaviour>.Instance.ZooBoard.HabitatInstances.Values)
             {
                 foreach (AnimalInstance ai in hi.GetListAnimals())
@@ -145,7 +145,7 @@ namespace Game.Screens
                     // Null habitat slots are skipped so the sort and grouping only see real
                     // animals.
                     if (ai != null)
-                        sortDescendingAnimalInstances.Add(ai);
+                        unsortedAnimalInstances.Add(ai);
                 }
             }
 
@@ -156,10 +156,10 @@ namespace Game.Screens
             AnimalInstance currentMaxlevel = new AnimalInstance();
             currentMaxlevel.Level = 0;
 
-            while (sortDescendingAnimalInstances.Count != 0)
+            while (unsortedAnimalInstances.Count != 0)
             {
-                currentMaxlevel = sortDescendingAnimalInstances[0];
-                foreach (AnimalInstance ai2 in sortDescendingAnimalInstances)
+                currentMaxlevel = unsortedAnimalInstances[0];
+                foreach (AnimalInstance ai2 in unsortedAnimalInstances)
                 {
                     if (ai2.Level > currentMaxlevel.Level)
                     {
@@ -169,14 +169,14 @@ namespace Game.Screens
                 sortedAnimalInstances.Add(currentMaxlevel);
                 // The chosen animal is always in the list, so each pass removes one and the loop
                 // ends.
-                sortDescendingAnimalInstances.Remove(currentMaxlevel);
+                unsortedAnimalInstances.Remove(currentMaxlevel);
                 currentMaxlevel = new AnimalInstance();
                 currentMaxlevel.Level = 0;
             }
 
 
             // One grid row per four animals, rounded up: 9 animals give 3 rows.
-            int numChilds = (int)Mathf.CeilToInt((float)sortedAnimalInstances.Count / (float)4);
+            int numChilds = Mathf.CeilToInt((float)sortedAnimalInstances.Count / (float)4);
 
             Scene.ResizeGridItems(_view.AnimalGridObject, numChilds, "main", "Assets/Game/Prefabs/Main/Breed_AnimalsSlots.prefab", gameObject, true);
 

@@ -272,7 +272,6 @@ namespace Game.Screens
 
                 // Hides the free selection buttons a second time in buy mode.
                 _view.ButtonJungle.GameObject.SetActive(false);
-                _view.ButtonJungle.GameObject.SetActive(false);
                 _view.ButtonSabana.GameObject.SetActive(false);
                 _view.ButtonPolar.GameObject.SetActive(false);
             }

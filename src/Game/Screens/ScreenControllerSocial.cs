@@ -197,8 +197,8 @@ namespace Game.Screens
 		{
 			if (result is GetSocialFriendTaskResult)
 			{
-				GetSocialFriendTaskResult task = result as GetSocialFriendTaskResult;
-				SetSocialFriends(task);
+				GetSocialFriendTaskResult friendResult = result as GetSocialFriendTaskResult;
+				SetSocialFriends(friendResult);
 			}
 		}
 
@@ -209,8 +209,8 @@ namespace Game.Screens
 		{
 			if (result is GetSocialGeneralTaskResult)
 			{
-				GetSocialGeneralTaskResult task = result as GetSocialGeneralTaskResult;
-				SetSocialGeneral(task);
+				GetSocialGeneralTaskResult generalResult = result as GetSocialGeneralTaskResult;
+				SetSocialGeneral(generalResult);
 			}
 		}
 
@@ -358,25 +358,25 @@ namespace Game.Screens
 
 			if (result is GetForeignerBoardTaskResult)
 			{
-				GetForeignerBoardTaskResult task = result as GetForeignerBoardTaskResult;
+				GetForeignerBoardTaskResult boardResult = result as GetForeignerBoardTaskResult;
 				if (isOk)
 				{
 					// Shows the board only if it belongs to the last chosen friend, so a reply to
 					// an earlier tap is ignored.
-					if (task.Board != null && _currentUserFriendInfo != null && task.ForeignerGuid.Equals(_currentUserFriendInfo.UserGuid))
+					if (boardResult.Board != null && _currentUserFriendInfo != null && boardResult.ForeignerGuid.Equals(_currentUserFriendInfo.UserGuid))
 					{
-						BoardBehaviour.Instance.SetupBoard(task.Board, true, _currentUserFriendInfo);
+						BoardBehaviour.Instance.SetupBoard(boardResult.Board, true, _currentUserFriendInfo);
 						Singleton<ScreenManager>.Instance.CloseScreen(ScreenChannels.MENUSPOPUP); // Close Screen
 						Singleton<ScreenManager>.Instance.CloseScreen(ScreenChannels.MENUS); // Close Screen
 					}
 				}
-				else if (task.ResultCode == FriendResult.MaximumVisitsReached)
+				else if (boardResult.ResultCode == FriendResult.MaximumVisitsReached)
 				{
 					var screen = ScreenControllerPopupGeneric.GetGlobal();
 					screen.Configure1Button("_MAX_VISITS_REACHED", "_ACCEPT");
 					screen.ShowWithoutTransition(ScreenChannels.POPUPMESSAGES);
 				}
-				else if (task.ResultCode == FriendResult.AlreadyVisited)
+				else if (boardResult.ResultCode == FriendResult.AlreadyVisited)
 				{
 					var screen = ScreenControllerPopupGeneric.GetGlobal();
 					screen.Configure1Button("_ZOO_ALREADY_VISITED", "_ACCEPT");
@@ -396,8 +396,8 @@ namespace Game.Screens
 			_dontUpdateSocialUser = false;
 			if (result is EndVisitUserTaskResult)
 			{
-				EndVisitUserTaskResult task = result as EndVisitUserTaskResult;				
-				BoardBehaviour.Instance.User.VisitInformation = task.VisitInfo;
+				EndVisitUserTaskResult endVisitResult = result as EndVisitUserTaskResult;				
+				BoardBehaviour.Instance.User.VisitInformation = endVisitResult.VisitInfo;
 				SetVisitCount();
 			}
 			

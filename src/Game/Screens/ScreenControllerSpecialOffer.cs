@@ -173,9 +173,9 @@ namespace Game.Screens
             // The loading overlay stays up until OnBuyIAPTaskEnded hides it, whatever the result.
             ScreenControllerServerLoading.Show();
 
-            var solkDinamReq = new BuyIAPTask(_packageActive);
-            solkDinamReq.OnTaskEnded += OnBuyIAPTaskEnded;
-            TaskManager.Instance.AddTask(solkDinamReq);
+            var buyIAPTask = new BuyIAPTask(_packageActive);
+            buyIAPTask.OnTaskEnded += OnBuyIAPTaskEnded;
+            TaskManager.Instance.AddTask(buyIAPTask);
 
             // The offer screen closes right after the task is queued. The result is handled later
             // through the task callback, not through this view.
@@ -195,7 +195,7 @@ namespace Game.Screens
 
             if (buyIAPTaskResult != null && buyIAPTaskResult.IsOK) {
                 ScreenControllerMap.Controller.HideOfferButton();
-                // Clears the offer on success so the board no longer offers it. Code 26 below
+                // Clears the offer on success so the board no longer offers it. IAPAlreadyProcessed below
                 // applies the state but leaves the offer set.
                 BoardBehaviour.Instance.ZooBoard.OfferInstance = null;
                 BoardBehaviour.Instance.ApplyNewServerUserState(buyIAPTaskResult.NewServerUserState);
@@ -213,12 +213,12 @@ namespace Game.Screens
                 }
             } else if (buyIAPTaskResult == null) {
                 return;
-            } else if (buyIAPTaskResult.ResultCode == 23 ||
-                       buyIAPTaskResult.ResultCode == 24 ||
-                       buyIAPTaskResult.ResultCode == 25) {
+            } else if (buyIAPTaskResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_IAPDocumentNotFound ||
+                       buyIAPTaskResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_IAPPackageNotFound ||
+                       buyIAPTaskResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_IAPServerFailed) {
                 
-            } else if (buyIAPTaskResult.ResultCode == 26) {
-                // Code 26 applies the returned user state like a success but leaves OfferInstance
+            } else if (buyIAPTaskResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_IAPAlreadyProcessed) {
+                // IAPAlreadyProcessed applies the returned user state like a success but leaves OfferInstance
                 // and the missions unchanged.
                 ScreenControllerMap.Controller.HideOfferButton();
                 BoardBehaviour.Instance.ApplyNewServerUserState(buyIAPTaskResult.NewServerUserState);
@@ -228,8 +228,8 @@ namespace Game.Screens
                     popup.ConfigureNotification(LocalizeManager.Instance.GetText("_TO_INVENTORY"), "_ACCEPT", ScreenViewPopupGeneric.CharacterType.None);
                     popup.ShowWithoutTransition(ScreenChannels.POPUPMESSAGES);
                 }
-            } else if (buyIAPTaskResult.ResultCode == 5) {
-                // Code 5 sends the player to the premium-coin shortage screen.
+            } else if (buyIAPTaskResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins) {
+                // NotEnoughPremiumCoins sends the player to the premium-coin shortage screen.
                 ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
             }
         }

@@ -159,9 +159,9 @@ namespace Game.Screens
 		{
 			if (_selectedAnimal != null)
 			{
-				InvestigateAnimalTask button = new InvestigateAnimalTask(_selectedAnimal,_lockedStats);
-				button.OnTaskEnded += InvestigateAnimalTaskEndedCallback;
-				Singleton<TaskManager>.Instance.AddTask(button);
+				InvestigateAnimalTask investigateAnimalTask = new InvestigateAnimalTask(_selectedAnimal,_lockedStats);
+				investigateAnimalTask.OnTaskEnded += InvestigateAnimalTaskEndedCallback;
+				Singleton<TaskManager>.Instance.AddTask(investigateAnimalTask);
 				
 				// Missions are refreshed and the loader shown right after queuing; the loader
 				// stays up until InvestigateAnimalTaskEndedCallback hides it.
@@ -183,10 +183,10 @@ namespace Game.Screens
 
 		private void OnSelectAnimalButtonClickCallback(IControlInput controlInput, PointerEventData eventData)
 		{
-			ScreenControllerSelectAnimal button = Singleton<ScreenManager>.Instance.LoadOrGetScreen<ScreenControllerSelectAnimal>(false);
-			button.SetOnAnimalClickedCallback(OnAnimalButtonClickCallback);
-			ScreenManager.ShowParameters button2 = new ScreenManager.ShowParameters(ScreenChannels.MENUSPOPUP, 0.0f, 0.0f, false, ScreenManager.ShowMode.Push, ScreenTransitions.AlphaPopupDuration, new ScreenTransitionAlpha(), null);
-			Singleton<ScreenManager>.Instance.ShowScreen(button, button2);
+			ScreenControllerSelectAnimal selectAnimalScreen = Singleton<ScreenManager>.Instance.LoadOrGetScreen<ScreenControllerSelectAnimal>(false);
+			selectAnimalScreen.SetOnAnimalClickedCallback(OnAnimalButtonClickCallback);
+			ScreenManager.ShowParameters showParameters = new ScreenManager.ShowParameters(ScreenChannels.MENUSPOPUP, 0.0f, 0.0f, false, ScreenManager.ShowMode.Push, ScreenTransitions.AlphaPopupDuration, new ScreenTransitionAlpha(), null);
+			Singleton<ScreenManager>.Instance.ShowScreen(selectAnimalScreen, showParameters);
 		}
 
 		/// <summary>
@@ -280,13 +280,13 @@ namespace Game.Screens
 				}
 				else
 				{
-					// Only result codes 4 and 5 open an out-of-resources popup, for coins and
+					// Only NotEnoughCoins and NotEnoughPremiumCoins open an out-of-resources popup, for coins and
 					// premium coins. Any other failure only hides the loader.
-					if (investigateResult.ResultCode == 4)
+					if (investigateResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughCoins)
 					{
 						ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.Coins);
 					}
-					else if (investigateResult.ResultCode == 5)
+					else if (investigateResult.ResultCode == Game.Network.NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins)
 					{
 						ScreenControllerNoResources.Show(ScreenControllerNoResources.ResourceType.PremiumCoins);
 					}

@@ -252,7 +252,7 @@ namespace Game.Screens
 
 			DailyAdsData ads = Singleton<BoardBehaviour>.Instance.dailyAdsData;
 
-			// These loops assume 10 slots and AdsWatched <= MaxVideosToWatch <= 10.
+			// These loops assume k_maxAds (10) slots and AdsWatched <= MaxVideosToWatch <= k_maxAds.
 			for (int i = 0; i < ads.AdsWatched; i++)
 			{
 				_view.StarsOff[i].SetActive(false);
@@ -268,7 +268,7 @@ namespace Game.Screens
 			}
 
 			// Slots past MaxVideosToWatch show the lock object.
-			for (int i = ads.MaxVideosToWatch; i < 10; i++)
+			for (int i = ads.MaxVideosToWatch; i < DailyAdsData.k_maxAds; i++)
 			{
 				_view.LockObjects[i].SetActive(true);
 				_view.StarsOff[i].SetActive(true);
@@ -279,9 +279,9 @@ namespace Game.Screens
 			{
 				_view.VideoButton.gameObject.SetActive(false);
 
-				// Below 10, more slots remain to be unlocked at UnlockLevel, so that level is
+				// Below k_maxAds, more slots remain to be unlocked at UnlockLevel, so that level is
 				// shown in the text.
-				if(ads.MaxVideosToWatch < 10)
+				if(ads.MaxVideosToWatch < DailyAdsData.k_maxAds)
 					_view.VideoRewardsText.text = string.Format(Singleton<LocalizeManager>.Instance.GetText("_VIDEO_REWARDS_ALL_VIEWED_LEVEL"),ads.UnlockLevel);
 				else
 					_view.VideoRewardsText.text = Singleton<LocalizeManager>.Instance.GetText("_VIDEO_REWARDS_ALL_VIEWED");
@@ -290,9 +290,9 @@ namespace Game.Screens
 			float percent = 0f;
 			if(ads.AdsWatched != 0)
 			{
-				// The bar width is a fraction of 10, for example 3 watched sets anchorMax.x to
+				// The bar width is a fraction of k_maxAds (10), for example 3 watched sets anchorMax.x to
 				// 0.3.
-				percent = (ads.AdsWatched / 10f); // Max Value on 10 Video achievement.
+				percent = (ads.AdsWatched / (float)DailyAdsData.k_maxAds); // Max Value on 10 Video achievement.
 				_view.ProgressBar.gameObject.SetActive(true);
 				_view.ProgressBar.rectTransform.anchorMax = new Vector2(percent,1f);
 			}

@@ -183,8 +183,8 @@ namespace Game.Screens {
         /// means later shares on this screen give no further coins, but they still count for
         /// missions and analytics.
         /// </summary>
-        void ConfirmFacebookPostDelegate(bool b, string st, object o) {
-            if (b) {
+        void ConfirmFacebookPostDelegate(bool success, string error, object tag) {
+            if (success) {
                 if (_view.ShareRewardSprite.enabled) {
                     var premiumShareTask = new BuyResourcesTask(new Currency { PremiumCoins = Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(GameConstants.StrSharePremiumReward)}, 0);
                     premiumShareTask.OnTaskEnded += (result) => {
@@ -235,11 +235,11 @@ namespace Game.Screens {
             StorePrize();
 
             var gameUser = Singleton<DocumentService>.Instance.GetDocument<GameUser>("GameUser");
-            var mailBoxArchetype = Singleton<DocumentService>.Instance.GetDocument<ZooMailOfficeDocument>("ZooMailOffice");
+            var mailOfficeDocument = Singleton<DocumentService>.Instance.GetDocument<ZooMailOfficeDocument>("ZooMailOffice");
 
             // The cost is checked locally against cached coins before queuing the server purchase.
-            if (mailBoxArchetype.FreemiumCost <= gameUser.Coins) {
-                int cost = mailBoxArchetype.FreemiumCost;
+            if (mailOfficeDocument.FreemiumCost <= gameUser.Coins) {
+                int cost = mailOfficeDocument.FreemiumCost;
                 // Recorded so the task callback knows which free-box timer to update.
                 _lastType = eMailBoxType.Freemium;
                 var buyMailBoxTask = new BuyMailBoxTask(eMailBoxType.Freemium, cost, false);
@@ -263,10 +263,10 @@ namespace Game.Screens {
             StorePrize();
 
             var gameUser = Singleton<DocumentService>.Instance.GetDocument<GameUser>("GameUser");
-            var mailBoxArchetype = Singleton<DocumentService>.Instance.GetDocument<ZooMailOfficeDocument>("ZooMailOffice");
+            var mailOfficeDocument = Singleton<DocumentService>.Instance.GetDocument<ZooMailOfficeDocument>("ZooMailOffice");
 
-            if (mailBoxArchetype.PremiumCost <= gameUser.PremiumCoins) {
-                int cost = mailBoxArchetype.PremiumCost;
+            if (mailOfficeDocument.PremiumCost <= gameUser.PremiumCoins) {
+                int cost = mailOfficeDocument.PremiumCost;
                 var buyMailBoxTask = new BuyMailBoxTask(eMailBoxType.Premium, cost, false);
                 _lastType = eMailBoxType.Premium;
                 buyMailBoxTask.OnTaskEnded += OnBuyMailBoxOnTaskEnded;
@@ -404,10 +404,10 @@ namespace Game.Screens {
             // Update keeps every button hidden.
             if (_prize != null) {
                 var archetypeDB = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");                
-                var mailBoxArchetype = Singleton<DocumentService>.Instance.GetDocument<ZooMailOfficeDocument>("ZooMailOffice");
+                var mailOfficeDocument = Singleton<DocumentService>.Instance.GetDocument<ZooMailOfficeDocument>("ZooMailOffice");
 
 			    // The retry label always shows the premium cost, whatever the reward type.
-			    _view.RetryValueText.text = mailBoxArchetype.PremiumCost.GetCurrencyFormat();
+			    _view.RetryValueText.text = mailOfficeDocument.PremiumCost.GetCurrencyFormat();
                 _bShowOnlyPlaceButton = false;
                 // Premium offers Share plus premium retry. RescueTeam offers only Place or Claim.
                 // Daily and Freemium offer the freemium retry.
@@ -454,19 +454,19 @@ namespace Game.Screens {
                         Singleton<AppStatsManager>.Instance.NewEvent("Mail", "Animal", _prize.AnimalId, null);
                     }
 
-                    bool emptyHabitat = false;
+                    bool habitatExists = false;
                     bool fullHabitat = false;
                     // The animal's habitat is looked up by archetype id on the board. A null
                     // result means that habitat is not on the board.
                     var habitatBehaviour = Singleton<BoardBehaviour>.Instance.GetBehaviourByArchetypeId((_prize.AnimalRewarded.Archetype as AnimalArchetype).HabitatID) as HabitatBehaviour;
-                    emptyHabitat = habitatBehaviour != null;
-                    if (emptyHabitat){
-                        // A habitat counts as full at exactly 4 animal ids.
-                        fullHabitat = (habitatBehaviour.BuildingInstance as HabitatInstance).ListAnimalIdsCount == 4;
+                    habitatExists = habitatBehaviour != null;
+                    if (habitatExists){
+                        // A habitat counts as full at exactly MaxAnimalsPerHabitat (4) animal ids.
+                        fullHabitat = (habitatBehaviour.BuildingInstance as HabitatInstance).ListAnimalIdsCount == GameConstants.MaxAnimalsPerHabitat;
                     }
                     // Place is shown unless the habitat exists and is full. Examples: no habitat
                     // gives Place, 3 animals gives Place, 4 animals gives Claim.
-                    if((emptyHabitat && !fullHabitat) || !emptyHabitat) { // Mostrar retry i place
+                    if((habitatExists && !fullHabitat) || !habitatExists) { // Mostrar retry i place
                         _view.ClaimButton.gameObject.SetActive(false);
                         _view.PlaceButton.gameObject.SetActive(true);
                         _bShowPlaceButton = true;
