@@ -47,7 +47,7 @@ namespace Game {
 		/// During maintenance events this runs parallel to _spawnedItems: entry i is the locked
 		/// tile of item i, so both lists must gain and lose entries at the same index.
 		/// </summary>
-		private List<Point2<int>> _spawnedItemPoints2 = new List<Point2<int>>(); // Used for removing maintenance points
+		private List<Point2<int>> _spawnedItemPoints = new List<Point2<int>>(); // Used for removing maintenance points
 
 		/// <summary>
 		/// Delay in seconds before the first spawn; EndEvent restores it.
@@ -161,7 +161,7 @@ namespace Game {
 						_spawnedItems.Clear();
 						// Cleared only after the loop, because RemoveEventInput reads each tile by
 						// index from this list.
-						_spawnedItemPoints2.Clear();
+						_spawnedItemPoints.Clear();
 
 						break;
 
@@ -317,7 +317,7 @@ namespace Game {
 						gObj.gameObject.layer = LayerMask.NameToLayer( "Building" );
 						eventInput.SetNewEventElement( MissionArchetype.eEventType.Ev_Maintenance );
 						_spawnedItems.Add( eventInput );
-						_spawnedItemPoints2.Add( spawnPoints[ elem ] );
+						_spawnedItemPoints.Add( spawnPoints[ elem ] );
 						eventInput.ControlInput.OnInputClickEvent += ControlInput_OnInputClickEvent;
 						// The tile stays locked until RemoveEventInput clears it, so nothing else
 						// is placed under the garbage.
@@ -405,10 +405,10 @@ namespace Game {
 						_spawnedItems.Remove( eventInput );
 					}
 
-					BoardBehaviour.Instance.ClearTileCustomLock( _spawnedItemPoints2[ index ] );
+					BoardBehaviour.Instance.ClearTileCustomLock( _spawnedItemPoints[ index ] );
 
 					if ( bRemoveFromSpawnedItems ) {
-						_spawnedItemPoints2.RemoveAt( index );
+						_spawnedItemPoints.RemoveAt( index );
 					}
 
 					UnityEngine.Object.Destroy( eventInput.gameObject );
@@ -600,7 +600,7 @@ namespace Game {
 						if ( controlInput.GameObject.transform.GetChild( i ).name == "Vfx_SmokeThief" ) {
 							// The smoke is cloned and moved to the parent because the thief
 							// character is removed below.
-							GameObject partclObject = UnityEngine.Object.Instantiate( controlInput.GameObject.transform.GetChild( i ).gameObject ) as GameObject;
+							GameObject partclObject = UnityEngine.Object.Instantiate( controlInput.GameObject.transform.GetChild( i ).gameObject );
 
 							partclObject.transform.position = controlInput.GameObject.transform.GetChild( i ).position;
 							partclObject.transform.parent = controlInput.GameObject.transform.parent;

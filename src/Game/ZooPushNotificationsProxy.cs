@@ -129,9 +129,9 @@ namespace Game
                     {
                         // The delay is the archetype's DeployTime counted from now. Only the first
                         // building under construction found in the dictionary is used.
-                        System.DateTime percentTime = System.DateTime.Now + System.TimeSpan.FromSeconds((buildingInstance.Archetype as Game.Docs.Shared.Archetypes.BuildingArchetype).DeployTime);
+                        System.DateTime buildingReadyTime = System.DateTime.Now + System.TimeSpan.FromSeconds((buildingInstance.Archetype as Game.Docs.Shared.Archetypes.BuildingArchetype).DeployTime);
                         string text = LocalizeManager.Instance.GetText("_PUSH_NOTIFICATION_BUILDING");
-                        PushNotificationsProxy.Instance.ScheduleNotification(gameTitle, text, percentTime, 4);
+                        PushNotificationsProxy.Instance.ScheduleNotification(gameTitle, text, buildingReadyTime, 4);
                         break;
                     }
                 }
@@ -140,7 +140,7 @@ namespace Game
 
         private void ScheduleNotificationFood(string gameTitle)
         {
-            System.TimeSpan timeSpanLowestFood = System.TimeSpan.Zero;
+            System.TimeSpan timeSpanLongestFood = System.TimeSpan.Zero;
             if (LocalizeManager.Instance != null && DocumentService.Instance != null && BoardBehaviour.Instance != null && BoardBehaviour.Instance.ZooBoard != null)
             {
                 foreach (System.Collections.Generic.KeyValuePair<System.Guid, ArchetypeInstance> current in BoardBehaviour.Instance.ZooBoard.Instances)
@@ -160,9 +160,9 @@ namespace Game
 
                                 // Keeps the longest remaining time, so the reminder fires when
                                 // every growing crop is ready.
-                                if (secondsLeft > 0 && System.TimeSpan.FromSeconds(secondsLeft) > timeSpanLowestFood)
+                                if (secondsLeft > 0 && System.TimeSpan.FromSeconds(secondsLeft) > timeSpanLongestFood)
                                 {
-                                    timeSpanLowestFood = System.TimeSpan.FromSeconds(secondsLeft);
+                                    timeSpanLongestFood = System.TimeSpan.FromSeconds(secondsLeft);
                                 }
                             }
                         }                       
@@ -170,9 +170,9 @@ namespace Game
                 }
 
                 // When no crop has time left, no food reminder is scheduled.
-                if (timeSpanLowestFood > System.TimeSpan.Zero)
+                if (timeSpanLongestFood > System.TimeSpan.Zero)
                 {
-                    System.DateTime scheduledTime = System.DateTime.Now + timeSpanLowestFood;
+                    System.DateTime scheduledTime = System.DateTime.Now + timeSpanLongestFood;
                     string text = LocalizeManager.Instance.GetText("_PUSH_NOTIFICATION_FOOD");
                     PushNotificationsProxy.Instance.ScheduleNotification(gameTitle, text, scheduledTime, 5);
                 }

@@ -154,8 +154,8 @@ namespace Game.Board
 
             // Converts the chunk index to its origin tile. For example, with 4 chunks per row,
             // chunk 5 starts at (12, 12).
-            int x = chunkIdx % _terrain.ChunksPerRow * 12;
-            int y = chunkIdx / _terrain.ChunksPerRow * 12;
+            int x = chunkIdx % _terrain.ChunksPerRow * GameConstants.k_TerrainChunkSize;
+            int y = chunkIdx / _terrain.ChunksPerRow * GameConstants.k_TerrainChunkSize;
 
             // Borders
             if (chunkIdx != _terrain.ChunksPerRow) 
@@ -165,22 +165,22 @@ namespace Game.Board
 
             if (chunkIdx != 0)
             {
-                DoCreateFence(x-1, y+12, 3);
+                DoCreateFence(x-1, y+GameConstants.k_TerrainChunkSize, 3);
             }
 
-            DoCreateFence(x+12, y-1, 4);
-            DoCreateFence(x+12, y+12, 5);
+            DoCreateFence(x+GameConstants.k_TerrainChunkSize, y-1, 4);
+            DoCreateFence(x+GameConstants.k_TerrainChunkSize, y+GameConstants.k_TerrainChunkSize, 5);
 
-            for (int j = 0; j < 12; j++)
+            for (int j = 0; j < GameConstants.k_TerrainChunkSize; j++)
             {
                 // The sprite alternates between 7 and 6 per column, so the pattern of adjacent
                 // segments alternates.
                 DoCreateFence(x + j, y - 1, 7 - j%2);
-                DoCreateFence(x + j, y + 12, 7 - j%2);
+                DoCreateFence(x + j, y + GameConstants.k_TerrainChunkSize, 7 - j%2);
             }
 
             // Doors and fences
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < GameConstants.k_TerrainChunkSize; i++)
             {
                 if (chunkIdx == 0 && i == _doorTileYBegin) // Zoo door
                 {                     
@@ -198,7 +198,7 @@ namespace Game.Board
                         _fences[key].sprite = Singleton<AssetBundleManager>.Instance.LoadAsset<Sprite>("main", "Assets/Game/Prefabs/Main/Props/Walls/Sc_Bu_Ga_Zoogate2_Trotuman.png"); 
                     }
                 }
-                else if (chunkIdx == _terrain.ChunksPerRow && i == _doorTileYEnd - 12) // Bank door
+                else if (chunkIdx == _terrain.ChunksPerRow && i == _doorTileYEnd - GameConstants.k_TerrainChunkSize) // Bank door
                 {
                     DoCreateFence(x-1, y + i, 0);
 
@@ -217,13 +217,13 @@ namespace Game.Board
                     }
                 }
                 else if ((chunkIdx == 0 && i > _doorTileYBegin)
-                    || (chunkIdx == _terrain.ChunksPerRow && i < _doorTileYEnd - 12))
+                    || (chunkIdx == _terrain.ChunksPerRow && i < _doorTileYEnd - GameConstants.k_TerrainChunkSize))
                 {
                 }                                                    
                 else // right and left borders with a single fence
                 {
                     DoCreateFence(x - 1, y + i, 2 - i%2);
-                    DoCreateFence(x+12, y + i, 2 - i%2);
+                    DoCreateFence(x+GameConstants.k_TerrainChunkSize, y + i, 2 - i%2);
                 }
             }
         }

@@ -153,10 +153,10 @@ namespace Game.Board
                 // The automatic flag passed here comes from the snapshot, not from the tile's
                 // current state.
                 if (edit.HasRoad && edit.Tile.HasRoad == false && OnRoadCleared != null)
-                    OnRoadCleared((int)edit.Tile.X, (int)edit.Tile.Y, (edit.AutomaticRoadCount > 0));
+                    OnRoadCleared(edit.Tile.X, edit.Tile.Y, (edit.AutomaticRoadCount > 0));
 
                 if (edit.HasRoad == false && edit.Tile.HasRoad && OnRoadCreated != null)
-                    OnRoadCreated((int)edit.Tile.X, (int)edit.Tile.Y, (edit.AutomaticRoadCount > 0));
+                    OnRoadCreated(edit.Tile.X, edit.Tile.Y, (edit.AutomaticRoadCount > 0));
 
                 if (OnTileChanges != null)
                 {
@@ -198,12 +198,12 @@ namespace Game.Board
                 if (tile.HasRoad)
                 {
                     if (OnRoadCreated != null)
-                        OnRoadCreated((int)tile.X, (int)tile.Y, false);                            
+                        OnRoadCreated(tile.X, tile.Y, false);                            
                 }
                 else
                 {
                     if (OnRoadCleared != null)
-                        OnRoadCleared((int)tile.X, (int)tile.Y, false);
+                        OnRoadCleared(tile.X, tile.Y, false);
                 }
 
                 if (OnTileChanges != null)
@@ -232,12 +232,12 @@ namespace Game.Board
                 if (tile.HasRoad)
                 {
                     if (OnRoadCreated != null)
-                        OnRoadCreated((int)tile.X, (int)tile.Y, false);                            
+                        OnRoadCreated(tile.X, tile.Y, false);                            
                 }
                 else
                 {
                     if (OnRoadCleared != null)
-                        OnRoadCleared((int)tile.X, (int)tile.Y, false);
+                        OnRoadCleared(tile.X, tile.Y, false);
                 }
 
                 if (OnTileChanges != null)
@@ -452,9 +452,9 @@ namespace Game.Board
         /// </summary>
         public void SetupRoads()
         {
-            for (int y = 0; y < 72; y++)
+            for (int y = 0; y < GameConstants.k_BoardSize; y++)
             {
-                for (int x = 0; x < 72; x++)
+                for (int x = 0; x < GameConstants.k_BoardSize; x++)
                 {
                     var tile = _terrain.Tiles[y, x];
 
@@ -488,7 +488,7 @@ namespace Game.Board
             }
             else
             {
-                roadIndex = 48;
+                roadIndex = (byte)EGridTiles.NoRoad;
                 color = new Color(0, 0, 0, 0);
             }
             
@@ -524,17 +524,15 @@ namespace Game.Board
             var tileBottom = _terrain.GetTile(boardTile.X, boardTile.Y + 1);
             var tileLeft = _terrain.GetTile(boardTile.X - 1, boardTile.Y);
 
-            // The variable names do not match the offsets: "TopLeft" reads X + 1 and "TopRight"
-            // reads X - 1. The bit meanings follow the offsets.
-            var tileTopLeft = _terrain.GetTile(boardTile.X + 1, boardTile.Y - 1);
+            var tileTopRight = _terrain.GetTile(boardTile.X + 1, boardTile.Y - 1);
             var tileBottomRight = _terrain.GetTile(boardTile.X + 1, boardTile.Y + 1);
             var tileBottomLeft = _terrain.GetTile(boardTile.X - 1, boardTile.Y + 1);
-            var tileTopRight = _terrain.GetTile(boardTile.X - 1, boardTile.Y - 1);
+            var tileTopLeft = _terrain.GetTile(boardTile.X - 1, boardTile.Y - 1);
 
-            int topLeft = (tileTopLeft != null && tileTopLeft.HasRoad) ? 0 : 1;
+            int topRight = (tileTopRight != null && tileTopRight.HasRoad) ? 0 : 1;
             int bottomRight = (tileBottomRight != null && tileBottomRight.HasRoad) ? 0 : 2;
             int bottomLeft = (tileBottomLeft != null && tileBottomLeft.HasRoad) ? 0 : 4;
-            int topRight = (tileTopRight != null && tileTopRight.HasRoad) ? 0 : 8;
+            int topLeft = (tileTopLeft != null && tileTopLeft.HasRoad) ? 0 : 8;
 
             int top = (tileTop != null && tileTop.HasRoad) ? 0 : 16;
             int right = (tileRight != null && tileRight.HasRoad) ? 0 : 32;
@@ -635,7 +633,7 @@ namespace Game.Board
         {
             if (_bEdition)
             {
-                var edit = GetRoadChanges(tile);
+                GetRoadChanges(tile);
 
                 tile.HasBuilding = have;
 
@@ -655,7 +653,7 @@ namespace Game.Board
         {
             if (_bEdition && tile.IsCleared)
             {
-                var edit = GetRoadChanges(tile);                                
+                GetRoadChanges(tile);                                
 
                 tile.AutomaticRoadCount += amount;
 

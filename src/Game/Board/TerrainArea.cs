@@ -21,12 +21,12 @@ namespace Game.Board
 
         public int ChunksPerRow
         {
-            get { return _board.Width / 12; }
+            get { return _board.Width / GameConstants.k_TerrainChunkSize; }
         }
 
         public int ChunksPerColumn
         {
-            get { return _board.Height / 12; }
+            get { return _board.Height / GameConstants.k_TerrainChunkSize; }
         }
 
         public BoardBehaviour Board
@@ -616,9 +616,9 @@ namespace Game.Board
                     int idx = _board.ZooBoard.Roads[Random.Range(0, _board.ZooBoard.Roads.Count)];
                     int tileX, tileY;
 
-                    if (GetTileCoordinates(idx, out tileX, out tileY))
+                    if (GetTileCoordinates(idx, out tileY, out tileX))
                     {
-                        TerrainTile tile = _boardTiles[tileX, tileY];
+                        TerrainTile tile = _boardTiles[tileY, tileX];
 
                         if (tile.HasRoad)
                         {

@@ -115,8 +115,7 @@ namespace Game.Board.People
             get
             {
                 {
-                    var speed = _speedAction;
-                    return speed;
+                    return _speedAction;
                 }
             }
         }
@@ -312,7 +311,7 @@ namespace Game.Board.People
         private void RecalculateNextTile()
         {
             // Assumes the current tile has at least one adjacent entry.
-            int selectIndex = UnityEngine.Random.Range(0, (int)_tile.Adjacents.Length);
+            int selectIndex = UnityEngine.Random.Range(0, _tile.Adjacents.Length);
             if (_validDirection)
             {
                 // After the first step, forward tiles along the last heading are preferred; the

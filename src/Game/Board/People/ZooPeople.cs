@@ -151,17 +151,15 @@ namespace Game.Board.People
 
       // Collision lists are filled first and applied after, so a person's state does not change
       // while pairs are still being tested.
-      List<Person> mustStop = new List<Person>(_people.Count);
       List<Person> mustGo = new List<Person>(_people.Count);
-      // The lists are passed in swapped order, so mustGo receives the first of each colliding pair
-      // and mustStop the second.
-      UpdateCollisions(dt, mustGo, mustStop);
+      List<Person> mustStop = new List<Person>(_people.Count);
+      UpdateCollisions(dt, mustStop, mustGo);
 
-      foreach(Person p in mustStop)
+      foreach(Person p in mustGo)
       {
         p.PriorityBehaviour = Person.PeopleBehavior.Walk;
       }
-      foreach(Person p in mustGo)
+      foreach(Person p in mustStop)
       {
         p.PriorityBehaviour = Person.PeopleBehavior.Idle;
       }

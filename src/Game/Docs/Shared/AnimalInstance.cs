@@ -53,7 +53,7 @@ namespace Game.Docs.Shared
                 // archetype id.
                 if(_nick == null || _nick == string.Empty)
                 {
-                    string nick = Singleton<LocalizeManager>.Instance.GetText("_"+this.ArchetypeID.ToString().ToUpper());
+                    string nick = Singleton<LocalizeManager>.Instance.GetText("_"+this.ArchetypeID.ToUpper());
                     return nick;
                 }
                 else
@@ -195,7 +195,7 @@ namespace Game.Docs.Shared
             ZooDatabase zoo = Singleton<DocumentService>.Instance.GetDocument<ZooDatabase>("ZooDB");
             // Pulls global params from the ZooDB document; the cast fails if the archetype is not
             // an AnimalArchetype.
-            return CalculateYieldPerSec( (Dictionary<string, float>)zoo.GlobalParams, (Archetype as AnimalArchetype));
+            return CalculateYieldPerSec( zoo.GlobalParams, (Archetype as AnimalArchetype));
         }
 
         public float CalculateYieldPerSec(Dictionary<string, float> globalParams, AnimalArchetype animalArchetype)

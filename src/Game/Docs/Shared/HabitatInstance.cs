@@ -138,7 +138,7 @@ namespace Game.Docs.Shared
         /// </summary>
         public void AddAnimalInstance(AnimalInstance animalInstance)
 		{
-			if (ListAnimalIdsCount < 4)
+			if (ListAnimalIdsCount < GameConstants.MaxAnimalsPerHabitat)
 			{
                 int iSlotPos;
 				if (IsAnimalSlotFree(out iSlotPos))
@@ -192,8 +192,7 @@ namespace Game.Docs.Shared
 		/// </summary>
 		public bool IsAnimalSlotFree(out int iSlotPos)
 		{
-			var defaultX = _listAnimalIds.Count;
-			iSlotPos = defaultX;
+			iSlotPos = _listAnimalIds.Count;
 			int index = 0;
             foreach (Guid id in _listAnimalIds)
             {

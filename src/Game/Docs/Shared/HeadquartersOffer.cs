@@ -98,7 +98,7 @@ namespace Game.Docs.Shared
 				break;
 			case OfferType.Fuel:
 				// Fuel costs a flat 5 premium coins per unit.
-				cost.PremiumCoins = 5*quantity;
+				cost.PremiumCoins = RescueTeamInstance.k_ticketsPerBarrel * quantity;
 				break;
             }
 			return cost;

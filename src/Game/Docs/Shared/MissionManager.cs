@@ -648,7 +648,7 @@ namespace Game.Docs.Shared
             // compatible bioma.
             if(animalArchetype.CompatibleBiomas.Count == 1)
             {
-                ZooDatabase db = DocumentService.Instance.GetDocument<ZooDatabase>("ZooDB") as ZooDatabase;
+                ZooDatabase db = DocumentService.Instance.GetDocument<ZooDatabase>("ZooDB");
 
                 switch (animalArchetype.CompatibleBiomas[0])
                 {
@@ -1187,18 +1187,18 @@ namespace Game.Docs.Shared
 		{
 			if (!BoardBehaviour.Instance.IsVisitMode)
 			{
-				bool harvestToUpdate = false;
+				bool collectionAdded = false;
 				for(var iCollectionComplete = 0 ; iCollectionComplete < collections.Count ; ++iCollectionComplete){
 					if(BoardBehaviour.Instance.ZooBoard.ZooStats.GetSpecificStat(ZooStats.eStat.CollectionCompleted, collections[iCollectionComplete]) == 0)
 					{
 						BoardBehaviour.Instance.ZooBoard.ZooStats.SetSpecificStat(ZooStats.eStat.CollectionCompleted, collections[iCollectionComplete], 1);
 						BoardBehaviour.Instance.ZooBoard.ZooStats.SetSpecificStat(ZooStats.eStat.CollectionCompleted, "AnyCollection", BoardBehaviour.Instance.ZooBoard.ZooStats.GetSpecificStat(ZooStats.eStat.CollectionCompleted, "AnyCollection") + 1);
 
-						harvestToUpdate = true;
+						collectionAdded = true;
 					}
 				}
 
-				if(bUpdateMissions && harvestToUpdate)
+				if(bUpdateMissions && collectionAdded)
 				{
 					UpdateMissions ();
 				}
@@ -1845,7 +1845,7 @@ namespace Game.Docs.Shared
 				
 			}
 			
-			// Req. 1: Start matching missions at the start day and completed at the ending day.
+			// Queues the missions collected above whose window, from start day to end day, contains now.
 			DateTime now = TimeSpanGame.Now();
 			ProcessMissions(workInProgressMissions, now);
 			

@@ -112,7 +112,7 @@ namespace Game.Docs.Shared
         public void ResizeRegionMap(int oldSize)
         {
             List<int> unlockedRegionList = new List<int>(); 
-            int regionsPerOldRow = oldSize / 12; // region per old row is calculated based on terrain size
+            int regionsPerOldRow = oldSize / GameConstants.k_TerrainChunkSize; // region per old row is calculated based on terrain size
             int regionsPerNewRow = 6;
             int offset = regionsPerNewRow - regionsPerOldRow;
 

@@ -153,9 +153,8 @@ namespace Game.Docs.Shared
         /// <param name="now">Actual DateTime.</param>
         public int CoinsGenerated(DateTime now, BuildingArchetype archetype)
         {
-            ShopInstance shop = this;
             // The cap comes from the board-based overload, not from the archetype passed in.
-            int coinsCap = (int)shop.CalculateCoinsCap();
+            int coinsCap = (int)CalculateCoinsCap();
             float elapsed = (float)(now - this.LastCoinsAccumDate).TotalSeconds;
 
             // If local time is modified

@@ -63,9 +63,8 @@ namespace Game.Docs.Shared
 
         public int CoinsGenerated(DateTime now, BuildingArchetype archetype)
         {
-            WonderInstance wonder = this;
             // The cap is taken from this instance's archetype, not from the one passed in.
-            int coinsCap = (int)wonder.CalculateCoinsCap();
+            int coinsCap = (int)CalculateCoinsCap();
 
             float elapsed = (float)(now - LastCoinsAccumDate).TotalSeconds;
 

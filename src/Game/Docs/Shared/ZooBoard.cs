@@ -20,8 +20,8 @@ namespace Game.Docs.Shared
 		public ZooBoard(BiomaType biomatype)
 		{
 			this._biomaType = biomatype;
-			this.Width = 72;
-			this.Height = 72;
+			this.Width = GameConstants.k_BoardSize;
+			this.Height = GameConstants.k_BoardSize;
 		}
 
 		[Newtonsoft.Json.JsonIgnore]
@@ -434,12 +434,12 @@ namespace Game.Docs.Shared
 			
 			for (int i=0; i<num_roads_default; i++)
 			{
-				int x = y_roads_default + i;
-				// Multiplication binds tighter than |, so this is 65536 | (x * Width). With Width
-				// 72 and x from 8 to 14, the low 16 bits run from 576 to 1008 and bit 16 is set,
-				// for example 66112 for x = 8. The low 16 bits are the key ApplyRoadsValidate
-				// matches on.
-				_roads.Add(65536 | x * Width);
+				int y = y_roads_default + i;
+				// Multiplication binds tighter than |, so this is 65536 | (y * Width), the tile in
+				// column 0 of row y. With Width 72 and y from 8 to 14, the low 16 bits run from 576
+				// to 1008 and bit 16 is set, for example 66112 for y = 8. The low 16 bits are the
+				// key ApplyRoadsValidate matches on.
+				_roads.Add(65536 | y * Width);
 
 			}
 			// Create  GeneticReserve
@@ -503,10 +503,10 @@ namespace Game.Docs.Shared
 			// Unlock first regions
 			_regionMap.UnlockRegion(0);
 			_regionMap.UnlockRegion(1);
-			// With Width 72, Width/12 is 6, so regions 0, 1, 6 and 7 are unlocked. This depends on
-			// Width being set first, which the constructor does.
-			_regionMap.UnlockRegion((0 + Width/12));
-			_regionMap.UnlockRegion((1 + Width/12));
+			// With Width 72 and a chunk size of 12, there are 6 regions per row, so regions 0, 1, 6
+			// and 7 are unlocked. This depends on Width being set first, which the constructor does.
+			_regionMap.UnlockRegion((0 + Width/GameConstants.k_TerrainChunkSize));
+			_regionMap.UnlockRegion((1 + Width/GameConstants.k_TerrainChunkSize));
 		}
 
 		public RescueTeamInstance CreateRescueTeamInstance()
@@ -867,16 +867,16 @@ namespace Game.Docs.Shared
 			Dictionary<string,int> ReadyToDeployBuildingHolderStats = new Dictionary<string, int>();
 			Dictionary<string,int> OperativeBuildingStats = new Dictionary<string, int>();
 			ZooStats zooStats = Singleton<BoardBehaviour>.Instance.MissionManager.ZooStats;
-			foreach (ArchetypeInstance archeType in _instances.Values) {
-				if (archeType is BuildingInstance &&
-				    !(archeType is HabitatInstance) &&
-				    !(archeType is WonderInstance) &&
-				    !(archeType is MailOfficeInstance) &&
-				    !(archeType is GeneticReserveInstance) &&
-				    !(archeType is DecorationInstance)&&
-				    !(archeType is RescueTeamInstance) &&
-				    !(archeType is HeadquartersInstance)) {
-					BuildingInstance building = archeType as BuildingInstance;
+			foreach (ArchetypeInstance instance in _instances.Values) {
+				if (instance is BuildingInstance &&
+				    !(instance is HabitatInstance) &&
+				    !(instance is WonderInstance) &&
+				    !(instance is MailOfficeInstance) &&
+				    !(instance is GeneticReserveInstance) &&
+				    !(instance is DecorationInstance)&&
+				    !(instance is RescueTeamInstance) &&
+				    !(instance is HeadquartersInstance)) {
+					BuildingInstance building = instance as BuildingInstance;
 					if (building.ConstructionState == BuildingInstance.eConstructionState.Operative) {
 						if (!OperativeBuildingStats.ContainsKey(building.ArchetypeID)) {
 							OperativeBuildingStats[building.ArchetypeID] = 1;

@@ -112,24 +112,24 @@ namespace Game.Docs.Shared
 
         public static int GetAutocollectCost(int userLevel, float AutoCollectFactorCost, int levelLimit, float upperLimitMultiplier, float minValuePercent)        
         {
-            int num = 1;
+            int cost = 1;
             // The base part is the factor cost divided by the minimum percent, rounded; a zero
             // minValuePercent divides a float by zero and gives infinity before the cast.
-            int num2 = (int)System.Math.Round((double)(AutoCollectFactorCost / minValuePercent));
+            int baseCost = (int)System.Math.Round((double)(AutoCollectFactorCost / minValuePercent));
             if (userLevel > levelLimit)
             {
                 // Above the level limit the cost grows linearly from the factor cost by
                 // upperLimitMultiplier per extra level.
-                num = (int)System.Math.Round((double)(AutoCollectFactorCost + (float)(userLevel - levelLimit) * upperLimitMultiplier));
+                cost = (int)System.Math.Round((double)(AutoCollectFactorCost + (float)(userLevel - levelLimit) * upperLimitMultiplier));
             }
             else
             {
                 // At or below the limit the power curve is chosen so that userLevel equal to
                 // levelLimit adds (factor cost - base part), since levelLimit^log_levelLimit(x) =
                 // x; levelLimit of 1 makes the log base invalid.
-                num = num2 + (int)System.Math.Round(System.Math.Pow((double)userLevel, System.Math.Log((double)(AutoCollectFactorCost -(float)num2), (double)levelLimit)));
+                cost = baseCost + (int)System.Math.Round(System.Math.Pow((double)userLevel, System.Math.Log((double)(AutoCollectFactorCost -(float)baseCost), (double)levelLimit)));
             }
-            return num;
+            return cost;
         }
 
         public Currency     GetRewardPerLevel(int level)

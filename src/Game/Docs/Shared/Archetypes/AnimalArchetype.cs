@@ -247,7 +247,7 @@ namespace Game.Docs.Shared.Archetypes
         {
             get
             {
-                return CompatibleBiomas.Count == 4;
+                return CompatibleBiomas.Count == GameConstants.NumBiomas;
             }
         }
 
