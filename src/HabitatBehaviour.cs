@@ -130,14 +130,14 @@ public class HabitatBehaviour : CollectorBehaviour
 					}
 					else
 					{
-						ArchetypeDatabase document = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
-						ZooStats document2 = Singleton<DocumentService>.Instance.GetDocument<ZooStats>("ZooStats");
+						ArchetypeDatabase archetypeDatabase = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
+						ZooStats zooStats = Singleton<DocumentService>.Instance.GetDocument<ZooStats>("ZooStats");
 						// The per-visit limit is the global param plus each photo upgrade bought;
 						// upgrade values round half up, so 1.5 adds 2.
 						var maxPhotos = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(GameConstants.StrPhotosPerVisit);
-						if (document2.GetUpgradesBought().Contains(GameConstants.StrUpgradePhotoPerVisit1) && document.BuildingElements.TryGetValue(GameConstants.StrUpgradePhotoPerVisit1, out BuildingElementArchetype armPhotoPerVisit1))
+						if (zooStats.GetUpgradesBought().Contains(GameConstants.StrUpgradePhotoPerVisit1) && archetypeDatabase.BuildingElements.TryGetValue(GameConstants.StrUpgradePhotoPerVisit1, out BuildingElementArchetype armPhotoPerVisit1))
 							maxPhotos += (int)(armPhotoPerVisit1.Value1 + 0.5f);
-						if (document2.GetUpgradesBought().Contains(GameConstants.StrUpgradePhotoPerVisit2) && document.BuildingElements.TryGetValue(GameConstants.StrUpgradePhotoPerVisit2, out BuildingElementArchetype armPhotoPerVisit2))
+						if (zooStats.GetUpgradesBought().Contains(GameConstants.StrUpgradePhotoPerVisit2) && archetypeDatabase.BuildingElements.TryGetValue(GameConstants.StrUpgradePhotoPerVisit2, out BuildingElementArchetype armPhotoPerVisit2))
 							maxPhotos += (int)(armPhotoPerVisit2.Value1 + 0.5f);
 						// Once the shared count reaches the limit, further capped habitats stay in
 						// Collecting and offer no visitor reward.
@@ -165,8 +165,7 @@ public class HabitatBehaviour : CollectorBehaviour
 		_lastCollectedCurrency = new Currency();
 		_coinsGen = 0f;
 		_lastCollectedCurrency.Coins = 0f;
-		float num = 0f;
-		_lastCollectedCurrency.Experience = (int)num;
+		_lastCollectedCurrency.Experience = 0f;
 		_collectiblesBehaviour.Clear();
 		SetState(eCollectorState.Collecting);
 	}
@@ -190,13 +189,13 @@ public class HabitatBehaviour : CollectorBehaviour
 			coinsToCollect = Mathf.RoundToInt(coinsToCollect);
 		}
 		_lastCollectedCurrency.Coins = coinsToCollect;
-		int num = (int)CalculateCoinsCap;
+		int coinsCap = (int)CalculateCoinsCap;
 		// XP scales with the share of the cap collected, e.g. cap 100, XP cap 20, 50 coins gives
 		// 10 XP; a coins cap below 1 makes this divide by zero.
-		int num2 = (int)(CalculateXPCap * (float)coinsToCollect / (float)num);
-		_lastCollectedCurrency.Experience = num2;
+		int xpToCollect = (int)(CalculateXPCap * (float)coinsToCollect / (float)coinsCap);
+		_lastCollectedCurrency.Experience = xpToCollect;
 		// With nothing to pay out, no collectible or server task is created.
-		if (coinsToCollect > 0 || num2 > 0)
+		if (coinsToCollect > 0 || xpToCollect > 0)
 		{
 			base.DoCollect();
 			if (coinsToCollect > 0)
@@ -213,19 +212,19 @@ public class HabitatBehaviour : CollectorBehaviour
 						GameConstants.StrZooVisitCoinsMaxReward,
 						GameConstants.StrMaxLevel
 					};
-					var result = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(keys[0]);
-					var num3 = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(keys[1]);
-					var num4 = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(keys[2]);
+					var minReward = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(keys[0]);
+					var maxReward = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(keys[1]);
+					var maxLevel = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(keys[2]);
 					// The visitor reward ignores the habitat's coins and grows linearly with user
 					// level from the min reward; integer division happens before the level
 					// multiply, e.g. (100-10)/50 = 1, so level 30 gives 40.
-					coinsToCollect = (num3 - result) / num4 * Singleton<BoardBehaviour>.Instance.User.Level + result;
+					coinsToCollect = (maxReward - minReward) / maxLevel * Singleton<BoardBehaviour>.Instance.User.Level + minReward;
 					AddCollectibleBehaviour(ObjectFactory.CreateCollectible(coinsToCollect, eCurrencyType.coins));
 				}
 			}
-			if (num2 > 0 && !Singleton<BoardBehaviour>.Instance.IsVisitMode)
+			if (xpToCollect > 0 && !Singleton<BoardBehaviour>.Instance.IsVisitMode)
 			{
-				AddCollectibleBehaviour(ObjectFactory.CreateCollectible(num2, eCurrencyType.experience));
+				AddCollectibleBehaviour(ObjectFactory.CreateCollectible(xpToCollect, eCurrencyType.experience));
 			}
 			// Collectible values here are placeholders; OnReclaimMapItemTaskEnded overwrites them
 			// with the server reward.
@@ -242,15 +241,15 @@ public class HabitatBehaviour : CollectorBehaviour
 		CollectibleBehaviour collectibleBehaviour = ObjectFactory.CreateCollectible(0, eCurrencyType.experience);
 		if (collectibleBehaviour != null)
 		{
-			Vector3 vector = new Vector3(0.3f, 0.3f, 0.3f);
-			KeepScale component = collectibleBehaviour.GetComponent<KeepScale>();
-			if (component != null)
+			Vector3 scale = new Vector3(0.3f, 0.3f, 0.3f);
+			KeepScale keepScale = collectibleBehaviour.GetComponent<KeepScale>();
+			if (keepScale != null)
 			{
-				component.SetFixScale(vector);
+				keepScale.SetFixScale(scale);
 			}
 			else
 			{
-				collectibleBehaviour.transform.localScale = vector;
+				collectibleBehaviour.transform.localScale = scale;
 			}
 		}
 	}

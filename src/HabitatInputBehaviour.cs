@@ -157,10 +157,10 @@ public class HabitatInputBehaviour : MonoBehaviour
         {
             habitatInstance.CalculateYieldPerSec();
         }
-        int adultAnimalAge = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(AdultLevelParamKey);
+        int adultLevel = (int)Singleton<BoardBehaviour>.Instance.ZooDatabase.GetGlobalParam(AdultLevelParamKey);
         // Breeding needs an operative breeding center and at least two adult animals, not just two
         // animal ids.
-        IsBreedingAllowed = (habitatInstance != null && Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter != null && Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter.ConstructionState == BuildingInstance.eConstructionState.Operative && habitatInstance.ListAnimalIdsCount >= 2 && (habitatInstance.GetListAnimals().Count((AnimalInstance a) => a != null && a.IsAdult(adultAnimalAge)) >= 2));
+        IsBreedingAllowed = (habitatInstance != null && Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter != null && Singleton<BoardBehaviour>.Instance.ZooBoard.BreedingCenter.ConstructionState == BuildingInstance.eConstructionState.Operative && habitatInstance.ListAnimalIdsCount >= MinimunAnimalCountForBreeding && (habitatInstance.GetListAnimals().Count((AnimalInstance a) => a != null && a.IsAdult(adultLevel)) >= MinimunAnimalCountForBreeding));
         Vector3 offset = Vector3.zero;
         // Lifts the popup about the footprint's half diagonal, scaled by 0.905, e.g. 4x4 gives
         // about 2.56.
@@ -193,10 +193,10 @@ public class HabitatInputBehaviour : MonoBehaviour
         Singleton<BoardBehaviour>.Instance.PushState(eZooStates.FeedingAnimal);
         Singleton<BoardBehaviour>.Instance.CameraBehaviour.CenterOverTime(_placeableBehaviour.gameObject.transform.position, Vector3.forward);
         float targetOrthographicSize = GetTargetOrthographicSizeBySize();
-        float num = targetOrthographicSize - Singleton<BoardBehaviour>.Instance.CameraBehaviour.Camera.orthographicSize;
+        float zoomDelta = targetOrthographicSize - Singleton<BoardBehaviour>.Instance.CameraBehaviour.Camera.orthographicSize;
         // Stores the opposite zoom delta so finishing feeding undoes the zoom-in exactly.
-        _zoomOnFeedFinished = 0f - num;
-        Singleton<BoardBehaviour>.Instance.CameraBehaviour.ZoomOverTime(true, num);
+        _zoomOnFeedFinished = 0f - zoomDelta;
+        Singleton<BoardBehaviour>.Instance.CameraBehaviour.ZoomOverTime(true, zoomDelta);
         ScreenControllerHabitat screenControllerHabitat = Singleton<ScreenManager>.Instance.LoadOrGetScreen<ScreenControllerHabitat>();
         screenControllerHabitat.SetAnimals(_placeableBehaviour, _placeableBehaviour.BuildingInstance as HabitatInstance);
         screenControllerHabitat.OnFeedAnimalFinished -= OnFeedAnimalFinishedCallback;

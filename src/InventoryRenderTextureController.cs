@@ -125,7 +125,6 @@ public class InventoryRenderTextureController : AnimalRenderTextureController
                 {
                     for (int i = 0; i < skins.Length; i++)
                     {
-                        Vector3 v3 = ab.GetAnimal(0).transform.position - skins[i].bounds.center;
                         UIToWorld.SetReference(ab.gameObject, this.ScrollToAttach.content.GetChild(counter).GetChild(0) as RectTransform, this.RenderTextureCamera, new Vector2(-20f, 55f));
                     }
                     ab.transform.localEulerAngles = new Vector3(339.971f, 100.167f, 321.4136f);

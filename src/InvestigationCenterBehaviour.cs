@@ -157,26 +157,26 @@ public class InvestigationCenterBehaviour : CollectorBehaviour
 
                 // Assumes BuildingInstance is an InvestigationCenterInstance; any other type makes
                 // this null and the loop throws.
-                InvestigationCenterInstance hothouse = BuildingInstance as InvestigationCenterInstance;
+                InvestigationCenterInstance investigationCenter = BuildingInstance as InvestigationCenterInstance;
                 foreach (System.Guid id in reclaimMapItemTaskResult.ReclaimedItems)
                 {
-                    foreach (Game.Docs.Shared.InvestigationSlot cropSlot in hothouse.InvestigationSlots)
+                    foreach (Game.Docs.Shared.InvestigationSlot investigationSlot in investigationCenter.InvestigationSlots)
                     {
-                        InvestigationInstance cropInstance = null;
+                        InvestigationInstance investigationInstance = null;
 
-                        if (BoardBehaviour.Instance.ZooBoard.InvestigationInstances.TryGetValue(cropSlot.InvestigationInstanceId, out cropInstance))
+                        if (BoardBehaviour.Instance.ZooBoard.InvestigationInstances.TryGetValue(investigationSlot.InvestigationInstanceId, out investigationInstance))
                         {
-                            if (cropInstance != null)
+                            if (investigationInstance != null)
                             {
-                                if (cropInstance.Id.Equals(id))
+                                if (investigationInstance.Id.Equals(id))
                                 {
                                     // The instance is removed from the board first, but its
                                     // ArchetypeID is still read afterwards to add the upgrade.
-                                    BoardBehaviour.Instance.ZooBoard.RemoveInstance(cropInstance);
+                                    BoardBehaviour.Instance.ZooBoard.RemoveInstance(investigationInstance);
 
-                                    cropSlot.InvestigationInstanceId = System.Guid.Empty;
-                                    // c01_r01_209 Adición de investigaciones obtenidas
-                                    BoardBehaviour.Instance.ZooBoard.AddBoughtUpgrade(cropInstance.ArchetypeID);
+                                    investigationSlot.InvestigationInstanceId = System.Guid.Empty;
+                                    // Each reclaimed research becomes a bought upgrade.
+                                    BoardBehaviour.Instance.ZooBoard.AddBoughtUpgrade(investigationInstance.ArchetypeID);
 
                                 }
                             }
@@ -186,7 +186,7 @@ public class InvestigationCenterBehaviour : CollectorBehaviour
 
                 // update Zoo stat
                 BoardBehaviour.Instance.UpdateServerZooStats(BoardBehaviour.Instance.ZooBoard.ZooStats, new List<ZooStats.eStat>());
-                //c10_r10_383 Actualización bonus decoración
+                // Decoration bonuses are recomputed with the new upgrades.
                 BoardBehaviour.Instance.UpdateDecorationBonuses();
                 // Stat and decoration bonuses are refreshed after upgrades are added, so the
                 // bonuses include the new research.

@@ -125,13 +125,13 @@ public class ItemCrossAnimalView : MonoBehaviour
 			// it is 0, with 7 points it is 3.
 			_fatherAdn = Mathf.Max(hybridData.FatherFreed - fatherPoints, 0);
 			_motherAdn = Mathf.Max(hybridData.MotherFreed - motherPoints, 0);
-			ArchetypeDatabase document = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
-			if (document.Animals.TryGetValue(hybridData.Father, out AnimalArchetype fatherArchetype))
+			ArchetypeDatabase archetypeDatabase = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
+			if (archetypeDatabase.Animals.TryGetValue(hybridData.Father, out AnimalArchetype fatherArchetype))
 			{
 				fatherSprite = ResourceManager.GetAnimalSprite(fatherArchetype);
 				_fatherAnimalId = fatherArchetype.Id;
 			}
-			if (document.Animals.TryGetValue(hybridData.Mother, out AnimalArchetype motherArchetype))
+			if (archetypeDatabase.Animals.TryGetValue(hybridData.Mother, out AnimalArchetype motherArchetype))
 			{
 				motherSprite = ResourceManager.GetAnimalSprite(motherArchetype);
 				_motherAnimalId = motherArchetype.Id;
@@ -141,8 +141,8 @@ public class ItemCrossAnimalView : MonoBehaviour
 			canHybridize = _haveEnoughDNA;
 		}
 		int animalCount = BoardBehaviour.GetAnimalCount(Singleton<BoardBehaviour>.Instance.ZooBoard, animalArchetype, out var _);
-		// Capacity is two per habitat, matching TotalAnimalPerHabitat.
-		bool hasRoomInHabitat = animalCount < 2;
+		// Capacity is TotalAnimalPerHabitat (two) animals per habitat.
+		bool hasRoomInHabitat = animalCount < TotalAnimalPerHabitat;
 		if (_fillFatherImage != null)
 		{
 			_fillFatherImage.sprite = fatherSprite;
@@ -288,10 +288,10 @@ public class ItemCrossAnimalView : MonoBehaviour
 
 	private void OnInfoClickCallback(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
 	{
-		Animator component = GetComponent<Animator>();
-		if (component != null)
+		Animator animator = GetComponent<Animator>();
+		if (animator != null)
 		{
-			component.SetTrigger("Rotate");
+			animator.SetTrigger("Rotate");
 		}
 	}
 

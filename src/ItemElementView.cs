@@ -49,8 +49,7 @@ public class ItemElementView : MonoBehaviour
 		}
 		if (_graphicsToTint != null)
 		{
-			Graphic[] graphicsToTint = _graphicsToTint;
-			foreach (Graphic graphic in graphicsToTint)
+			foreach (Graphic graphic in _graphicsToTint)
 			{
 				graphic.color = colorToTint;
 			}

@@ -97,12 +97,12 @@ public class ItemInfoView : MonoBehaviour
 				AnimalArchetype animalArchetype = archetype as AnimalArchetype;
 				if (animalArchetype != null)
 				{
-					ArchetypeDatabase document = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
-					if (document != null)
+					ArchetypeDatabase archetypeDatabase = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
+					if (archetypeDatabase != null)
 					{
 						// The indexer, unlike TryGetValue, expects the habitat ID to exist in the
 						// table.
-						HabitatArchetype habitatArchetype = document.Habitats[animalArchetype.HabitatID];
+						HabitatArchetype habitatArchetype = archetypeDatabase.Habitats[animalArchetype.HabitatID];
 						if (habitatArchetype != null)
 						{
 							width = habitatArchetype.Width;
@@ -130,8 +130,8 @@ public class ItemInfoView : MonoBehaviour
 			{
 				_habitatObject.SetActive(true);
 				AnimalArchetype animalArchetype = archetype as AnimalArchetype;
-				ArchetypeDatabase document = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
-				if (document.Habitats.TryGetValue(animalArchetype.HabitatID, out HabitatArchetype habitatArchetype))
+				ArchetypeDatabase archetypeDatabase = Singleton<DocumentService>.Instance.GetDocument<ArchetypeDatabase>("ArchetypeDB");
+				if (archetypeDatabase.Habitats.TryGetValue(animalArchetype.HabitatID, out HabitatArchetype habitatArchetype))
 				{
 					for (int i = 0; i < _habitatObjects.Length; i++)
 					{
@@ -154,7 +154,7 @@ public class ItemInfoView : MonoBehaviour
 
 	private void AsignProduction(Archetype archetype)
 	{
-		ZooDatabase document = Singleton<DocumentService>.Instance.GetDocument<ZooDatabase>("ZooDB");
+		ZooDatabase zooDatabase = Singleton<DocumentService>.Instance.GetDocument<ZooDatabase>("ZooDB");
 		if (!(_productionObject == null))
 		{
 			float yieldPerHour;
@@ -162,7 +162,7 @@ public class ItemInfoView : MonoBehaviour
 			{
 				AnimalArchetype animalArchetype = archetype as AnimalArchetype;
 				// Per-second yield at level 1, scaled by 3600 to an hourly figure.
-				yieldPerHour = animalArchetype.CalculateYieldPerSec(1, (int)document.GetGlobalParam("MaxAnimalLevel"), 1f, false) * 3600f;
+				yieldPerHour = animalArchetype.CalculateYieldPerSec(1, (int)zooDatabase.GetGlobalParam("MaxAnimalLevel"), 1f, false) * 3600f;
 			}
 			else if (archetype is BuildingArchetype)
 			{

@@ -245,8 +245,8 @@ public class ItemInventoryView : MonoBehaviour
 				_levelTxt.gameObject.transform.parent.gameObject.SetActive(true);
 				if(_animalprefabRef!=null)
 				{
-					var board = _animalprefabRef.GetComponent<AnimalBehaviour>().GetAnimal(0).GetComponent<AnimIdle>();
-					var IsAcuatic = board.isAcuatic;
+					var animIdle = _animalprefabRef.GetComponent<AnimalBehaviour>().GetAnimal(0).GetComponent<AnimIdle>();
+					var IsAcuatic = animIdle.isAcuatic;
 					// Aquatic models are moved to layer 0 for 0.3 seconds before ActiveSkinmesh
 					// puts them back on layer 8.
 					if(IsAcuatic)
@@ -270,10 +270,10 @@ public class ItemInventoryView : MonoBehaviour
 			if (_instance.Archetype is AnimalArchetype) 
 			{
 				_levelTxt.gameObject.transform.parent.gameObject.SetActive(false);
-				var archetypeId = _instance.Archetype as AnimalArchetype;
+				var animalArchetype = _instance.Archetype as AnimalArchetype;
 				// The card's sibling index selects the matching child under the animal parent, so
 				// cards and models must be kept in the same order.
-				_animalprefabRef = GetAnimal (archetypeId.Id, transform.GetSiblingIndex ());
+				_animalprefabRef = GetAnimal (animalArchetype.Id, transform.GetSiblingIndex ());
 				if (_animalprefabRef != null) {
 					_animalprefabRef.SetActive (false);
 				}
@@ -305,11 +305,11 @@ public class ItemInventoryView : MonoBehaviour
 	/// </summary>
 	private GameObject GetAnimal(string animalId = null, int cardIndex = -1)
 	{
-			var animalBehaviour = _animalParent.transform.
+			var animalTransform = _animalParent.transform.
 				GetChild(cardIndex);
-			if(animalBehaviour.gameObject.name.Contains(animalId))
+			if(animalTransform.gameObject.name.Contains(animalId))
 				{
-				return animalBehaviour.gameObject;
+				return animalTransform.gameObject;
 
 				}
 		return null;

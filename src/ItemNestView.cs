@@ -133,10 +133,10 @@ public class ItemNestView : MonoBehaviour
 
 			// The unlock cost is read from global params by slot index; coins take precedence, and
 			// tickets are shown only when there is no coin price.
-			var priceCoins = GameConstants.GetBreedingCenterUnlockSlotCoins(_slotIndex);
-			var priceTickets = GameConstants.GetBreedingCenterUnlockSlotTickets(_slotIndex);
-			var coins = zooDB.GlobalParams[priceCoins];
-			var tickets = zooDB.GlobalParams[priceTickets];
+			var coinsParamKey = GameConstants.GetBreedingCenterUnlockSlotCoins(_slotIndex);
+			var ticketsParamKey = GameConstants.GetBreedingCenterUnlockSlotTickets(_slotIndex);
+			var coins = zooDB.GlobalParams[coinsParamKey];
+			var tickets = zooDB.GlobalParams[ticketsParamKey];
 
 			// The 0.001 threshold treats float values near zero as no price; when neither price is
 			// set, the previous price text remains.
@@ -196,7 +196,7 @@ public class ItemNestView : MonoBehaviour
 				{
 					AnimalDocument animalDoc = Singleton<DocumentService>.Instance.GetDocument<AnimalDocument>("Animal");
 					// The compatibility result is passed as the progress duration.
-					int minHappinessBreed = animalDoc.AreAnimalsCompatible(animalInstance1.ArchetypeID, animalInstance2.ArchetypeID);
+					int breedTime = animalDoc.AreAnimalsCompatible(animalInstance1.ArchetypeID, animalInstance2.ArchetypeID);
 
 					float secondsLeft = TimeSpanGame.SecondsLeft(breedInstance.DateToCollect);
 
@@ -205,7 +205,7 @@ public class ItemNestView : MonoBehaviour
 					if (secondsLeft >= 0)
 					{
 						ShowProgressBar(true);
-						UpdateProgress(minHappinessBreed, secondsLeft);
+						UpdateProgress(breedTime, secondsLeft);
 						ShowPrice(true);
 						ShowClaim(false);
 
@@ -216,7 +216,7 @@ public class ItemNestView : MonoBehaviour
 					else
 					{
 						ShowProgressBar(false);
-						UpdateProgress(minHappinessBreed,0);
+						UpdateProgress(breedTime,0);
 						ShowPrice(false);
 						ShowClaim(true);
 					}

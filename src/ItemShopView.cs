@@ -166,8 +166,7 @@ public class ItemShopView : MonoBehaviour
 		_secondBackground.sprite = _defaultBackground;
 		_nameText.color = _defaultTextColor;
 		_quantityText.color = _defaultTextColor;
-		GameObject[] biomaFrames = _biomaFrames;
-		foreach (GameObject biomaFrame in biomaFrames) {
+		foreach (GameObject biomaFrame in _biomaFrames) {
 			if (biomaFrame != null) {
 				biomaFrame.SetActive(false);
 			}
@@ -328,8 +327,8 @@ public class ItemShopView : MonoBehaviour
 			}
 			bool animalFlag = false;
 			int animalCount = BoardBehaviour.GetAnimalCount(zooBoard, animalArchetype, out animalFlag);
-			// Matches TotalAnimalPerHabitat. The listed ids allow a single animal per habitat.
-			int maxAnimals = 2;
+			// The listed ids allow a single animal per habitat.
+			int maxAnimals = TotalAnimalPerHabitat;
 			if (archetype.Id == "Vakypandy" || archetype.Id == "Trotuman" || archetype.Id == "Jonas" || archetype.Id == "Revieh" || archetype.Id == "Luburso" || archetype.Id == "Rudolf" || archetype.Id == "Gorilla") {
 				maxAnimals = 1;
 			}
@@ -425,11 +424,11 @@ public class ItemShopView : MonoBehaviour
 		}
 		else {
 			_State = false;
-			AnimalArchetype animalArchetype2 = _arquetype as AnimalArchetype;
-			if (animalArchetype2 != null) {
+			AnimalArchetype animalArchetype = _arquetype as AnimalArchetype;
+			if (animalArchetype != null) {
 				// The model is looked up again on each flip to the info side and hidden while that
 				// side shows.
-				_animalprefabRef = GetAnimal(animalArchetype2 as AnimalArchetype);
+				_animalprefabRef = GetAnimal(animalArchetype);
 				if (_animalprefabRef != null) {
 					_animalprefabRef.SetActive(false);
 				}
@@ -450,14 +449,14 @@ public class ItemShopView : MonoBehaviour
 
 	/// <summary>
 	/// Returns the child of AnimalParent whose AnimalBehaviour has this archetype, or null when
-	/// none matches or animalId is null. Every child must carry an AnimalBehaviour.
+	/// none matches or animalArchetype is null. Every child must carry an AnimalBehaviour.
 	/// </summary>
-	private GameObject GetAnimal(AnimalArchetype animalId = null)
+	private GameObject GetAnimal(AnimalArchetype animalArchetype = null)
 	{
 		int i;
 		for (i = 0; i < AnimalParent.transform.childCount; i++) {
 			AnimalArchetype animalArq = AnimalParent.transform.GetChild(i).gameObject.GetComponent<AnimalBehaviour>().AnimalArq;
-			if (animalId != null && animalArq == animalId) {
+			if (animalArchetype != null && animalArq == animalArchetype) {
 				return AnimalParent.transform.GetChild(i).gameObject;
 			}
 		}

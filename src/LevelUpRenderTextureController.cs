@@ -72,15 +72,15 @@ public class LevelUpRenderTextureController : AnimalRenderTextureController
 			}
 			if(animalBehaviour.GetAnimal(0).GetComponent<AnimIdle>().isAcuatic)
 			{
-				SkinnedMeshRenderer[] go4 = animalBehaviour.GetAnimal(0).transform.GetComponentsInChildren<SkinnedMeshRenderer>();
-			    if (go4 != null)
+				SkinnedMeshRenderer[] skinnedMeshes = animalBehaviour.GetAnimal(0).transform.GetComponentsInChildren<SkinnedMeshRenderer>();
+			    if (skinnedMeshes != null)
 		        {
-			        for (int j2 = 0; j2 < go4.Length; j2++)
+			        for (int j2 = 0; j2 < skinnedMeshes.Length; j2++)
 			        {
 				        // The first model's horizontal offset from each mesh's bounds centre
 				        // shifts the anchor, e.g. off.x 0.2 at scale 1 gives -20; with several
 				        // meshes the last one's offset is the one that stays.
-				        Vector3 off = animalBehaviour.GetAnimal(0).transform.position - go4[j2].bounds.center;
+				        Vector3 off = animalBehaviour.GetAnimal(0).transform.position - skinnedMeshes[j2].bounds.center;
 				        UIToWorld.SetReference(animalBehaviour.gameObject, ScrollToAttach.content.GetChild(animalArchetype.Key).GetChild(0) as RectTransform, RenderTextureCamera, new Vector2(off.x * -100F * animalBehaviour.transform.localScale.x, 0F));
 			        }
 			        animalBehaviour.transform.localEulerAngles = new Vector3(339.971F, 100.167F, 321.4136F);

@@ -71,14 +71,14 @@ public class MailBoxRewardRenderTextureController : AnimalRenderTextureControlle
 			}
 			if(animalBehaviour.GetAnimal(0).GetComponent<AnimIdle>().isAcuatic)
 			{
-				SkinnedMeshRenderer[] go4 = animalBehaviour.GetAnimal(0).transform.GetComponentsInChildren<SkinnedMeshRenderer>();
-			    if (go4 != null)
+				SkinnedMeshRenderer[] skinnedMeshes = animalBehaviour.GetAnimal(0).transform.GetComponentsInChildren<SkinnedMeshRenderer>();
+			    if (skinnedMeshes != null)
 		        {
-			        for (int j2 = 0; j2 < go4.Length; j2++)
+			        for (int j2 = 0; j2 < skinnedMeshes.Length; j2++)
 			        {
 				        // Each skinned mesh sets the reference again, so only the last mesh's
 				        // centre offset counts; an offset of 0.1 at scale 2 gives -20.
-				        Vector3 off = animalBehaviour.GetAnimal(0).transform.position - go4[j2].bounds.center;
+				        Vector3 off = animalBehaviour.GetAnimal(0).transform.position - skinnedMeshes[j2].bounds.center;
 				        UIToWorld.SetReference(animalBehaviour.gameObject, ScrollToAttach.content.GetChild(animalArchetype.Key).GetChild(0) as RectTransform, RenderTextureCamera, new Vector2(off.x * -100F * animalBehaviour.transform.localScale.x, 0F));
 			        }
 			        animalBehaviour.transform.localEulerAngles = new Vector3(339.971F, 100.167F, 321.4136F);

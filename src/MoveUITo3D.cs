@@ -20,13 +20,13 @@ public class MoveUITo3D : MonoBehaviour
 	float _speed = 2;
 
     /// <summary>
-    /// The vo.
+    /// Time the object was last enabled; the flight starts 0.2 seconds later.
     /// </summary>
-    public float Vo = 0;
+    public float StartTime = 0;
     /// <summary>
-    /// The so.
+    /// Current flight speed, eased toward _speed.
     /// </summary>
-    public float So = 0;
+    public float CurrentSpeed = 0;
 
     /// <summary>
     /// The pixel offset.
@@ -80,8 +80,8 @@ public class MoveUITo3D : MonoBehaviour
 
 	public void OnEnable() {
         // Reset on enable so a pooled coin waits again and starts from rest.
-        Vo = Time.time;
-        So = 0;
+        StartTime = Time.time;
+        CurrentSpeed = 0;
     }
 
 	private void LateUpdate ()
@@ -91,23 +91,23 @@ public class MoveUITo3D : MonoBehaviour
 		}
 		if (_rectTransformReference != null && _camera != null ) {
 			// Waits 0.2 seconds after enable before flying.
-			if(Time.time >= Vo + 0.2f)
+			if(Time.time >= StartTime + 0.2f)
 			{
-				Vector3 _tempPosition = Vector3.zero;
+				Vector3 targetViewportPoint = Vector3.zero;
 				// Point taken 10 units in front of the camera.
-				_tempPosition.z = 10;
-				_tempPosition.x = _rectTransformReference.position.x / Screen.width;
-				_tempPosition.y = _rectTransformReference.position.y / Screen.height;
-				_tempPosition.x += _viewportOffset.x;
-				_tempPosition.y += _viewportOffset.y;
+				targetViewportPoint.z = 10;
+				targetViewportPoint.x = _rectTransformReference.position.x / Screen.width;
+				targetViewportPoint.y = _rectTransformReference.position.y / Screen.height;
+				targetViewportPoint.x += _viewportOffset.x;
+				targetViewportPoint.y += _viewportOffset.y;
 
 				// Speed eases up toward _speed, so the flight starts slowly and speeds up.
-				So = Mathf.Lerp(So, _speed, Time.deltaTime);
+				CurrentSpeed = Mathf.Lerp(CurrentSpeed, _speed, Time.deltaTime);
 
 				// Lerps a share of the gap each frame, so it slows near the target and needs the
 				// 2-unit cutoff below to finish.
-				transform.position = Vector3.Lerp(transform.position, _camera.ViewportToWorldPoint (_tempPosition), Time.deltaTime * So);
-				Vector3 DistanceLeft = _camera.ViewportToWorldPoint (_tempPosition) - transform.position;
+				transform.position = Vector3.Lerp(transform.position, _camera.ViewportToWorldPoint (targetViewportPoint), Time.deltaTime * CurrentSpeed);
+				Vector3 DistanceLeft = _camera.ViewportToWorldPoint (targetViewportPoint) - transform.position;
 
 				//Comprobamos la distancia con el target
 				if (DistanceLeft.magnitude < 2f) {

@@ -137,13 +137,13 @@ public static class ObjectFactory
 
 					if (spriteRenderer != null)
 					{
-						PlaceableArchetype placeableArchetypeTwo = buildingArchetype as PlaceableArchetype;
+						PlaceableArchetype placeableArchetype = buildingArchetype as PlaceableArchetype;
 
 						// The placeholder sprite is measured in tiles of 128 texture pixels,
 						// rounded to the nearest whole tile. A 256-pixel-wide sprite counts as 2
 						// tiles, so a building of Width 4 gets a uniform scale of 4 / 2 = 2.
 						float dimensionsSprite = Mathf.RoundToInt(spriteRenderer.sprite.textureRect.width / 128f);
-						float scale = placeableArchetypeTwo.Width / dimensionsSprite;
+						float scale = placeableArchetype.Width / dimensionsSprite;
 						visualBuilding.transform.localScale = new Vector3(scale, scale, scale);
 					}
 				}

@@ -59,8 +59,7 @@ public static class OrdererUtils
             }
 
             // Compare unlock at zoo level
-            int res = x.UnlockAtZooLvl.CompareTo(y.UnlockAtZooLvl);
-            return res;
+            return x.UnlockAtZooLvl.CompareTo(y.UnlockAtZooLvl);
         }
 
         // FallBack : treat as equal
@@ -132,8 +131,7 @@ public static class OrdererUtils
         }
 
         // Last fallback : order by unlock level
-        int res =  x.UnlockAtZooLvl.CompareTo(y.UnlockAtZooLvl);
-        return res;
+        return x.UnlockAtZooLvl.CompareTo(y.UnlockAtZooLvl);
     }
 }
 

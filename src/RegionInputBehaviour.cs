@@ -232,10 +232,10 @@ public class RegionInputBehaviour : MonoBehaviour {
     } 
     else {
       /*Aview no resources viewer*/
-      if ( unlockSlotTaskResult.ResultCode == 4 ) {
+      if ( unlockSlotTaskResult.ResultCode == NetworkConstantsZoo.k_Result_NotEnoughCoins ) {
         ScreenControllerNoResources.Show( ScreenControllerNoResources.ResourceType.Coins );
       }
-      else if ( unlockSlotTaskResult.ResultCode == 5 ) {
+      else if ( unlockSlotTaskResult.ResultCode == NetworkConstantsZoo.k_Result_NotEnoughPremiumCoins ) {
         ScreenControllerNoResources.Show( ScreenControllerNoResources.ResourceType.PremiumCoins );
       }
     }

@@ -53,8 +53,7 @@ public static class ResourceManager
 
     public static GameObject GetVisualWonderObject(Archetype wonderArchetype, int level)
     {
-        GameObject resObj = ObjectFactory.CreateVisualWonder(wonderArchetype, level);
-        return resObj;
+        return ObjectFactory.CreateVisualWonder(wonderArchetype, level);
     }
 
     public static void ReleaseVisualWonderObject(GameObject obj)
@@ -114,8 +113,8 @@ public static class ResourceManager
         Transform animalSprite = animalBase.transform.FindChild("Image_Animal");
         if (animalSprite != null)
         {
-            Image spriteRenderer = animalSprite.GetComponent<Image>();
-            sprite = spriteRenderer.sprite;
+            Image image = animalSprite.GetComponent<Image>();
+            sprite = image.sprite;
         }
 
         // The sprite is read before the temporary object is destroyed.
@@ -304,15 +303,15 @@ public static class ResourceManager
     {
         Sprite sprite = null;
 
-        GameObject cropActionComponent = ObjectFactory.CreateVisualCrop(archetype);
-        Transform cropSprite = cropActionComponent.transform.FindChild("Sprite_Crop");
+        GameObject visualCrop = ObjectFactory.CreateVisualCrop(archetype);
+        Transform cropSprite = visualCrop.transform.FindChild("Sprite_Crop");
         if (cropSprite != null)
         {
             SpriteRenderer spriteRenderer = cropSprite.GetComponent<SpriteRenderer>();
             sprite = spriteRenderer.sprite;
         }
 
-        ObjectFactory.DestroyVisualCrop(cropActionComponent);
+        ObjectFactory.DestroyVisualCrop(visualCrop);
         return sprite;
     }
 

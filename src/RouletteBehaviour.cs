@@ -410,8 +410,8 @@ public class RouletteBehaviour : MonoBehaviour
             }
             else
             {
-                float animation = UnityEngine.Random.Range(0.0f, 1.0f);
-                if(animation < 0.7f)
+                float rewardKindRoll = UnityEngine.Random.Range(0.0f, 1.0f);
+                if(rewardKindRoll < 0.7f)
                 {
                     // Fails on an empty list if FreemiumRewardsList contains no decorations or no
                     // animals.

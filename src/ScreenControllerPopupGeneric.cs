@@ -223,10 +223,10 @@ public class ScreenControllerPopupGeneric : ScreenController
             delegate ()
             {
                  // Opción de enviar feedback negativo
-                 string actionsMail = LocalizeManager.Instance.GetText("_FEEDBACK");
-                 string actionsMail2 = LocalizeManager.Instance.GetText("_FEEDBACK_BODY");
+                 string mailSubject = LocalizeManager.Instance.GetText("_FEEDBACK");
+                 string mailBody = LocalizeManager.Instance.GetText("_FEEDBACK_BODY");
                  // The subject and body are localized before the mail is sent.
-                 Utils.SendEmail("support@studio.example", actionsMail, actionsMail2);
+                 Utils.SendEmail("support@studio.example", mailSubject, mailBody);
             }, delegate ()
             {
                 RateTask raterTask = new RateTask();

@@ -121,23 +121,23 @@ public class ShopBehaviour : CollectorBehaviour
             {
                 BoardBehaviour.Instance.ApplyNewServerUserState(reclaimResult.NewServerUserState);
 
-                foreach (var mechanicBehaviour in _collectiblesBehaviour)
+                foreach (var collectible in _collectiblesBehaviour)
                 {
-                    mechanicBehaviour.SetValid();
+                    collectible.SetValid();
 
-                    switch (mechanicBehaviour.Type)
+                    switch (collectible.Type)
                     { 
                         case eCurrencyType.coins:
-                            mechanicBehaviour.Value = (int)reclaimResult.Reward.Coins;
+                            collectible.Value = (int)reclaimResult.Reward.Coins;
                             break;
                         case eCurrencyType.premiumCoins:
-                            mechanicBehaviour.Value = (int)reclaimResult.Reward.PremiumCoins;
+                            collectible.Value = (int)reclaimResult.Reward.PremiumCoins;
                             break;
                         case eCurrencyType.food:
-                            mechanicBehaviour.Value = (int)reclaimResult.Reward.Food;
+                            collectible.Value = (int)reclaimResult.Reward.Food;
                             break;
                         case eCurrencyType.experience:
-                            mechanicBehaviour.Value = (int)reclaimResult.Reward.Experience;
+                            collectible.Value = (int)reclaimResult.Reward.Experience;
                             break;
                     }
                 }

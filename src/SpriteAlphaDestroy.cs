@@ -3,17 +3,17 @@ using UnityEngine;
 public class SpriteAlphaDestroy : MonoBehaviour {
 
 	SpriteRenderer _sprite;
-	float _timeV0;
+	float _startTime;
 
 	void Start(){
 		_sprite = GetComponent<SpriteRenderer> ();
-		_timeV0 = Time.time;
+		_startTime = Time.time;
 	}
 
 	void Update () { 		
 		// Fading starts 0.3 seconds after Start and stops once alpha falls to 0.05, so the object
 		// is never destroyed here.
-		if(Time.time > _timeV0 + 0.3f){
+		if(Time.time > _startTime + 0.3f){
 			if(_sprite.color.a > 0.05f){
 				// Lerping by deltaTime toward clear gives an eased fade that slows as it nears
 				// zero.

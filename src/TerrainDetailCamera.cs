@@ -22,10 +22,10 @@ public class TerrainDetailCamera : MonoBehaviour
     {
         if (_terrainRenderer)
         {
-            Material renderer = _terrainRenderer.sharedMaterial;
+            Material terrainMaterial = _terrainRenderer.sharedMaterial;
             // sharedMaterial is shared by every renderer using it, so this zoom value reaches all
             // of them. An orthographic size of 500 sends 5.
-            renderer.SetFloat("_OrthoSizeCurrent", _camera.orthographicSize / 100f);
+            terrainMaterial.SetFloat("_OrthoSizeCurrent", _camera.orthographicSize / 100f);
         }
     }
 }

@@ -54,7 +54,7 @@ public class UnlockRegionButton : MonoBehaviour
 	}	
 	#endregion
 	
-	public void SetInRegion(GameObject gameObject, int regionID)
+	public void SetInRegion(GameObject regionObject, int regionID)
 	{
 		// Set so the global click that opened this button does not also hide it.
 		_isShowing = true;
@@ -71,13 +71,13 @@ public class UnlockRegionButton : MonoBehaviour
 
 		// displayed the FAR away from the character
 		var offset = Vector3.zero;
-		var b = gameObject.GetComponent<MeshFilter>().sharedMesh.bounds;
+		var b = regionObject.GetComponent<MeshFilter>().sharedMesh.bounds;
 		
 		// Pushes the button back along z by sqrt(2 * y^2) of the region mesh's bounds centre. With
 		// centre y = 3 that is about 4.24.
 		offset.z -= Mathf.Sqrt((b.center.y*b.center.y) * 2);
 		
-		positioner.Setup(gameObject, offset);
+		positioner.Setup(regionObject, offset);
 	}
 
 	public void Hidden()

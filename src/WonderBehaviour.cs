@@ -135,12 +135,12 @@ public class WonderBehaviour : CollectorBehaviour
 				}
 
 				WonderInstance wonderInstance = BuildingInstance as WonderInstance;
-				_coins = wonderInstance.CoinsAccumulated + (secDelta * (float)wonderInstance.CalculateYieldPerSec());
+				_coins = wonderInstance.CoinsAccumulated + (secDelta * wonderInstance.CalculateYieldPerSec());
 
 				// Reaching the cap stops accumulation and moves the building to the Collect state.
 				if (_coins > wonderInstance.CalculateCoinsCap())
 				{
-					_coins = (float)wonderInstance.CalculateCoinsCap();
+					_coins = wonderInstance.CalculateCoinsCap();
 					SetState(eCollectorState.Collect);
 				}
 			}
@@ -270,8 +270,7 @@ public class WonderBehaviour : CollectorBehaviour
 							collectBeh.Value = (int)reclaimMapItemTaskResult.Reward.Coins;
 							break;
 						case eCurrencyType.premiumCoins:
-							var value = (int)reclaimMapItemTaskResult.Reward.PremiumCoins;
-							collectBeh.Value = value;
+							collectBeh.Value = (int)reclaimMapItemTaskResult.Reward.PremiumCoins;
 							break;
 						case eCurrencyType.food:
 							collectBeh.Value = (int)reclaimMapItemTaskResult.Reward.Food;
