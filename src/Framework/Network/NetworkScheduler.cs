@@ -412,15 +412,14 @@ namespace Framework.Network
                             }
                             else
                             {
-                                NetworkMessage messageResending = messageWaiting;
-                                messageResending.NotifyResending();
+                                messageWaiting.NotifyResending();
                                 JObject jsonReceived = null;
 
-                                if (InternalSendMessage(messageResending, out jsonReceived) == true)
+                                if (InternalSendMessage(messageWaiting, out jsonReceived) == true)
                                 {
-                                    messageResending.NotifyResponse(jsonReceived);
-                                    AddResult(messageResending);
-                                    LogMessage(messageResending, "RECEIVED    ", false);
+                                    messageWaiting.NotifyResponse(jsonReceived);
+                                    AddResult(messageWaiting);
+                                    LogMessage(messageWaiting, "RECEIVED    ", false);
                                 }
                             }
                         }

@@ -78,15 +78,11 @@ namespace Game.Tasks
                     {
                         string strAnimalInstance						= message.JSONResponse["AnimalInstance"].Value<string>();
                         AnimalInstance resultAnimalInstance				= JsonConvert.DeserializeObject<AnimalInstance>(strAnimalInstance, CommandProcessorZoo.GetSerializationSettings(new KnownTypesBinder()));
-                        // A null animal is treated as failure; the flag set further down keeps
-                        // that outcome.
-                        if (resultAnimalInstance == null)
-                            bDeserializeResult							= false;
-
                         string strServerUserState						= message.JSONResponse["ServerUserState"].Value<string>();
                         ServerUserState resultsServerUserState			= CommandBuilder.Deserialize<ServerUserState>(strServerUserState);
 
-                        // Reached only if both deserializations returned without throwing.
+                        // Reached only if both deserializations returned without throwing; a null
+                        // animal is still a failure.
                         bDeserializeResult								= resultAnimalInstance != null;
                         _result											= new InvestigateAnimalTaskResult() { IsOK                = bDeserializeResult, 
                                                                                                               NewServerUserState    = resultsServerUserState,
