@@ -90,9 +90,6 @@ namespace Framework.IO
             if (jsonRoot != null)
             {
                 objToRead.ONJSONDeserialize(jsonRoot, out result);
-                // Reports Success whenever parsing produced a root, whatever value the object
-                // reported.
-                result = JSONSerializerResult.Success;
             }
 
             return result;
