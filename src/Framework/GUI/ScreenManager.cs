@@ -825,6 +825,9 @@ namespace Framework.GUI
             // fade out.
             ScreenController previousScreeController = null;
             int stackSize = _channels[parameters.Channel].ScreenStack.Count;
+            // The new entry is pushed before both transitions start, so the out transition's end,
+            // at once when there is no transition, sees it on top.
+            _channels[parameters.Channel].ScreenStack.Add(new ShowScreenEntry(screenController, parameters));
             if (stackSize > 0)
             {
                 previousScreeController = _channels[parameters.Channel].ScreenStack[stackSize - 1].Controller;
@@ -835,9 +838,6 @@ namespace Framework.GUI
 
             CreateTransition(screenController, parameters.TransitionIn, true, parameters.Channel, parameters.TransitionDuration, parameters.Mode);
 
-            // The new entry is pushed after both transitions start, so the out transition's end
-            // sees it on top.
-            _channels[parameters.Channel].ScreenStack.Add(new ShowScreenEntry(screenController, parameters));
             return true;
         }
 
