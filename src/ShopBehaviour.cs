@@ -108,7 +108,7 @@ public class ShopBehaviour : CollectorBehaviour
 
     /// <summary>
     /// On success the server user state is applied before collectible values are set. On failure
-    /// the collectibles are kept and the state stays at Collect.
+    /// the collectibles are dropped and the shop goes back to Collecting.
     /// </summary>
     private void OnReclaimMapItemTaskEnded(TaskResult result)
     {
@@ -149,6 +149,7 @@ public class ShopBehaviour : CollectorBehaviour
             {
                 Log.Warning("OnReclaimMapItemTaskEnded() not IsOK: " + reclaimResult.ResultCode);
                 _collectiblesBehaviour.Clear();
+                SetState(eCollectorState.Collecting);
             }
         }
         else

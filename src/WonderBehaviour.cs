@@ -288,6 +288,7 @@ public class WonderBehaviour : CollectorBehaviour
 			else
 			{				
 				_collectiblesBehaviour.Clear();
+				SetState(eCollectorState.Collecting);
 			}
 		}
 		else
