@@ -38,8 +38,8 @@ namespace Game
 
         /// <summary>
         /// Checked every frame: while rewards are pending and no screen is in transition or
-        /// loading, the first pending mission that is neither tutorial nor achievement gets its
-        /// window.
+        /// loading, the first pending mission that is neither tutorial, achievement nor declined
+        /// event gets its window.
         /// </summary>
         private void Update()
         {            
@@ -62,8 +62,8 @@ namespace Game
 				// No se recoge directamente la 0, porque puede no haber encontrado un tutorial / logro al que no le toque salir en esta ventana
 				int nCheckedIndex = 0;
 	            // Example: with pending missions [tutorial, achievement, normal], the loop stops
-	            // at index 2 and that mission is the one shown; if all are tutorials or
-	            // achievements, nothing is shown.
+	            // at index 2 and that mission is the one shown; declined events are passed over the
+	            // same way, and if all are passed over, nothing is shown.
 	            bool bFoundMissionNotTutorial = false;
 	            
 				MissionArchetype missionArchetypeToCheck = null;
@@ -76,7 +76,8 @@ namespace Game
                         BoardBehaviour.Instance.MissionManager.PendingRewardMissions[nCheckedIndex].Archetype as MissionArchetype;
 	                
 	                if (missionArchetypeToCheck.IsTutorial ||
-	                    missionArchetypeToCheck.IsAchievement)                
+	                    missionArchetypeToCheck.IsAchievement ||
+	                    (missionArchetypeToCheck.IsEvent && BoardBehaviour.Instance.MissionManager.PendingRewardMissions[nCheckedIndex].Declined))
 	                {
 	                    nCheckedIndex ++;
 	                }

@@ -108,6 +108,13 @@ namespace Game.Tests
             float coins = stored.User.Coins;
             float premium = stored.User.PremiumCoins;
 
+            // The zoo's event is declined first; its pending end holds back no other mission's
+            // window.
+            RunUntil(() => stored.Missions.ActiveMissions.Exists(m => m.ArchetypeID == "Event_Maintenance_001"));
+            Open<ScreenControllerEvent>("_buttonEvent");
+            RunUntil(() => { Host.Tap("_declineButton"); return !Visible<ScreenControllerEvent>(); });
+            RunUntil(() => BoardBehaviour.Instance.MissionManager.PendingRewardMissions.Exists(m => m.Declined));
+
             // The keeper's balloon opens his mission.
             RunUntil(() => Balloon("Keeper") != null);
             Open<ScreenControllerMissions>(Balloon("Keeper"));
