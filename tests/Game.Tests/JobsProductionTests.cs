@@ -164,6 +164,25 @@ namespace Game.Tests
             TapUntil("_feedButton", () => Visible<ScreenControllerHabitat>() && Dump<ScreenControllerHabitat>().Contains("_headerAnimalPanels0"));
         }
 
+        /// <summary>
+        /// The server goes away as the button is tapped: once the game offers to retry, the board
+        /// is back in the given state; the retry, with the server back, starts the game again.
+        /// </summary>
+        private void LoseTheConnectionAt(string button, eZooStates state)
+        {
+            float timeout = Framework.Network.NetworkScheduler.Instance.TimeoutSeconds;
+            Framework.Network.NetworkScheduler.Instance.TimeoutSeconds = 0.2f;
+            Server.Stop();
+            Host.Tap(button);
+            RunUntil(() => Host.Dump(GameObject.Find("Screens")).Contains("_text: \"_ERROR_SERVER_DOWN\""), 5000);
+            Assert.Equal(state, BoardBehaviour.Instance.ZooState);
+            Server.Start();
+            Framework.Network.NetworkScheduler.Instance.TimeoutSeconds = timeout;
+            TapUntil("_button2", () => Visible<ScreenControllerSplash>());
+            RunUntil(() => Loaded<ScreenControllerMap>() && BoardBehaviour.Instance.ZooBoard != null && Visible<ScreenControllerMap>(), 900);
+            Assert.Equal(eZooStates.Normal, BoardBehaviour.Instance.ZooState);
+        }
+
         private Currency Now()
         {
             return _stored.User.Currency + new Currency();
@@ -364,11 +383,28 @@ namespace Game.Tests
             Assert.True(_stored.User.AnimalsReleased > 0);
             TapUntil("_exitButton", () => !Visible<ScreenControllerHabitat>() && BoardBehaviour.Instance.ZooState == eZooStates.Normal);
 
-            TapUntil("GeneticReserve", Visible<ScreenControllerAdnCenter>);
-            TapUntil("_adnCenterTab", () => Dump<ScreenControllerAdnCenter>().Contains("_animalNickText: \"Monkey\""));
-            TapUntil("_horizontalLayoutGroup/_controlInput", () => Dump<ScreenControllerAdnCenter>().Contains("_freeButton"));
-            Assert.Contains("_animalLevelText: \"10\"", Dump<ScreenControllerAdnCenter>());
-            TapUntil("_freeButton", () => Dump<ScreenControllerAdnCenter>().Contains("_buttonConfirmationSetFree"));
+            // The connection is lost as the last monkey is set free: the board leaves the edition
+            // its habitat's removal began, and the retry starts the game again.
+            TapUntil("JungleHabitat", () => Host.Dump().Contains("_feedButton"));
+            TapUntil("_feedButton", () => Visible<ScreenControllerHabitat>() && Dump<ScreenControllerHabitat>().Contains("_headerAnimalPanels1"));
+            TapUntil("_headerAnimalPanels1", () => Dump<ScreenControllerHabitat>().Contains("_setFreeButton"));
+            TapUntil("_setFreeButton", () => Dump<ScreenControllerHabitat>().Contains("_buttonConfirmationSetFree"));
+            LoseTheConnectionAt("_buttonConfirmationSetFree", eZooStates.FeedingAnimal);
+
+            // The same from the DNA centre, whose screen the retry does not leave behind; then the
+            // monkey is set free there.
+            for (int attempt = 0; attempt < 2; attempt++)
+            {
+                TapUntil("GeneticReserve", Visible<ScreenControllerAdnCenter>);
+                TapUntil("_adnCenterTab", () => Dump<ScreenControllerAdnCenter>().Contains("_animalNickText: \"Monkey\""));
+                TapUntil("_horizontalLayoutGroup/_controlInput", () => Dump<ScreenControllerAdnCenter>().Contains("_freeButton"));
+                Assert.Contains("_animalLevelText: \"10\"", Dump<ScreenControllerAdnCenter>());
+                TapUntil("_freeButton", () => Dump<ScreenControllerAdnCenter>().Contains("_buttonConfirmationSetFree"));
+                if (attempt == 0)
+                {
+                    LoseTheConnectionAt("ScreenViewAdnCenter/_buttonConfirmationSetFree", eZooStates.Normal);
+                }
+            }
             TapUntil("ScreenViewAdnCenter/_buttonConfirmationSetFree", () => Owned("Monkey") == 0);
             Assert.Equal(2f * dna, _stored.Adn["Monkey"].AdnPoints);
             Assert.Equal(0, Owned("JungleHabitat"));

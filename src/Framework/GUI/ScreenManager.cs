@@ -598,7 +598,9 @@ namespace Framework.GUI
             
             foreach(int channel in channelList)
             {
-                CloseAllScreens(channel, useCloseTransitions, transitionOverride, transitionDurationOverride);
+                // Every screen closes at once: the transitions are cleared below, so a close
+                // transition started here would never end, and its screen never unload.
+                CloseAllScreens(channel, false, transitionOverride, transitionDurationOverride);
             }
             
             // DestroyImmediate runs before the maps are cleared, so destroyed controllers are

@@ -259,7 +259,7 @@ namespace Game.Screens
 
             // When the freed animal is the last one in its habitat, the habitat itself is removed
             // too. The board enters silent edition state here, and that state is popped in
-            // Task_UpdateEditionOnTaskEnded once the habitat is empty.
+            // Task_UpdateEditionOnTaskEnded once the habitat is empty, or when the request fails.
             if (_fromHabitatInstance.ListAnimalIdsCount == 1)
             {
                 listRemoveInstances.Add(_fromHabitatInstance);
@@ -314,8 +314,8 @@ namespace Game.Screens
             FreeAnimalTaskResult taskResult = result as FreeAnimalTaskResult;
 
             // On success the returned data updates both the DNA info and the board edition state;
-            // on failure only the loading screen is hidden, so any silent edition state pushed
-            // before is not popped here.
+            // on failure the loading screen is hidden and the silent edition state pushed for a
+            // last animal is popped.
             if (taskResult != null && taskResult.IsOK)
             {
                 // This also hides the loading screen and refreshes the current panel after a short
@@ -331,6 +331,10 @@ namespace Game.Screens
             else
             {
                 ScreenControllerServerLoading.Hide();
+                if (_fromHabitatInstance.ListAnimalIdsCount == 1)
+                {
+                    Singleton<BoardBehaviour>.Instance.PopState();
+                }
             }
         }
 

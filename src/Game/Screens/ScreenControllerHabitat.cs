@@ -1181,7 +1181,7 @@ namespace Game.Screens
 
             // If this is the last animal, the habitat itself goes in the same request. The board
             // enters SilentEdition here, and Task_UpdateEditionOnTaskEnded pops that state once
-            // the habitat is empty.
+            // the habitat is empty, or OnFreeAnimalTaskResult when the request fails.
             if ((_placeableBehaviour.BuildingInstance as HabitatInstance).ListAnimalIdsCount == 1)
             {
                 HabitatInstance habitatInstanceToSell = _placeableBehaviour.BuildingInstance as HabitatInstance;
@@ -1330,6 +1330,10 @@ namespace Game.Screens
                     BoardBehaviour.Instance.MissionManager.UpdateMissions();
                     BoardBehaviour.Instance.ZooBoard.RemoveInstance(removedAnimalInstance);
                 }
+            }
+            else if ((_placeableBehaviour.BuildingInstance as HabitatInstance).ListAnimalIdsCount == 1)
+            {
+                BoardBehaviour.Instance.PopState();
             }
         }
 
