@@ -598,9 +598,10 @@ namespace Framework.GUI
             
             foreach(int channel in channelList)
             {
-                // Every screen closes at once: the transitions are cleared below, so a close
-                // transition started here would never end, and its screen never unload.
-                CloseAllScreens(channel, false, transitionOverride, transitionDurationOverride);
+                // Every screen closes at once, whatever the transition arguments ask: the
+                // transitions are cleared below, so a close transition started here would never
+                // end, and its screen never unload.
+                CloseAllScreens(channel, false);
             }
             
             // DestroyImmediate runs before the maps are cleared, so destroyed controllers are
